@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using Android.Views;
+using ZENDENIX.Mobile.Shared;
+using ZENDENIX.Mobile.Shared.Sdk;
+
+namespace ZENDENIX.Mobile.Droid.Adapters
+{
+    public class NoteListAdapter : BaseListAdapter<PropertyNotesGroupView>
+    {
+        int propertyId;
+        public PropertyMode PropertyMode { get; set; }
+
+        public NoteListAdapter(int propertyId, List<PropertyNotesGroupView> results) : base(0, results)
+        {
+            this.propertyId = propertyId;
+            noResultsMessage = "Tap one of the buttons\nabove to add a note for\nthis property";
+        }
+
+        protected override bool ReuseView(View convertView, PropertyNotesGroupView noteGroup, int position)
+        {
+            return convertView != null && noteGroup.NoteType.ToString() == convertView.GetTag(Resource.Id.noteType)?.ToString();
+        }
+
+        protected override View CreateView(PropertyNotesGroupView noteGroup, int position, ViewGroup parent)
+        {
+            return NoteHelper.CreateRow(noteGroup);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace ZENDENIX.Mobile.Droid
+{
+	public class MapMovedMessage : FragmentCorrelatedMessage<bool>
+	{
+		public MapMovedMessage(object sender, Guid correlationId, bool visible)
+			: base(sender, correlationId, visible) { }
+	}
+}

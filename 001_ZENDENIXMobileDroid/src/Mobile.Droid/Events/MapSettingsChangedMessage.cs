@@ -1,0 +1,12 @@
+using ZENDENIX.Mobile.Shared;
+
+namespace ZENDENIX.Mobile.Droid
+{
+	public class MapSettingsChangedMessage : GenericTinyMessage<DroidUserSettings>
+	{
+		public MapSettingsChangedMessage (object sender, DroidUserSettings content, bool resetMarkers)
+			: base (sender, content) { ResetMarkers = resetMarkers; }
+		
+		public bool ResetMarkers { get; set; }
+	}
+}

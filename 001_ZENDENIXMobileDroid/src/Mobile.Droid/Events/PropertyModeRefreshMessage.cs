@@ -1,0 +1,12 @@
+using ZENDENIX.Mobile.Shared;
+
+namespace ZENDENIX.Mobile.Droid
+{
+	public class PropertyModeRefreshMessage : GenericTinyMessage<bool>
+	{
+		public PropertyModeRefreshMessage (object sender, bool refreshSearchResults)
+			: base (sender, true) {  RefreshSearchResults = refreshSearchResults; }
+
+		public bool RefreshSearchResults { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+using Android.Widget;
+
+namespace ZENDENIX.Mobile.Droid.Activities
+{
+    public interface IVideoActivity
+    {
+        VideoView VideoView { get; }
+    }
+}

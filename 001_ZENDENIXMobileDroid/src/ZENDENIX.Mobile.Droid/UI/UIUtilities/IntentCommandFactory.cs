@@ -1,0 +1,52 @@
+using ZENDENIX.Mobile.Shared;
+
+
+namespace ZENDENIX.Mobile.Droid
+{
+    public static class IntentCommandFactory
+    {
+        public static IIntegrationIntentCommand CreateCommand(IntegrationIntentMetadata metadata)
+        {
+            if (metadata == null)
+            {
+                return null;
+            }
+
+            if (metadata.Action == Android.Content.Intent.ActionView)
+            {
+                if (metadata.PropertySearchResultsMetadata != null && metadata.PropertySearchResultsMetadata.ContextType == CommonEnums.IntegrationContextType.SearchResults)
+                {
+                    return new SearchResultsIntentCommand(metadata.PropertySearchResultsMetadata);
+                }
+                
+                if (metadata.PropertyDetailsMetadata != null && metadata.PropertyDetailsMetadata.ContextType == CommonEnums.IntegrationContextType.PropertyDetails)
+                {
+                    return new PropertyDetailsIntentCommand(metadata.PropertyDetailsMetadata);
+                }
+
+                if (metadata.AppShortcutMetadata != null)
+                {
+                    switch (metadata.AppShortcutMetadata.ContextType)
+                    {
+                    case CommonEnums.IntegrationContextType.AppShortcutThisProperty:
+                        return new ThisPropertyIntentCommand();
+
+                    case CommonEnums.IntegrationContextType.AppShortcutListings:
+                        return new MyListingsIntentCommand();
+
+                    case CommonEnums.IntegrationContextType.AppShortcutRecentReports:
+                        return new RecentReportsIntentCommand();
+
+                    case CommonEnums.IntegrationContextType.AppShortcutSavedSearches:
+                        return new SavedSearchesIntentCommand();
+
+                    case CommonEnums.IntegrationContextType.AppShortcutSettings:
+                        return new SettingsIntentCommand(metadata.AppShortcutMetadata.Action);
+                    }
+                }
+            }
+            
+            return null;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using ZENDENIX.Mobile.Droid.Fragments;
+using ZENDENIX.Mobile.Shared;
+
+
+namespace ZENDENIX.Mobile.Droid
+{
+    public class RecentReportsIntentCommand : IIntegrationIntentCommand
+    {
+        public void Execute()
+        {
+            NavigationContext context = NavigationContext.Default();
+            context.Data.PutObject("zendenix:fragment_data", new RecentActivityFragmentBundle
+            {
+                VisibleTab = CommonEnums.TabType.Reports
+            });
+            
+            NavigationHelper.Redirect<RecentActivityFragment>(context);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using Android.Views;
+using Android.Widget;
+using ZENDENIX.Mobile.Droid.Shared;
+using ZENDENIX.Mobile.Shared;
+using ZENDENIX.Mobile.Shared.Devices;
+using Object = Java.Lang.Object;
+
+namespace ZENDENIX.Mobile.Droid.Adapters
+{
+    public enum DeviceRegistrationGroupType
+    {
+        ThisDevice = 0,
+        OtherLinkedDevices,
+    }
+}

@@ -1,0 +1,5 @@
+namespace ZENDENIX.Mobile.Shared.ClipperLib
+{
+    enum Direction { dRightToLeft, dLeftToRight };
+    enum EdgeSide { esLeft, esRight };  
+}

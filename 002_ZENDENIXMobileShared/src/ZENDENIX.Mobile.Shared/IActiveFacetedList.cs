@@ -1,0 +1,7 @@
+namespace ZENDENIX.Mobile.Shared
+{
+    public interface IActiveFacetedList
+    {
+        int ActiveListCount { get; }
+    }
+}

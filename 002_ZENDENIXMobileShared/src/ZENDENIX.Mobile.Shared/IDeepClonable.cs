@@ -1,0 +1,7 @@
+namespace ZENDENIX.Mobile.Shared
+{
+    public interface IDeepClonable<T>
+    {
+        T DeepClone();
+    }
+}

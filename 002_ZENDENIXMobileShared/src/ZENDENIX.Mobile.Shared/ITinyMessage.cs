@@ -1,0 +1,7 @@
+namespace ZENDENIX.Mobile.Shared
+{
+    public interface ITinyMessage
+    {
+        object Sender { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ZENDENIX.Mobile.Shared
+{
+    public interface ITinyMessageProxy
+    {
+        void Deliver(ITinyMessage message, ITinyMessageSubscription subscription);
+    }
+}

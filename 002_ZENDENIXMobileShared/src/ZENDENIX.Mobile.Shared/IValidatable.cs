@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace ZENDENIX.Mobile.Shared
+{
+    public interface IValidatable
+    {
+        List<ValidationResult> Validate();
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZENDENIX.Mobile.Shared
+{
+    public enum ParcelBoundaryColor
+    {
+        Purple = 0,
+        Gray = 1
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZENDENIX.Mobile.Shared
+{
+    public enum ReportConfigurationOptionCategory
+    {
+        NotSet,
+        Section,
+        CoverPage,
+        MobileNotes
+    }
+}

@@ -1,0 +1,21 @@
+namespace ZENDENIX.Mobile.Shared.Sdk
+{
+    using System.Collections.Generic;
+    using System.Threading;
+    using System.Threading.Tasks;
+    public interface IPropertySearchesDataService
+    {
+        System.Threading.Tasks.Task<ZENDENIX.Mobile.Shared.Sdk.CompPropertySearchViewModel> GetCompSearchResultsAsync(int propertyId, string orgId = null, string listingId = null, decimal radiusInMiles = 1m, int pageSize = 50, ZENDENIX.Mobile.Shared.Sdk.PropertyMode propertyMode = ZENDENIX.Mobile.Shared.Sdk.PropertyMode.Residential, System.Threading.CancellationToken cancellationToken = default);
+        System.Threading.Tasks.Task<System.Collections.Generic.List<ZENDENIX.Mobile.Shared.Sdk.ListingPriceChangesViewModel>> GetListingPriceChangesAsync(int zipPlaceId, int propertyId, string orgId, string listingId, ZENDENIX.Mobile.Shared.Sdk.PropertyMode propertyMode, System.Threading.CancellationToken cancellationToken = default);
+        System.Threading.Tasks.Task<System.Collections.Generic.List<ZENDENIX.Mobile.Shared.Sdk.PropertySearchDetailViewModel>> GetPropertyListingsAsync(ZENDENIX.Mobile.Shared.Sdk.PropertyMode propertyMode, int zipPlaceId, int propertyId, string orgId, string listingId, System.Nullable<long> searchCriteriaId = default, System.Threading.CancellationToken cancellationToken = default);
+        System.Threading.Tasks.Task<ZENDENIX.Mobile.Shared.Sdk.PropertySearchCriteriaModel> GetSearchCriteriaAsync(long searchCriteriaId, System.Threading.CancellationToken cancellationToken = default);
+        System.Threading.Tasks.Task<ZENDENIX.Mobile.Shared.Sdk.PropertySearchDetailViewModel> GetSearchResultByKeyAsync(ZENDENIX.Mobile.Shared.Sdk.PropertyKeyInputModel input, ZENDENIX.Mobile.Shared.Sdk.PropertyMode propertyMode = ZENDENIX.Mobile.Shared.Sdk.PropertyMode.Residential, System.Threading.CancellationToken cancellationToken = default);
+        System.Threading.Tasks.Task<ZENDENIX.Mobile.Shared.Sdk.PropertySearchViewModel> GetSearchResultsAsync(long searchCriteriaId, System.Nullable<int> maxCount = default, System.Threading.CancellationToken cancellationToken = default);
+        System.Threading.Tasks.Task<System.Collections.Generic.List<ZENDENIX.Mobile.Shared.Sdk.PropertySearchDetailViewModel>> GetSearchResultsByKeysAsync(System.Collections.Generic.List<ZENDENIX.Mobile.Shared.Sdk.PropertyKeyInputModel> input, ZENDENIX.Mobile.Shared.Sdk.PropertyMode propertyMode = ZENDENIX.Mobile.Shared.Sdk.PropertyMode.Residential, System.Threading.CancellationToken cancellationToken = default);
+        System.Threading.Tasks.Task<int> GetSearchResultsCountAsync(ZENDENIX.Mobile.Shared.Sdk.PropertySearchCriteriaModel userEnteredCriteria, System.Threading.CancellationToken cancellationToken = default);
+        System.Threading.Tasks.Task<System.Collections.Generic.List<ZENDENIX.Mobile.Shared.Sdk.SortColumnViewModel>> GetSortColumnsAsync(ZENDENIX.Mobile.Shared.Sdk.SearchType searchType, ZENDENIX.Mobile.Shared.Sdk.PropertyMode propertyMode = ZENDENIX.Mobile.Shared.Sdk.PropertyMode.Residential, System.Threading.CancellationToken cancellationToken = default);
+        System.Threading.Tasks.Task<ZENDENIX.Mobile.Shared.Sdk.SurroundingPropertiesViewModel> GetSurroundingSearchResultsAsync(ZENDENIX.Mobile.Shared.Sdk.GeoPolygonModel body, bool includeNonPublicRecords = true, ZENDENIX.Mobile.Shared.Sdk.PropertyMode propertyMode = ZENDENIX.Mobile.Shared.Sdk.PropertyMode.Residential, System.Threading.CancellationToken cancellationToken = default);
+        System.Threading.Tasks.Task<ZENDENIX.Mobile.Shared.Sdk.SaveSearchCriteriaViewModel> SaveSearchCriteriaAsync(ZENDENIX.Mobile.Shared.Sdk.PropertySearchCriteriaModel userEnteredCriteria, bool includeSearchArea = true, bool resetFilters = false, System.Nullable<int> placeId = default, System.Nullable<long> searchAreaId = default, System.Threading.CancellationToken cancellationToken = default);
+        System.Threading.Tasks.Task<ZENDENIX.Mobile.Shared.Sdk.PropertyAddressStandardizationResultModel> StandardizeUserQueryAsync(decimal userLatitude, decimal userLongitude, ZENDENIX.Mobile.Shared.Sdk.PropertyAddressStandardizationInputModel input, System.Threading.CancellationToken cancellationToken = default);
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZENDENIX.Mobile.Shared.Sdk
+{
+    public enum DeviceMode
+    {
+        All,
+        Website,
+        MobileApi
+    }
+}

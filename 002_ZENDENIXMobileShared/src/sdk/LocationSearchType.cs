@@ -1,0 +1,11 @@
+namespace ZENDENIX.Mobile.Shared.Sdk
+{
+    public enum LocationSearchType
+    {
+        Property = 0,
+        School = 1,
+        SchoolDistrict = 2,
+        Report = 3,
+        MarketAreas = 4
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZENDENIX.Mobile.Shared.Sdk
+{
+    public enum NoteType
+    {
+        Photo = 1,
+        TextNote = 2,
+        VoiceMemo = 3
+    }
+}

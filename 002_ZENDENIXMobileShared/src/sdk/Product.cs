@@ -1,0 +1,8 @@
+namespace ZENDENIX.Mobile.Shared.Sdk
+{
+    public enum Product
+    {
+        Website = 1,
+        MobileApp = 2
+    }
+}

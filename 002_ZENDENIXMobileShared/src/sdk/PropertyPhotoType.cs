@@ -1,0 +1,7 @@
+namespace ZENDENIX.Mobile.Shared.Sdk
+{
+    public enum PropertyPhotoType
+    {
+        ReportCoverPage = 1
+    }
+}

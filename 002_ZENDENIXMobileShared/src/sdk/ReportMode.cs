@@ -1,0 +1,10 @@
+namespace ZENDENIX.Mobile.Shared.Sdk
+{
+    public enum ReportMode
+    {
+        Residential = 1,
+        Commercial = 2,
+        School = 3,
+        Land = 4
+    }
+}

@@ -1,0 +1,13 @@
+namespace ZENDENIX.Mobile.Shared.Sdk
+{
+    public enum SearchType
+    {
+        NotAssigned = 0,
+        Properties = 1,
+        Places = 4,
+        Schools = 5,
+        MarketActivity = 6,
+        ValuationCompProperties = 9,
+        Unknown = -1
+    }
+}
