@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using ZENDENIX.Mobile.Shared.LoggingService;
 
 namespace ZENDENIX.Mobile.Droid
 {

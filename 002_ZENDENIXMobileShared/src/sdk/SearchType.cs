@@ -4,6 +4,7 @@ namespace ZENDENIX.Mobile.Shared.Sdk
     {
         NotAssigned = 0,
         Properties = 1,
+        Map = 2,
         Places = 4,
         Schools = 5,
         MarketActivity = 6,

@@ -160,7 +160,7 @@ namespace ZENDENIX.Mobile.Shared
             {
                 switch (option.OptionType)
                 {
-                    case ReportConfigurationOptionType.Value:
+                    case ReportConfigurationOptionType.Parameter:
                         request.ReportParameterValues.Add(new KeyValuePairOfInt32AndString
                         {
                             Key = option.Id,
@@ -168,10 +168,10 @@ namespace ZENDENIX.Mobile.Shared
                         });
                         break;
 
-                    case ReportConfigurationOptionType.Cover:
+                    case ReportConfigurationOptionType.CustomPage:
                     case ReportConfigurationOptionType.Section:
-                    case ReportConfigurationOptionType.CoverField:
-                    case ReportConfigurationOptionType.SectionField:
+                    case ReportConfigurationOptionType.Element:
+                    case ReportConfigurationOptionType.SubElement:
                         if (Convert.ToBoolean(option.Value))
                         {
                             request.IncludedReportParts.Add(new ReportRequestPartKeyInputModel

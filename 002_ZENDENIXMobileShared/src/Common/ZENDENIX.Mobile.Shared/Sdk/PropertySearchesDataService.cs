@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
 using Microsoft.Extensions.DependencyInjection;
-using ZENDENIX.Mobile.Shared.WebComponents.Static;
 
 namespace ZENDENIX.Mobile.Shared.Sdk
 {

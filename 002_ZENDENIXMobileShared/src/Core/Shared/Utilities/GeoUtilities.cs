@@ -121,7 +121,7 @@ public static class GeoUtilities
                Math.Abs(geoPoint.Longitude - other.Longitude) < GeoLocationDifferenceThreshold;
     }
 
-    public static GeoPolygonModel FromRectangle(GeoRectangleModel rectangle)
+    public static GeoPolygonModel FromRectangle(this GeoRectangleModel rectangle)
     {
         var polygon = new GeoPolygonModel();
         polygon.Points = new List<GeoPointModel>();
@@ -133,7 +133,7 @@ public static class GeoUtilities
         return polygon;
     }
 
-    public static GeoPolygonModel FromPolygon(List<GeoPointModel> polygon)
+    public static GeoPolygonModel FromPolygon(this List<GeoPointModel> polygon)
     {
         var polygonModel = new GeoPolygonModel();
         polygonModel.Points = new();
@@ -150,7 +150,7 @@ public static class GeoUtilities
     /// <summary>
     /// Convert a list of lists of points to a list of polygon view models.
     /// </summary>
-    public static List<GeoPolygonModel> FromPolygons(List<List<GeoPointModel>> polygons)
+    public static List<GeoPolygonModel> FromPolygons(this List<List<GeoPointModel>> polygons)
     {
         var polygonModels = new List<GeoPolygonModel>();
 

@@ -281,7 +281,7 @@ public static class ReportUtilities
     public static void ExpireCaches()
     {
         var cacheService = ServiceLocator.Get<ICacheService>();
-        cacheService.Remove(nameof(IReportService.GetMyReportsByPropertyAsync), true);
-        cacheService.Remove(nameof(IReportService.GetRecentReportsAsync), true);
+        cacheService.Remove(nameof(IReportsDataService.GetMyReportsByPropertyAsync), true);
+        cacheService.Remove(nameof(IReportsDataService.GetRecentReportsAsync), true);
     }
 }

@@ -410,8 +410,8 @@ namespace ZENDENIX.Mobile.Shared
             listToReturn.MlsRecords.ActiveFacet = listToReturn.MlsRecords.Keys.LastOrDefault();
 
             listToReturn.SalesTransactionsDataSourceType = (property.PriorSalesTransactions.OrgRecords.Any()
-                ? PropertyDetailsEnums.SalesTransactionsDataSourceType.Mls
-                : PropertyDetailsEnums.SalesTransactionsDataSourceType.Public);
+                ? PropertyDetailsEnums.SalesTransactionsDataSourceType.MlsRecord
+                : PropertyDetailsEnums.SalesTransactionsDataSourceType.PublicRecord);
 
             #endregion Org Records            
 
@@ -436,7 +436,7 @@ namespace ZENDENIX.Mobile.Shared
             {
                 foreach (var school in property.SchoolsFromListing)
                 {
-                    if (((school.SchoolLevel == SchoolLevelFlag.Unknown) || (school.SchoolLevel == SchoolLevelFlag.None))
+                    if (((school.SchoolLevel == SchoolLevelFlag.Unknown) || (school.SchoolLevel == SchoolLevelFlag.NotAssigned))
                         && !string.IsNullOrEmpty(school.SchoolDistrictName))
                     {
                         subList.Add(school);
@@ -456,7 +456,7 @@ namespace ZENDENIX.Mobile.Shared
             {
                 foreach (var school in property.SchoolsFromLocation)
                 {
-                    if (((school.SchoolLevel == SchoolLevelFlag.Unknown) || (school.SchoolLevel == SchoolLevelFlag.None)) &&
+                    if (((school.SchoolLevel == SchoolLevelFlag.Unknown) || (school.SchoolLevel == SchoolLevelFlag.NotAssigned)) &&
                         (!string.IsNullOrEmpty(school.SchoolDistrictName)))
                     {
 
@@ -489,7 +489,7 @@ namespace ZENDENIX.Mobile.Shared
             if (property.SchoolsFromListing != null)
             {
                 foreach (var school in property.SchoolsFromListing)
-                    if (((school.SchoolLevel == SchoolLevelFlag.Unknown) || (school.SchoolLevel == SchoolLevelFlag.None)) &&
+                    if (((school.SchoolLevel == SchoolLevelFlag.Unknown) || (school.SchoolLevel == SchoolLevelFlag.NotAssigned)) &&
                         !string.IsNullOrEmpty(school.SchoolDistrictName) ||
                         !string.IsNullOrEmpty(school.SchoolName))
                     {
@@ -500,7 +500,7 @@ namespace ZENDENIX.Mobile.Shared
             if (property.SchoolsFromLocation != null)
             {
                 foreach (var school in property.SchoolsFromLocation)
-                    if (((school.SchoolLevel == SchoolLevelFlag.Unknown) || (school.SchoolLevel == SchoolLevelFlag.None)) &&
+                    if (((school.SchoolLevel == SchoolLevelFlag.Unknown) || (school.SchoolLevel == SchoolLevelFlag.NotAssigned)) &&
                         (!string.IsNullOrEmpty(school.SchoolDistrictName)) ||
                         !string.IsNullOrEmpty(school.SchoolName))
                     {

@@ -7,7 +7,7 @@ namespace ZENDENIX.Mobile.Shared.Sdk
     {
         System.Threading.Tasks.Task<ZENDENIX.Mobile.Shared.Sdk.ChangePasswordStatus> ChangePasswordAsync(string currentPassword, string newPassword, System.Threading.CancellationToken cancellationToken = default);
         System.Threading.Tasks.Task DeleteDeviceAsync(string deviceId, System.Threading.CancellationToken cancellationToken = default);
-        System.Threading.Tasks.Task<ZENDENIX.Mobile.Shared.Sdk.QueryResponse> DeleteSettingAsync(string key, System.Threading.CancellationToken cancellationToken = default);
+        System.Threading.Tasks.Task<ZENDENIX.Mobile.Shared.QueryResponse> DeleteSettingAsync(string key, System.Threading.CancellationToken cancellationToken = default);
         System.Threading.Tasks.Task<string> GenerateSamplePasswordAsync(System.Threading.CancellationToken cancellationToken = default);
         System.Threading.Tasks.Task<string> GetAssistantRealtorAccessTokenAsync(System.Threading.CancellationToken cancellationToken = default);
         System.Threading.Tasks.Task<ZENDENIX.Mobile.Shared.Sdk.DevicesViewModel> GetDevicesAsync(System.Threading.CancellationToken cancellationToken = default);

@@ -140,7 +140,7 @@ namespace ZENDENIX.Mobile.Shared
             return ForNextPageOfResults(searchCriteria, searchCriteria.Paging);
         }
 
-        public static PropertySearchCriteriaModel ForNextPageOfResults(PropertySearchCriteriaModel searchCriteria, PagingInputModel paging)
+        public static PropertySearchCriteriaModel ForNextPageOfResults(this PropertySearchCriteriaModel searchCriteria, PagingInputModel paging)
         {
             var pageSize = paging.CurrentPageSize;
             var pageIndex = paging.CurrentPageIndex + 1;

@@ -1,5 +1,4 @@
 using ZENDENIX.Mobile.Shared;
-using CommonEnums = ZENDENIX.Common.Enums;
 
 namespace ZENDENIX.Mobile.Shared
 {

@@ -59,10 +59,10 @@ namespace ZENDENIX.Mobile.Shared
         /// <param name="request"></param>
         /// <param name="enableRenewToken"></param>
         /// <returns></returns>
-        protected virtual async Task<TResponse> GetAsync<TResponse>(QueryRequest request, bool enableRenewToken = true)
+        protected virtual async Task<TResponse> GetAsync<TResponse>(QueryRequest request, bool enableRenewToken = true, bool useCache = true)
         {
             Func<Task<QueryResponse<TResponse>>> apiTask = () => JsonClient.GetAsync<TResponse>(request);
-            var result = await HitApiAsync(request, apiTask, enableCaching: true, enableRenewToken);
+            var result = await HitApiAsync(request, apiTask, enableCaching: useCache, enableRenewToken);
             return result;
         }
 
@@ -135,10 +135,10 @@ namespace ZENDENIX.Mobile.Shared
         /// <param name="request"></param>
         /// <param name="enableRenewToken"></param>
         /// <returns></returns>
-        protected virtual async Task<TResponse> PostAsync<TRequest, TResponse>(QueryRequest<TRequest> request, bool enableRenewToken = true)
+        protected virtual async Task<TResponse> PostAsync<TRequest, TResponse>(QueryRequest<TRequest> request, bool enableRenewToken = true, bool useCache = true)
         {
             Func<Task<QueryResponse<TResponse>>> apiTask = () => JsonClient.PostAsync<TRequest, TResponse>(request);
-            var result = await HitApiAsync(request, apiTask, enableCaching: true, enableRenewToken);
+            var result = await HitApiAsync(request, apiTask, enableCaching: useCache, enableRenewToken);
             return result;
         }
 
@@ -193,10 +193,10 @@ namespace ZENDENIX.Mobile.Shared
         /// <param name="request"></param>
         /// <param name="enableRenewToken"></param>
         /// <returns></returns>
-        protected virtual async Task<TResponse> PutAsync<TRequest, TResponse>(QueryRequest<TRequest> request, bool enableRenewToken = true)
+        protected virtual async Task<TResponse> PutAsync<TRequest, TResponse>(QueryRequest<TRequest> request, bool enableRenewToken = true, bool useCache = true)
         {
             Func<Task<QueryResponse<TResponse>>> apiTask = () => JsonClient.PutAsync<TRequest, TResponse>(request);
-            var result = await HitApiAsync(request, apiTask, enableCaching: true, enableRenewToken);
+            var result = await HitApiAsync(request, apiTask, enableCaching: useCache, enableRenewToken);
             return result;
         }
 
@@ -208,7 +208,7 @@ namespace ZENDENIX.Mobile.Shared
         /// <param name="request"></param>
         /// <param name="enableRenewToken"></param>
         /// <returns></returns>
-        protected virtual async Task<QueryResponse> DeleteAsync(QueryRequest request, bool enableRenewToken = true)
+        protected virtual async Task<QueryResponse> DeleteAsync(QueryRequest request, bool enableRenewToken = true, bool useCache = false)
         {
             Func<Task<QueryResponse>> apiTask = () => JsonClient.DeleteAsync(request);
             var result = await HitApiAsync(request, apiTask, enableRenewToken);

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using System.Web.Services;
 
 namespace ZENDENIX.Mobile.Shared.Sdk
 {

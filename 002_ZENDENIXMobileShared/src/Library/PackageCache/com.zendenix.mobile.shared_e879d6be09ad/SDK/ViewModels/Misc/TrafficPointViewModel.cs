@@ -1,5 +1,4 @@
 using System.Runtime.Serialization;
-using System.Web.Services;
 
 namespace ZENDENIX.Mobile.Shared.Sdk
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using System.Web.Services;
 
 namespace ZENDENIX.Mobile.Shared.Sdk
 {

@@ -1,0 +1,191 @@
+// Stand-in for Android.Animation.Animator, ValueAnimator and ObjectAnimator (Mono.Android).
+// No time passes on the stand-in device: Start runs the animation to its end at once, telling its listeners.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace Android.Animation
+{
+    public abstract partial class Animator : Java.Lang.Object
+    {
+        public event EventHandler AnimationStart;
+        public event EventHandler AnimationEnd;
+
+        public virtual long Duration { get; set; } = 300;
+        public virtual bool IsRunning { get; protected set; }
+
+        public virtual Animator SetDuration(long duration)
+        {
+            Duration = duration;
+            return this;
+        }
+
+        public virtual void Start()
+        {
+            IsRunning = true;
+            AnimationStart?.Invoke(this, EventArgs.Empty);
+            Run(false);
+            IsRunning = false;
+            AnimationEnd?.Invoke(this, EventArgs.Empty);
+        }
+
+        // Nothing is ever left running to cancel.
+        public virtual void Cancel()
+        {
+        }
+
+        // Brings the animated values to their final state (or the initial one when reversed).
+        protected virtual void Run(bool reverse)
+        {
+        }
+
+        protected void RunReversed()
+        {
+            IsRunning = true;
+            AnimationStart?.Invoke(this, EventArgs.Empty);
+            Run(true);
+            IsRunning = false;
+            AnimationEnd?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    public partial class ValueAnimator : Animator
+    {
+        public partial interface IAnimatorUpdateListener : Android.Runtime.IJavaObject
+        {
+            void OnAnimationUpdate(ValueAnimator animation);
+        }
+
+        public partial class AnimatorUpdateEventArgs : EventArgs
+        {
+            public AnimatorUpdateEventArgs(ValueAnimator animation)
+            {
+                Animation = animation;
+            }
+
+            public ValueAnimator Animation { get; }
+        }
+
+        private readonly List<IAnimatorUpdateListener> updateListeners = new List<IAnimatorUpdateListener>();
+        private float[] floatValues;
+        private int[] intValues;
+
+        public event EventHandler<AnimatorUpdateEventArgs> Update;
+
+        public float AnimatedFraction { get; private set; }
+        public Java.Lang.Object AnimatedValue { get; private set; }
+
+        public static ValueAnimator OfFloat(params float[] values)
+        {
+            var animator = new ValueAnimator();
+            animator.SetFloatValues(values);
+            return animator;
+        }
+
+        public static ValueAnimator OfInt(params int[] values)
+        {
+            var animator = new ValueAnimator();
+            animator.SetIntValues(values);
+            return animator;
+        }
+
+        public virtual void SetFloatValues(params float[] values)
+        {
+            floatValues = values ?? new float[0];
+            intValues = null;
+            AnimatedValue = floatValues.Length > 0 ? (Java.Lang.Object)floatValues[0] : null;
+        }
+
+        public virtual void SetIntValues(params int[] values)
+        {
+            intValues = values ?? new int[0];
+            floatValues = null;
+            AnimatedValue = intValues.Length > 0 ? (Java.Lang.Object)intValues[0] : null;
+        }
+
+        public override ValueAnimator SetDuration(long duration)
+        {
+            Duration = duration;
+            return this;
+        }
+
+        public void AddUpdateListener(IAnimatorUpdateListener listener)
+        {
+            if (listener != null)
+            {
+                updateListeners.Add(listener);
+            }
+        }
+
+        public virtual void Reverse() => RunReversed();
+
+        protected override void Run(bool reverse)
+        {
+            AnimatedFraction = reverse ? 0f : 1f;
+            if (floatValues != null && floatValues.Length > 0)
+            {
+                AnimatedValue = reverse ? floatValues[0] : floatValues[floatValues.Length - 1];
+            }
+            else if (intValues != null && intValues.Length > 0)
+            {
+                AnimatedValue = reverse ? intValues[0] : intValues[intValues.Length - 1];
+            }
+            Apply();
+            Update?.Invoke(this, new AnimatorUpdateEventArgs(this));
+            foreach (var listener in updateListeners.ToArray())
+            {
+                listener.OnAnimationUpdate(this);
+            }
+        }
+
+        // Hands the current value to whatever the animator drives.
+        protected virtual void Apply()
+        {
+        }
+    }
+
+    public sealed partial class ObjectAnimator : ValueAnimator
+    {
+        public Java.Lang.Object Target { get; set; }
+        public string PropertyName { get; set; }
+
+        public static ObjectAnimator OfFloat(Java.Lang.Object target, string propertyName, params float[] values)
+        {
+            var animator = new ObjectAnimator { Target = target, PropertyName = propertyName };
+            animator.SetFloatValues(values);
+            return animator;
+        }
+
+        public static ObjectAnimator OfInt(Java.Lang.Object target, string propertyName, params int[] values)
+        {
+            var animator = new ObjectAnimator { Target = target, PropertyName = propertyName };
+            animator.SetIntValues(values);
+            return animator;
+        }
+
+        public override ObjectAnimator SetDuration(long duration)
+        {
+            Duration = duration;
+            return this;
+        }
+
+        // Sets the target's property (Xamarin name: "translationY" is TranslationY) when it has one, as Android calls its setter.
+        protected override void Apply()
+        {
+            if (Target == null || string.IsNullOrEmpty(PropertyName) || AnimatedValue == null)
+            {
+                return;
+            }
+            string name = char.ToUpperInvariant(PropertyName[0]) + PropertyName.Substring(1);
+            object value = AnimatedValue.ToNetObject();
+            var property = Target.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
+            if (property != null && property.CanWrite)
+            {
+                property.SetValue(Target, Convert.ChangeType(value, property.PropertyType, System.Globalization.CultureInfo.InvariantCulture));
+                return;
+            }
+            var setter = Target.GetType().GetMethod("Set" + name, BindingFlags.Public | BindingFlags.Instance, null, new[] { value.GetType() }, null);
+            setter?.Invoke(Target, new[] { value });
+        }
+    }
+}
