@@ -81,9 +81,12 @@ namespace ZENDENIX.Mobile.Shared
 
         public static SigninDataResponse SigninData => state.SigninData;
 
+        /// <summary>
+        /// The signed-in user's profile; an empty one before signing in
+        /// </summary>
         public static ProfileModel Profile
         {
-            get => state.SigninData?.Profile;
+            get => state.SigninData?.Profile ?? new ProfileModel();
             set => Change(s => (s.SigninData ??= new SigninDataResponse()).Profile = value);
         }
 
@@ -115,7 +118,7 @@ namespace ZENDENIX.Mobile.Shared
             get => Profile?.PreferredPropertyMode ?? AnonymousPropertyMode;
             set
             {
-                if (Profile != null)
+                if (state.SigninData?.Profile != null)
                 {
                     Change(s => s.SigninData.Profile.PreferredPropertyMode = value);
                 }
