@@ -9,11 +9,9 @@ using Android.Widget;
 
 using AndroidX.ViewPager.Widget;
 
-using ZENDENIX.Mobile.Droid.Extensions;
-using ZENDENIX.Mobile.Droid.Utilities;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.CommonEnums;
-using ZENDENIX.Mobile.Shared.PropertyDetailsEnums;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
+using static ZENDENIX.Mobile.Shared.PropertyDetailsEnums;
 
 namespace ZENDENIX.Mobile.Droid.Adapters
 {

@@ -9,7 +9,7 @@ using Android.Views;
 using Android.Widget;
 using ZENDENIX.Mobile.Droid.Activities;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.CommonEnums;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
 using ZENDENIX.Mobile.Shared.Sdk;
 
 namespace ZENDENIX.Mobile.Droid

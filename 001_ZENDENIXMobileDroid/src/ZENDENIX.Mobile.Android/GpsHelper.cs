@@ -7,7 +7,7 @@ using Android.Gms.Location;
 using Android.Locations;
 using ZENDENIX.Mobile.Droid.Activities;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.CommonEnums;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
 using ZENDENIX.Mobile.Shared.Sdk;
 
 namespace ZENDENIX.Mobile.Droid

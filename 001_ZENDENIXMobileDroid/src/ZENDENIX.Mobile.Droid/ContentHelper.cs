@@ -20,7 +20,7 @@ using Java.Interop;
 using File = Java.IO.File;
 using FileNotFoundException = Java.IO.FileNotFoundException;
 using Uri = Android.Net.Uri;
-using ZENDENIX.Mobile.Shared.CommonEnums;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
 
 namespace ZENDENIX.Mobile.Droid
 {

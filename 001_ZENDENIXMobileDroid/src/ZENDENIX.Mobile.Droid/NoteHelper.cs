@@ -11,8 +11,7 @@ using ZENDENIX.Mobile.Droid.Activities;
 using ZENDENIX.Mobile.Droid.Adapters;
 using ZENDENIX.Mobile.Droid.Fragments;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.CommonEnums;
-using ZENDENIX.Mobile.Shared.Enums;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
 using ZENDENIX.Mobile.Shared.Sdk;
 
 namespace ZENDENIX.Mobile.Droid

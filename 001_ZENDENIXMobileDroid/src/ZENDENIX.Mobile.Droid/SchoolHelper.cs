@@ -8,9 +8,7 @@ using Android.Widget;
 using Microsoft.AppCenter.Crashes;
 using ZENDENIX.Mobile.Droid.Fragments;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.Activity;
 using ZENDENIX.Mobile.Shared.Sdk;
-using ZENDENIX.Mobile.Shared.Views;
 
 namespace ZENDENIX.Mobile.Droid
 {

@@ -10,8 +10,6 @@ using Microsoft.AppCenter.Crashes;
 using ZENDENIX.Mobile.Droid.Activities;
 using ZENDENIX.Mobile.Droid.Fragments;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.Activity;
-using ZENDENIX.Mobile.Shared.Layout;
 using ZENDENIX.Mobile.Shared.Sdk;
 using Task = System.Threading.Tasks.Task;
 

@@ -13,8 +13,8 @@ using System.IO;
 using System.Threading.Tasks;
 using Java.IO;
 using Java.Lang;
-using ZENDENIX.Mobile.Shared.CommonEnums;
-using ZENDENIX.Mobile.Shared.DataService;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
+using static ZENDENIX.Mobile.Shared.DataService;
 using Object = Java.Lang.Object;
 using String = Java.Lang.String;
 

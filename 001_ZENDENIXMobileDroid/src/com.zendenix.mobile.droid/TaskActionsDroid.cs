@@ -3,7 +3,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using ZENDENIX.Mobile.Droid.Activities;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.DataService;
+using static ZENDENIX.Mobile.Shared.DataService;
 using Application = Android.App.Application;
 
 namespace ZENDENIX.Mobile.Droid

@@ -1,4 +1,4 @@
-// Stand-in for Android.App.Application, and KeyguardManager (Mono.Android).
+// Stand-in for Android.App.Application and KeyguardManager (Mono.Android).
 using System;
 using Android.Content;
 

@@ -68,7 +68,7 @@ namespace Android.Gms.Maps
         }
     }
 
-    internal static class Mercator
+    internal static partial class Mercator
     {
         public const float MinZoom = 2f;
         public const float MaxZoom = 21f;

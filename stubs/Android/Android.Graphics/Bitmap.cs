@@ -25,7 +25,6 @@ namespace Android.Graphics
             public static Config Argb4444 { get; } = new Config("ARGB_4444", 2);
             public static Config Argb8888 { get; } = new Config("ARGB_8888", 4);
 
-            public string Name() => name;
             public override string ToString() => name;
         }
 
@@ -38,7 +37,6 @@ namespace Android.Graphics
             public static CompressFormat Png { get; } = new CompressFormat("PNG");
             public static CompressFormat Webp { get; } = new CompressFormat("WEBP");
 
-            public string Name() => name;
             public override string ToString() => name;
         }
 
@@ -56,12 +54,9 @@ namespace Android.Graphics
         public int Width { get; private set; }
         public int Height { get; private set; }
         public bool IsRecycled { get; private set; }
-        public bool HasAlpha => BitmapConfig != Config.Rgb565;
         public int ByteCount => Width * Height * BitmapConfig.BytesPerPixel;
         public int AllocationByteCount => ByteCount;
-        public int RowBytes => Width * BitmapConfig.BytesPerPixel;
-        public Config BitmapConfig { get; }
-        public Config GetConfig() => BitmapConfig;
+        internal Config BitmapConfig { get; }
 
         public static Bitmap CreateBitmap(int width, int height, Config config)
         {
@@ -189,12 +184,8 @@ namespace Android.Graphics
     {
         public partial class Options : Java.Lang.Object
         {
-            public bool InJustDecodeBounds { get; set; }
-            public int InSampleSize { get; set; }
-            public Bitmap.Config InPreferredConfig { get; set; }
             public int OutWidth { get; set; }
             public int OutHeight { get; set; }
-            public string OutMimeType { get; set; }
         }
 
         public static Bitmap DecodeByteArray(byte[] data, int offset, int length) => DecodeByteArray(data, offset, length, null);
@@ -210,9 +201,7 @@ namespace Android.Graphics
             return Decode(bytes, opts);
         }
 
-        public static Bitmap DecodeStream(Stream stream) => DecodeStream(stream, null);
-
-        public static Bitmap DecodeStream(Stream stream, Options opts)
+        public static Bitmap DecodeStream(Stream stream)
         {
             if (stream == null)
             {
@@ -221,84 +210,69 @@ namespace Android.Graphics
             using (var buffer = new MemoryStream())
             {
                 stream.CopyTo(buffer);
-                return Decode(buffer.ToArray(), opts);
+                return Decode(buffer.ToArray(), null);
             }
         }
 
-        public static Bitmap DecodeFile(string pathName) => DecodeFile(pathName, null);
-
-        public static Bitmap DecodeFile(string pathName, Options opts)
+        // App drawables here are colour placeholders, not image files: the bitmap is a one-pixel swatch of that colour
+        // (null when there is no such drawable, as Android answers when it cannot decode).
+        public static Bitmap DecodeResource(Android.Content.Res.Resources res, int id)
         {
-            return File.Exists(pathName) ? Decode(File.ReadAllBytes(pathName), opts) : null;
-        }
-
-        // App resources here are colour placeholders, not image files: the bitmap is a one-pixel swatch.
-        public static Bitmap DecodeResource(Android.Content.Res.Resources res, int id) => DecodeResource(res, id, null);
-
-        public static Bitmap DecodeResource(Android.Content.Res.Resources res, int id, Options opts)
-        {
-            if (opts != null)
+            Android.Graphics.Drawables.Drawable drawable;
+            try
             {
-                opts.OutWidth = 1;
-                opts.OutHeight = 1;
-                opts.OutMimeType = "image/png";
-                if (opts.InJustDecodeBounds)
-                {
-                    return null;
-                }
+                drawable = res.GetDrawable(id);
             }
-            return new Bitmap(1, 1, opts?.InPreferredConfig, null);
+            catch (Android.Content.Res.Resources.NotFoundException)
+            {
+                return null;
+            }
+            var bitmap = new Bitmap(1, 1, null, null);
+            if (drawable is Android.Graphics.Drawables.ColorDrawable color)
+            {
+                bitmap.EraseColor(color.Color);
+            }
+            return bitmap;
         }
 
         private static Bitmap Decode(byte[] bytes, Options opts)
         {
-            if (!TryReadSize(bytes, out int width, out int height, out string mime))
+            if (!TryReadSize(bytes, out int width, out int height))
             {
                 if (opts != null)
                 {
                     opts.OutWidth = -1;
                     opts.OutHeight = -1;
-                    opts.OutMimeType = null;
                 }
                 return null;
             }
-            int sample = opts != null && opts.InSampleSize > 1 ? opts.InSampleSize : 1;
             if (opts != null)
             {
-                opts.OutWidth = width / sample;
-                opts.OutHeight = height / sample;
-                opts.OutMimeType = mime;
-                if (opts.InJustDecodeBounds)
-                {
-                    return null;
-                }
+                opts.OutWidth = width;
+                opts.OutHeight = height;
             }
-            return new Bitmap(Math.Max(1, width / sample), Math.Max(1, height / sample), opts?.InPreferredConfig, bytes);
+            return new Bitmap(width, height, null, bytes);
         }
 
-        private static bool TryReadSize(byte[] b, out int width, out int height, out string mime)
+        private static bool TryReadSize(byte[] b, out int width, out int height)
         {
             width = height = 0;
-            mime = null;
             if (b.Length >= 24 && b[0] == 0x89 && b[1] == 'P' && b[2] == 'N' && b[3] == 'G')
             {
                 width = (b[16] << 24) | (b[17] << 16) | (b[18] << 8) | b[19];
                 height = (b[20] << 24) | (b[21] << 16) | (b[22] << 8) | b[23];
-                mime = "image/png";
                 return width > 0 && height > 0;
             }
             if (b.Length >= 10 && b[0] == 'G' && b[1] == 'I' && b[2] == 'F')
             {
                 width = b[6] | (b[7] << 8);
                 height = b[8] | (b[9] << 8);
-                mime = "image/gif";
                 return width > 0 && height > 0;
             }
             if (b.Length >= 26 && b[0] == 'B' && b[1] == 'M')
             {
                 width = BitConverter.ToInt32(b, 18);
                 height = Math.Abs(BitConverter.ToInt32(b, 22));
-                mime = "image/bmp";
                 return width > 0 && height > 0;
             }
             if (b.Length >= 4 && b[0] == 0xFF && b[1] == 0xD8)
@@ -322,7 +296,6 @@ namespace Android.Graphics
                     {
                         height = (b[i + 5] << 8) | b[i + 6];
                         width = (b[i + 7] << 8) | b[i + 8];
-                        mime = "image/jpeg";
                         return width > 0 && height > 0;
                     }
                     i += 2 + segment;

@@ -3,16 +3,12 @@ namespace Android.Graphics
 {
     public partial class Canvas : Java.Lang.Object
     {
-        public Canvas() { }
-
         public Canvas(Bitmap bitmap)
         {
             Bitmap = bitmap;
         }
 
         public Bitmap Bitmap { get; }
-        public int Width => Bitmap?.Width ?? 0;
-        public int Height => Bitmap?.Height ?? 0;
 
         public void DrawRGB(int r, int g, int b) => Bitmap?.EraseColor(Color.Rgb(r, g, b));
         public void DrawARGB(int a, int r, int g, int b) => Bitmap?.EraseColor(Color.Argb(a, r, g, b));

@@ -1,4 +1,4 @@
-// Stand-in for Android.Graphics.Point, PointF, Rect and RectF (Mono.Android).
+// Stand-in for Android.Graphics.Point, Rect and RectF (Mono.Android).
 namespace Android.Graphics
 {
     public partial class Point : Java.Lang.Object
@@ -14,29 +14,9 @@ namespace Android.Graphics
         public int X { get; set; }
         public int Y { get; set; }
 
-        public void Set(int x, int y)
-        {
-            X = x;
-            Y = y;
-        }
-
         public override bool Equals(object obj) => obj is Point other && other.X == X && other.Y == Y;
         public override int GetHashCode() => X * 31 + Y;
         public override string ToString() => "Point(" + X + ", " + Y + ")";
-    }
-
-    public partial class PointF : Java.Lang.Object
-    {
-        public PointF() { }
-
-        public PointF(float x, float y)
-        {
-            X = x;
-            Y = y;
-        }
-
-        public float X { get; set; }
-        public float Y { get; set; }
     }
 
     public partial class Rect : Java.Lang.Object
@@ -53,9 +33,6 @@ namespace Android.Graphics
         public int Right { get; set; }
         public int Bottom { get; set; }
 
-        public int Width() => Right - Left;
-        public int Height() => Bottom - Top;
-
         public void Set(int left, int top, int right, int bottom)
         {
             Left = left;
@@ -71,23 +48,5 @@ namespace Android.Graphics
 
     public partial class RectF : Java.Lang.Object
     {
-        public RectF() { }
-
-        public RectF(float left, float top, float right, float bottom)
-        {
-            Left = left;
-            Top = top;
-            Right = right;
-            Bottom = bottom;
-        }
-
-        public float Left { get; set; }
-        public float Top { get; set; }
-        public float Right { get; set; }
-        public float Bottom { get; set; }
-
-        public float Width() => Right - Left;
-        public float Height() => Bottom - Top;
-        public bool Contains(float x, float y) => Left < Right && Top < Bottom && x >= Left && x < Right && y >= Top && y < Bottom;
     }
 }

@@ -56,7 +56,7 @@ namespace Android.Hardware.Fingerprints
         private sealed class Pending
         {
             public CryptoObject Crypto;
-            public Java.Lang.Object Cancel;
+            public CancellationSignal Cancel;
             public AuthenticationCallback Callback;
             public Handler Handler;
         }
@@ -69,20 +69,45 @@ namespace Android.Hardware.Fingerprints
         public bool IsHardwareDetected => true;
         public bool HasEnrolledFingerprints => true;
 
-        public void Authenticate(CryptoObject crypto, Java.Lang.Object cancel, FingerprintAuthenticationFlags flags, AuthenticationCallback callback, Handler handler)
+        public void Authenticate(CryptoObject crypto, CancellationSignal cancel, FingerprintAuthenticationFlags flags, AuthenticationCallback callback, Handler handler)
         {
             if (callback == null)
             {
                 throw new IllegalArgumentException("Must supply an authentication callback");
             }
-            if (IsCanceled(cancel))
+            if (cancel != null && cancel.IsCanceled)
             {
                 return;
             }
+            var waiting = new Pending { Crypto = crypto, Cancel = cancel, Callback = callback, Handler = handler };
             lock (Gate)
             {
-                pending = new Pending { Crypto = crypto, Cancel = cancel, Callback = callback, Handler = handler };
+                pending = waiting;
             }
+            if (cancel != null)
+            {
+                cancel.CancelEvent += (sender, e) => Canceled(waiting);
+            }
+        }
+
+        // As Android: a cancelled authentication ends with ErrorCanceled on its callback.
+        private static void Canceled(Pending waiting)
+        {
+            lock (Gate)
+            {
+                if (pending != waiting)
+                {
+                    return;
+                }
+                pending = null;
+            }
+            Deliver(waiting, callback => callback.OnAuthenticationError(FingerprintState.ErrorCanceled, new Java.Lang.String("Fingerprint operation canceled.")));
+        }
+
+        private static void Deliver(Pending waiting, Action<AuthenticationCallback> call)
+        {
+            var handler = waiting.Handler ?? new Handler(Looper.MainLooper);
+            handler.Post(() => call(waiting.Callback));
         }
 
         // Host: the enrolled finger touches the sensor. The waiting authentication (if any, and not cancelled)
@@ -95,19 +120,12 @@ namespace Android.Hardware.Fingerprints
                 current = pending;
                 pending = null;
             }
-            if (current == null || IsCanceled(current.Cancel))
+            if (current == null || (current.Cancel != null && current.Cancel.IsCanceled))
             {
                 return false;
             }
-            var handler = current.Handler ?? new Handler(Looper.MainLooper);
-            handler.Post(() => current.Callback.OnAuthenticationSucceeded(new AuthenticationResult(current.Crypto)));
+            Deliver(current, callback => callback.OnAuthenticationSucceeded(new AuthenticationResult(current.Crypto)));
             return true;
-        }
-
-        // The cancellation signal (Android.OS.CancellationSignal) says whether the caller gave up waiting.
-        private static bool IsCanceled(Java.Lang.Object cancel)
-        {
-            return cancel?.GetType().GetProperty("IsCanceled")?.GetValue(cancel) is bool canceled && canceled;
         }
 
         // Host: whether an authentication is waiting for a finger.
@@ -117,7 +135,7 @@ namespace Android.Hardware.Fingerprints
             {
                 lock (Gate)
                 {
-                    return pending != null && !IsCanceled(pending.Cancel);
+                    return pending != null && (pending.Cancel == null || !pending.Cancel.IsCanceled);
                 }
             }
         }

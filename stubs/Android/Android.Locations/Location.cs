@@ -1,7 +1,5 @@
 // Stand-in for Android.Locations.Location and LocationManager (Mono.Android).
 // Where the device is comes from the host (Android.Gms.Location.FusedLocationProviderClient, `geo` on the Device).
-using System;
-
 namespace Android.Locations
 {
     public partial class Location : Java.Lang.Object
@@ -9,17 +7,11 @@ namespace Android.Locations
         public Location(string provider)
         {
             Provider = provider;
-            Time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
         }
 
         public string Provider { get; set; }
         public double Latitude { get; set; }
         public double Longitude { get; set; }
-        public double Altitude { get; set; }
-        public float Accuracy { get; set; }
-        public float Bearing { get; set; }
-        public float Speed { get; set; }
-        public long Time { get; set; }
 
         public override string ToString() => "Location[" + Provider + " " + Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Longitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + "]";
     }
@@ -29,10 +21,9 @@ namespace Android.Locations
     {
         public const string GpsProvider = "gps";
         public const string NetworkProvider = "network";
-        public const string PassiveProvider = "passive";
 
         public LocationManager() { }
 
-        public virtual bool IsProviderEnabled(string provider) => provider == GpsProvider || provider == NetworkProvider || provider == PassiveProvider;
+        public virtual bool IsProviderEnabled(string provider) => provider == GpsProvider || provider == NetworkProvider;
     }
 }

@@ -6,18 +6,7 @@ namespace Android.Net
     public abstract partial class Uri : Java.Lang.Object, Android.OS.IParcelable
     {
         public abstract string Scheme { get; }
-        public abstract string Host { get; }
         public abstract string Path { get; }
-        public abstract string Query { get; }
-
-        public string LastPathSegment
-        {
-            get
-            {
-                var segments = (Path ?? string.Empty).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-                return segments.Length == 0 ? null : segments[segments.Length - 1];
-            }
-        }
 
         public static Uri Parse(string uriString)
         {
@@ -71,27 +60,6 @@ namespace Android.Net
                 }
             }
 
-            public override string Host
-            {
-                get
-                {
-                    string rest = Hierarchical;
-                    if (!rest.StartsWith("//", StringComparison.Ordinal))
-                    {
-                        return null;
-                    }
-                    int end = rest.IndexOfAny(new[] { '/', '?' }, 2);
-                    string authority = end < 0 ? rest.Substring(2) : rest.Substring(2, end - 2);
-                    int at = authority.LastIndexOf('@');
-                    if (at >= 0)
-                    {
-                        authority = authority.Substring(at + 1);
-                    }
-                    int colon = authority.LastIndexOf(':');
-                    return colon >= 0 && !authority.EndsWith("]", StringComparison.Ordinal) ? authority.Substring(0, colon) : authority;
-                }
-            }
-
             public override string Path
             {
                 get
@@ -112,16 +80,6 @@ namespace Android.Net
                     }
                     int query = rest.IndexOf('?', start);
                     return System.Uri.UnescapeDataString(query < 0 ? rest.Substring(start) : rest.Substring(start, query - start));
-                }
-            }
-
-            public override string Query
-            {
-                get
-                {
-                    string rest = Hierarchical;
-                    int query = rest.IndexOf('?');
-                    return query < 0 ? null : rest.Substring(query + 1);
                 }
             }
 

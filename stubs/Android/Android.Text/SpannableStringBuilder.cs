@@ -40,7 +40,6 @@ namespace Android.Text
 
         public int Length => text.Length;
         public char CharAt(int index) => text[index];
-        public string Substring(int start, int end) => text.ToString(start, end - start);
         public override string ToString() => text.ToString();
 
         public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags)
@@ -189,7 +188,6 @@ namespace Android.Text
         public char CharAt(int index) => store.CharAt(index);
         public int Length() => store.Length;
         public ICharSequence SubSequenceFormatted(int start, int end) => new SpannableStringBuilder(this, start, end);
-        public string SubSequence(int start, int end) => store.Substring(start, end);
         public override string ToString() => store.ToString();
 
         public Java.Lang.Object[] GetSpans(int start, int end, Class type) => store.GetSpans(start, end, type);
@@ -225,15 +223,6 @@ namespace Android.Text
 
         public SpannableStringBuilder Append(ICharSequence text) => Replace(Length(), Length(), text);
         public SpannableStringBuilder Append(string text) => Replace(Length(), Length(), text);
-        public SpannableStringBuilder Append(char text) => Replace(Length(), Length(), text.ToString());
-
-        public SpannableStringBuilder Append(ICharSequence text, Java.Lang.Object what, SpanTypes flags)
-        {
-            int start = Length();
-            Append(text);
-            SetSpan(what, start, Length(), flags);
-            return this;
-        }
 
         public SpannableStringBuilder Insert(int where, ICharSequence text) => Replace(where, where, text);
         public SpannableStringBuilder Insert(int where, string text) => Replace(where, where, text);
@@ -259,8 +248,6 @@ namespace Android.Text
         public SpannableString(string text) : this(new Java.Lang.String(text ?? string.Empty)) { }
         public SpannableString(ICharSequence text) { store = new SpanStore(text, 0, text?.Length() ?? 0); }
 
-        public static SpannableString ValueOf(ICharSequence source) => source as SpannableString ?? new SpannableString(source);
-
         public char CharAt(int index) => store.CharAt(index);
         public int Length() => store.Length;
         public ICharSequence SubSequenceFormatted(int start, int end) => new SpannableString(new SpannableStringBuilder(this, start, end));
@@ -284,8 +271,6 @@ namespace Android.Text
 
         public SpannedString(string text) : this(new Java.Lang.String(text ?? string.Empty)) { }
         public SpannedString(ICharSequence text) { store = new SpanStore(text, 0, text?.Length() ?? 0); }
-
-        public static SpannedString ValueOf(ICharSequence source) => source as SpannedString ?? new SpannedString(source);
 
         public char CharAt(int index) => store.CharAt(index);
         public int Length() => store.Length;

@@ -7,7 +7,6 @@ namespace Android.Text
     [Flags]
     public enum SpanTypes
     {
-        Composing = 256,
         InclusiveExclusive = 17,
         MarkMark = 17,
         InclusiveInclusive = 18,
@@ -16,11 +15,6 @@ namespace Android.Text
         PointMark = 33,
         ExclusiveInclusive = 34,
         PointPoint = 34,
-        Paragraph = 51,
-        PointMarkMask = 51,
-        Intermediate = 512,
-        Priority = 16711680,
-        UserShift = 24,
     }
 
     public partial interface ISpanned : ICharSequence

@@ -1,6 +1,5 @@
 using Android.Views;
 using Android.Widget;
-using ZENDENIX.Mobile.Droid.Extensions;
 using ZENDENIX.Mobile.Shared.Sdk;
 using System;
 using System.Collections.Generic;

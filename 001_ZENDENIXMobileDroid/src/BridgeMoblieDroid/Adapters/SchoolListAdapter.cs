@@ -3,7 +3,6 @@ using Android.Views;
 using Android.Widget;
 using ZENDENIX.Mobile.Droid.Activities;
 using ZENDENIX.Mobile.Droid.Adapters;
-using ZENDENIX.Mobile.Droid.Extensions;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
 using Color = Android.Graphics.Color;

@@ -9,8 +9,6 @@ using ZENDENIX.Mobile.Droid.Fragments;
 using ZENDENIX.Mobile.Shared.Sdk;
 using Task = System.Threading.Tasks.Task;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.Services;
-using ZENDENIX.Mobile.Droid.Extensions;
 
 namespace ZENDENIX.Mobile.Droid.Adapters
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using Android.Gms.Maps.Model;
 using ZENDENIX.Mobile.Droid.Activities;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.Analytics;
 using ZENDENIX.Mobile.Shared.Sdk;
 
 namespace ZENDENIX.Mobile.Droid.Adapters

@@ -3,7 +3,6 @@ using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
 using Android.Widget;
 using ZENDENIX.Mobile.Droid.Adapters;
-using ZENDENIX.Mobile.Droid.Extensions;
 using ZENDENIX.Mobile.Shared;
 
 namespace ZENDENIX.Mobile.Droid.Adapters

@@ -6,7 +6,6 @@ using Android.Content.PM;
 using Android.Views;
 using Android.Widget;
 using ZENDENIX.Mobile.Droid.Activities;
-using ZENDENIX.Mobile.Droid.Helpers;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
 using static Android.Views.View;

@@ -13,7 +13,6 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using Java.IO;
 using ZENDENIX.Mobile.Droid.Activities;
-using ZENDENIX.Mobile.Droid.Helpers;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
 using static Android.Views.View;

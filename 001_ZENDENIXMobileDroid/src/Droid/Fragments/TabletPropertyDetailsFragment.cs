@@ -12,11 +12,8 @@ using Android.Views;
 using Android.Widget;
 
 using ZENDENIX.Mobile.Droid.Adapters;
-using ZENDENIX.Mobile.Droid.ViewControllers;
-using ZENDENIX.Mobile.Droid.ViewControllers.SnapUI.Images;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
-using ZENDENIX.Mobile.Shared.Views;
 
 using static ZENDENIX.Mobile.Droid.Resource.Styleable;
 

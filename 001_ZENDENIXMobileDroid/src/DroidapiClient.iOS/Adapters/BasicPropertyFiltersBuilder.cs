@@ -2,7 +2,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Java.Lang;
-using ZENDENIX.Common.Utilities;
 using ZENDENIX.Mobile.Droid.Fragments;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;

@@ -7,7 +7,7 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.CommonEnums;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
 using ZENDENIX.Mobile.Shared.Sdk;
 namespace ZENDENIX.Mobile.Droid.Adapters
 {

@@ -4,7 +4,7 @@ using Android.App;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.CommonEnums;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
 using ZENDENIX.Mobile.Shared.Sdk;
 
 namespace ZENDENIX.Mobile.Droid.Adapters

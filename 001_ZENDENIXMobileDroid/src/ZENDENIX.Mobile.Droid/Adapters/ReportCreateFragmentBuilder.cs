@@ -5,8 +5,6 @@ using Android.Views;
 using Android.Widget;
 using Microsoft.Extensions.DependencyInjection;
 using ZENDENIX.Mobile.Droid.Fragments;
-using ZENDENIX.Mobile.Droid.Helpers;
-using ZENDENIX.Mobile.Droid.Views;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
 

@@ -10,14 +10,9 @@ using Android.Views;
 using Android.Widget;
 using Microsoft.Extensions.DependencyInjection;
 using ZENDENIX.Mobile.Droid.Activities;
-using ZENDENIX.Mobile.Droid.AmbientClasses;
-using ZENDENIX.Mobile.Droid.Nav;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.AmbientEnums;
-using ZENDENIX.Mobile.Shared.CommonEnums;
-using ZENDENIX.Mobile.Shared.Services;
-using ZENDENIX.Mobile.Shared.Tasks;
-using ZENDENIX.Mobile.Shared.Utilities;
+using static ZENDENIX.Mobile.Shared.AmbientEnums;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
 
 namespace ZENDENIX.Mobile.Droid.Fragments
 {

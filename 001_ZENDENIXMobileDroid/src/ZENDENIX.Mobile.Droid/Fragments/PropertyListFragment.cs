@@ -5,7 +5,7 @@ using Android.Views;
 using Android.Widget;
 using ZENDENIX.Mobile.Droid.Adapters;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.CommonEnums;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
 using ZENDENIX.Mobile.Shared.Sdk;
 using Object = Java.Lang.Object;
 

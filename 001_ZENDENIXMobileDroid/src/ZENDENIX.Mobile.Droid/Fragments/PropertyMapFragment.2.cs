@@ -6,9 +6,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using AndroidX.Core.Content;
-using ZENDENIX.Mobile.Shared.Devices;
-using ZENDENIX.Mobile.Shared.Fragments;
-using ZENDENIX.Mobile.Shared.Map;
 using ZENDENIX.Mobile.Shared.Sdk;
 using View = Android.Views.View;
 using AndroidPath = Android.Graphics.Path;
@@ -23,10 +20,6 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 {
     using ZENDENIX.Mobile.Droid.Adapters;
     using ZENDENIX.Mobile.Droid.Controls;
-    using ZENDENIX.Mobile.Droid.Controls.Map;
-    using ZENDENIX.Mobile.Droid.Fragments.PropertyMap;
     using ZENDENIX.Mobile.Shared;
-    using ZENDENIX.Mobile.Shared.Fragments.PropertyMap;
-    using ZENDENIX.Mobile.Droid.Services;
     using ZENDENIX.Mobile.Droid.Activities;
 }

@@ -7,8 +7,6 @@ using Android.Views;
 using Android.App;
 using Android.Widget;
 using Microsoft.Extensions.DependencyInjection;
-using ZENDENIX.Mobile.Droid.ViewAdapters;
-using ZENDENIX.Mobile.Droid.Views;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
 

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using ZENDENIX.Mobile.Droid.Activities;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
-using ZENDENIX.Mobile.Shared.Utility;
 
 namespace ZENDENIX.Mobile.Droid
 {

@@ -5,15 +5,10 @@ using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using ZENDENIX.Mobile.Droid.Events;
-using ZENDENIX.Mobile.Droid.Helpers;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.Api;
-using ZENDENIX.Mobile.Shared.CommonEnums;
-using ZENDENIX.Mobile.Shared.Messaging;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
 using ZENDENIX.Mobile.Shared.Sdk;
 using Task = System.Threading.Tasks.Task;
-using ZENDENIX.Mobile.Shared.Helpers;
 
 namespace ZENDENIX.Mobile.Droid.Fragments
 {

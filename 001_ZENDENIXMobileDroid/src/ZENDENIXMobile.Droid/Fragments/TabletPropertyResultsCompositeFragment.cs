@@ -5,11 +5,7 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.OS;
 using Android.Widget;
-using ZENDENIX.Mobile.Droid.Events;
-using ZENDENIX.Mobile.Droid.Helpers;
-using ZENDENIX.Mobile.Shared.CommonEnums;
-using ZENDENIX.Mobile.Shared.Helpers;
-using ZENDENIX.Mobile.Shared.Messaging;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
 using ZENDENIX.Mobile.Shared.Sdk;
 using ZENDENIX.Mobile.Shared;
 

@@ -5,10 +5,8 @@ using System.Threading;
 using Android.OS;
 using Android.Widget;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.Messages;
 using ZENDENIX.Mobile.Shared.Sdk;
 using System;
-using ZENDENIX.Mobile.Droid.Framework;
 
 
 namespace ZENDENIX.Mobile.Droid.Fragments {

@@ -8,9 +8,7 @@ using Android.Views;
 using Android.Widget;
 
 using ZENDENIX.Mobile.Droid.Activities;
-using ZENDENIX.Mobile.Droid.Extensions;
 using ZENDENIX.Mobile.Droid.Fragments;
-using ZENDENIX.Mobile.Droid.Utilities;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
 

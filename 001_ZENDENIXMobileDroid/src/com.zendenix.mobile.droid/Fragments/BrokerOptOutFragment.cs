@@ -8,7 +8,6 @@ using Android.OS;
 using Android.Text.Method;
 using Android.Views;
 using Android.Widget;
-using ZENDENIX.Mobile.Droid.Constants;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
 using View = Android.Views.View;

@@ -6,7 +6,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Android.Gms.Maps;
-using ZENDENIX.Mobile.Shared.ViewModels;
 using Android.Gms.Maps.Model;
 using ZENDENIX.Mobile.Shared.Sdk;
 using ZENDENIX.Mobile.Shared;

@@ -9,7 +9,6 @@ using ZENDENIX.Mobile.Shared.Sdk;
 using System.Linq;
 using System.Threading.Tasks;
 using System;
-using ZENDENIX.Mobile.Shared.Constants;
 using System.Collections.Generic;
 
 namespace ZENDENIX.Mobile.Droid

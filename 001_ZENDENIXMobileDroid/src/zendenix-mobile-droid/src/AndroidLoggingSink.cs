@@ -1,7 +1,7 @@
 using System;
 using Android.Util;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.CommonEnums;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
 
 namespace ZENDENIX.Mobile.Droid 
 {

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using Android.Views;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.CommonEnums;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
 using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
 using ZENDENIX.Mobile.Droid.Fragments;

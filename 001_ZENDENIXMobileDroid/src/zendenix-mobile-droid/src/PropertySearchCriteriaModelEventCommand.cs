@@ -4,8 +4,6 @@ using System.Threading.Tasks;
 using Android.App;
 using ZENDENIX.Mobile.Droid.Fragments;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.Authorization;
-using ZENDENIX.Mobile.Shared.Criteria;
 using ZENDENIX.Mobile.Shared.Sdk;
 
 namespace ZENDENIX.Mobile.Droid

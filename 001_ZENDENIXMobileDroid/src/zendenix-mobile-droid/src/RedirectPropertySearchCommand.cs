@@ -3,21 +3,16 @@ using System.Threading.Tasks;
 using Android.Runtime;
 using Android.Widget;
 
-using ZENDENIX.Common.Model;
-using ZENDENIX.Mobile.Shared.Events;
 using ZENDENIX.Mobile.Droid.Fragments;
 using Android.Content.Res;
 using System;
 using Android.Content;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
-using ZENDENIX.Mobile.Shared.CommonEnums;
-using ZENDENIX.Mobile.Shared.Authorization;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
 using System.Collections.Generic;
-using ZENDENIX.Mobile.Shared.Client;
 using ZENDENIX.Mobile.Droid;
 using System.Linq;
-using ZENDENIX.Mobile.Shared.Criteria;
 
 namespace ZENDENIX.Mobile.Droid
 {

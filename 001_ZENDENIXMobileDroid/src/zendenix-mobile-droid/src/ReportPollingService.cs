@@ -6,7 +6,7 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.CommonEnums;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
 using ZENDENIX.Mobile.Shared.Sdk;
 using System.Linq;
 

@@ -1,4 +1,3 @@
-using ZENDENIX.Common.Model.MapLocation;
 
 using ZENDENIX.Mobile.Shared;
 

@@ -9,7 +9,6 @@ using Android.Views;
 using Android.Widget;
 using ZENDENIX.Mobile.Droid.Activities;
 using ZENDENIX.Mobile.Droid.Adapters;
-using ZENDENIX.Mobile.Droid.Customization;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
 

@@ -7,7 +7,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using ZENDENIX.Mobile.Droid.Adapters;
-using ZENDENIX.Mobile.Droid.Extensions;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
 

@@ -3,8 +3,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using ZENDENIX.Mobile.Droid.Adapters;
-using ZENDENIX.Mobile.Droid.Dialogs;
-using ZENDENIX.Mobile.Droid.Views;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
 using System.Collections.Generic;

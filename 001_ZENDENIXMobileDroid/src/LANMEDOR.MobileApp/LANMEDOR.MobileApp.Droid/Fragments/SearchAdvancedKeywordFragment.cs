@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using ZENDENIX.Mobile.Droid.Adapters;
-using ZENDENIX.Mobile.Droid.Helpers;
 using ZENDENIX.Mobile.Shared.Sdk;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,5 +1,4 @@
 using Android.OS;
-using ZENDENIX.Mobile.Droid.Dialogs;
 using ZENDENIX.Mobile.Shared.Sdk;
 
 namespace ZENDENIX.Mobile.Droid.Fragments

@@ -1,6 +1,4 @@
 using Android.Widget;
-using ZENDENIX.Mobile.Droid.Dialogs;
-using ZENDENIX.Mobile.Droid.Views;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -10,8 +10,8 @@ using AndroidX.SwipeRefreshLayout.Widget;
 using AndroidX.ViewPager.Widget;
 using ZENDENIX.Mobile.Droid.Adapters;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.AmbientEnums;
-using ZENDENIX.Mobile.Shared.CommonEnums;
+using static ZENDENIX.Mobile.Shared.AmbientEnums;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
 using ZENDENIX.Mobile.Shared.Sdk;
 
 namespace ZENDENIX.Mobile.Droid.Fragments

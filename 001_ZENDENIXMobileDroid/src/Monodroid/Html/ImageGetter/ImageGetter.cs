@@ -3,7 +3,7 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Graphics.Drawables.Shapes;
 using Android.Runtime;
-using Android.Text.Html;
+using static Android.Text.Html;
 using Android.Widget;
 using Java.IO;
 using Java.Net;

@@ -7,7 +7,6 @@ using Android.Content;
 using Android.Graphics;
 using Android.Views;
 using ZENDENIX.Mobile.Droid.Activities;
-using ZENDENIX.Mobile.Droid.Builders;
 using ZENDENIX.Mobile.Droid.Fragments;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;

@@ -11,7 +11,6 @@ using Android.Provider;
 using Android.Views;
 using Android.Widget;
 using ZENDENIX.Mobile.Droid.Adapters;
-using ZENDENIX.Mobile.Droid.Messages;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
 

@@ -8,8 +8,8 @@ using Android.Widget;
 using ZENDENIX.Mobile.Droid.Activities;
 using ZENDENIX.Mobile.Droid.Fragments;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.AmbientEnums;
-using ZENDENIX.Mobile.Shared.CommonEnums;
+using static ZENDENIX.Mobile.Shared.AmbientEnums;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
 using ZENDENIX.Mobile.Shared.Sdk;
 
 namespace ZENDENIX.Mobile.Droid

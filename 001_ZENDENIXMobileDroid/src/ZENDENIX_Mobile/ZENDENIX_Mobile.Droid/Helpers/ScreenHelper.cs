@@ -3,7 +3,7 @@ using Android.Graphics;
 using Android.Util;
 using Android.Views;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.CommonEnums;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
 using System;
 using System.IO;
 

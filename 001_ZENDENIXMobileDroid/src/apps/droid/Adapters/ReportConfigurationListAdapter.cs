@@ -11,7 +11,6 @@ using Android.Views;
 using Android.Widget;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
-using ZENDENIX.Mobile.Droid.Extensions;
 using ZENDENIX.Mobile.Droid.Fragments;
 using Android.Content.Res;
 using Java.Lang;

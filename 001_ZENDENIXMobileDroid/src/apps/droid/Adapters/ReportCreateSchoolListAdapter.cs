@@ -13,7 +13,6 @@ using Android.Widget;
 using ZENDENIX.Mobile.Shared;
 
 using Object = Java.Lang.Object;
-using ZENDENIX.Mobile.Droid.Extensions;
 using ZENDENIX.Mobile.Shared.Sdk;
 
 namespace ZENDENIX.Mobile.Droid.Adapters

@@ -9,7 +9,6 @@ using Android.Widget;
 
 using ZENDENIX.Mobile.Shared;
 using Android.Util;
-using ZENDENIX.Mobile.Droid.Extensions;
 
 namespace ZENDENIX.Mobile.Droid.Adapters
 {

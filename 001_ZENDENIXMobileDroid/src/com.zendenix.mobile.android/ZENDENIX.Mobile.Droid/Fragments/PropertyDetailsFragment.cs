@@ -7,8 +7,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using ZENDENIX.Mobile.Droid.Adapters;
-using ZENDENIX.Mobile.Droid.Helpers;
-using ZENDENIX.Mobile.Droid.Themes;
 using ZENDENIX.Mobile.Shared;
 
 namespace ZENDENIX.Mobile.Droid.Fragments

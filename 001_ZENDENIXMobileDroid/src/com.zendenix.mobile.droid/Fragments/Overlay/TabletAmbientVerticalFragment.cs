@@ -12,10 +12,9 @@ using AndroidX.SwipeRefreshLayout.Widget;
 using ZENDENIX.Mobile.Droid.Activities;
 using ZENDENIX.Mobile.Droid.Adapters;
 using ZENDENIX.Mobile.Droid.Controls;
-using ZENDENIX.Mobile.Droid.Bindings;
 using ZENDENIX.Mobile.Shared.Sdk;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.CommonEnums;
+using static ZENDENIX.Mobile.Shared.CommonEnums;
 
 namespace ZENDENIX.Mobile.Droid.Fragments
 {

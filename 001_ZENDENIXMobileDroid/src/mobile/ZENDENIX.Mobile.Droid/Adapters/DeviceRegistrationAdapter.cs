@@ -1,9 +1,7 @@
 using System;
 using Android.Views;
 using Android.Widget;
-using ZENDENIX.Mobile.Droid.Shared;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.Devices;
 using Object = Java.Lang.Object;
 
 namespace ZENDENIX.Mobile.Droid.Adapters

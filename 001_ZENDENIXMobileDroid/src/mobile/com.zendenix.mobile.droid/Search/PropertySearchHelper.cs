@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using ZENDENIX.Mobile.Droid.Activities;
 using ZENDENIX.Mobile.Droid.Fragments;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.Extensions;
 using ZENDENIX.Mobile.Shared.Sdk;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using ZENDENIX.Mobile.Droid.Fragments;
-using ZENDENIX.Mobile.Droid.Transitions;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
 

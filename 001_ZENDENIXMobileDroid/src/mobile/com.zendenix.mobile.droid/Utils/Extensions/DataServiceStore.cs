@@ -7,12 +7,7 @@ using Android.Content;
 using Android.OS;
 using AndroidX.Core.App;
 using ZENDENIX.Mobile.Droid.Fragments;
-using ZENDENIX.Mobile.Droid.Notifications;
-using ZENDENIX.Mobile.Droid.Services;
-using ZENDENIX.Mobile.Droid.State;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.Entities;
-using ZENDENIX.Mobile.Shared.Logging;
 
 namespace ZENDENIX.Mobile.Droid
 {

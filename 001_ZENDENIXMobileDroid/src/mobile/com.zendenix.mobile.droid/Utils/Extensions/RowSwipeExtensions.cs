@@ -7,11 +7,8 @@ using Android.Widget;
 
 using ZENDENIX.Mobile.Droid;
 using ZENDENIX.Mobile.Droid.Activities;
-using ZENDENIX.Mobile.Droid.Dialogs;
 using ZENDENIX.Mobile.Droid.Fragments;
-using ZENDENIX.Mobile.Droid.State;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.Constants;
 using ZENDENIX.Mobile.Shared.Sdk;
 
 namespace ZENDENIX.Mobile.Droid

@@ -3,7 +3,6 @@ using System;
 using AndroidX.DrawerLayout.Widget;
 
 using ZENDENIX.Mobile.Droid.Activities;
-using ZENDENIX.Mobile.Shared.Messages;
 using ZENDENIX.Mobile.Shared;
 
 using Android.Content.Res;

@@ -4,6 +4,7 @@ using Android.Widget;
 using ZENDENIX.Mobile.Droid.Activities;
 using ZENDENIX.Mobile.Droid.Fragments;
 using ZENDENIX.Mobile.Shared;
+using ZENDENIX.Mobile.Droid.Adapters;
 using Android.Views.Animations;
 
 namespace ZENDENIX.Mobile.Droid

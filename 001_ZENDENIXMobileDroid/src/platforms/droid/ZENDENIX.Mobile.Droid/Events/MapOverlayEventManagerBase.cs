@@ -1,6 +1,7 @@
 using Android.Views;
 using ZENDENIX.Mobile.Droid.Activities;
 using ZENDENIX.Mobile.Shared;
+using ZENDENIX.Mobile.Droid.Adapters;
 using Android.Views.Animations;
 
 namespace ZENDENIX.Mobile.Droid

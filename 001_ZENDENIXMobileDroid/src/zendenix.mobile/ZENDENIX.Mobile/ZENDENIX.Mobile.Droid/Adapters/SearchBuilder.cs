@@ -5,7 +5,6 @@ using Android.Content;
 using Android.Graphics;
 using Android.Views;
 using Android.Widget;
-using Android.Widget.ExtensionMethods;
 using ZENDENIX.Mobile.Droid.Activities;
 using ZENDENIX.Mobile.Droid.Controls;
 using ZENDENIX.Mobile.Shared;

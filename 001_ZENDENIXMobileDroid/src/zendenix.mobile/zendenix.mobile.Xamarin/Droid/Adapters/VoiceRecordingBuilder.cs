@@ -6,8 +6,6 @@ using Android.Speech;
 using Android.Views;
 using Android.Widget;
 using ZENDENIX.Mobile.Shared.Sdk;
-using ZENDENIX.Mobile.Droid.Dialogs;
-using ZENDENIX.Mobile.Droid.Models;
 using ZENDENIX.Mobile.Shared;
 using Java.Lang;
 

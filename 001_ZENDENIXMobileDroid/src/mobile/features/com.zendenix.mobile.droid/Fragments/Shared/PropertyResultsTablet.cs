@@ -6,12 +6,10 @@ using Android.Content.Res;
 using Android.Views;
 using Android.Widget;
 using ZENDENIX.Mobile.Shared.Sdk;
-using ZENDENIX.Mobile.Shared.Messages;
 using Android.Runtime;
 using ZENDENIX.Mobile.Shared;
 using Android.OS;
 using Color = Android.Graphics.Color;
-using ZENDENIX.Mobile.Shared.Util;
 
 namespace ZENDENIX.Mobile.Droid.Fragments
 {

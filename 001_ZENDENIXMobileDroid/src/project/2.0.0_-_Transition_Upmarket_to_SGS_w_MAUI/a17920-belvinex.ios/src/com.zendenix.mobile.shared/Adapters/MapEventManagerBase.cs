@@ -5,7 +5,6 @@ using Android.Gms.Location;
 using Android.Runtime;
 using Java.Interop;
 using ZENDENIX.Mobile.Droid.Activities;
-using ZENDENIX.Mobile.Droid.Extensions;
 using Task = System.Threading.Tasks.Task;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
