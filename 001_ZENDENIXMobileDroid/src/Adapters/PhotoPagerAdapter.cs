@@ -4,6 +4,7 @@ using System.Linq;
 
 using Android.Content.PM;
 using Android.Content.Res;
+using Orientation = Android.Content.Res.Orientation;
 using Android.Views;
 using Android.Widget;
 
@@ -28,7 +29,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
         private TextView counter;
 
         // Current display style.
-        public static PhotoPagerDisplay DEFAULT_PHOTO_DISPLAY = PhotoPagerDisplay.Multi;
+        public static PhotoPagerDisplay DEFAULT_PHOTO_DISPLAY = PhotoPagerDisplay.FourWay;
 
         private CachedImageView toggleOnePhotoButton;
         private CachedImageView toggleFourPhotosButton;
@@ -230,7 +231,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
             if(photoView != null && photoView.Handle.IsValid()) {
                 var index = (int)photoView.GetTag(Resource.Id.photo_pager_index);
-                var display = (property.PhotoPagerDisplay ?? 0) == PhotoPagerDisplay.Multi ? PhotoPagerDisplay.Single : PhotoPagerDisplay.Multi;
+                var display = (property.PhotoPagerDisplay ?? 0) == PhotoPagerDisplay.FourWay ? PhotoPagerDisplay.Single : PhotoPagerDisplay.FourWay;
 
                 ToggleDisplay(display, index);
             }
@@ -281,7 +282,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
             // Only update the buttons when they are visible.
             if(toggleOnePhotoButton.Visibility == ViewStates.Visible) {
                 toggleOnePhotoButton.SetImageResource(property.PhotoPagerDisplay == PhotoPagerDisplay.Single ? Resource.Drawable.layout_one_photo_active : Resource.Drawable.layout_one_photo);
-                toggleFourPhotosButton.SetImageResource(property.PhotoPagerDisplay == PhotoPagerDisplay.Multi ? Resource.Drawable.layout_four_mosaic_active : Resource.Drawable.layout_four_mosaic);
+                toggleFourPhotosButton.SetImageResource(property.PhotoPagerDisplay == PhotoPagerDisplay.FourWay ? Resource.Drawable.layout_four_mosaic_active : Resource.Drawable.layout_four_mosaic);
             }
         }
 
@@ -327,7 +328,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
         /// </summary>
         public PhotoPagerDisplay Display {
             get {
-                return property.PhotoPagerDisplay ?? PhotoPagerDisplay.Multi;
+                return property.PhotoPagerDisplay ?? PhotoPagerDisplay.FourWay;
             }
         }
 

@@ -95,7 +95,7 @@ namespace ZENDENIX.Mobile.Droid
         private static void UpdatePropertyFragmentHistory(int propertyId, bool isSaved,
             string displayName = null)
         {
-            var message = new FragmentRefreshMessage(new object(), RefreshType.PropertyResult, propertyId)
+            var message = new FragmentRefreshMessage(new object(), RefreshType.SavedPropertyChanged, propertyId)
             {
                 IsSaved = isSaved,
                 CustomData = displayName
@@ -147,7 +147,7 @@ namespace ZENDENIX.Mobile.Droid
                     {
                         ServiceLocator.Get<IAnalyticsService>().Event(new AnalyticsEvent { Action = "Search Saved", Attributes = new Dictionary<string, string> { { "Custom Name", name}, { "Source", source ?? "" } } }, true);
                     }
-                }, cts.Token)), "Saving search...", "Error saving search", cts: cts);
+                }, cts.Token)), "Saving search...", "Error saving search", cancellationTokenSource: cts);
             };
 
             ShowSaveDialog(false, isEdit, displayName, saveAction);
@@ -169,13 +169,13 @@ namespace ZENDENIX.Mobile.Droid
                 UpdateSearchFragmentHistory(false, searchCriteriaId);
 
                 success?.Invoke(new SaveResult { IsSaved = false, SavedSearchCriteriaId = searchCriteriaId });
-            }, cts.Token)), "Removing saved search...", "Error removing saved search", cts: cts);
+            }, cts.Token)), "Removing saved search...", "Error removing saved search", cancellationTokenSource: cts);
         }
 
         private static void UpdateSearchFragmentHistory(bool isSaved, long searchCriteriaId,
             string displayName = null)
         {
-            var message = new FragmentRefreshMessage(new object(), RefreshType.SearchCriteria)
+            var message = new FragmentRefreshMessage(new object(), RefreshType.SavedSearchChanged)
             {
                 IsSaved = isSaved,
                 SearchCriteriaId = searchCriteriaId,

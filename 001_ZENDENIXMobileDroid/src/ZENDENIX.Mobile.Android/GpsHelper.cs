@@ -46,7 +46,7 @@ namespace ZENDENIX.Mobile.Droid
                 if (activity == null) return false;
 
                 return activity.CheckPermissions(Manifest.Permission.AccessFineLocation,
-                    ActivityBase.REQUEST_PERMISSION_LOCATION, 0, false);
+                    PermissionRequestCodes.GetLocation, 0, false);
             }
         }
 
@@ -121,7 +121,7 @@ namespace ZENDENIX.Mobile.Droid
             if (HasOverrideLocation) return true;
 
             if (!context.CheckPermissions(Manifest.Permission.AccessFineLocation,
-                ActivityBase.REQUEST_PERMISSION_LOCATION,
+                PermissionRequestCodes.GetLocation,
                 showPermissionDialog ? Resource.String.permission_location_rationale : 0, true))
                 return false;
 

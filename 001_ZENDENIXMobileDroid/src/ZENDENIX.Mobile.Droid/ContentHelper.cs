@@ -100,7 +100,7 @@ namespace ZENDENIX.Mobile.Droid
                         {
                             var buffer = output;
 
-                            var newFilePath = System.IO.Path.Combine(DirectoryCatalog.Current.AttachmentDirectory, fileName);
+                            var newFilePath = System.IO.Path.Combine(DirectoryCatalog.Current.FileCacheDirectory, fileName);
 
                             System.IO.File.WriteAllBytes(newFilePath, buffer);
 
@@ -114,7 +114,7 @@ namespace ZENDENIX.Mobile.Droid
                         throw new Exception("Download timeout. Please check connection and try again.");
                     else if (HttpResponseProcessor.CanRetryDownload(response, uri, acceptValue, retry))
                     {
-                        File externalFile = new File(System.IO.Path.Combine(DirectoryCatalog.Current.AttachmentDirectory, DocumentReaderFragment.LastResource));
+                        File externalFile = new File(System.IO.Path.Combine(DirectoryCatalog.Current.FileCacheDirectory, DocumentReaderFragment.LastResource));
 
                         DownloadAndOpenUri(uri, externalFile.Name, acceptValue, true);
                         return;
@@ -125,7 +125,7 @@ namespace ZENDENIX.Mobile.Droid
             }
 
             ActivityExtensions.WaitForTask(ApplicationContext.Activity, Task.Run(DownloadAttachment, cts.Token).LogExceptions(),
-                "Downloading file...", "Error downloading file", cancellation: cts);
+                "Downloading file...", "Error downloading file", cancellationTokenSource: cts);
         }
 
         private static string GetMimeTypeFromFile(File file)

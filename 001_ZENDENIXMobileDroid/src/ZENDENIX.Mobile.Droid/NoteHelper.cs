@@ -31,11 +31,11 @@ namespace ZENDENIX.Mobile.Droid
                     view = ApplicationContext.Activity.LayoutInflater.Inflate(Resource.Layout.item_list_note_photo, null);
                     break;
 
-                case NoteType.Text:
+                case NoteType.TextNote:
                     view = ApplicationContext.Activity.LayoutInflater.Inflate(Resource.Layout.item_list_note_text, null);
                     break;
 
-                case NoteType.Voice:
+                case NoteType.VoiceMemo:
                     view = ApplicationContext.Activity.LayoutInflater.Inflate(Resource.Layout.item_list_note_voice, null);
                     break;
             }
@@ -76,7 +76,7 @@ namespace ZENDENIX.Mobile.Droid
             //Build the widgets in the row based on the notes that are of the type
             switch (noteGroup.NoteType)
             {
-                case NoteType.Text:
+                case NoteType.TextNote:
                     var noteText = noteGroup.Notes.First();
                     viewHolder.Text.Text = noteText.NoteText;
                     viewHolder.IncludeInReports.Visibility = ViewStates.Visible;
@@ -88,7 +88,7 @@ namespace ZENDENIX.Mobile.Droid
 
                     viewHolder.IncludeInReports.Visibility = ViewStates.Visible;
                     break;
-                case NoteType.Voice:
+                case NoteType.VoiceMemo:
                     viewHolder.IncludeInReports.Visibility = ViewStates.Gone;
                     break;
             }
@@ -104,7 +104,7 @@ namespace ZENDENIX.Mobile.Droid
                 {
                     if (!ApplicationContext.Activity.CheckPermissions(Android.Manifest.Permission.WriteExternalStorage,
                         517, Resource.String.ok,
-                        showRational: true))
+                        requestPermissions: true))
                     {
                         return;
                     };
@@ -169,12 +169,12 @@ namespace ZENDENIX.Mobile.Droid
             var note = new PropertyNoteView(propertyId)
             {
                 NoteType = noteType,
-                ContentType = noteType == NoteType.Text ? ContentType.UrlEncoded : (noteType == NoteType.Voice ? ContentType.AudioThreeGpp : ContentType.MultiPartFormData),
+                ContentType = noteType == NoteType.TextNote ? ContentType.Text : (noteType == NoteType.VoiceMemo ? ContentType.AudioThreeGpp : ContentType.MultiPartFormData),
                 PropertyId = propertyId,
                 PropertyAddress = propertyAddress,
                 Product = Product.FeeManager,
                 IsNotePublic = true,
-                IsBinary = noteType != NoteType.Text
+                IsBinary = noteType != NoteType.TextNote
             };
 
             NoteHelper.ViewNote(propertyId, note, propertyMode, source);
@@ -198,13 +198,13 @@ namespace ZENDENIX.Mobile.Droid
             //Call the next fragment
             switch (note.NoteType)
             {
-                case NoteType.Text:
+                case NoteType.TextNote:
                     navigation.Redirect<NoteTextFormFragment>();
                     break;
                 case NoteType.Photo:
                     navigation.Redirect<NotePhotoFormFragment>();
                     break;
-                case NoteType.Voice:
+                case NoteType.VoiceMemo:
                     navigation.Redirect<NoteVoiceFormFragment>();
                     break;
             }
@@ -258,7 +258,7 @@ namespace ZENDENIX.Mobile.Droid
         public static void UpdateFragmentHistory(int propertyId)
         {
             var messenger = ServiceLocator.Get<ITinyMessengerHub>();
-            messenger.PublishAsync(new FragmentRefreshMessage(new object(), RefreshType.Update, propertyId));
+            messenger.PublishAsync(new FragmentRefreshMessage(new object(), RefreshType.NotesChanged, propertyId));
         }
 
         public static void PlayVoiceNote(int propertyId, PropertyNoteView note, Action completed)

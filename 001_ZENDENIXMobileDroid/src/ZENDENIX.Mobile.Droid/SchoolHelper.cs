@@ -88,10 +88,10 @@ namespace ZENDENIX.Mobile.Droid
             var schoolLevels = school.SchoolLevelDescriptions().Join(" | ");
 
             viewHolder.Level.TextFormatted = ("<b>Level:</b> " + schoolLevels).ToHtml();
-            viewHolder.Level.Visibility = (school.SchoolLevel == SchoolLevelFlag.eMissing || school.SchoolLevel == SchoolLevelFlag.Default) ? ViewStates.Gone: ViewStates.Visible;
+            viewHolder.Level.Visibility = (school.SchoolLevel == SchoolLevelFlag.Unknown || school.SchoolLevel == SchoolLevelFlag.NotAssigned) ? ViewStates.Gone: ViewStates.Visible;
 
             viewHolder.Type.TextFormatted = ("<b>Type:</b> " + school.SchoolType).ToHtml();
-            viewHolder.Type.Visibility = school.SchoolType != SchoolType.Default ? ViewStates.Visible : ViewStates.Gone;
+            viewHolder.Type.Visibility = school.SchoolType != SchoolType.NotAssigned ? ViewStates.Visible : ViewStates.Gone;
 
             viewHolder.GradesServed.TextFormatted = ("<b>Grades Served:</b> " + school.GradesServed).ToHtml();
             viewHolder.GradesServed.Visibility = !string.IsNullOrEmpty(school.GradesServed) ? ViewStates.Visible : ViewStates.Gone;

@@ -152,7 +152,7 @@ namespace ZENDENIX.Mobile.Droid
                                  request.UserEnteredCriteria.SearchArea.AddressDetails != null &&
                                  request.UserEnteredCriteria.SearchArea.AddressDetails.Any() &&
                                  request.UserEnteredCriteria.SearchArea.AddressDetails.First().AddressType ==
-                                 AddressType.WithinRadius;
+                                 AddressType.UserDefinedCircle;
 
             var radius = isWithinRadius
                 ? request.UserEnteredCriteria.SearchArea.AddressDetails[0].RadiusInMiles.Value

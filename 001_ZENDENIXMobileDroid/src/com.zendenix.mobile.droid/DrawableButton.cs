@@ -304,6 +304,6 @@ namespace ZENDENIX.Mobile.Droid
                 DisplayDefaultTheme();
             }
         }
-        public enum DrawableButtonTheme { Standard, Transparent, White, Blue }
+        public enum DrawableButtonTheme { Standard, Transparent, White, Blue, WhiteBlue, WhiteGreen }
     }
 }

@@ -31,7 +31,7 @@ namespace ZENDENIX.Mobile.Droid
             {
                 Task.Run(async () =>
                 {
-                    var bytes = await Auth.GetBytesAsync(url, HttpAcceptValue.ApiJson);
+                    var bytes = await Auth.GetBytesAsync(url, HttpAcceptValue.Json);
                     if (bytes != null)
                     {
                         ApplicationContext.Activity.RunOnUi(() =>
@@ -88,7 +88,7 @@ namespace ZENDENIX.Mobile.Droid
             {
                 try
                 {
-                    var bytes = await Auth.GetBytesAsync(url, HttpAcceptValue.ApiJson);
+                    var bytes = await Auth.GetBytesAsync(url, HttpAcceptValue.Json);
                     if (bytes != null)
                     {
                         ApplicationContext.Activity.RunOnUi(() =>

@@ -10,12 +10,12 @@ namespace ZENDENIX.Mobile.Droid
 {
     public static class TaskActionsDroid
     {
-        public static void ToastError(string message)
+        public static void ToastError(this string message)
         {
             ApplicationContext.Activity.NotificationDialogBuilder().Error(message, Android.Widget.ToastLength.Short);
         }
 
-        public static void ProcessError(Exception exc)
+        public static void ProcessError(this Exception exc)
         {
             if (exc is AggregateException aggregateException)
                 exc = aggregateException.Flatten();

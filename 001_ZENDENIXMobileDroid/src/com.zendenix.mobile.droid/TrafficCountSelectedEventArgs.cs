@@ -4,7 +4,7 @@ namespace ZENDENIX.Mobile.Droid
 {
     public class TrafficCountSelectedEventArgs : ItemSelectedEventArgs<TrafficPointViewModel>
     {
-        public TrafficCountSelectedEventArgs(TrafficPointViewModel trafficPoint, ItemSelectedSourceContext context) : base(trafficPoint, context) { }
+        public TrafficCountSelectedEventArgs(TrafficPointViewModel trafficPoint, ItemSelectedSourceContext context = ItemSelectedSourceContext.MapMarker) : base(trafficPoint, context) { }
 
         public bool ShowEmptyTrafficCountDetails { get; set; }
 

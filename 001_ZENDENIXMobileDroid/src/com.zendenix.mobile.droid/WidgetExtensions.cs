@@ -2,6 +2,7 @@ using System;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
+using Point = Android.Graphics.Point;
 using Android.Text.Method;
 using Android.Util;
 using Android.Views;

@@ -20,6 +20,11 @@ namespace ZENDENIX.Mobile.Shared
         public int ActiveListCount => ActiveFacet != null && TryGetValue(ActiveFacet, out var list) ? list.Count : 0;
 
         /// <summary>
+        /// The number of facets that have rows.
+        /// </summary>
+        public int ListsWithValuesCount => Values.Count(v => v != null && v.Count > 0);
+
+        /// <summary>
         /// Adds a row to the given facet, creating the facet if needed.
         /// </summary>
         public void Add(T facet, KeyValuePair<string, string> item)

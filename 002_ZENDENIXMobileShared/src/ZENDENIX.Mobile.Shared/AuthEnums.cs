@@ -43,6 +43,8 @@ namespace ZENDENIX.Mobile.Shared
             InvalidToken = 9,
             NrdsNoAccessStaff = 10,
             AgentIdInvalid = 11,
+            EmailSent = 12,
+            UnsupportedClientVersion = 13,
             Error = 100
         }
 

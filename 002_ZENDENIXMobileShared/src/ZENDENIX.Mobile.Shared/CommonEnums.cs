@@ -39,7 +39,11 @@ namespace ZENDENIX.Mobile.Shared
             Default,
             FlipCard,
             SlideRight,
-            SlideLeft
+            SlideLeft,
+            Horizontal,
+            AmbientFromLeft,
+            AmbientFromRight,
+            Fade
         }
 
         public enum HttpAcceptValue
@@ -73,6 +77,8 @@ namespace ZENDENIX.Mobile.Shared
             None = 20,
             Error = 10,
             Info = 7,
+            Debug = 5,
+            Trace = 3,
             Verbose = 0
         }
 
@@ -100,7 +106,18 @@ namespace ZENDENIX.Mobile.Shared
             MarketAreaChanged = 7,
             ReportPropertyChanged = 8,
             ReportCompAnalysisPriceChanged = 9,
-            HomeFactsChanged = 10
+            HomeFactsChanged = 10,
+            Properties = 11,
+            Markers = 12,
+            Criteria = 13,
+            RecentSearchesAndProperties = 14,
+            SavedSearchesAndProperties = 15,
+            ClearDetailsBackStack = 16,
+            ClearResultsBackStack = 17,
+            MyBackYardDetails = 18,
+            ForModalFragment = 19,
+            HeaderDetails = 20,
+            PropertyModeSwitch = 21
         }
 
         public enum TabType

@@ -40,7 +40,9 @@ namespace ZENDENIX.Mobile.Shared
         public enum PhotoPagerDisplay
         {
             Single = 1,
-            FourWay = 2
+            FourWay = 2,
+            Hidden = 3,
+            FullScreen = 4
         }
 
         public enum SalesTransactionsDataSourceType
@@ -79,7 +81,8 @@ namespace ZENDENIX.Mobile.Shared
             TradeAreaComparison,
 
             MyNotes,
-            MyReports
+            MyReports,
+            BuildingDetails
         }
 
     }

@@ -5,6 +5,10 @@ namespace ZENDENIX.Mobile.Shared
         NotSet,
         Section,
         CoverPage,
-        MobileNotes
+        MobileNotes,
+        All,
+        Options,
+        Pictures,
+        Maps
     }
 }

@@ -7,6 +7,7 @@ namespace ZENDENIX.Mobile.Shared
         Section = 1,
         Element = 2,
         SubElement = 3,
-        CustomPage = 4
+        CustomPage = 4,
+        Main = 5
     }
 }

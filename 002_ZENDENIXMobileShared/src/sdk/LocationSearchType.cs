@@ -6,6 +6,9 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         School = 1,
         SchoolDistrict = 2,
         Report = 3,
-        MarketAreas = 4
+        MarketAreas = 4,
+        Any = 5,
+        None = 6,
+        Geography = 7
     }
 }

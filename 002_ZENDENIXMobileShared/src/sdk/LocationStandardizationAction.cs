@@ -17,6 +17,7 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         /// <summary>
         /// View several matches even though we have no search results.
         /// </summary>
-        ViewSeveralMatches = 3
+        ViewSeveralMatches = 3,
+        None = 4
     }
 }

@@ -5,6 +5,9 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         Valid = 1,
         NotImplemented = 2,
         NotPartnered = 3,
+        Secondary = 5,
+        BoardDirect = 6,
+        Cie = 7,
         Other = 4
     }
 }

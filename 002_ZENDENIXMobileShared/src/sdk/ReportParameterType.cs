@@ -13,6 +13,8 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         NumericalRange = 8,
         BooleanOptions = 9,
         EnumCollectionOptions = 10,
+        Lookup = 11,
+        Location = 12,
         Unknown = -1
     }
 }

@@ -10,6 +10,12 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         Delivered = 6,
         ErrorOccurredWhileGenerating = 7,
         ErrorOccurredWhileDelivering = 8,
-        ReportDocumentNoLongerExists = 9
+        ReportDocumentNoLongerExists = 9,
+        Expired = 10,
+        Emailed = 11,
+        InProgress = 12,
+        OverUsageLimitCompleted = 13,
+        Canceled = 14,
+        OverReportLimit = 15
     }
 }

@@ -25,6 +25,18 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         CommercialTenantDataReport = 22,
         ResidentialBuyerTourReport = 23,
         ResidentialHousingReport = 24,
+        HomeValuation = 25,
+        LongForm = 26,
+        NeighborhoodBoundaries = 27,
+        CommercialWithZoning = 28,
+        CommutePlanner = 29,
+        AreaCommunity = 30,
+        AreaDemographic = 31,
+        AreaMarket = 32,
+        HomeFacts = 33,
+        AREF = 34,
+        ConsumerSite = 35,
+        Search = 36,
         Unknown = -1
     }
 }

@@ -9,6 +9,7 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         Schools = 5,
         MarketActivity = 6,
         ValuationCompProperties = 9,
+        Search = 10,
         Unknown = -1
     }
 }

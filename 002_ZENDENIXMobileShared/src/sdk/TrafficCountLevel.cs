@@ -7,6 +7,11 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         Level15001To30000PerDay = 3,
         Level30001To50000PerDay = 4,
         Level50001To100000PerDay = 5,
-        LevelOver100000PerDay = 6
+        LevelOver100000PerDay = 6,
+        High = 7,
+        AboveAverage = 8,
+        BelowAverage = 9,
+        Low = 10,
+        NonQualifyingRoad = 11
     }
 }

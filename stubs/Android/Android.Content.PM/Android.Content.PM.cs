@@ -77,6 +77,7 @@ namespace Android.Content.PM
     public partial class ApplicationInfo : PackageItemInfo
     {
         public string SourceDir { get; set; }
+        public Android.OS.Bundle MetaData { get; set; }
         public string DataDir { get; set; }
     }
 

@@ -56,6 +56,7 @@ namespace Android.Gms.Maps.Model
         public float AnchorV { get; private set; }
         public float ZIndex { get; set; }
         public bool Draggable { get; set; }
+        public bool Visible { get; set; } = true;
 
         public void SetIcon(BitmapDescriptor icon) { Icon = icon; }
 
@@ -63,6 +64,6 @@ namespace Android.Gms.Maps.Model
 
         public override bool Equals(object obj) => obj is Marker other && other.Id == Id && ReferenceEquals(other.map, map);
         public override int GetHashCode() => Id.GetHashCode();
-        public override string ToString() => "Marker " + Id + " at " + position + (Icon != null ? " (" + Icon + ")" : string.Empty);
+        public override string ToString() => "Marker " + Id + " at " + position + (Icon != null ? " (" + Icon + ")" : string.Empty) + (Visible ? string.Empty : " hidden");
     }
 }

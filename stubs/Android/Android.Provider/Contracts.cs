@@ -1,4 +1,4 @@
-// Stand-in for Android.Provider.MediaStore and ContactsContract (Mono.Android): the names and content URIs the app uses.
+// Stand-in for Android.Provider.MediaStore, ContactsContract and CalendarContract (Mono.Android): the names and content URIs the app uses.
 namespace Android.Provider
 {
     public sealed partial class MediaStore : Java.Lang.Object
@@ -71,6 +71,27 @@ namespace Android.Provider
                 {
                     public const string Data15 = "data15";
                 }
+            }
+        }
+    }
+}
+
+namespace Android.Provider
+{
+    public sealed partial class CalendarContract : Java.Lang.Object
+    {
+        public const string ExtraEventBeginTime = "beginTime";
+        public const string ExtraEventEndTime = "endTime";
+
+        public sealed partial class Events : Java.Lang.Object
+        {
+            public static Android.Net.Uri ContentUri { get; } = Android.Net.Uri.Parse("content://com.android.calendar/events");
+
+            public static partial class InterfaceConsts
+            {
+                public const string Title = "title";
+                public const string Description = "description";
+                public const string EventLocation = "eventLocation";
             }
         }
     }

@@ -20,9 +20,26 @@ namespace Android.Views
         public Context Context { get; }
         public IFactory Factory { get; set; }
 
+        [ThreadStatic]
+        private static bool resolving;
+
+        // As on Android, the context's own inflater (an activity's keeps its Factory). A context
+        // that makes its inflater with From gets a new one (the guard stops the recursion).
         public static LayoutInflater From(Context context)
         {
-            return new LayoutInflater(context);
+            if (context == null || resolving)
+            {
+                return new LayoutInflater(context);
+            }
+            resolving = true;
+            try
+            {
+                return context.GetSystemService(Context.LayoutInflaterService) as LayoutInflater ?? new LayoutInflater(context);
+            }
+            finally
+            {
+                resolving = false;
+            }
         }
 
         public View Inflate(int resource, ViewGroup root)

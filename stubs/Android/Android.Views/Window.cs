@@ -66,9 +66,6 @@ namespace Android.Views
 
         public const int FeatureNoTitle = 1;
 
-        // android.R.id.content
-        private const int ContentId = 16908290;
-
         public View DecorView
         {
             get
@@ -103,7 +100,7 @@ namespace Android.Views
             {
                 decorView = new Android.Widget.FrameLayout(Context);
                 contentParent = new Android.Widget.FrameLayout(Context);
-                contentParent.Id = ContentId;
+                contentParent.Id = Android.Resource.Id.Content;
                 decorView.AddView(contentParent);
             }
         }

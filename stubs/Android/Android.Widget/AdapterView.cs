@@ -1,4 +1,4 @@
-// Stand-in for Android.Widget.AdapterView, AbsListView, ListView, GridView, ExpandableListView and Spinner (Mono.Android).
+// Stand-in for Android.Widget.AdapterView, AbsListView, ListView, ExpandableListView and Spinner (Mono.Android).
 // They hold their adapter; LayoutRows (called by the host when the screen is read) asks it for each row's view.
 // Positions are Android's: a ListView's header views come first, then the adapter's rows, then its footer views.
 using System;
@@ -382,6 +382,10 @@ namespace Android.Widget
             ScrollStateChanged?.Invoke(this, new ScrollStateChangedEventArgs(this, ScrollState.Idle));
         }
 
+        public void SmoothScrollBy(int distance, int duration)
+        {
+        }
+
         public virtual IParcelable OnSaveInstanceState()
         {
             Bundle state = new Bundle();
@@ -467,6 +471,8 @@ namespace Android.Widget
         {
         }
 
+        public int DividerHeight { get; set; }
+
         public ListView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -524,21 +530,6 @@ namespace Android.Widget
                     AddView(row, index++);
                 }
             }
-        }
-    }
-
-    public partial class GridView : AbsListView
-    {
-        public GridView(Context context) : base(context)
-        {
-        }
-
-        public GridView(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        protected GridView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-        {
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for Android.Widget.Button, CompoundButton, CheckBox, RadioButton, Switch and ToggleButton (Mono.Android).
+// Stand-in for Android.Widget.Button, CompoundButton, CheckBox, RadioButton and ToggleButton (Mono.Android).
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -143,25 +143,6 @@ namespace Android.Widget
             {
                 group.ChildChecked(this);
             }
-        }
-    }
-
-    public partial class Switch : CompoundButton
-    {
-        public Switch(Context context) : base(context)
-        {
-        }
-
-        public Switch(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
-        public Switch(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        protected Switch(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-        {
         }
     }
 

@@ -145,6 +145,11 @@ namespace Android.Widget
             SetText(text);
         }
 
+        public void SetText(string text, BufferType type)
+        {
+            Text = text;
+        }
+
         protected virtual void OnSelectionChanged(int selStart, int selEnd)
         {
         }

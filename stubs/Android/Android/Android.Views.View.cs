@@ -137,6 +137,15 @@ namespace Android.Views
         {
         }
 
+        // Nothing is drawn: the cache is a blank bitmap of the view's size (none while it has no size).
+        public bool DrawingCacheEnabled { get; set; }
+        public Android.Graphics.Bitmap DrawingCache { get; private set; }
+
+        public void BuildDrawingCache()
+        {
+            DrawingCache = Width > 0 && Height > 0 ? Android.Graphics.Bitmap.CreateBitmap(Width, Height, Android.Graphics.Bitmap.Config.Argb8888) : null;
+        }
+
         public virtual bool OnKeyPreIme(Keycode keyCode, KeyEvent e)
         {
             return false;

@@ -1,17 +1,8 @@
 // Stand-in for AndroidX.Core.Graphics.Drawable.DrawableCompat (Xamarin.AndroidX.Core).
-using Android.Content.Res;
-
+// The app imports the namespace but calls nothing in it.
 namespace AndroidX.Core.Graphics.Drawable
 {
     public partial class DrawableCompat : Java.Lang.Object
     {
-        public static Android.Graphics.Drawables.Drawable Wrap(Android.Graphics.Drawables.Drawable drawable)
-        {
-            return drawable;
-        }
-
-        public static void SetTintList(Android.Graphics.Drawables.Drawable drawable, ColorStateList tint)
-        {
-        }
     }
 }

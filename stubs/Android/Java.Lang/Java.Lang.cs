@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Java.Lang
 {
-    public partial interface ICharSequence : Android.Runtime.IJavaObject
+    public partial interface ICharSequence : Android.Runtime.IJavaObject, IEnumerable<char>
     {
         char CharAt(int index);
         int Length();
@@ -24,6 +24,8 @@ namespace Java.Lang
         public override string ToString() => value;
         public override bool Equals(object obj) => obj is String other ? value == other.value : value.Equals(obj);
         public override int GetHashCode() => value.GetHashCode();
+        public IEnumerator<char> GetEnumerator() => value.GetEnumerator();
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public partial interface IRunnable : Android.Runtime.IJavaObject

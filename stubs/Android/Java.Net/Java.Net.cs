@@ -61,6 +61,29 @@ namespace Java.Net
         }
     }
 
+    // The device's network is this machine's: a name resolves through its resolver
+    public partial class InetAddress : Java.Lang.Object
+    {
+        private readonly System.Net.IPAddress address;
+
+        private InetAddress(System.Net.IPAddress address) { this.address = address; }
+
+        public static InetAddress GetByName(string host)
+        {
+            try
+            {
+                return new InetAddress(System.Net.Dns.GetHostAddresses(host)[0]);
+            }
+            catch (System.Exception e)
+            {
+                throw new UnknownHostException(e.Message);
+            }
+        }
+
+        public string HostAddress => address.ToString();
+        public override string ToString() => "/" + address;
+    }
+
     public partial class MalformedURLException : Java.IO.IOException
     {
         public MalformedURLException() { }

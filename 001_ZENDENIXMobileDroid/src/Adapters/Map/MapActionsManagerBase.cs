@@ -11,7 +11,6 @@ using ZENDENIX.Mobile.Shared.Sdk;
 using ZENDENIX.Mobile.Droid.Activities;
 using static ZENDENIX.Mobile.Shared.CommonEnums;
 using static ZENDENIX.Mobile.Droid.UIEnums;
-using static ZENDENIX.Mobile.Shared.ApplicationLogsSdk.Enums;
 using static ZENDENIX.Mobile.Shared.AuthContext;
 using static ZENDENIX.Mobile.Shared.CommonConstants;
 
@@ -207,7 +206,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
             layoutView.FindViewById<Button>(R.id.btn_map_type_standard).Click += (sender, e) => { ChangeMapView(MapType.Standard); HideMapViewOptions(); };
             layoutView.FindViewById<Button>(R.id.btn_map_type_satellite).Click += (sender, e) => { ChangeMapView(MapType.Satellite); HideMapViewOptions(); };
-            layoutView.FindViewById<Button>(R.id.btn_map_type_terrain).Click += (sender, e) => { ChangeMapView(MapType.Terrain); HideMapViewOptions(); };
+            layoutView.FindViewById<Button>(R.id.btn_map_type_terrain).Click += (sender, e) => { ChangeMapView(MapType.Hybrid); HideMapViewOptions(); };
             layoutView.FindViewById<Button>(R.id.btn_map_type_cancel).Click += (sender, e) => HideMapViewOptions();
         }
 
@@ -217,7 +216,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
             layoutView.FindViewById<ViewGroup>(R.id.map_view_options).Visibility = ViewStates.Visible;
             layoutView.FindViewById<ImageView>(R.id.checkMapTypeStandard).Visibility = settings.MapDisplayMode == MapType.Standard ? ViewStates.Visible : ViewStates.Invisible;
             layoutView.FindViewById<ImageView>(R.id.checkMapTypeSatellite).Visibility = settings.MapDisplayMode == MapType.Satellite ? ViewStates.Visible : ViewStates.Invisible;
-            layoutView.FindViewById<ImageView>(R.id.checkMapTypeTerrain).Visibility = settings.MapDisplayMode == MapType.Terrain ? ViewStates.Visible : ViewStates.Invisible;
+            layoutView.FindViewById<ImageView>(R.id.checkMapTypeTerrain).Visibility = settings.MapDisplayMode == MapType.Hybrid ? ViewStates.Visible : ViewStates.Invisible;
 
             HideOverlays();
             HideMenu(false, false);
@@ -287,7 +286,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
             activity.WaitForTask(Task.Run(async () =>
             {
                 settings.SaveClientSettings();
-                await DataSdk.Users.SaveSettingAsync("SearchResultsShowParcelBoundaries", $"\"{settings.SearchResultsShowParcelBoundaries}\"", PropertyMode);
+                await DataSdk.Users.SaveSettingAsync("SearchResultsShowParcelBoundaries", $"\"{settings.SearchResultsShowParcelBoundaries}\"", AuthContext.PropertyMode);
 
                 activity.RunOnUi(() =>
                 {
@@ -488,6 +487,6 @@ namespace ZENDENIX.Mobile.Droid.Adapters
             layoutView.FindViewById<CachedImageView>(R.id.btn_map_actions).Visibility = ViewStates.Gone;
         }
 
-        protected ApplicationTheme Theme => ApplicationTheme.Get(PropertyMode);
+        protected ApplicationTheme Theme => ApplicationTheme.Get(AuthContext.PropertyMode);
     }
 }

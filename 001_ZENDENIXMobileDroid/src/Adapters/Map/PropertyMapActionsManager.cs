@@ -13,7 +13,6 @@ using static ZENDENIX.Mobile.Droid.Adapters.MapMarkerManagerBase;
 using static ZENDENIX.Mobile.Shared.AuthContext;
 using static ZENDENIX.Mobile.Shared.CommonEnums;
 using static ZENDENIX.Mobile.Shared.CommonConstants;
-using static ZENDENIX.Mobile.Shared.ApplicationLogsSdk.Enums;
 
 namespace ZENDENIX.Mobile.Droid.Adapters
 {

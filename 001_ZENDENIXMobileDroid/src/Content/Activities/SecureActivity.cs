@@ -179,7 +179,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
                 SettingsHelper.Dispose();
             }
 
-            StopService(new Intent(Application.Context, typeof(ReportPollingService)));
+            StopService(new Intent(Android.App.Application.Context, typeof(ReportPollingService)));
 
             Subscriptions?.Dispose();
 

@@ -26,7 +26,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                 View = view,
                 Property = property,
                 PropertySelected = PropertySelected,
-                PropertySaved = p => NextSet(),
+                PropertySaved = p => ApplicationContext.Activity.RunOnUi(NotifyDataSetChanged),
                 Source = "My Listings"
             }).Border;
             divider.Visibility = position == 0 ? ViewStates.Gone : ViewStates.Visible;

@@ -21,7 +21,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
         {
             var holder = RecentHelper.PopulateRow(view, search);
 
-            holder.SourceIcon.SetImageResource(search.DeviceMode == DeviceMode.Portable ? Resource.Drawable.ic_mobile : Resource.Drawable.ic_desktop_sm);
+            holder.SourceIcon.SetImageResource(search.DeviceMode == DeviceMode.MobileApi ? Resource.Drawable.ic_mobile : Resource.Drawable.ic_desktop_sm);
             holder.SourceIcon.Visibility = ViewStates.Visible;
             holder.Border.Visibility = position == 0 ? ViewStates.Invisible : ViewStates.Visible;
             var tagId = search.SearchCriteriaId ?? search.PropertyId;

@@ -29,7 +29,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                 View = view,
                 Property = property,
                 PropertySelected = PropertySelected,
-                PropertySaved = p => NextSet(),
+                PropertySaved = p => ApplicationContext.Activity.RunOnUi(NotifyDataSetChanged),
                 Source = "Saved"
             }).Border;
             divider.Visibility = position == 0 ? ViewStates.Gone : ViewStates.Visible;

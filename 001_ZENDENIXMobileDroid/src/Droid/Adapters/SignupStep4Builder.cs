@@ -14,7 +14,6 @@ using Android.Widget;
 using Java.IO;
 using ZENDENIX.Mobile.Droid.Activities;
 using ZENDENIX.Mobile.Shared;
-using ZENDENIX.Mobile.Shared.Sdk;
 using static Android.Views.View;
 using Result = Android.App.Result;
 
@@ -152,7 +151,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
         private void AddPhoto()
         {
             addingPhoto = true;
-            if (!PermissionHelper.Check(new [] { Manifest.Permission.WriteExternalStorage, Manifest.Permission.Camera }, 518, Resource.String.msg_permission_denied_message_add_image, doNotAskAgainCheck : true))
+            if (!PermissionHelper.Check(new [] { Manifest.Permission.WriteExternalStorage, Manifest.Permission.Camera }, 518, Resource.String.msg_permission_denied_message_add_image, requestPermissions : true))
             {
                 // was re-checked for permission after user touched it, will come back to this method when they respond
                 return;
@@ -164,7 +163,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
         private void AddLogo()
         {
             addingPhoto = false;
-            if (!PermissionHelper.Check(new [] { Manifest.Permission.WriteExternalStorage, Manifest.Permission.Camera }, 518, Resource.String.msg_permission_denied_message_add_image, doNotAskAgainCheck : true))
+            if (!PermissionHelper.Check(new [] { Manifest.Permission.WriteExternalStorage, Manifest.Permission.Camera }, 518, Resource.String.msg_permission_denied_message_add_image, requestPermissions : true))
             {
                 // was re-checked for permission after user touched it, will come back to this method when they respond
                 return;

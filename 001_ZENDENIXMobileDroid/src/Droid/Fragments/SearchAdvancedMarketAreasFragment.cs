@@ -113,7 +113,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                 async () =>
                 {
                     var loc = GpsHelper.GetCurrentLocation(false) ?? AuthContext.SigninData.UserCentroid;
-                    var matches = await DataSdk.Places.GetLocationSuggestionsAsync(AuthContext.PropertyMode, searchText.Text, loc.Latitude, loc.Longitude, LocationSearchType.City, cts.Token);
+                    var matches = await DataSdk.Places.GetLocationSuggestionsAsync(AuthContext.PropertyMode, searchText.Text, loc.Latitude, loc.Longitude, LocationSearchType.MarketAreas, cts.Token);
                     
                     if (matches != null && matches.Any())
                     {
@@ -190,7 +190,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                     await DataSdk.MarketAreas.DeleteMarketAreaAsync(ma.MarketAreaId.Value, cts.Token);
                 }
 
-                MessageHub.PublishAsync(new FragmentRefreshMessage(this, RefreshType.RelatedObjectChanged));
+                MessageHub.PublishAsync(new FragmentRefreshMessage(this, CommonEnums.RefreshType.MarketAreaChanged));
 
                 NavigationHelper.Back();
             }, cts.Token);

@@ -57,7 +57,7 @@ public class TabletPropertyDetailsFragment : DataFragmentBase<TabletPropertyDeta
 
         Subscriptions.Add<FragmentRefreshMessage>((m) =>
         {
-            if (m.Content == RefreshType.Saved
+            if (m.Content == CommonEnums.RefreshType.SavedPropertyChanged
                 && data.Property?.PropertyId == m.PropertyId)
             {
                 data.Property.IsSaved = m.IsSaved;
@@ -87,7 +87,7 @@ public class TabletPropertyDetailsFragment : DataFragmentBase<TabletPropertyDeta
         {
             data.Property.IsSelectedForReport = !data.Property.IsSelectedForReport;
             UpdateCompsButton();
-            MessageHub.PublishAsync(new FragmentRefreshMessage(CompositeFragmentType.Details, RefreshType.IsSelected) { CustomData = data.Property });
+            MessageHub.PublishAsync(new FragmentRefreshMessage(CompositeFragmentType.Details, CommonEnums.RefreshType.ReportPropertyChanged) { CustomData = data.Property });
         };
 
         var viewDetailsButton = layoutView.FindViewById<DrawableButton>(Resource.Id.viewDetailsBtn);

@@ -122,7 +122,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                     {
                         var rectangle = extent.ToGeoRectangleModel();
                         var center = extent.Center.ToGeoPointModel();
-                        var parcelBoundaryColor = AuthContext.Settings.MapDisplayMode == MapType.Normal ? ParcelBoundaryColor.White : ParcelBoundaryColor.Black;
+                        var parcelBoundaryColor = AuthContext.Settings.MapDisplayMode == MapType.Standard ? ParcelBoundaryColor.White : ParcelBoundaryColor.Black;
                         var imageUrl = await ParcelBoundaryUtilities.GetImageUrl(mapWidth, mapHeight, GeoUtilities.NorthWestCorner(rectangle).Longitude, GeoUtilities.SouthEastCorner(rectangle).Latitude, GeoUtilities.SouthEastCorner(rectangle).Longitude, GeoUtilities.NorthWestCorner(rectangle).Latitude, parcelBoundaryColor);
                         if (!string.IsNullOrEmpty(imageUrl))
                         {
@@ -196,7 +196,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                 {
                     try
                     {
-                        adapterBundle.Plugin.QueryByGeometry(rectangle, showOffMarket: showingOffMarket, cancellationToken: cts.Token);
+                        adapterBundle.Plugin.QueryByGeometry(rectangle, showingOffMarket: showingOffMarket, cancelToken: cts.Token);
                         if (showingOffMarket)
                             adapterBundle.Plugin.QueryByLowLevelGeometry(rectangle);
                     }

@@ -55,7 +55,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
             {
                 using (CameraUpdate cameraUpdate = GetNewViewExtent(markerManager, geoPolygons, ignoreMinimumZoom))
                 {
-                    markerManager.PlotCurrentLocation();
+                    markerManager.PlotCurrentLocation(adapterBundle.CurrentLocation);
                     markerManager.PlotHighlight();
 
                     if (adapterBundle.Map != null && adapterBundle.Map.Handle.IsValid() && cameraUpdate != null)

@@ -4,7 +4,7 @@ namespace ZENDENIX.Mobile.Droid
 {
 	public class MapSettingsChangedMessage : GenericTinyMessage<DroidUserSettings>
 	{
-		public MapSettingsChangedMessage (object sender, DroidUserSettings content, bool resetMarkers)
+		public MapSettingsChangedMessage (object sender, DroidUserSettings content, bool resetMarkers = false)
 			: base (sender, content) { ResetMarkers = resetMarkers; }
 		
 		public bool ResetMarkers { get; set; }

@@ -183,21 +183,21 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
                             if (response.SignupStatus != AuthEnums.SignUpStatus.EmailSent)
                             {
-                                if (response.SignupStatus == AuthEnums.SignUpStatus.AccountExistsWithNrdsIdNotEmail)
+                                if (response.SignupStatus == AuthEnums.SignUpStatus.DuplicateNrds)
                                 {
                                     this.errorMessageText.Text = errorMessage = "You indicated you are a new customer, but an account already exists with this NRDS ID.";
                                     this.errorContainer.Visibility = ViewStates.Visible;
 
                                     this.nrdsIdText.ShowKeyboard();
                                 }
-                                else if (response.SignupStatus == AuthEnums.SignUpStatus.AccountExistsWithEmailAndNrdsId)
+                                else if (response.SignupStatus == AuthEnums.SignUpStatus.DuplicateEmail)
                                 {
                                     this.errorMessageText.Text = errorMessage = "You indicated you are a new customer, but an account already exists with this email.";
                                     this.errorContainer.Visibility = ViewStates.Visible;
 
                                     this.emailAddressText.ShowKeyboard();
                                 }
-                                else if (response.SignupStatus == AuthEnums.SignUpStatus.NotFoundFailed)
+                                else if (response.SignupStatus == AuthEnums.SignUpStatus.NrdsIdNotFound)
                                 {
                                     this.errorMessageText.Text = errorMessage = "We couldn't find your REALTOR® credentials, try entering your NRDS ID (or look it up).";
                                     this.errorContainer.Visibility = ViewStates.Visible;
@@ -214,7 +214,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                                     // If NRDS ID entered, update next button validation to display
                                     this.UpdateNextButton();
                                 }
-                                else if (response.SignupStatus == AuthEnums.SignUpStatus.UnableToFindMatchingNRDSOrEmployeeRecordInDynamics)
+                                else if (response.SignupStatus == AuthEnums.SignUpStatus.NrdsNoAccessStaff)
                                 {
                                     errorMessage = "It looks like you are an MLS or Association staff member. In order to get your ZENDENIX account set up properly, please complete the form <a href='https://blog.example/staff-account-request'>here</a>. If you need additional help please call our Help Desk at: <a href='tel:8005550100'>800-555-0100</a>.";
                                     this.errorMessageText.TextFormatted = errorMessage.ToHtml();
@@ -234,7 +234,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                                         {
                                             { "Error Message", errorMessage },
                                         }
-                                    }, sendAttributes: true);
+                                    }, upload: true);
                                 }
                             }
                             else

@@ -75,13 +75,13 @@ namespace ZENDENIX.Mobile.Droid.Adapters
             int visibleIndex = -1;
             if (homeFacts.HasPublicRecords)
             {
-                tabManager.AddTab(new Tab() { Type = CommonEnums.TabType.Public, ButtonView = this.layoutView.FindViewById<Button>(Resource.Id.public_button), ContainerView = this.layoutView.FindViewById<View>(Resource.Id.public_list) });
+                tabManager.AddTab(new Tab() { Type = CommonEnums.TabType.HomeFactsPublic, ButtonView = this.layoutView.FindViewById<Button>(Resource.Id.public_button), ContainerView = this.layoutView.FindViewById<View>(Resource.Id.public_list) });
                 visibleIndex = 0;
             }
 
             if (homeFacts.HasListingRecords)
             {
-                tabManager.AddTab(new Tab() { Type = CommonEnums.TabType.Listing, ButtonView = this.layoutView.FindViewById<Button>(Resource.Id.listing_button), ContainerView = this.layoutView.FindViewById<View>(Resource.Id.listing_list) });
+                tabManager.AddTab(new Tab() { Type = CommonEnums.TabType.HomeFactsListing, ButtonView = this.layoutView.FindViewById<Button>(Resource.Id.listing_button), ContainerView = this.layoutView.FindViewById<View>(Resource.Id.listing_list) });
                 if (!PropertyUtilities.IsOffMarket(this.property))
                 {
                     visibleIndex = tabManager.Tabs.Count - 1;
@@ -90,7 +90,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
             if (this.property.PropertyMode == PropertyMode.ActiveListing)
             {
-                tabManager.AddTab(new Tab() { Type = CommonEnums.TabType.YourChanges, ButtonView = this.layoutView.FindViewById<Button>(Resource.Id.edit_button), ContainerView = this.layoutView.FindViewById<View>(Resource.Id.your_changes_container) });
+                tabManager.AddTab(new Tab() { Type = CommonEnums.TabType.HomeFactsYourChanges, ButtonView = this.layoutView.FindViewById<Button>(Resource.Id.edit_button), ContainerView = this.layoutView.FindViewById<View>(Resource.Id.your_changes_container) });
                 if (homeFacts.HasOverrideRecords)
                 {
                     visibleIndex = tabManager.Tabs.Count - 1;
@@ -159,7 +159,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
                     await DataSdk.Properties.SavePropertyHomeFactsAsync(property.PropertyId, input, property.PropertyMode, cts.Token);
 
-                    ServiceLocator.Get<ITinyMessengerHub>().PublishAsync(new FragmentRefreshMessage(new object(), CommonEnums.RefreshType.HomeFacts));
+                    ServiceLocator.Get<ITinyMessengerHub>().PublishAsync(new FragmentRefreshMessage(new object(), CommonEnums.RefreshType.HomeFactsChanged));
 
                     if (showToast)
                         ApplicationContext.Activity.NotificationDialogBuilder().Ok("Your home facts changes have been saved", ToastLength.Short);
@@ -167,7 +167,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                     callback?.Invoke();
 
                     ServiceLocator.Get<IAnalyticsService>().Event(new AnalyticsEvent("Property Home Facts Updated"), true);
-                }, cts.Token).LogExceptions(), "Saving home facts...", "Error saving home facts", cts: cts);
+                }, cts.Token).LogExceptions(), "Saving home facts...", "Error saving home facts", cancellationTokenSource: cts);
             }
             else
             {

@@ -94,7 +94,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                         {
                             ApplicationContext.Activity.RunOnUi(() =>
                             {
-                                results = suggestions.Select(s => new CombinedSearchResultView() { Type = SearchEnums.CombinedSearchResultType.Location, Location = s }).ToList();
+                                results = suggestions.Select(s => new CombinedSearchResultView() { Type = SearchEnums.CombinedSearchResultType.Suggestion, Location = s }).ToList();
                                 Refresh();
                             });
                         } 

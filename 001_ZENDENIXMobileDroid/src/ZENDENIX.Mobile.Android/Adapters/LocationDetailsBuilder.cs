@@ -276,7 +276,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
                 radiusInMiles = radiusInMiles ?? AuthContext.Settings.SearchRadiusInMiles;
 
-                var filter = AmbientEnums.AmbientSearchIndicatorType.Residential;
+                var filter = AmbientEnums.AmbientSearchIndicatorType.ForSale;
 
                 var args = new PropertySearchRequestArgs
                 {

@@ -95,7 +95,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
             var view = sender as View;
             if (view != null)
             {
-                var listViewParent = view.GetFirstParentOf<ExpandableListView>();
+                var listViewParent = view.GetParentInTree<ExpandableListView>() as ExpandableListView;
                 if (listViewParent != null)
                 {
                     int position = listViewParent.GetPositionForView(view);

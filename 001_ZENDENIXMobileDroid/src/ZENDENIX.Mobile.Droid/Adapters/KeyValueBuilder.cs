@@ -51,7 +51,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 				return visibleColumns;
 			}
 
-			if (groupType == PropertyDetailsEnums.Section.SalesLeasingHistory)
+			if (groupType == PropertyDetailsEnums.Section.PriorSalesTransactions)
 			{
 				visibleColumns = 3;
 			}
@@ -91,9 +91,9 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 			// --- Dashed divider visibility ---
 			bool showDashedLines = groupType switch
 			{
-				PropertyDetailsEnums.Section.ListingsDetail => false,
+				PropertyDetailsEnums.Section.ListingDetails => false,
 				PropertyDetailsEnums.Section.BuildingDetails => false,
-				PropertyDetailsEnums.Section.BuildingUnits => false,
+				PropertyDetailsEnums.Section.Units => false,
 				_ => true,
 			};
 

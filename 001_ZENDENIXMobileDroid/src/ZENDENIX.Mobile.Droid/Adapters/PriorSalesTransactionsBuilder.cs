@@ -30,7 +30,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
             this.viewPager = viewPager;
 
             var priorSalesSwitch = view.FindViewById<CustomToggleSwitch>(Resource.Id.prior_sales_switch);
-            priorSalesSwitch.Checked = priorSalesList.SalesTransactionsDataSourceType == PropertyDetailsEnums.SalesTransactionsDataSourceType.TaxOnly;
+            priorSalesSwitch.Checked = priorSalesList.SalesTransactionsDataSourceType == PropertyDetailsEnums.SalesTransactionsDataSourceType.PublicRecord;
             SetupEvents(priorSalesList, priorSalesSwitch, viewPager);
 
             if (hideSwitch)
@@ -48,8 +48,8 @@ namespace ZENDENIX.Mobile.Droid.Adapters
             priorSalesSwitch.CheckedChange += (sender, value) =>
             {
                 priorSalesList.SalesTransactionsDataSourceType = value ?
-                    PropertyDetailsEnums.SalesTransactionsDataSourceType.TaxOnly :
-                    PropertyDetailsEnums.SalesTransactionsDataSourceType.Mls;
+                    PropertyDetailsEnums.SalesTransactionsDataSourceType.PublicRecord :
+                    PropertyDetailsEnums.SalesTransactionsDataSourceType.MlsRecord;
                 
                 ((PropertyDetailsPagerAdapter)priorSalesViewPager.Adapter).Update(priorSalesList.ActiveFacetedList.ToLists());
 

@@ -69,7 +69,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
             if (ScreenHelper.IsTablet)
             {
                 headerView.FindViewById<CachedImageView>(Resource.Id.property_thumbnail_view)
-                    .SetUrl(property.ThumbnailPhotoUrl, 2131165460, useAnimationReset: false);
+                    .SetUrl(property.ThumbnailPhotoUrl, 2131165460);
                 headerView.FindViewById<TextView>(Resource.Id.property_status_view).Text = property.StatusAsString;
 
                 var priceLayout = headerView.FindViewById<ViewGroup>(Resource.Id.property_price_layout);

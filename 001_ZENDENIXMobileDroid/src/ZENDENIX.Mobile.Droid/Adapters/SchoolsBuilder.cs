@@ -86,14 +86,14 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
             tabManager.AddTab(new Tab
             {
-                Type = CommonEnums.TabType.Schools,
+                Type = CommonEnums.TabType.SchoolsListing,
                 ButtonView = this.layoutView.FindViewById<Button>(Resource.Id.tab1),
                 ContainerView = this.layoutView.FindViewById<View>(Resource.Id.include_schools_listing),
             });
 
             tabManager.AddTab(new Tab
             {
-                Type = CommonEnums.TabType.NearyBy,
+                Type = CommonEnums.TabType.SchoolsLocation,
                 ButtonView = this.layoutView.FindViewById<Button>(Resource.Id.tab2),
                 ContainerView = this.layoutView.FindViewById<View>(Resource.Id.include_schools_location),
             });

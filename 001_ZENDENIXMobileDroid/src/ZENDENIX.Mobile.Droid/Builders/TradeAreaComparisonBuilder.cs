@@ -61,11 +61,11 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 		static void Update(PlaceOverviewChartViewModel data, TradeAreaComparisonReportViewHolder viewHolder)
 		{
 			viewHolder.Description.Text = data.ChartDescription;
-			viewHolder.Source.SetTextWithVisibility("Source: {0}".WithFormat(data.DataSourceDescription), visibilityFunc: () => 
+			viewHolder.Source.SetTextWithVisibility("Source: {0}".WithFormat(data.DataSourceDescription), visibilityEvaluator: () => 
 			{
 				return !string.IsNullOrEmpty(data.DataSourceDescription);
 			});
-			viewHolder.UpdateFrequency.SetTextWithVisibility("Update Frequency: {0}".WithFormat(data.UpdateFrequencyDescription), visibilityFunc: () =>
+			viewHolder.UpdateFrequency.SetTextWithVisibility("Update Frequency: {0}".WithFormat(data.UpdateFrequencyDescription), visibilityEvaluator: () =>
 			{
 				return !string.IsNullOrEmpty(data.UpdateFrequencyDescription);
 			});

@@ -60,7 +60,7 @@ namespace ZENDENIX.Mobile.Droid
 					UpdateDetailsVisibility(layoutView, true); // show details
 				});
 			}, cts.Token)),
-			"Retrieving traffic count details...", "Error retrieving traffic count details", cancellationTokenDialog: cts);
+			"Retrieving traffic count details...", "Error retrieving traffic count details", cancellationTokenSource: cts);
 		}
 
 		/// <summary>
@@ -74,7 +74,7 @@ namespace ZENDENIX.Mobile.Droid
 			containerView.FindViewById<TextView>(Resource.Id.crossStreet).Text = trafficPointDetails.EstimateCrossStreet;
 			containerView.FindViewById<ViewGroup>(Resource.Id.crossStreetGroup).Visibility = !string.IsNullOrEmpty(trafficPointDetails.EstimateCrossStreet) ? ViewStates.Visible : ViewStates.Gone;
 			containerView.FindViewById<TextView>(Resource.Id.crossStreetDirection).Text = trafficPointDetails.EstimateCrossStreetDirection;
-			containerView.FindViewById<TextView>(Resource.Id.distance).Text = trafficPointDetails.EstimateDistanceFromCrossStreetInMiles.ToString("N2") + " miles";
+			containerView.FindViewById<TextView>(Resource.Id.distance).Text = trafficPointDetails.EstimateDistanceFromCrossStreetInMiles?.ToString("N2") + " miles";
 			containerView.FindViewById<ViewGroup>(Resource.Id.crossStreetDistanceGroup).Visibility = (!string.IsNullOrEmpty(trafficPointDetails.EstimateCrossStreetDirection) && trafficPointDetails.EstimateDistanceFromCrossStreetInMiles > 0) ? ViewStates.Visible : ViewStates.Gone;
 
 			var countGroup = containerView.FindViewById<ViewGroup>(Resource.Id.countGroup);

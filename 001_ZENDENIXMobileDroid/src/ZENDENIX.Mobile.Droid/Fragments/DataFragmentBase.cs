@@ -213,10 +213,10 @@ namespace ZENDENIX.Mobile.Droid.Fragments
             if (this.showLoadingDialog)
             {
                 Activity.WaitForTask(task,
-                    progressMessage: progressMessage ?? loadingDataMessage,
+                    waitMessage: progressMessage ?? loadingDataMessage,
                     errorMessage: errorMessage ?? loadingDataFailedMessage,
-                    tokenSource: cancelBehavior != CancelBehavior.Blocking ? cts : null,
-                    onCancelled: () =>
+                    cancellationTokenSource: cancelBehavior != CancelBehavior.Disabled ? cts : null,
+                    cancelAction: () =>
                     {
                         if (!IsDestroyed)
                         {

@@ -298,7 +298,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
             }
             else
             {
-                NavigationHelper.BackHome(AmbientPage.SearchResults);
+                NavigationHelper.BackHome(AmbientPage.Search);
             }
         }
 

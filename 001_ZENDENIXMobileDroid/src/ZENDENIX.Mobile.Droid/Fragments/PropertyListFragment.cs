@@ -96,7 +96,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                     });
 
                     // Send data changed message to other listeners (e.g. search history fragment)
-                    var message = new FragmentRefreshMessage(this, RefreshType.Searches)
+                    var message = new FragmentRefreshMessage(this, RefreshType.SavedSearchChanged)
                     {
                         SearchCriteriaId = bundle.SearchCriteriaId,
                         IsSaved = bundle.IsSaved,

@@ -14,7 +14,6 @@ using AndroidRectangle = Android.Graphics.Rect;
 using AndroidRect = Android.Graphics.RectF;
 using AndroidPolyline = Android.Gms.Maps.Model.Polyline;
 using ApplicationTheme = ZENDENIX.Mobile.Droid.ApplicationTheme;
-using LoginResponse = ZENDENIX.Mobile.Shared.LoginResponse;
 
 namespace ZENDENIX.Mobile.Droid.Fragments
 {

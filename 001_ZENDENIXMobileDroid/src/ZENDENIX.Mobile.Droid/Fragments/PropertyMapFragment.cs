@@ -214,9 +214,9 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                                 // Back on UI thread
                                 Display();
                             }),
-                            message: "Loading properties...",
+                            waitMessage: "Loading properties...",
                             errorMessage: "Error retrieving search results",
-                            cts: cts
+                            cancellationTokenSource: cts
                         );
                 }
             });
@@ -478,7 +478,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                     {
                         context.MoveMap = true;
 
-                        plugin.UpdateOffMarket(clearExisting: clearExisting, moveMap: context.MoveMap);
+                        plugin.UpdateOffMarket(clearExisting: clearExisting, animateCameraToBounds: context.MoveMap);
                     }
                 }
 

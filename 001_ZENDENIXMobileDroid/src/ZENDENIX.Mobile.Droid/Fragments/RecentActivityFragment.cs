@@ -39,7 +39,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
         private ListView notesListView;
 
         // Static instance preserved between fragment re-creations strictly to save the state.
-        private static TabType visibleTab = TabType.Properties;
+        private static TabType visibleTab = TabType.RecentProperties;
 
         #endregion Fields
 
@@ -51,7 +51,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
             {
                 if (ScreenHelper.IsTablet)
                 {
-                    visibleTab = TabType.Reports;
+                    visibleTab = TabType.RecentReports;
                 }
                 data = new RecentActivityFragmentBundle
                 {
@@ -75,17 +75,17 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                 switch (m.Content)
                 {
                     case RefreshType.Properties:
-                    case RefreshType.Favorites:
+                    case RefreshType.SavedPropertyChanged:
                         if (!IsTopFragment) data.Properties = null;
                         break;
-                    case RefreshType.RecentSearches:
+                    case RefreshType.RecentSearchChanged:
                         data.Searches = null;
                         break;
-                    case RefreshType.Reports:
+                    case RefreshType.ReportsChanged:
                         data.Reports = null;
                         if (IsTopFragment) Refresh();
                         break;
-                    case RefreshType.Notes:
+                    case RefreshType.NotesChanged:
                         data.Notes = null;
                         break;
                 }
@@ -109,14 +109,14 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
         private void SetupTabs()
         {
-            var tabManager = new TabManager((index, tabType) => data.VisibleTab = visibleTab = tabType, isInCarousel: true);
+            var tabManager = new TabManager((index, tabType) => data.VisibleTab = visibleTab = tabType);
 
             // Some of these may be null, depending on the size of the device, so the null ones will be ignored.
             if (layoutView.FindViewById<Button>(Resource.Id.tab_button_properties) != null)
             {
                 tabManager.AddTab(new Tab
                 {
-                    Type = TabType.Properties,
+                    Type = TabType.RecentProperties,
                     ButtonView = layoutView.FindViewById<Button>(Resource.Id.tab_button_properties),
                     ContainerView = layoutView.FindViewById<View>(Resource.Id.tab_container_properties)
                 });
@@ -125,7 +125,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
             {
                 tabManager.AddTab(new Tab
                 {
-                    Type = TabType.Searches,
+                    Type = TabType.RecentSearches,
                     ButtonView = layoutView.FindViewById<Button>(Resource.Id.tab_button_searches),
                     ContainerView = layoutView.FindViewById<View>(Resource.Id.tab_container_searches)
                 });
@@ -134,7 +134,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
             {
                 tabManager.AddTab(new Tab
                 {
-                    Type = TabType.Reports,
+                    Type = TabType.RecentReports,
                     ButtonView = layoutView.FindViewById<Button>(Resource.Id.tab_button_reports),
                     ContainerView = layoutView.FindViewById<View>(Resource.Id.tab_container_reports)
                 });
@@ -143,7 +143,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
             {
                 tabManager.AddTab(new Tab
                 {
-                    Type = TabType.Notes,
+                    Type = TabType.RecentNotes,
                     ButtonView = layoutView.FindViewById<Button>(Resource.Id.tab_button_notes),
                     ContainerView = layoutView.FindViewById<View>(Resource.Id.tab_container_notes)
                 });
@@ -162,10 +162,9 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
                     var cts = new CancellationTokenSource();
                     ApplicationContext.Activity.WaitForTask(Task.Run(async () => await ReexecuteSearchAsync(search), cts.Token).LogExceptions(),
-                        taskSuccessAction: null,
-                        progressTitle: "Searching...",
-                        errorTitle: "Error retrieving search results",
-                        cts: cts);
+                        waitMessage: "Searching...",
+                        errorMessage: "Error retrieving search results",
+                        cancellationTokenSource: cts);
                 }
             };
 
@@ -265,7 +264,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                 return;
             }
 
-            await PropertySearchHelper.ReexecuteSearchAsync(search.SearchCriteriaId.Value, saveToRecents: false);
+            await PropertySearchHelper.ReexecuteSearchAsync(search.SearchCriteriaId.Value, saveCriteria: false);
 
             Analytics.Event(new AnalyticsEvent { Action = "Recent Activity Viewed", Attributes = new Dictionary<string, string>
             {

@@ -58,10 +58,10 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                     switch (m.Content)
                     {
                         case RefreshType.Properties:
-                        case RefreshType.Favorites:
+                        case RefreshType.SavedPropertyChanged:
                             data.Properties = null;
                             break;
-                        case RefreshType.Searches:
+                        case RefreshType.SavedSearchChanged:
                             data.Searches = null;
                             break;
                     }
@@ -87,11 +87,11 @@ namespace ZENDENIX.Mobile.Droid.Fragments
             // Tablets will display both lists at the same time and have no need for this tab-swiping functionality.
             if (!ScreenHelper.IsTablet || ScreenHelper.IsLarge && !ScreenHelper.IsXLarge && ScreenHelper.IsPortrait)
             {
-                var tabManager = new TabManager((index, tabType) => data.VisibleTab = tabType, isInCarousel: true);
+                var tabManager = new TabManager((index, tabType) => data.VisibleTab = tabType);
 
                 tabManager.AddTab(new Tab
                 {
-                    Type = TabType.Favorites,
+                    Type = TabType.SavedProperties,
                     ButtonView = layoutView.FindViewById<Button>(Resource.Id.tab_button_properties),
                     ContainerView = layoutView.FindViewById<View>(Resource.Id.tab_container_properties),
                     ListView = propertiesListView
@@ -116,10 +116,9 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                 if (searchCriteria != null)
                 {
                     ApplicationContext.Activity.WaitForTask(Task.Run(async () => await ReexecuteSearchAsync(searchCriteria.SearchCriteriaId), cts.Token).LogExceptions(),
-                        taskSuccessAction: null,
-                        progressTitle: "Searching...",
-                        errorTitle: "Error retrieving search results",
-                        cts: cts);
+                        waitMessage: "Searching...",
+                        errorMessage: "Error retrieving search results",
+                        cancellationTokenSource: cts);
                 }
             };
         }
@@ -166,7 +165,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                         searchAdapter.NotifyDataSetChanged();
 
                         // Ensure all search options are removed.
-                        Menu.UpdateMenuIcons();
+                        Activity.InvalidateOptionsMenu();
                     });
 
                 searchesListView.Adapter = swipeBehavior;
@@ -188,7 +187,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
         private async Task ReexecuteSearchAsync(long searchCriteriaId)
         {
-            await PropertySearchHelper.ReexecuteSearchAsync(searchCriteriaId, saveToRecents: true);
+            await PropertySearchHelper.ReexecuteSearchAsync(searchCriteriaId, saveCriteria: true);
 
             Analytics.Event(new AnalyticsEvent { Action = "Saved Viewed", Attributes = new Dictionary<string, string>
             {

@@ -52,7 +52,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 			Subscriptions.Add<MapActionBarChangedMessage> (m => {
 				RunOnUi (() => {
 					var actionBar = Activity.ActionBar;
-					if (actionBar != null && m.Content == MapActionBar.Default) {
+					if (actionBar != null && m.Content == UIEnums.PropertyMapActionBar.Default) {
 						actionBar.SetCustomView (Resource.Layout.ActionBarMap);
 						SetupDefaultActionBarEvents (actionBar);
 						SetupCustomActionBarEvents (actionBar);

@@ -13,6 +13,7 @@ using AndroidX.Legacy.App;
 
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
+using Permission = Android.Content.PM.Permission;
 
 namespace ZENDENIX.Mobile.Droid
 {

@@ -7,7 +7,7 @@ namespace ZENDENIX.Mobile.Droid
 {
 	public static class WizardHelper
 	{
-		public static void UpdateActiveStep(View layoutView, int activeStep)
+		public static void UpdateActiveStep(this View layoutView, int activeStep)
 		{
 			var circle1 = layoutView.FindViewById<CachedImageView>(Resource.Id.circle_1);
 			var circle2 = layoutView.FindViewById<CachedImageView>(Resource.Id.circle_2);

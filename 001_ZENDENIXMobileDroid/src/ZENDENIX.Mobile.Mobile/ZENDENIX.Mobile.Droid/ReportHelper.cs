@@ -45,13 +45,13 @@ namespace ZENDENIX.Mobile.Droid
             viewHolder.ViewButton.SetTag(Resource.Id.report_view_button, JavaObjectWrapper<ReportBaseViewModel>.Create(report));
             viewHolder.Icon.Text = ReportTypeUtilities.GetReportTypeIcon(report.ReportType);
             viewHolder.Type.Text = ReportTypeUtilities.GetReportDescription(report.ReportType);
-            viewHolder.ViewButton.Enabled = viewHolder.ShareButton.Enabled = report.ReportStatus == ReportStatus.Complete || report.ReportStatus == ReportStatus.Expired;
+            viewHolder.ViewButton.Enabled = viewHolder.ShareButton.Enabled = report.ReportStatus == ReportStatus.Generated || report.ReportStatus == ReportStatus.Expired;
 
             switch (report.ReportStatus)
             {
-                case ReportStatus.Requested:
+                case ReportStatus.Queued:
                 case ReportStatus.Pending:
-                case ReportStatus.Started:
+                case ReportStatus.Generating:
                     viewHolder.ViewButton.Visibility = ViewStates.Gone;
                     viewHolder.Status.Visibility = ViewStates.Visible;
                     break;
@@ -70,7 +70,7 @@ namespace ZENDENIX.Mobile.Droid
             {
                 var report = viewHolder.ViewButton.GetTag(Resource.Id.report_view_button).UnWrap<ReportBaseViewModel>();
                 PermissionRequestData.Report = report;
-                if (PermissionHelper.Check(new[] { Android.Manifest.Permission.WriteExternalStorage }, RequestCodes.STORAGE_PERMISSION_VIEW_REPORT, Resource.String.ReportsStorageRationale, true))
+                if (PermissionHelper.Check(new[] { Android.Manifest.Permission.WriteExternalStorage }, PermissionRequestCodes.DownloadReport, Resource.String.ReportsStorageRationale, true))
                     ViewReport(report, () =>
                     {
                         if (isRecent)
@@ -153,7 +153,7 @@ namespace ZENDENIX.Mobile.Droid
                     {
                         RedirectToCreateReport(p.ToPropertySearchResultView(), searchText, searchPlaceId, searchAreaId, searchCriteriaId, source, reportType, reportEmail, isCompAnalysis, homeFacts);
                     });
-                }, cts.Token).LogExceptions(), "Retrieving property details...", "Error retrieving property details", cts: cts);
+                }, cts.Token).LogExceptions(), "Retrieving property details...", "Error retrieving property details", cancellationTokenSource: cts);
             }
             else
                 RedirectToCreateReport(property, searchText, searchPlaceId, searchAreaId, searchCriteriaId, source, reportType, reportEmail, isCompAnalysis, homeFacts);
@@ -222,7 +222,7 @@ namespace ZENDENIX.Mobile.Droid
                 {
                     SelectedType = new ReportTypeView {
                         Abbreviation = "Sc",
-                        ReportType = ReportType.School,
+                        ReportType = ReportType.ResidentialSchoolReport,
                         Name = "School Report",
                         Description = "The School Report summarizes student population, testing outcomes and community information about a public or private school.",
                         SamplePageCount = 6
@@ -244,13 +244,13 @@ namespace ZENDENIX.Mobile.Droid
         {
             switch (reportType)
             {
-                case ReportType.BuyerTour:
+                case ReportType.ResidentialBuyerTourReport:
                     return Resource.Mipmap.btg;
                 case ReportType.CommercialWithZoning:
                     return Resource.Mipmap.cpr;
                 case ReportType.CommutePlanner:
                     return Resource.Mipmap.cmr;
-                case ReportType.CompAnalysis:
+                case ReportType.ResidentialSellersReport:
                     return Resource.Mipmap.ca;
                 case ReportType.HomeValuation:
                     return Resource.Mipmap.ahvr;
@@ -258,7 +258,7 @@ namespace ZENDENIX.Mobile.Droid
                     return Resource.Mipmap.phrlf;
                 case ReportType.NeighborhoodBoundaries:
                     return Resource.Mipmap.phrnb;
-                case ReportType.School:
+                case ReportType.ResidentialSchoolReport:
                     return Resource.Mipmap.sr;
                 case ReportType.AreaCommunity:
                     return Resource.Mipmap.areacomm;
@@ -290,7 +290,7 @@ namespace ZENDENIX.Mobile.Droid
                     });
                     NavigationHelper.Redirect<ReportListFragment>(nav);
                 });
-            }, cts.Token).LogExceptions(), "Retrieving property details...", "Error retrieving property details", cts: cts);
+            }, cts.Token).LogExceptions(), "Retrieving property details...", "Error retrieving property details", cancellationTokenSource: cts);
         }
 
         public static void ViewReport(ReportBaseViewModel report, Action postDownloadAction = null)
@@ -308,7 +308,7 @@ namespace ZENDENIX.Mobile.Droid
                 var activity = ApplicationContext.Activity;
                 activity.WaitForTask(Task.Run(async () =>
                 {
-                    var rawData = await DataService.Auth.GetBytesAsync(reportUrl, Shared.CommonEnums.HttpAcceptValue.PDF, cts.Token);
+                    var rawData = await DataService.Auth.GetBytesAsync(reportUrl, Shared.CommonEnums.HttpAcceptValue.Pdf, cts.Token);
                     if (rawData != null && rawData.Any())
                     {
                         file = ContentHelper.GetNewFileFromBytes(DirectoryCatalog.Current.FileCacheDirectory, fileName, rawData);
@@ -321,7 +321,7 @@ namespace ZENDENIX.Mobile.Droid
                     }
                     else
                         TaskActionsDroid.ToastError("Downloading the report failed");
-                }, cts.Token).LogExceptions(), "Downloading report...", "Downloading the report failed", cts: cts);
+                }, cts.Token).LogExceptions(), "Downloading report...", "Downloading the report failed", cancellationTokenSource: cts);
             }
             else
             {
@@ -334,10 +334,10 @@ namespace ZENDENIX.Mobile.Droid
         {
             switch (status)
             {
-                case ReportStatus.Complete:
+                case ReportStatus.Generated:
                 case ReportStatus.Expired:
-                case ReportStatus.Error:
-                case ReportStatus.Obsolete:
+                case ReportStatus.ErrorOccurredWhileGenerating:
+                case ReportStatus.ReportDocumentNoLongerExists:
                     return true;
                 default:
                     return false;
@@ -381,10 +381,10 @@ namespace ZENDENIX.Mobile.Droid
         {
             switch (report.ReportStatus)
             {
-                case ReportStatus.Error:
+                case ReportStatus.ErrorOccurredWhileGenerating:
                     PromptForReportResubmit("This report failed during generation. Please try again.", report);
                     return true;
-                case ReportStatus.Obsolete:
+                case ReportStatus.ReportDocumentNoLongerExists:
                     PromptForReportResubmit("This report file no longer exists. Please resubmit.", report);
                     return true;
                 default: return false;
@@ -404,7 +404,7 @@ namespace ZENDENIX.Mobile.Droid
                 {
                     await DataSdk.Reports.RerunPropertyReportTypesReportAsync(report.ReportId, cts.Token);
                     report.ReportStatus = ReportStatus.Pending;
-                }, cts.Token).LogExceptions(), "Resubmitting report...", "Unable to resubmit report", cts: cts)
+                }, cts.Token).LogExceptions(), "Resubmitting report...", "Unable to resubmit report", cancellationTokenSource: cts)
             });
         }
 
@@ -443,7 +443,7 @@ namespace ZENDENIX.Mobile.Droid
             {
                 case ReportStatus.Expired:
                 case ReportStatus.Delivered:
-                case ReportStatus.Complete:
+                case ReportStatus.Generated:
                 case ReportStatus.Emailed:
                     return "is ready to view.";
                 default:
@@ -455,9 +455,9 @@ namespace ZENDENIX.Mobile.Droid
         {
             var isPropertyReport = reportStatus.Report.ReportType.IsPropertyReportType();
             var isGeographyReport = reportStatus.Report.ReportType.IsGeographyReportType();
-            var isSchoolReport = reportStatus.Report.ReportType == ReportType.School;
+            var isSchoolReport = reportStatus.Report.ReportType == ReportType.ResidentialSchoolReport;
             ReportUtilities.ExpireCaches();
-            ServiceLocator.Get<ITinyMessengerHub>().PublishAsync(new FragmentRefreshMessage(new object(), RefreshType.Complete));
+            ServiceLocator.Get<ITinyMessengerHub>().PublishAsync(new FragmentRefreshMessage(new object(), CommonEnums.RefreshType.ReportsChanged));
 
             var reportContent = ApplicationContext.Activity.LayoutInflater.Inflate(Resource.Layout.report_dialog_content, null);
             var address = reportContent.FindViewById<TextView>(Android.Resource.Id.Text1);
@@ -466,7 +466,7 @@ namespace ZENDENIX.Mobile.Droid
             reportContent.FindViewById<TextView>(Android.Resource.Id.Text2).Text = ReportTypeUtilities.GetReportDescription(reportStatus.Report.ReportType);
             switch (reportStatus.Report.ReportStatus)
             {
-                case ReportStatus.Complete:
+                case ReportStatus.Generated:
                 case ReportStatus.Delivered:
                 case ReportStatus.Expired:
                 case ReportStatus.Emailed:
@@ -573,10 +573,9 @@ namespace ZENDENIX.Mobile.Droid
             {
                 var criteria = data.ReportConfig.State.Property != null
                     ? PropertySearchCriteriaBuilder.BuildForSearchByRadius(
-                        data.ReportConfig.State.Property.Centroid,
-                        includeSqFtAndAcReasonabilityFilter: true)
+                        data.ReportConfig.State.Property.Centroid)
                     : data.ReportConfig.State.SearchPlaceId.HasValue || data.ReportConfig.State.SearchAreaId.HasValue
-                        ? PropertySearchCriteriaBuilder.GetDefaultCriteria(deepCopy: true)
+                        ? PropertySearchCriteriaBuilder.GetDefaultCriteria()
                         : null;
 
                 if (criteria != null)
@@ -588,7 +587,7 @@ namespace ZENDENIX.Mobile.Droid
                     {
                         new ListingStatusDateRange { ListingStatus = ListingStatus.Pending },
                         new ListingStatusDateRange { ListingStatus = ListingStatus.Active },
-                        new ListingStatusDateRange { ListingStatus = ListingStatus.ActiveContingent }
+                        new ListingStatusDateRange { ListingStatus = ListingStatus.ActiveUnderContract }
                     };
 
                     searchResponse = await PropertySearchUtilities.SearchForPropertiesAsync(

@@ -99,15 +99,14 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                         {
                             // Publish message telling the comp analysis screen to update itself
                             MessageHub.PublishAsync(new FragmentRefreshMessage(
-                                new object(), CommonEnums.RefreshType.UpdateValuation, data.State.CompAnalysis));
+                                new object(), CommonEnums.RefreshType.ReportCompAnalysisPriceChanged, data.State.CompAnalysis));
 
                             NavigationHelper.Back(false, false);
                         });
                     }, cts.Token)),
                         "Saving...",
                         "Error updating property valuation",
-                        finalAction: null,
-                        cts: cts);
+                        cancellationTokenSource: cts);
 
                 Analytics.Event(new AnalyticsEvent("Comp Analysis Price/Range Updated"), true);
             };

@@ -38,14 +38,14 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                 { 
                     if(m.SearchContext.Source != CompositeFragmentType.List)
                     {
-                        Refresh(m.PropertySearchResponse, context: m.SearchContext, post: () => UpdateSelection(m.SearchContext.Property, m.SearchContext.ScrollToProperty));
+                        Refresh(m.PropertySearchResponse, context: m.SearchContext, callback: () => UpdateSelection(m.SearchContext.Property, m.SearchContext.ScrollToProperty));
                     }
                 }
             });
 
             Subscriptions.Add<FragmentRefreshMessage>(m =>
             {
-                if (m.Content == RefreshType.SavedSearch && data.FilterSortingBundle != null && m.SearchCriteriaId == data.FilterSortingBundle.SearchCriteriaId)
+                if (m.Content == RefreshType.SavedSearchChanged && data.FilterSortingBundle != null && m.SearchCriteriaId == data.FilterSortingBundle.SearchCriteriaId)
                 {
                     RunOnUi(() => 
                     { 
@@ -135,7 +135,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
             { 
                 ToggleSavedSearch((bundle) =>
                 {
-                    MessageHub.PublishAsync(new FragmentRefreshMessage(this, RefreshType.SavedSearch){SearchCriteriaId = bundle.SearchCriteriaId, IsSaved = bundle.IsSaved, CustomData = bundle.UserDisplayName });
+                    MessageHub.PublishAsync(new FragmentRefreshMessage(this, RefreshType.SavedSearchChanged){SearchCriteriaId = bundle.SearchCriteriaId, IsSaved = bundle.IsSaved, CustomData = bundle.UserDisplayName });
                 });
             }
             else

@@ -88,7 +88,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
             // Refresh the search results list item when changes occur in other parts of the app
             Subscriptions.Add<FragmentRefreshMessage>(m =>
             {
-                if (m.Content == RefreshType.Saved)
+                if (m.Content == RefreshType.SavedPropertyChanged)
                 {
                     var property = data.SearchResponse?.Properties.FirstOrDefault(p => p.PropertyId == m.PropertyId);
                     if (property != null)
@@ -115,7 +115,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 				RunOnUi(() =>
                 {
                     var actionBar = Activity.ActionBar;
-                    if (actionBar != null && m.Content == MapViewType.Street)
+                    if (actionBar != null && m.Content == UIEnums.PropertyMapActionBar.Default)
                     {
                         actionBar.SetCustomView(Resource.Layout.Layout_Custom_ActionBar);
                         SetupDefaultActionBarEvents(actionBar);

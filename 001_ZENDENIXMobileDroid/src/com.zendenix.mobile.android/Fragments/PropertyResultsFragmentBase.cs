@@ -36,7 +36,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments {
 
 			Subscriptions.Add<FragmentRefreshMessage>((m) => {
 				switch (m.Content) {
-					case CommonEnums.RefreshType.Saved: {
+					case CommonEnums.RefreshType.SavedPropertyChanged: {
 						PropertySearchResultView sr = data.SearchResponse?.Properties.FirstOrDefault(p => p.PropertyId == m.PropertyId);
 						
 						if (sr != null) {
@@ -46,7 +46,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments {
 						break;
 					}
 
-					case CommonEnums.RefreshType.Overlay: {
+					case CommonEnums.RefreshType.SavedSearchChanged: {
 						data.FilterSortingBundle.IsSaved = m.IsSaved;
 						if (m.IsSaved) {
 							data.FilterSortingBundle.SavedSearchCriteriaId = m.SearchCriteriaId;

@@ -13,6 +13,7 @@ using Android.Content.PM;
 using Android.Provider;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
+using Permission = Android.Content.PM.Permission;
 using Android.Text;
 
 namespace ZENDENIX.Mobile.Droid.Activities

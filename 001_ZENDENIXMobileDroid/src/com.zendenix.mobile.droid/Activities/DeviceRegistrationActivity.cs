@@ -2,6 +2,7 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
+using Android.Runtime;
 using Android.Text;
 using Android.Util;
 using Android.Views;
@@ -86,7 +87,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
 
                 //display as completed
                 Display();
-            })), loadingMessage: "Fetching devices...", errorMessage: "Error retrieving devices");
+            })), waitMessage: "Fetching devices...", errorMessage: "Error retrieving devices");
         }
 
         private void Display()
@@ -106,7 +107,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
                 data.Devices.ThisDevice.IsLinked = true;
             }
 
-            RunOnUi(() =>
+            this.RunOnUi(() =>
             {
                 //setup list view
                 var adapter = new DeviceRegistrationListAdapter(Resource.Layout.DeviceRegistration_ListItem_Section, data);
@@ -156,7 +157,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
 
         private void UpdateHeaderDescription(string description)
         {
-            RunOnUi(() =>
+            this.RunOnUi(() =>
             {
                 FindViewById<TextView>(Resource.Id.textViewDescription).Text = description;
             });
@@ -186,7 +187,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
                     {
                         var model = new LinkedDevicesInputModel { DeviceIds = devicesToBeUpdated.Select(d => d.DeviceId).ToList() };
                         var response = await DataSdk.Users.SetLinkedDevicesAsync(model);
-                        if (response.Status == Shared.Sdk.SignInStatus.Ok)
+                        if (response.Status == Shared.Sdk.SignInStatus.Success)
                         {
                             Analytics.Event(new AnalyticsEvent("Active Devices Updated"), true);
                             SetResult(Result.Ok);
@@ -196,7 +197,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
                         {
                             this.NotificationDialogBuilder().Error(Resource.String.error_device_limit_reached);
                         }
-                    })), loadingMessage: "Updating devices...", errorMessage: "Error updating device registration");
+                    })), waitMessage: "Updating devices...", errorMessage: "Error updating device registration");
                 }
             }
             else

@@ -11,6 +11,7 @@ using Android.Views;
 
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
+using Permission = Android.Content.PM.Permission;
 
 namespace ZENDENIX.Mobile.Droid.Activities
 {
@@ -62,7 +63,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
             {
                 RedirectToLogin();
             }
-            Analytics.Event(new AnalyticsEvent { Action = "Deep Link Viewed", Attributes = new System.Collections.Generic.Dictionary<string, string> { { "Url", url } } }, singleActionPerPage: true);
+            Analytics.Event(new AnalyticsEvent { Action = "Deep Link Viewed", Attributes = new System.Collections.Generic.Dictionary<string, string> { { "Url", url } } }, upload: true);
         }
 
         private void ResetPassword(string url)
@@ -149,7 +150,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
                         {
                             var errorMessage = response.Status.ToDescription();
                             this.NotificationDialogBuilder().ValidationFailure(errorMessage);
-                            Analytics.Event(new AnalyticsEvent { Action = "Registration Failure", Attributes = new System.Collections.Generic.Dictionary<string, string> { { "Error Message", errorMessage } } }, singleActionPerPage: true);
+                            Analytics.Event(new AnalyticsEvent { Action = "Registration Failure", Attributes = new System.Collections.Generic.Dictionary<string, string> { { "Error Message", errorMessage } } }, upload: true);
                         }
                     });
                 }
@@ -167,7 +168,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
             var reportMetadata = ReportIntegrationMetadata.Parse(url);
             var reportViewModel = new ReportBaseViewModel { ReportId = reportMetadata.ReportId, ReportUrl = reportMetadata.ReportUrl };
             PermissionRequestData.Report = reportViewModel;
-            var hasPermission = this.CheckPermissions(Manifest.Permission.WriteExternalStorage, 519, Resource.String.write_permission_message, displayPrompt: true);
+            var hasPermission = this.CheckPermissions(Manifest.Permission.WriteExternalStorage, 519, Resource.String.write_permission_message, requestPermissions: true);
             if(!hasPermission)
             {
                 return;

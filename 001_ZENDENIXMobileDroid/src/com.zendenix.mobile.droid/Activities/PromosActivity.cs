@@ -26,7 +26,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
         protected override void Display()
         {
             base.Display();
-            if(AuthContext.AnonymousPropertyMode == ZENDENIX.Mobile.Shared.Sdk.PropertyMode.Rental)
+            if(AuthContext.AnonymousPropertyMode == ZENDENIX.Mobile.Shared.Sdk.PropertyMode.Commercial)
             {
                 FindViewById<CachedImageView>(Resource.Id.realtorsImage).SetImageResource(Resource.Drawable.promos_realtors_rental);
                 FindViewById<View>(Resource.Id.realtorsBackground).SetBackgroundResource(Resource.Drawable.gradient_small_purple);

@@ -18,7 +18,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
         {
             closeButtonTop = FindViewById<ImageButton>(Resource.Id.closeButtonTop);
             footer = FindViewById<ViewGroup>(Resource.Id.footer);
-            if (AuthContext.AnonymousPropertyMode == PropertyMode.Rental)
+            if (AuthContext.AnonymousPropertyMode == PropertyMode.Commercial)
             {
                 if (closeButtonTop != null)
                     closeButtonTop.SetImageResource(Resource.Drawable.close_button_purple);

@@ -90,7 +90,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
             if (ScreenHelper.IsTablet || ScreenHelper.IsPortrait)
             {
                 realtorName.Text = realtor.Name;
-                var photoId = AuthContext.AnonymousPropertyMode == PropertyMode.Lease ? (
+                var photoId = AuthContext.AnonymousPropertyMode == PropertyMode.Commercial ? (
                         index == 0 ? Resource.Drawable.promos_realtor_one_lease :
                         index == 1 ? Resource.Drawable.promos_realtor_two_lease :
                                      Resource.Drawable.promos_realtor_three_lease
@@ -102,8 +102,8 @@ namespace ZENDENIX.Mobile.Droid.Activities
                 realtorPhoto.SetImageResource(photoId);
                 realtorCompany.Text = realtor.Company;
 
-                var chipId = AuthContext.AnonymousPropertyMode == PropertyMode.Lease ? Resource.Drawable.telephone_white_chip : Resource.Drawable.telephone_yellow_chip;
-                var activeColor = AuthContext.AnonymousPropertyMode == PropertyMode.Lease ? Resource.Color.darkOrchid : Resource.Color.white;
+                var chipId = AuthContext.AnonymousPropertyMode == PropertyMode.Commercial ? Resource.Drawable.telephone_white_chip : Resource.Drawable.telephone_yellow_chip;
+                var activeColor = AuthContext.AnonymousPropertyMode == PropertyMode.Commercial ? Resource.Color.darkOrchid : Resource.Color.white;
                 realtorOption1Photo.SetImageResource(index == 0 ? chipId : Resource.Drawable.button_contact_deactivated);
                 realtorOption1Description.SetTextColor(index == 0 ? activeColor : Resource.Color.purpleHeart);
                 realtorOption2Photo.SetImageResource(index == 1 ? chipId : Resource.Drawable.button_contact_deactivated);

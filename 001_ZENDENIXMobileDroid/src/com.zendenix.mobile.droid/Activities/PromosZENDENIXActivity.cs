@@ -46,7 +46,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
         protected override void Display()
         {
             base.Display();
-            var videoUrl = AuthContext.AnonymousPropertyMode == PropertyMode.Lease ? "https://player.vimeo.com/external/98439387.hd.mp4?s=72e3a6f5836f7e27de3e99700d28bb60a003a543&profile_id=119" : "https://player.vimeo.com/external/115311536.hd.mp4?s=4aee341693858e12f3f93e790a91b4e1e93d3b51&profile_id=119";
+            var videoUrl = AuthContext.AnonymousPropertyMode == PropertyMode.Commercial ? "https://player.vimeo.com/external/98439387.hd.mp4?s=72e3a6f5836f7e27de3e99700d28bb60a003a543&profile_id=119" : "https://player.vimeo.com/external/115311536.hd.mp4?s=4aee341693858e12f3f93e790a91b4e1e93d3b51&profile_id=119";
             videoView.SetVideoURI(Android.Net.Uri.Parse(videoUrl));
 
             if (!ScreenHelper.IsLandscape || ScreenHelper.IsTablet)

@@ -12,7 +12,7 @@ using ZENDENIX.Mobile.Droid.Fragments;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
 using static ZENDENIX.Mobile.Shared.SearchEnums;
-using static UIEnums;
+using static ZENDENIX.Mobile.Droid.UIEnums;
 
 namespace ZENDENIX.Mobile.Droid.Adapters
 {
@@ -315,7 +315,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
                     if (hasMarketData)
                     {
-                        ambientDescription.Text = (AuthContext.PropertyMode == PropertyMode.MLS ? ambientDescription.Context.Resources.GetString(Resource.String.ambientMLSIndicatorTitle) : ambientDescription.Context.Resources.GetString(Resource.String.ambientIndicatorTitle)).WithFormat(ambientData.MarketDataLocation.Description);
+                        ambientDescription.Text = (AuthContext.PropertyMode == PropertyMode.Residential ? ambientDescription.Context.Resources.GetString(Resource.String.ambientMLSIndicatorTitle) : ambientDescription.Context.Resources.GetString(Resource.String.ambientIndicatorTitle)).WithFormat(ambientData.MarketDataLocation.Description);
 
                         ambientDescription.Visibility = ViewStates.Visible;
                     }
@@ -508,7 +508,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
             switch (search.Type)
             {
-                case CombinedSearchResultType.ExpandMarketAreas:
+                case CombinedSearchResultType.MarketAreas:
                     {
                         data.ShowMarketAreas = !data.ShowMarketAreas;
 
@@ -518,7 +518,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                         break;
                     }
 
-                case CombinedSearchResultType.Areas:
+                case CombinedSearchResultType.ManageMarketAreas:
                     {
                         var context = NavigationContext.Default();
 
@@ -531,7 +531,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
                         break;
                     }
-                case CombinedSearchResultType.CustomCriteria:
+                case CombinedSearchResultType.ChangeSearchDefaults:
                     {
                         var settings = SearchCriteriaSettings.Get();
 

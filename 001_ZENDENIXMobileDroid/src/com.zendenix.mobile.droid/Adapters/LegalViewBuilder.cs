@@ -7,6 +7,7 @@ using ZENDENIX.Mobile.Droid.Controls;
 using ZENDENIX.Mobile.Shared;
 using Android.Content;
 using Android.Net;
+using Uri = Android.Net.Uri;
 using static ZENDENIX.Mobile.Shared.CommonEnums;
 using Android.Text;
 using System.Collections.Generic;
@@ -83,13 +84,13 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
         void SetupTabs()
         {
-            tabManager = new TabManager(Invalidate: (index, tabType) =>
+            tabManager = new TabManager(tabChanged: (index, tabType) =>
             {
                 var html = "";
 
                 switch (tabType)
                 {
-                    case TabType.TermsOfUse:
+                    case TabType.SettingsTermsOfUse:
                         html = @"
 <style>
 h4 { font-style: italic; }
@@ -203,7 +204,7 @@ Springfield, IL 62701<br/>
 <b>Email:</b> <a href='mailto:copyrightagent@brightfield.example'>copyrightagent@brightfield.example</a>
 </p>";
                         break;
-                    case TabType.PrivacyPolicy:
+                    case TabType.SettingsPrivacyPolicy:
                         html = @"
 <style>
 h4 { font-style: italic; }
@@ -243,7 +244,7 @@ a { color: #3876bf;; text-decoration: none; }
 <h4>Contacting ZENDENIX</h4>
 <p>If you have any questions about this ZENDENIX Privacy Policy, or the privacy practices of ZENDENIX, please contact us at <a href='mailto:support@brightfield.example'>support@brightfield.example</a>.</p>";
                         break;
-                    case TabType.CaliforniaPolicy:
+                    case TabType.SettingsCaPrivacy:
                         html = @"
 <style>
 h4 { font-style: italic; }
@@ -511,9 +512,9 @@ Springfield, IL 62701
                 analytics.Event(new AnalyticsEvent { Action = "Info Viewed", Attributes = new Dictionary<string, string> { { "Title", tabType.ToString() } } }, true);
             }, true);
 
-            tabManager.AddTab(new Tab { Type = TabType.TermsOfUse, ButtonView = view.FindViewById<Button>(Resource.Id.legalTermsButton), ContainerView = view.FindViewById<View>(Resource.Id.legalWebView) });
-            tabManager.AddTab(new Tab { Type = TabType.PrivacyPolicy, ButtonView = view.FindViewById<Button>(Resource.Id.legalPrivacyButton), ContainerView = view.FindViewById<View>(Resource.Id.legalWebView) });
-            tabManager.AddTab(new Tab { Type = TabType.CaliforniaPolicy, ButtonView = view.FindViewById<Button>(Resource.Id.legalCaPolicyButton), ContainerView = view.FindViewById<View>(Resource.Id.legalWebView) });
+            tabManager.AddTab(new Tab { Type = TabType.SettingsTermsOfUse, ButtonView = view.FindViewById<Button>(Resource.Id.legalTermsButton), ContainerView = view.FindViewById<View>(Resource.Id.legalWebView) });
+            tabManager.AddTab(new Tab { Type = TabType.SettingsPrivacyPolicy, ButtonView = view.FindViewById<Button>(Resource.Id.legalPrivacyButton), ContainerView = view.FindViewById<View>(Resource.Id.legalWebView) });
+            tabManager.AddTab(new Tab { Type = TabType.SettingsCaPrivacy, ButtonView = view.FindViewById<Button>(Resource.Id.legalCaPolicyButton), ContainerView = view.FindViewById<View>(Resource.Id.legalWebView) });
 
             tabManager.UpdateVisibleTab(0);
         }

@@ -122,7 +122,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 				if (result.IndexOf("http") > -1)
 				{
                     var isNote = result.IndexOf("notes") > -1;
-                    viewHolder.Photo.SetUrl(result, scaled: isNote);
+                    viewHolder.Photo.SetUrl(result, requiresAuth: isNote);
 				}
 				else
 				{

@@ -57,7 +57,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 					Resource.Id.userSettingsAddressResultsContainer,
 					1111, //Speak address intent code
 					"Speak address to search",
-					LocationSearchType.Address,
+					LocationSearchType.Property,
 					(userQuery) =>
 					{
 						if (overrideLocationIsDirty)
@@ -363,11 +363,11 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 					switches[1].Input.Visibility = ViewStates.Gone;
 					switches[1].DefaultButton.Visibility = ViewStates.Visible;
 					break;
-				case Shared.AmbientEnums.AmbientPage.Nearby:
+				case Shared.AmbientEnums.AmbientPage.NearbyProperties:
 					switches[2].Input.Visibility = ViewStates.Gone;
 					switches[2].DefaultButton.Visibility = ViewStates.Visible;
 					break;
-				case Shared.AmbientEnums.AmbientPage.MarketConditions:
+				case Shared.AmbientEnums.AmbientPage.MarketData:
 					switches[3].Input.Visibility = ViewStates.Gone;
 					switches[3].DefaultButton.Visibility = ViewStates.Visible;
 					break;
@@ -465,7 +465,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 				ApplicationContext.Activity.WaitForTask(TaskActionsDroid.LogExceptions(Task.Run(async () =>
 				{
 					var userCentroid = GpsHelper.GetCurrentLocation(false) ?? AuthContext.SigninData.UserCentroid;
-					var searches = await DataSdk.Places.GetLocationSuggestionsAsync(AuthContext.PropertyMode, userQuery, userCentroid.Latitude, userCentroid.Longitude, LocationSearchType.Address, cts.Token);
+					var searches = await DataSdk.Places.GetLocationSuggestionsAsync(AuthContext.PropertyMode, userQuery, userCentroid.Latitude, userCentroid.Longitude, LocationSearchType.Property, cts.Token);
 
 					if (searches != null && searches.Any())
 					{
@@ -496,7 +496,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 					}
 
 					success();
-				}, cts.Token)), "Validating location...", "Unable to validate location", cancelSource: cts);
+				}, cts.Token)), "Validating location...", "Unable to validate location", cancellationTokenSource: cts);
 			}
 			else
 			{
@@ -548,7 +548,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 				var tabletAmbientFragment = activity.FragmentManager.FindFragmentByTag(typeof(TabletAmbientCompositeFragment).FullName) as TabletAmbientCompositeFragment;
 				if (tabletAmbientFragment != null)
 				{
-					tabletAmbientFragment.RequeryData(fromAmbientPropertyUpdated: false);
+					tabletAmbientFragment.RequeryData();
 				}
 			}
 

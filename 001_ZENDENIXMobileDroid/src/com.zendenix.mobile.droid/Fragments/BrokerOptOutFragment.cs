@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.Graphics;
+using Point = Android.Graphics.Point;
 using Android.Media;
 using Android.Net;
 using Android.OS;

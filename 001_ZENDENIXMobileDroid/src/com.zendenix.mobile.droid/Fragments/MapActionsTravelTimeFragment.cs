@@ -40,7 +40,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 			layoutView.FindViewById<ViewGroup>(Resource.Id.pickTravelTimeMode)
 				.SetBackgroundResource(Theme.MapActionsBackgroundColorId);
 			LifetimeListeners.Add(new MapViewLifetimeListener(mapView));
-			OnViewInitialize(savedInstanceState);
+			this.OnViewInitialize(savedInstanceState);
 
 			MapsInitializer.Initialize(Activity);
 			var mapReadyListener = new MapReadyListener();
@@ -349,7 +349,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
 		public override void OnSaveInstanceState(Bundle outState)
 		{
-			OnViewSaveInstanceState(outState);
+			this.OnViewSaveInstanceState(outState);
 			if (googleMap != null)
 			{
 				var cameraState = MapCameraState.FromCameraPosition(googleMap.CameraPosition);
@@ -361,24 +361,24 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 		public override void OnResume()
 		{
 			base.OnResume();
-			OnViewResume();
+			this.OnViewResume();
 		}
 
 		public override void OnPause()
 		{
-			OnViewPause();
+			this.OnViewPause();
 			base.OnPause();
 		}
 
 		public override void OnLowMemory()
 		{
-			OnViewLowMemory();
+			this.OnViewLowMemory();
 			base.OnLowMemory();
 		}
 
 		public override void OnDestroy()
 		{
-			OnViewDestroy();
+			this.OnViewDestroy();
 			base.OnDestroy();
 		}
 

@@ -110,7 +110,7 @@ namespace ZENDENIX.Mobile.Droid
 
             var agentPhoneNumbersInputView = dialogView.FindViewById<ListView>(Resource.Id.listview);
 
-            agentPhoneNumbersInputView.Adapter = new PhoneCallAdapter(Resource.Layout.CallAgentListItem, phoneNumbers);
+            agentPhoneNumbersInputView.Adapter = new Adapters.PhoneCallAdapter(Resource.Layout.CallAgentListItem, phoneNumbers);
 
             agentPhoneNumbersInputView.ItemClick += (s, a) =>
             {

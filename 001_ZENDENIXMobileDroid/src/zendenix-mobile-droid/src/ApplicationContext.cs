@@ -1,4 +1,4 @@
-using Android.App;
+using ZENDENIX.Mobile.Droid.Activities;
 using ZENDENIX.Mobile.Shared;
 
 namespace ZENDENIX.Mobile.Droid
@@ -10,9 +10,9 @@ namespace ZENDENIX.Mobile.Droid
     {
         public static ApplicationContext Current { get; } = new ApplicationContext();
 
-        public static Activity Activity
+        public static ActivityBase Activity
         {
-            get { return ServiceLocator.Get<ICurrentTopActivity>()?.Activity; }
+            get { return ServiceLocator.Get<ICurrentTopActivity>()?.Activity as ActivityBase; }
         }
 
         public bool IsSecureActivityActive { get; set; }

@@ -101,7 +101,7 @@ namespace ZENDENIX.Mobile.Droid
 
 									switch (reportStatus.Report.ReportStatus)
 									{
-                                        case ReportStatus.Completed:
+                                        case ReportStatus.Generated:
 										case ReportStatus.OverUsageLimitCompleted:
                                         case ReportStatus.Canceled:
                                         case ReportStatus.OverReportLimit:
@@ -110,7 +110,7 @@ namespace ZENDENIX.Mobile.Droid
 											reports.Remove (reportStatus);
 										break;
 										case ReportStatus.InProgress:										
-										case ReportStatus.ErrorOccured:
+										case ReportStatus.ErrorOccurredWhileGenerating:
 											OnReportStatusChanged(reportStatus);
 											reports.Remove (reportStatus);
 										break;

@@ -19,5 +19,13 @@ namespace ZENDENIX.Mobile.Shared
         {
             return value.ToString(format, UnitedStates);
         }
+
+        /// <summary>
+        /// The UTC time that many milliseconds after 1 January 1970 (Java and Android time stamps).
+        /// </summary>
+        public static DateTime FromEpochTime(this long milliseconds)
+        {
+            return DateTimeOffset.FromUnixTimeMilliseconds(milliseconds).UtcDateTime;
+        }
     }
 }

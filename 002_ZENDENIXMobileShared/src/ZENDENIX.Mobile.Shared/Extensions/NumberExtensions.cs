@@ -86,14 +86,59 @@ namespace ZENDENIX.Mobile.Shared
 
         #region Angles
 
-        public static decimal DegreesToRadians(decimal degrees)
+        public static decimal DegreesToRadians(this decimal degrees)
         {
             return degrees * (decimal)Math.PI / 180m;
         }
 
-        public static decimal RadiansToDegrees(decimal radians)
+        public static decimal DegreesToRadians(this int degrees)
+        {
+            return DegreesToRadians((decimal)degrees);
+        }
+
+        public static double DegreesToRadians(this double degrees)
+        {
+            return degrees * Math.PI / 180d;
+        }
+
+        public static decimal RadiansToDegrees(this decimal radians)
         {
             return radians * 180m / (decimal)Math.PI;
+        }
+
+        #endregion
+
+        #region Ordinals
+
+        /// <summary>
+        /// The number as an English ordinal: 1st, 2nd, 3rd, 4th, 11th, 12th, 13th, 21st…
+        /// </summary>
+        public static string AsOrdinal(this int value)
+        {
+            var lastTwoDigits = Math.Abs(value) % 100;
+            var suffix = lastTwoDigits >= 11 && lastTwoDigits <= 13
+                ? "th"
+                : (Math.Abs(value) % 10) switch
+                {
+                    1 => "st",
+                    2 => "nd",
+                    3 => "rd",
+                    _ => "th"
+                };
+
+            return value.ToString(CultureInfo.InvariantCulture) + suffix;
+        }
+
+        #endregion
+
+        #region Sign
+
+        /// <summary>
+        /// True when the number is below zero.
+        /// </summary>
+        public static bool IsNegative(this decimal value)
+        {
+            return value < 0;
         }
 
         #endregion

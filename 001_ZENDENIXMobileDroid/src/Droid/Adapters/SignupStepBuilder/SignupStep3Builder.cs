@@ -487,7 +487,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                 {
                     Activity.RunOnUi(() =>
                     {
-                        if (status == AuthEnums.SignUpStatus.UnsupportedClientVersion || status == AuthEnums.SignUpStatus.ServerError)
+                        if (status == AuthEnums.SignUpStatus.UnsupportedClientVersion || status == AuthEnums.SignUpStatus.Error)
                             SignupActivity.NavigateToPreviousStep();
 
                         TaskActionsDroid.ToastError(status.ToDescription());

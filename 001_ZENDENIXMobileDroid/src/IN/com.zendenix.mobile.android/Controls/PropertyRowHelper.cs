@@ -42,7 +42,7 @@ namespace ZENDENIX.Mobile.Droid
 
             // Special mode for Happening Now and Just Listed
             var showPriceTag = property.FeaturedTagType == FeaturedTagType.JustUpdated ||
-                property.FeaturedTagType == FeaturedTagType.NewListingFeatured ||
+                property.FeaturedTagType == FeaturedTagType.New ||
                 property.FeaturedTagType == FeaturedTagType.PricedReduced;
 
             if (property.ImageUrls.Count > 1)
@@ -262,7 +262,7 @@ namespace ZENDENIX.Mobile.Droid
 
                     // Send add/remove notification
                     ServiceLocator.Get<ITinyMessengerHub>().PublishAsync(new FragmentRefreshMessage(
-                        args.AddCompsSource.GetValueOrDefault(), CommonEnums.RefreshType.Comps) {CustomData = property});
+                        args.AddCompsSource.GetValueOrDefault(), CommonEnums.RefreshType.ReportPropertyChanged) {CustomData = property});
                 };
             }
 
@@ -274,7 +274,7 @@ namespace ZENDENIX.Mobile.Droid
                     property.IsSelectedForReport = false;
 
                     ServiceLocator.Get<ITinyMessengerHub>().PublishAsync(new FragmentRefreshMessage(
-                        args.AddCompsSource.GetValueOrDefault(), CommonEnums.RefreshType.Comps) {CustomData = property});
+                        args.AddCompsSource.GetValueOrDefault(), CommonEnums.RefreshType.ReportPropertyChanged) {CustomData = property});
                 };
             }
         }

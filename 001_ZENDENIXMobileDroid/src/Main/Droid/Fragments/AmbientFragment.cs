@@ -69,7 +69,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
             Subscriptions.Add<FragmentRefreshMessage>(m =>
             {
-                if (m.Content == RefreshType.Ambient)
+                if (m.Content == RefreshType.MarketAreaChanged)
                 {
                     data.MarketAreas = null;
                 }
@@ -104,8 +104,8 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                     }
 
                     var currentSelectedPage = visiblePages[viewPager.CurrentItem];
-                    var isNearby = (currentSelectedPage == AmbientPage.NearbyMarketGraphs || currentSelectedPage == AmbientPage.NearbyList) && data.AmbientData.NearbyLocation != null;
-                    var isMarketData = currentSelectedPage == AmbientPage.MarketDataSearch && data.AmbientData.MarketDataLocation != null;
+                    var isNearby = currentSelectedPage == AmbientPage.NearbyProperties && data.AmbientData.NearbyLocation != null;
+                    var isMarketData = currentSelectedPage == AmbientPage.MarketData && data.AmbientData.MarketDataLocation != null;
                     var description = isNearby ? data.AmbientData.NearbyLocation.Description : (isMarketData ? data.AmbientData.MarketDataLocation.Description : null);
                     var placeId = isNearby ? data.AmbientData.NearbyLocation.PlaceId : isMarketData ? data.AmbientData.MarketDataLocation.PlaceId : null;
 

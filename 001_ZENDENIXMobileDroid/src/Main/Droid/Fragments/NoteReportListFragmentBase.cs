@@ -66,7 +66,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                                 ? Resource.Drawable.favorite_active
                                 : Resource.Drawable.favorite_icon);
                         });
-                    }, onCompleteText: "Property Details");
+                    }, source: "Property Details");
                 };
             }
             

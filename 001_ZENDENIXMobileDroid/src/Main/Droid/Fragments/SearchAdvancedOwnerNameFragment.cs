@@ -64,7 +64,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
             searchBuilder = new SearchBuilder(layoutView, Resource.Id.advancedSearchAddressSearchEditText, 
                 Resource.Id.addressSearchClearButton, Resource.Id.addressSearchKeyboardImageView, 
                 Resource.Id.footer_view_id, Resource.Id.advancedSearchAddressSearchLayout, 1111, 
-                "Speak address to search", LocationSearchType.Default, Search);
+                "Speak address to search", LocationSearchType.Property, Search);
 
             searchBuilder.Initialize();
 

@@ -213,7 +213,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
 					{
 						switch (status)
 						{
-							case ChangePasswordStatus.SUCCESS:
+							case ChangePasswordStatus.Success:
 								if (fingerprintStage == LoginFingerprintStage.Fingerprint)
 								{
 									ClearFingerprint();
@@ -225,11 +225,11 @@ namespace ZENDENIX.Mobile.Droid.Activities
 									ProcessSuccess();
 								}
 								break;
-							case ChangePasswordStatus.VALIDATION_CURRENT_PASSWORD_INVALID:
+							case ChangePasswordStatus.CurrentPasswordInvalid:
 								currentPasswordText.Error = "Your current password is invalid.";
 								currentPasswordText.ShowKeyboard(this);
 								break;
-							case ChangePasswordStatus.VALIDATION_NEW_PASSWORD_NOT_ALLOWED:
+							case ChangePasswordStatus.NewPasswordNotAllowed:
 								newPasswordText.Error = "Your new password is not allowed. Please try a different one.";
 								newPasswordText.ShowKeyboard(this);
 								break;

@@ -19,7 +19,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
         private IBearingService bearingService;
         private bool isBlue;
 
-        public MapCompassManager(View layoutView, MapAdapterBundle bundle, Bundle savedInstanceState, bool isBlue, int? nearbyButtonResourceId = null, int? compassButtonResourceId = null)
+        public MapCompassManager(View layoutView, MapAdapterBundle bundle, Bundle savedInstanceState, bool isBlue = false, int? nearbyButtonResourceId = null, int? compassButtonResourceId = null)
         {
             this.bundle = bundle;
             nearbyButton = layoutView.FindViewById<ImageButton>(nearbyButtonResourceId ?? Resource.Id.btn_nearby);

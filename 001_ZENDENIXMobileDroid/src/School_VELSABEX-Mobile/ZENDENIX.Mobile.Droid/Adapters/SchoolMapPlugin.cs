@@ -29,6 +29,15 @@ namespace ZENDENIX.Mobile.Droid.Adapters
         }
 
         /// <summary>
+        /// Query schools around a point, within the user's search radius
+        /// </summary>
+        public void QueryByGeometry(GeoPointModel center, bool animateToMarkerBounds = false, bool isDrawingRequest = false, CancellationToken cancelToken = default)
+        {
+            var context = new SchoolSearchContext { MoveMap = animateToMarkerBounds };
+            Query(SchoolSearchRequestUtilities.ForNearbySearch(center), context, cancelToken);
+        }
+
+        /// <summary>
         /// Query schools based on the area represented on the map
         /// </summary>
         /// <param name="rectangle">The geo rectangle representing the area to be queried for schools</param>

@@ -12,7 +12,6 @@ using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
 using Exception = System.Exception;
 using Math = System.Math;
-using ToolBoxDroid;
 using Android.Widget;
 
 namespace ZENDENIX.Mobile.Droid.Adapters
@@ -69,7 +68,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                 estimateButton.Click += (sender, e) =>
                 {
                     var cts = new CancellationTokenSource();
-                    LaunchUrlInWebView("Investor Analysis", DataSdk.Properties.BuildValuateUrlAsync(Property.PropertyId, Property.OrgId, Property.ListingId, AuthContext.PropertyMode, token: cts.Token), cts);
+                    LaunchUrlInWebView("Investor Analysis", DataSdk.Properties.BuildValuateUrlAsync(Property.PropertyId, Property.OrgId, Property.ListingId, AuthContext.PropertyMode, cancellationToken: cts.Token), cts);
                     ServiceLocator.Get<IAnalyticsService>().Event(new AnalyticsEvent("Property Valuate Viewed"), true);
                 };
             }
@@ -182,7 +181,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                     if (!string.IsNullOrEmpty(Property.ThumbnailPhotoUrl))
                     {
                         var header = headerView.FindViewById<CachedImageView>(Resource.Id.header_photo);
-                        header.SetUrl(Property.ThumbnailPhotoUrl, Resource.Drawable.ic_list_house, loadThumb: false);
+                        header.SetUrl(Property.ThumbnailPhotoUrl, Resource.Drawable.ic_list_house);
                         headerViewHeight = headerView.GetMeasuredHeight<AbsListView.LayoutParams>();
                         header.LayoutParameters.Height = headerViewHeight;
                         header.LayoutParameters.Width = Convert.ToInt32(headerViewHeight * 1.4);
@@ -292,7 +291,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
         private bool TryPopulateEstimate(bool hide)
         {
             var header = bundle.Data.HeaderDetails;
-            var isActive = header.IsListed() || header.IsRecentlyClosed();
+            var isActive = Property.IsListed() || Property.IsRecentlyClosed();
             var hasEstimate = !hide && header?.EstimatedValue > 0;
             if (hasEstimate)
             {

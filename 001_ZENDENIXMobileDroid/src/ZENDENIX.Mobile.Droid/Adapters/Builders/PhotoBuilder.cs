@@ -65,7 +65,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 				}
 
 				if (!showFullScreen)
-					photoAdapter.ToggleDisplay(PhotoPagerDisplay.OnePhoto);
+					photoAdapter.ToggleDisplay(PhotoPagerDisplay.Single);
 			};
 
 			toggleFourPhotosButton.Click += (sender, e) =>
@@ -77,7 +77,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 					UpdateVisibility(PhotoViewType.PhotoView);
 				}
 				if (!showFullScreen)
-					photoAdapter.ToggleDisplay(PhotoPagerDisplay.FourPhotos);
+					photoAdapter.ToggleDisplay(PhotoPagerDisplay.FourWay);
 			};
 
 			toggleOverheadButton.Click += (sender, e) =>
@@ -164,10 +164,10 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 						toggleOverheadButton.SetImageResource(Resource.Drawable.property_details_overhead_off);
 						if (photoAdapter != null)
 						{
-							toggleOnePhotoButton.SetImageResource(photoAdapter.Display == PhotoPagerDisplay.OnePhoto && !showFullScreen
+							toggleOnePhotoButton.SetImageResource(photoAdapter.Display == PhotoPagerDisplay.Single && !showFullScreen
 																  ? Resource.Drawable.property_details_one_photo_on
 																  : Resource.Drawable.property_details_one_photo_off);
-							toggleFourPhotosButton.SetImageResource(photoAdapter.Display == PhotoPagerDisplay.FourPhotos && !showFullScreen
+							toggleFourPhotosButton.SetImageResource(photoAdapter.Display == PhotoPagerDisplay.FourWay && !showFullScreen
 																    ? Resource.Drawable.property_details_four_photos_on
 																    : Resource.Drawable.property_details_four_photos_off);
 						}
@@ -264,7 +264,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 			get
 			{
 				if (photoPager == null || photoPager.Adapter == null)
-					return PhotoPagerDisplay.OnePhoto;
+					return PhotoPagerDisplay.Single;
 				return (photoPager.Adapter as PhotoPagerAdapter).Display;
 			}
 		}

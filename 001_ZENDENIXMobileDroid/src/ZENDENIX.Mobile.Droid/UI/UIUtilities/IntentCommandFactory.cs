@@ -28,19 +28,19 @@ namespace ZENDENIX.Mobile.Droid
                 {
                     switch (metadata.AppShortcutMetadata.ContextType)
                     {
-                    case CommonEnums.IntegrationContextType.AppShortcutThisProperty:
+                    case CommonEnums.IntegrationContextType.ThisProperty:
                         return new ThisPropertyIntentCommand();
 
-                    case CommonEnums.IntegrationContextType.AppShortcutListings:
+                    case CommonEnums.IntegrationContextType.MyListings:
                         return new MyListingsIntentCommand();
 
-                    case CommonEnums.IntegrationContextType.AppShortcutRecentReports:
+                    case CommonEnums.IntegrationContextType.RecentReports:
                         return new RecentReportsIntentCommand();
 
-                    case CommonEnums.IntegrationContextType.AppShortcutSavedSearches:
+                    case CommonEnums.IntegrationContextType.SavedSearches:
                         return new SavedSearchesIntentCommand();
 
-                    case CommonEnums.IntegrationContextType.AppShortcutSettings:
+                    case CommonEnums.IntegrationContextType.Settings:
                         return new SettingsIntentCommand(metadata.AppShortcutMetadata.Action);
                     }
                 }

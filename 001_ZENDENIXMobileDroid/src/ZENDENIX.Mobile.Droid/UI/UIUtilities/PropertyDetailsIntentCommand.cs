@@ -44,7 +44,7 @@ namespace ZENDENIX.Mobile.Droid
                     else
                     {
                         GeoPointModel currentLocation = GpsHelper.GetCurrentLocation(false) ?? AuthContext.SigninData.UserCentroid;
-                        PropertySearchCriteriaModel criteria = PropertySearchCriteriaBuilder.BuildForUserQuery(Metadata.Address, allowEmptyQueryText: true);
+                        PropertySearchCriteriaModel criteria = PropertySearchCriteriaBuilder.BuildForUserQuery(Metadata.Address);
 
                         var details = new PropertyAddressStandardizationInputModel { Criteria = criteria  };
                         PropertyAddressStandardizationResultModel result = await DataSdk.PropertySearches.StandardizeUserQueryAsync(currentLocation.Latitude, currentLocation.Longitude, details, cts.Token);
@@ -71,7 +71,7 @@ namespace ZENDENIX.Mobile.Droid
                             
                             switch (result.Action)
                             {
-                            case LocationStandardizationAction.Standardized:
+                            case LocationStandardizationAction.ViewProperty:
                             {
                                 PropertySearchResultView property = await PropertySearchHelper.FillPropertyDetailsAsync(new PropertySearchResultView
                                 {
@@ -90,12 +90,12 @@ namespace ZENDENIX.Mobile.Droid
                                 break;
                             }
                             
-                            case LocationStandardizationAction.Multiple:
+                            case LocationStandardizationAction.ViewSeveralMatches:
                                 ShowMatches(result);
                                 break;
                             
                             case LocationStandardizationAction.None:
-                            case LocationStandardizationAction.NotFound:
+                            case LocationStandardizationAction.NoResults:
                                 activity?.NotificationDialogBuilder().Warning("We were not able to find any property matches", Android.Widget.ToastLength.Short);
                                 break;
                             }
@@ -107,16 +107,16 @@ namespace ZENDENIX.Mobile.Droid
                     }
                     
                 }, cts.Token)),
-                message: "Retrieving property...",
+                waitMessage: "Retrieving property...",
                 errorMessage: "Error retrieving property results",
-                cts: cts);
+                cancellationTokenSource: cts);
         }
 
         private void RedirectToPropertyDetails(PropertySearchResultView property, bool isCompAnalysisReport, LocationModel recentPropertyLocation = null)
         {
             var context = NavigationContext.Default();
 
-            if (Metadata.Section == PropertyDetailsEnums.Section.MyActiveReports)
+            if (Metadata.Section == PropertyDetailsEnums.Section.MyReports)
             {
                 if (Metadata.PropertyReportType != null)
                 {
@@ -153,7 +153,7 @@ namespace ZENDENIX.Mobile.Droid
                 }
             );
 
-            if (Metadata.Partner == CommonEnums.IntegrationPartner.Sentrilock)
+            if (Metadata.Partner == CommonEnums.IntegrationPartner.SentriLock)
             {
                 context.Data.PutEnum("zendenix:feature_notification_request", DialogKey.SentriLockIntegration);
             }

@@ -11,7 +11,7 @@ namespace ZENDENIX.Mobile.Droid
             NavigationContext context = NavigationContext.Default();
             context.Data.PutObject("zendenix:fragment_data", new RecentActivityFragmentBundle
             {
-                VisibleTab = CommonEnums.TabType.Reports
+                VisibleTab = CommonEnums.TabType.RecentReports
             });
             
             NavigationHelper.Redirect<RecentActivityFragment>(context);

@@ -14,9 +14,9 @@ namespace ZENDENIX.Mobile.Droid
                 {
                     await PropertySearchHelper.ExecuteThisPropertyResultsAsync();
                 }, cts.Token)),
-                message: "Searching...",
+                waitMessage: "Searching...",
                 errorMessage: "Error retrieving search results",
-                cts: cts);
+                cancellationTokenSource: cts);
         }
     }
 }

@@ -9,7 +9,6 @@ using Android.Widget;
 using ZENDENIX.Mobile.Droid.Fragments;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Shared.Sdk;
-using static ZENDENIX.Mobile.Droid.Adapters.LookupFieldValue;
 using static ZENDENIX.Mobile.Shared.PropertyDetailsEnums;
 
 namespace ZENDENIX.Mobile.Droid.Adapters
@@ -107,7 +106,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
             if (data.FullDetails.OpenHouses != null && data.FullDetails.OpenHouses.Any())
             {
-                groups.Add(new GroupHeader<PropertyDetailsEnums.Section>(PropertyDetailsEnums.Section.OpenHouses, "Open Houses"));
+                groups.Add(new GroupHeader<PropertyDetailsEnums.Section>(PropertyDetailsEnums.Section.OpenHouseDetails, "Open Houses"));
             }
 
             if (PropertyUtilities.IsListed(data.Property) && data.FullDetails.ListingDetails != null)
@@ -117,7 +116,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
             if (data.FullDetails.ConfidentialListingData != null && data.FullDetails.ConfidentialListingData.Any())
             {
-                groups.Add(new GroupHeader<PropertyDetailsEnums.Section>(PropertyDetailsEnums.Section.AdditionalInformation, "Additional Information", data.FullDetails.ConfidentialListingData.Count + 1)
+                groups.Add(new GroupHeader<PropertyDetailsEnums.Section>(PropertyDetailsEnums.Section.ConfidentialListingData, "Additional Information", data.FullDetails.ConfidentialListingData.Count + 1)
                 {
                     IsExpandedDefault = false
                 });
@@ -128,7 +127,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                 groups.Add(new GroupHeader<PropertyDetailsEnums.Section>(PropertyDetailsEnums.Section.Description, "Description"));
             }
 
-            if (data.FullDetails.Suites != null && data.FullDetails.Suites.Any() && data.Property.PropertyMode == PropertyMode.ForRent)
+            if (data.FullDetails.Suites != null && data.FullDetails.Suites.Any() && data.Property.PropertyMode == PropertyMode.Commercial)
             {
                 groups.Add(new GroupHeader<PropertyDetailsEnums.Section>(PropertyDetailsEnums.Section.Suites, "Suites"));
             }
@@ -146,21 +145,21 @@ namespace ZENDENIX.Mobile.Droid.Adapters
             if (data.HomeownerFacts != null && data.HomeownerFacts.Any())
             {
                 groups.Add(new GroupHeader<PropertyDetailsEnums.Section>(PropertyDetailsEnums.Section.HomeownerFacts,
-                    data.Property.PropertyMode == PropertyMode.ForSale ? "Homeowner Facts" : "Owner Facts", data.HomeownerFacts.Count + (data.FullDetails.HasTenantData ? 1 : 0)));
+                    data.Property.PropertyMode == PropertyMode.Residential ? "Homeowner Facts" : "Owner Facts", data.HomeownerFacts.Count + (data.FullDetails.HasTenantData ? 1 : 0)));
             }
 
             if (data.HomeFacts != null && (data.HomeFacts.HasPublicRecords || data.HomeFacts.HasListingRecords))
             {
                 groups.Add(new GroupHeader<PropertyDetailsEnums.Section>(PropertyDetailsEnums.Section.HomeFacts,
-                           data.Property.PropertyMode == PropertyMode.ForSale ? "Home Facts" : "Property Facts"));
+                           data.Property.PropertyMode == PropertyMode.Residential ? "Home Facts" : "Property Facts"));
             }
 
-            if (data.Property.PropertyMode == PropertyMode.ForSale && data.LeaseDetails != null && data.LeaseDetails.Any())
+            if (data.Property.PropertyMode == PropertyMode.Residential && data.LeaseDetails != null && data.LeaseDetails.Any())
             {
                 groups.Add(new GroupHeader<PropertyDetailsEnums.Section>(PropertyDetailsEnums.Section.LeaseDetails, "Lease Details", data.LeaseDetails.Count));
             }
 
-            if (data.Property.PropertyMode == PropertyMode.ForSale && data.HomeownerAssociationInfo != null && data.HomeownerAssociationInfo.Any())
+            if (data.Property.PropertyMode == PropertyMode.Residential && data.HomeownerAssociationInfo != null && data.HomeownerAssociationInfo.Any())
             {
                 groups.Add(new GroupHeader<PropertyDetailsEnums.Section>(PropertyDetailsEnums.Section.HomeownerAssociationInfo,
                     "Homeowners Association Info", data.HomeownerAssociationInfo.Count));
@@ -191,7 +190,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                 groups.Add(new GroupHeader<PropertyDetailsEnums.Section>(PropertyDetailsEnums.Section.Schools, "Schools"));
             }
 
-            if (data.PropertyMode == PropertyMode.ForSale && !string.IsNullOrEmpty(data.FullDetails.AarpLivabilityIndexChartUrl))
+            if (data.PropertyMode == PropertyMode.Residential && !string.IsNullOrEmpty(data.FullDetails.AarpLivabilityIndexChartUrl))
             {
                 groups.Add(new GroupHeader<PropertyDetailsEnums.Section>(PropertyDetailsEnums.Section.AarpLivabilityIndex, $"AARP Livability™ Index for {data.Property.Zip()}"));
             }
@@ -224,7 +223,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
             if (data.MortgageRecords != null && data.MortgageRecords.ListsWithValuesCount > 0)
             {
-                groups.Add(new GroupHeader<PropertyDetailsEnums.Section>(PropertyDetailsEnums.Section.MortgageInfo, "Mortgage Records"));
+                groups.Add(new GroupHeader<PropertyDetailsEnums.Section>(PropertyDetailsEnums.Section.MortgageRecords, "Mortgage Records"));
             }
 
             if (data.TaxRecords != null && data.TaxRecords.ListsWithValuesCount > 0)
@@ -234,7 +233,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
             if (data.FullDetails.PlaceOverview != null && data.FullDetails.PlaceOverview.ChartEnumerator().Any())
             {
-                groups.Add(new GroupHeader<PropertyDetailsEnums.Section>(PropertyDetailsEnums.Section.TradeAreaComparisons, "How this Trade Area Compares"));
+                groups.Add(new GroupHeader<PropertyDetailsEnums.Section>(PropertyDetailsEnums.Section.TradeAreaComparison, "How this Trade Area Compares"));
             }
 
             return groups;
@@ -261,7 +260,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                     break;
             }
 
-            LinearLayout layout = InflateGroupView(args);
+            View layout = InflateGroupView(args);
 
             switch (group.Type)
             {
@@ -326,7 +325,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
             {
                 if (group.Type.ToString() == tag.ToString())
                 {
-                    return group.Type != PropertyDetailsEnums.Section.AdditionalInformation;
+                    return group.Type != PropertyDetailsEnums.Section.ConfidentialListingData;
                 }
             }
 
@@ -351,7 +350,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                 case PropertyDetailsEnums.Section.LocationDetails:
                     view = locationDetailsBuilder.Create(bundle);
                     break;
-                case PropertyDetailsEnums.Section.OpenHouses:
+                case PropertyDetailsEnums.Section.OpenHouseDetails:
                     view = OpenHouseBuilder.Create(bundle);
                     break;
                 case PropertyDetailsEnums.Section.LeaseDetails:
@@ -375,13 +374,13 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                         view = builder.Create(data);
                     }
                     break;
-                case PropertyDetailsEnums.Section.AdditionalInformation:
+                case PropertyDetailsEnums.Section.ConfidentialListingData:
                     view = ConfidentialFieldsBuilder.Create(bundle, childPosition);
                     break;
                 case PropertyDetailsEnums.Section.HomeFacts:
                     HomeFactsBuilder hfb = new HomeFactsBuilder();
 
-                    LinearLayout mainLayout = hfb.Create(bundle.Data.Property, bundle.Data.HomeFacts, null);
+                    View mainLayout = hfb.Create(bundle.Data.Property, bundle.Data.HomeFacts, null);
 
                     view = mainLayout;
                     break;
@@ -411,10 +410,10 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                     keyValueBuilders.Add(distressedKvb);
                     view = distressedKvb.CreatePager(PropertyDetailsEnums.Section.DistressedInfo, data.DistressedRecords);
                     break;
-                case PropertyDetailsEnums.Section.MortgageInfo:
+                case PropertyDetailsEnums.Section.MortgageRecords:
                     KeyValueBuilder mortgageKvb = new KeyValueBuilder();
                     keyValueBuilders.Add(mortgageKvb);
-                    view = mortgageKvb.CreatePager(PropertyDetailsEnums.Section.MortgageInfo, data.MortgageRecords);
+                    view = mortgageKvb.CreatePager(PropertyDetailsEnums.Section.MortgageRecords, data.MortgageRecords);
                     break;
                 case PropertyDetailsEnums.Section.TaxInfo:
                     KeyValueBuilder taxKvb = new KeyValueBuilder();
@@ -427,7 +426,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                 case PropertyDetailsEnums.Section.LegalDescription:
                     view = LegalDescriptionBuilder.Create(bundle, childPosition);
                     break;
-                case PropertyDetailsEnums.Section.TradeAreaComparisons:
+                case PropertyDetailsEnums.Section.TradeAreaComparison:
                     view = TradeAreaComparisonBuilder.Create(bundle);
                     break;
             }
@@ -469,7 +468,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                     {
                         var hof = data.HomeownerFacts[childPosition];
                         KeyValueBuilder.Update(view, PropertyDetailsEnums.Section.HomeownerFacts, hof, 
-                                               data.Property.PropertyMode == PropertyMode.ForSale 
+                                               data.Property.PropertyMode == PropertyMode.Residential 
                                                && childPosition == (data.HomeownerFacts.Count - 1));
                     }
                     break;
@@ -486,7 +485,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                     var extf = data.ExteriorFeatures[childPosition];
                     KeyValueBuilder.Update(view, PropertyDetailsEnums.Section.HomeownerFacts, extf, childPosition == (data.FullDetails.ExteriorFeatures.Count - 1));
                     break;
-                case PropertyDetailsEnums.Section.AdditionalInformation:
+                case PropertyDetailsEnums.Section.ConfidentialListingData:
                     ConfidentialFieldsBuilder.Update(bundle, view, childPosition);
                     break;
                 case PropertyDetailsEnums.Section.Schools:

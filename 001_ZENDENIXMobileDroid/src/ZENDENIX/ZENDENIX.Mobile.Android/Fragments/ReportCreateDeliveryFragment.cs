@@ -45,7 +45,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
             Subscriptions.Add<FragmentRefreshMessage>(m =>
             {
-                if (m.Content == CommonEnums.RefreshType.ReportConfigCompAnalysis)
+                if (m.Content == CommonEnums.RefreshType.ReportCompAnalysisPriceChanged)
                 {
                     data.State.CompAnalysis = m.CustomData as ReportConfigurationCompAnalysisState;
                     Display();
@@ -119,8 +119,8 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                 deliveryMethod.CheckedChange += (sender, isChecked) =>
                 {
                     data.State.Request.DeliveryMethod = isChecked
-                        ? ReportDeliveryMethod.EmailAndNow
-                        : ReportDeliveryMethod.ViewNow;
+                        ? ReportDeliveryMethod.Email
+                        : ReportDeliveryMethod.DisplayNow;
                     UpdateDeliveryOptions();
                 };
             }
@@ -130,16 +130,16 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                 {
                     deliveryViewNow.Checked = !isChecked;
                     data.State.Request.DeliveryMethod = isChecked
-                        ? ReportDeliveryMethod.EmailAndNow
-                        : ReportDeliveryMethod.ViewNow;
+                        ? ReportDeliveryMethod.Email
+                        : ReportDeliveryMethod.DisplayNow;
                     UpdateDeliveryOptions();
                 };
                 deliveryViewNow.CheckedChange += (sender, isChecked) =>
                 {
                     deliveryEmail.Checked = !isChecked;
                     data.State.Request.DeliveryMethod = isChecked
-                        ? ReportDeliveryMethod.ViewNow
-                        : ReportDeliveryMethod.EmailAndNow;
+                        ? ReportDeliveryMethod.DisplayNow
+                        : ReportDeliveryMethod.Email;
                     UpdateDeliveryOptions();
                 };
             }
@@ -227,13 +227,13 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
             if (!ScreenHelper.IsTablet)
             {
-                deliveryMethod.Checked = data.State.Request.DeliveryMethod == ReportDeliveryMethod.EmailAndNow;
+                deliveryMethod.Checked = data.State.Request.DeliveryMethod == ReportDeliveryMethod.Email;
                 UpdateDeliveryOptions();
             }
             else
             {
-                deliveryEmail.Checked = data.State.Request.DeliveryMethod == ReportDeliveryMethod.EmailAndNow;
-                deliveryViewNow.Checked = data.State.Request.DeliveryMethod == ReportDeliveryMethod.ViewNow;
+                deliveryEmail.Checked = data.State.Request.DeliveryMethod == ReportDeliveryMethod.Email;
+                deliveryViewNow.Checked = data.State.Request.DeliveryMethod == ReportDeliveryMethod.DisplayNow;
                 UpdateDeliveryOptions();
             }
 
@@ -245,7 +245,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
         private void UpdateDeliveryOptions()
         {
-            emailContainer.Visibility = data.State.Request.DeliveryMethod == ReportDeliveryMethod.EmailAndNow ? ViewStates.Visible : ViewStates.Gone;
+            emailContainer.Visibility = data.State.Request.DeliveryMethod == ReportDeliveryMethod.Email ? ViewStates.Visible : ViewStates.Gone;
         }
 
         protected void SendReadContactIntent()
@@ -371,7 +371,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
             ReportHelper.AddToQueue(data.State.Property, data.State.SelectedSchool, data.State.SelectedType.ReportType, result.ReportId.Value);
 
-            MessageHub.PublishAsync(new FragmentRefreshMessage(this, CommonEnums.RefreshType.ReportListResyncForPropertyDetails, data.State.PropertyId));
+            MessageHub.PublishAsync(new FragmentRefreshMessage(this, CommonEnums.RefreshType.ReportsChanged, data.State.PropertyId));
 
             RunOnUi(() =>
             {
@@ -395,7 +395,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
             }, true);
 
             string isOptInUsed = data.State.ConfigView.Options
-                .First(o => o.Category ==  ReportConfigurationOptionCategory.Undefined)
+                .First(o => o.Category ==  ReportConfigurationOptionCategory.NotSet)
                 .ChildOptions
                 .SelectMany(o => o.ChildOptions)
                 .FirstOrDefault(o => o.Id ==  LIVABILITY_INDEX_OPT_IN_OPTION_ID)?.Value;

@@ -19,7 +19,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
         {
             SetupEvents();
 
-            if (data.State.Request.DeliveryMethod == Shared.Sdk.ReportDeliveryMethod.EmailAndNow)
+            if (data.State.Request.DeliveryMethod == Shared.Sdk.ReportDeliveryMethod.Email)
             {
                 layoutView.FindViewById<TextView>(Resource.Id.title).Text = Resources.GetString(Resource.String.report_created_message);
             }
@@ -60,7 +60,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                 NavigationContext parameters = NavigationContext.Default();
                 parameters.Data.PutObject(EXTRA_DATA, new RecentActivityFragmentBundle
                 {
-                    VisibleTab = Shared.CommonEnums.TabType.Reports
+                    VisibleTab = Shared.CommonEnums.TabType.RecentReports
                 });
 
                 NavigationHelper.Redirect<RecentActivityFragment>(parameters);

@@ -30,7 +30,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
             Subscriptions.Add<FragmentRefreshMessage>((m) =>
             {
-                if (m.Content == CommonEnums.RefreshType.ReportValuationPropertyChange)
+                if (m.Content == CommonEnums.RefreshType.ReportPropertyChanged)
                 {
                     var property = m.CustomData as PropertySearchResultView;
 

@@ -69,7 +69,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                     data.State.Types = typesTask.Result?.Select(rt => new ReportTypeView(rt)).ToList();
                     if (data.State.Types != null)
                     {
-                        data.State.SelectedType = data.State.Types.FirstOrDefault(t => t.ReportType == ReportType.Report);
+                        data.State.SelectedType = data.State.Types.FirstOrDefault(t => t.ReportType == ReportType.ResidentialPropertyReport);
                     }
                 }
             });
@@ -83,7 +83,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                 PropertyId = property.PropertyId,
                 OrgId = property.OrgId,
                 ListingId = property.ListingId,
-                ReportType = ReportType.Report,
+                ReportType = ReportType.ResidentialPropertyReport,
                 
                 // Configuration settings
                 InsertMyMobileNotesOption = true,

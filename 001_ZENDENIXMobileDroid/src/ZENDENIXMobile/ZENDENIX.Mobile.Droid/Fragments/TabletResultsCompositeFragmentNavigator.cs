@@ -21,7 +21,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
         public event EventHandler MapResized;
         public event EventHandler<bool> MapAndListShownTogether;
 
-        public TabletResultsCompositeFragmentNavigator(SwipeableHorizontalScrollView scroller, Guid compositeInstanceId, bool showAmbientColumn, bool isSchoolResults) : base(scroller)
+        public TabletResultsCompositeFragmentNavigator(SwipeableHorizontalScrollView scroller, Guid compositeInstanceId, bool showAmbientColumn, bool isSchoolResults = false) : base(scroller)
         {
             CompositeInstanceId = compositeInstanceId;
             this.showAmbientColumn = showAmbientColumn;

@@ -1,4 +1,5 @@
 using Android.OS;
+using ZENDENIX.Mobile.Droid.Fragments;
 using static ZENDENIX.Mobile.Shared.CommonEnums;
 
 namespace ZENDENIX.Mobile.Droid
@@ -27,6 +28,14 @@ namespace ZENDENIX.Mobile.Droid
         public bool AddInsteadOfReplace { get; set; }
 
         public bool RemovePreviousBackStack { get; set; }
+
+        /// <summary>
+        /// Shows the fragment as this context says
+        /// </summary>
+        public void Redirect<TFragment>() where TFragment : FragmentBase
+        {
+            NavigationHelper.Redirect<TFragment>(this);
+        }
 
         public static NavigationContext Default()
         {

@@ -1,5 +1,6 @@
 using Android.App;
 using Android.Graphics;
+using Point = Android.Graphics.Point;
 using Android.Util;
 using Android.Views;
 using ZENDENIX.Mobile.Shared;

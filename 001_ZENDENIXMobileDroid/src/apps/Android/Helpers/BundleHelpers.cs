@@ -89,7 +89,7 @@ namespace ZENDENIX.Mobile.Droid
 		}
 
 
-		public static T GetEnum<T>(this Bundle bundle, string key, T fallback) where T : struct
+		public static T GetEnum<T>(this Bundle bundle, string key, T fallback = default) where T : struct
 		{
 			var rawValue = bundle.GetString(key, string.Empty);
 			if (!string.IsNullOrEmpty(rawValue))

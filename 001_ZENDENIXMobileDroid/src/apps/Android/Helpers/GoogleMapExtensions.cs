@@ -89,13 +89,13 @@ namespace ZENDENIX.Mobile.Droid
 
 			switch (settings.MapDisplayMode)
 			{
-				case CommonEnums.MapType.Normal:
+				case CommonEnums.MapType.Standard:
 					map.MapType = GoogleMap.MapTypeNormal;
 					break;
-				case CommonEnums.MapType.Terrain:
+				case CommonEnums.MapType.Hybrid:
 					map.MapType = GoogleMap.MapTypeHybrid;
 					break;
-				case CommonEnums.MapType.Satelite:
+				case CommonEnums.MapType.Satellite:
 					map.MapType = GoogleMap.MapTypeSatellite;
 					break;
 				default:

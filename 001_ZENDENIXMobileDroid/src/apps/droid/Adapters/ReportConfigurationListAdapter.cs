@@ -43,36 +43,36 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
             switch (option.InputType)
             {
-                case ReportParameterType.Switch:
+                case ReportParameterType.BooleanCheckbox:
                     {
                         view = CreateSwitchView(option);
                         break;
                     }
-                case ReportParameterType.MultiSelect:
-                case ReportParameterType.Select:
+                case ReportParameterType.EnumCollectionOptions:
+                case ReportParameterType.Dropdown:
                 case ReportParameterType.Lookup:
                 case ReportParameterType.Location:
                     {
                         view = CreatePickerView(option);
                         break;
                     }
-                case ReportParameterType.MultiSelectWithSelectAll:
+                case ReportParameterType.EnumCollectionCheckbox:
                     {
                         view = CreateMultiSwitchPickerView(option, true);
                         break;
                     }
-                case ReportParameterType.Image:
+                case ReportParameterType.PhotoSelector:
                     {
                         view = CreatePhotoPickerView(option);
                         break;
                     }
-                case ReportParameterType.Textbox:
-                case ReportParameterType.MultiText:
+                case ReportParameterType.Text:
+                case ReportParameterType.MultiLineText:
                     {
                         view = CreateTextBoxView(option);
                         break;
                     }
-                case ReportParameterType.Numeric:
+                case ReportParameterType.NumericalRange:
                     {
                         if (option.IsNumericalRangeSlider)
                         {
@@ -216,7 +216,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                     adapter.ItemChecked += (sender, args) =>
                     {
                         // clear other image pickers
-                        foreach (ReportConfigurationOption o in results.Where(o => o.InputType == ReportParameterType.Image))
+                        foreach (ReportConfigurationOption o in results.Where(o => o.InputType == ReportParameterType.PhotoSelector))
                         {
                             o.Value = "";
                         }
@@ -249,7 +249,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
         View CreateTextBoxView(ReportConfigurationOption option)
         {
-            bool isMulti = option.InputType == ReportParameterType.MultiText;
+            bool isMulti = option.InputType == ReportParameterType.MultiLineText;
             View view = layoutInflater.Inflate(isMulti ? Resource.Layout.report_text_area_row : Resource.Layout.report_textbox_row, null);
 
             // general

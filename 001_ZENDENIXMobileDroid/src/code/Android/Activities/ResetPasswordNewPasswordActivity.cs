@@ -111,11 +111,11 @@ namespace ZENDENIX.Mobile.Droid.Activities
 
                     if (password == null)
                     {
-                        NotificationDialogBuilder().Error("Error retrieving strong password");
+                        this.NotificationDialogBuilder().Error("Error retrieving strong password");
                         return;
                     }
 
-                    RunOnUi(() =>
+                    this.RunOnUi(() =>
                     {
                         newPasswordText.Text = newPasswordConfirmText.Text = password.Replace("\"", string.Empty);
 
@@ -135,12 +135,12 @@ namespace ZENDENIX.Mobile.Droid.Activities
         {
             if (IsValid())
             {
-                WaitForTask(TaskActionsDroid.LogExceptions(
+                this.WaitForTask(TaskActionsDroid.LogExceptions(
                     Task.Run(async () =>
                     {
                         var result = await DataService.Auth.ResetPasswordAsync(token, newPasswordText.Text);
 
-                        RunOnUi(() =>
+                        this.RunOnUi(() =>
                         {
                             switch (result.Status)
                             {
@@ -159,18 +159,18 @@ namespace ZENDENIX.Mobile.Droid.Activities
                                         ProcessSuccess(null, model);
 
                                     break;
-                                case ChangePasswordStatus.Disabled:
-                                    NotificationDialogBuilder().Error("Your password could not be reset, as your account is locked out");
+                                case ChangePasswordStatus.AccountDisabled:
+                                    this.NotificationDialogBuilder().Error("Your password could not be reset, as your account is locked out");
                                     break;
-                                case ChangePasswordStatus.SameAsExisting:
+                                case ChangePasswordStatus.NewPasswordNotAllowed:
                                     newPasswordText.Error = "Your new password is not allowed. Please try a different one.";
                                     newPasswordText.ShowKeyboard(this);
                                     break;
-                                case ChangePasswordStatus.TokenNotFound:
+                                case ChangePasswordStatus.TokenInvalid:
                                     StartActivity(new Android.Content.Intent(this, typeof(ResetPasswordInvalidTokenActivity)).WithIntegrationMetadata(Intent));
                                     break;
                                 default:
-                                    NotificationDialogBuilder().Error("There was an error resetting your password");
+                                    this.NotificationDialogBuilder().Error("There was an error resetting your password");
                                     break;
                             }
 
@@ -239,7 +239,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
                 {
                     var result = await DataService.Auth.SignInAndGetRequiredDataAsync(model.Username, model.Password);
 
-                    RunOnUi(() =>
+                    this.RunOnUi(() =>
                     {
                         if (result.IsMissingData)
                             RedirectToLogin();
@@ -249,7 +249,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
                 }
                 catch
                 {
-                    RunOnUi(() => RedirectToLogin());
+                    this.RunOnUi(() => RedirectToLogin());
                 }
             })).Wait();
 
@@ -277,7 +277,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
                     if (config == null)
                         return;
 
-                    RunOnUi(() =>
+                    this.RunOnUi(() =>
                     {
                         if (config.AuthRevealPasswordByDefaultOnSignUp)
                             ToggleShowPassword();

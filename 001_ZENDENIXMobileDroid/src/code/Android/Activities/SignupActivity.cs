@@ -118,18 +118,18 @@ namespace ZENDENIX.Mobile.Droid.Activities
             {
                 case 0:
                     if (!isNext)
-                        progressBarPoint.Width(stepWidth);
+                        AnimationHelper.Width(progressBarPoint, stepWidth, 0);
 
                     break;
                 case 1:
-                    progressBarPoint.Width(isNext ? 0 : stepWidth * 2, stepWidth);
+                    AnimationHelper.Width(progressBarPoint, isNext ? 0 : stepWidth * 2, stepWidth);
                     break;
                 case 2:
-                    progressBarPoint.Width(isNext ? stepWidth : stepWidth * 3, stepWidth * 2);
+                    AnimationHelper.Width(progressBarPoint, isNext ? stepWidth : stepWidth * 3, stepWidth * 2);
                     break;
                 case 3:
                     HideActionBarPreviousButton();
-                    progressBarPoint.Width(stepWidth * 2, stepWidth * 3);
+                    AnimationHelper.Width(progressBarPoint, stepWidth * 2, stepWidth * 3);
                     break;
             }
 

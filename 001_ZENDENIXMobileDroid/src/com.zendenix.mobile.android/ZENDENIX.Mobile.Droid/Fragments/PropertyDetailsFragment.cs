@@ -106,7 +106,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                         {
                             propertySearchResult.ImageUrls = propertyPhotoUrlsTask.Result;
                             propertySearchResult.LoadedAllImageUrls = true;
-                            if (propertySearchResult.PropertyMode != Shared.Sdk.PropertyMode.Undefined)
+                            if (propertySearchResult.PropertyMode != Shared.Sdk.PropertyMode.NotAssigned)
                             {
                                 data.CurrentPropertyMode = propertySearchResult.PropertyMode;
                             }
@@ -155,7 +155,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
             Task recentTask = data.RecentPropertyLocation != null
                 ? DataSdk.Recent.LogPropertyByLocationAsync(data.RecentPropertyLocation, cts.Token)
-                : DataSdk.Recent.LogPropertyAsync(propertySearchResult.PropertyMode, Shared.Sdk.DeviceMode.MyRemote, propertySearchResult.PropertyId, propertySearchResult.OrgId, propertySearchResult.ListingId, propertySearchResult.FullAddress(), cts.Token);
+                : DataSdk.Recent.LogPropertyAsync(propertySearchResult.PropertyMode, Shared.Sdk.DeviceMode.MobileApi, propertySearchResult.PropertyId, propertySearchResult.OrgId, propertySearchResult.ListingId, propertySearchResult.FullAddress(), cts.Token);
             tasks.Add(new DataTask
             {
                 TaskFactory = () => recentTask
@@ -273,7 +273,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                 SaveListState(listView);
             }
 
-            data.PhotoViewType = adapter?.PhotoViewType ?? PhotoViewType.None;
+            data.PhotoViewType = adapter?.PhotoViewType ?? PhotoViewType.PhotoView;
 
             this.OnViewPause();
             base.OnPause();

@@ -2,6 +2,7 @@ using System;
 using Android.Animation;
 using Android.App;
 using Android.Graphics;
+using Point = Android.Graphics.Point;
 using Android.Views;
 using Android.Widget;
 using ZENDENIX.Mobile.Droid.Adapters;

@@ -35,7 +35,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
         {
             base.Initialize(savedInstanceState);
 
-            this.trafficCountDetailsManager = new TrafficCountDetailsManager(this.layoutView, dynamicPropertyGridLayout: !ScreenHelper.IsTablet);
+            this.trafficCountDetailsManager = new TrafficCountDetailsManager(this.layoutView, displayDetailsAndLegendViewsOnMap: !ScreenHelper.IsTablet);
 
             this.UpdateTrafficCountsButton();
             if (this.data.TrafficCountsEnabled)
@@ -74,7 +74,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                         }
                         else
                         {
-                            NavigationHelper.Back(includeBehind: false, animateTransition: false);
+                            NavigationHelper.Back();
                         }
                     };
             }
@@ -82,7 +82,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
             this.layoutView.FindViewById<TextView>(Resource.Id.DirectionsTextView).Click +=
                 (sender, e) =>
                 {
-                    var gpsLocation = GpsHelper.GetCurrentLocation(showDialogOnError: true);
+                    var gpsLocation = GpsHelper.GetCurrentLocation(toastError: true);
                     if (gpsLocation == null)
                     {
                         return;
@@ -127,7 +127,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
                 var iconFactory = MapIconFactory.Create();
                 Marker marker;
-                map.TryPlaceMarker(this.data.Property, draggable: false, iconFactory: iconFactory, allowInfoWindow: false, marker: out marker);
+                map.TryPlaceMarker(this.data.Property, isOffMarketEstimate: false, iconFactory: iconFactory, isTransparent: false, marker: out marker);
 
                 map.CameraChange += (sender2, e2) =>
                 {
@@ -145,7 +145,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                             {
                                 await this.QueryTrafficCounts(rectangle);
                             }).LogExceptions(),
-                        loadingMessage: "Loading traffic counts...", errorMessage: "Error loading traffic counts");
+                        waitMessage: "Loading traffic counts...", errorMessage: "Error loading traffic counts");
                 }
             };
 
@@ -275,7 +275,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                             {
                                 await this.QueryTrafficCounts(rectangle);
                             }).LogExceptions(),
-                        loadingMessage: "Loading traffic counts...", errorMessage: "Error loading traffic counts");
+                        waitMessage: "Loading traffic counts...", errorMessage: "Error loading traffic counts");
                 }
             }
             else

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using ZENDENIX.Mobile.Shared.Sdk;
+using ZENDENIX.Mobile.Shared;
 using Android.OS;
 using Android.Gms.Maps.Model;
 using Android.Gms.Maps;
@@ -36,7 +37,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
         {
             this.UpdateTheme();
 
-            this.trafficCountDetailsManager = new TrafficCountDetailsManager(this.layoutView, dynamicPropertyGridLayout: false);
+            this.trafficCountDetailsManager = new TrafficCountDetailsManager(this.layoutView, displayDetailsAndLegendViewsOnMap: false);
 
             this.SetupEvents();
         }

@@ -78,17 +78,17 @@ namespace ZENDENIX.Mobile.Droid.Fragments
         data.VisibleTab = tabType;
 
         var searchToHideContainer = schoolName.Parent as ViewGroup;
-        searchToHideContainer.Visibility = tabManager.VisibleTab.Type != TabType.SchoolDistrict ? ViewStates.Visible : ViewStates.Gone;
+        searchToHideContainer.Visibility = tabManager.VisibleTab.Type != TabType.SchoolSearchSchoolDistrict ? ViewStates.Visible : ViewStates.Gone;
 
         switch (tabManager.VisibleTab.Type)
         {
-          case TabType.Nearby:
+          case TabType.SchoolSearchNearby:
             Blur();
             break;
-          case TabType.Geography:
+          case TabType.SchoolSearchGeography:
             geography.ShowKeyboard(Activity);
             break;
-          case TabType.SchoolDistrict:
+          case TabType.SchoolSearchSchoolDistrict:
             schoolDistrictGeography.ShowKeyboard(Activity);
             break;
         }
@@ -96,7 +96,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
       tabManager.AddTab(new Tab()
       {
-        Type = TabType.Nearby,
+        Type = TabType.SchoolSearchNearby,
         ButtonView = layoutView.FindViewById<RelativeLayout>(Resource.Id.nearbyButton),
         ContainerView = layoutView.FindViewById<View>(Resource.Id.nearby),
         DownArrowView = layoutView.FindViewById<CachedImageView>(Resource.Id.nearbyDown),
@@ -106,7 +106,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
       tabManager.AddTab(new Tab()
       {
-        Type = TabType.Geography,
+        Type = TabType.SchoolSearchGeography,
         ButtonView = layoutView.FindViewById<Button>(Resource.Id.geographyButton),
         ContainerView = layoutView.FindViewById<View>(Resource.Id.geography_container),
         DownArrowView = layoutView.FindViewById<CachedImageView>(Resource.Id.geographyDown)
@@ -114,7 +114,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
       tabManager.AddTab(new Tab()
       {
-        Type = TabType.SchoolDistrict,
+        Type = TabType.SchoolSearchSchoolDistrict,
         ButtonView = layoutView.FindViewById<Button>(Resource.Id.schoolDistrictButton),
         ContainerView = layoutView.FindViewById<View>(Resource.Id.schoolDistrict_container),
         DownArrowView = layoutView.FindViewById<CachedImageView>(Resource.Id.schoolDistrictDown)
@@ -163,13 +163,13 @@ namespace ZENDENIX.Mobile.Droid.Fragments
         Blur();
         switch (tabManager.VisibleTab.Type)
         {
-          case TabType.Nearby:
+          case TabType.SchoolSearchNearby:
             SearchForSchoolsNearby(5);
             break;
-          case TabType.Geography:
+          case TabType.SchoolSearchGeography:
             SearchInArea(geography.Text, true);
             break;
-          case TabType.SchoolDistrict:
+          case TabType.SchoolSearchSchoolDistrict:
             schoolName.Text = string.Empty;
             SearchInArea(schoolDistrictGeography.Text, false);
             break;
@@ -181,11 +181,11 @@ namespace ZENDENIX.Mobile.Droid.Fragments
     {
       switch (tabManager.VisibleTab.Type)
       {
-        case TabType.Geography:
+        case TabType.SchoolSearchGeography:
           if (!geography.ValidateRequired("Please enter an area to search"))
             return false;
           break;
-        case TabType.SchoolDistrict:
+        case TabType.SchoolSearchSchoolDistrict:
           if (!schoolDistrictGeography.ValidateRequired("Please enter an area to search"))
             return false;
           break;

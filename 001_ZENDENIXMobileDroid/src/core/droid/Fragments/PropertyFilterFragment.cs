@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Graphics;
+using Point = Android.Graphics.Point;
 using Android.Animation;
 using Android.OS;
 using Android.Runtime;
@@ -76,10 +77,10 @@ namespace ZENDENIX.Mobile.Droid.Fragments
         private void SetupEvents()
         {
             var propertyModeToggle = layoutView.FindViewById<CustomToggleSwitch>( Resource.Id.fragment_property_filter_mode_toggle );
-            propertyModeToggle.Checked = PropertyMode == PropertyMode.Mls;
+            propertyModeToggle.Checked = PropertyMode == PropertyMode.Residential;
             propertyModeToggle.CheckedChange += ( sender, e ) =>
             {
-                var propertyMode = e ? PropertyMode.Mls : PropertyMode.PublicRecord;
+                var propertyMode = e ? PropertyMode.Residential : PropertyMode.Commercial;
                 SaveProfile( propertyMode, () => MessageHub.PublishAsync( new PropertyModeRefreshMessage( this ) ) );
             };
 

@@ -31,7 +31,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 			base.SubscribeToMessages();
 			base.Subscriptions.Add<FragmentRefreshMessage>(delegate(FragmentRefreshMessage m)
 			{
-				if (m.Content == RefreshType.RecentNotes)
+				if (m.Content == RefreshType.NotesChanged)
 				{
 					data.Notes = null;
 				}

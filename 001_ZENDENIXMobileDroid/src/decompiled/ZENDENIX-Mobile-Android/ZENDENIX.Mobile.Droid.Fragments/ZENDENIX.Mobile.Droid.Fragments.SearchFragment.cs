@@ -34,7 +34,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
 		private SearchListAdapter advancedAdapter;
 
-		private static TabType defaultVisibleTab = TabType.Advanced;
+		private static TabType defaultVisibleTab = TabType.SearchAdvanced;
 
 		public override void OnCreate(global::Android.OS.Bundle savedInstanceState)
 		{
@@ -62,15 +62,15 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 					{
 					default:
 						return;
-					case RefreshType.RecentSearches:
+					case RefreshType.RecentSearchChanged:
 					case RefreshType.RecentSearchesAndProperties:
 						data.RecentSearches = null;
 						return;
-					case RefreshType.SavedSearches:
+					case RefreshType.SavedSearchChanged:
 					case RefreshType.SavedSearchesAndProperties:
 						data.SavedSearches = null;
 						return;
-					case RefreshType.MarketAreas:
+					case RefreshType.MarketAreaChanged:
 						break;
 					}
 					data.MarketAreas = null;
@@ -83,7 +83,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 			recentList = layoutView.FindViewById<ListView>(2131231630);
 			savedList = layoutView.FindViewById<ListView>(2131231763);
 			advancedList = layoutView.FindViewById<ListView>(2131230806);
-			searchBuilder = new global::ZENDENIX.Mobile.Droid.Adapters.SearchBuilder(layoutView, 2131231929, 2131232202, 2131231897, 2131231874, 2131231931, 1111, "Speak address to search", LocationSearchType.Default, null, null, registerSuggestionView: true, forMap: true, prependSearchAction: true);
+			searchBuilder = new global::ZENDENIX.Mobile.Droid.Adapters.SearchBuilder(layoutView, 2131231929, 2131232202, 2131231897, 2131231874, 2131231931, 1111, "Speak address to search", LocationSearchType.Property, null, null);
 			searchBuilder.Initialize();
 			SetupSearchBox();
 			SetupSearchTabs();
@@ -101,14 +101,14 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 			{
 				tabManager.AddTab(new Tab
 				{
-					Type = TabType.Recents,
+					Type = TabType.SearchRecent,
 					ButtonView = layoutView.FindViewById<Button>(2131231628),
 					ContainerView = layoutView.FindViewById<View>(2131231629),
 					ListView = recentList
 				});
 				tabManager.AddTab(new Tab
 				{
-					Type = TabType.Saved,
+					Type = TabType.SearchSaved,
 					ButtonView = layoutView.FindViewById<DrawableButton>(2131231761),
 					ContainerView = layoutView.FindViewById<View>(2131231762),
 					ListView = savedList
@@ -117,7 +117,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 				{
 					tabManager.AddTab(new Tab
 					{
-						Type = TabType.Advanced,
+						Type = TabType.SearchAdvanced,
 						ButtonView = layoutView.FindViewById<Button>(2131230804),
 						ContainerView = layoutView.FindViewById<View>(2131230805),
 						ListView = advancedList
@@ -223,10 +223,10 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 			};
 			layoutView.FindViewById<CachedImageView>(2131231902).Click += delegate
 			{
-				Task.Run(async delegate
+				ApplicationContext.Activity.WaitForTask(Task.Run(async delegate
 				{
 					await PropertySearchHelper.ExecuteSearchByRadiusAsync();
-				}).LogExceptions().WaitForTask(ApplicationContext.Activity, "Searching for properties...", "Error searching for properties");
+				}).LogExceptions(), "Searching for properties...", "Error searching for properties");
 			};
 		}
 
@@ -256,7 +256,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 				data.ShowMarketAreas = !data.ShowMarketAreas;
 				advancedAdapter.AddAdvancedSearches(data.MarketAreas, data.ShowMarketAreas);
 				break;
-			case CombinedSearchResultType.AllMarketAreas:
+			case CombinedSearchResultType.ManageMarketAreas:
 			{
 				NavigationContext navigationContext = NavigationContext.Default();
 				navigationContext.Data.PutObject(EXTRA_DATA, new SearchAdvancedMarketAreasFragmentBundle
@@ -267,10 +267,10 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 				break;
 			}
 			default:
-				Task.Run(async delegate
+				Activity.WaitForTask(Task.Run(async delegate
 				{
 					await PropertySearchHelper.SearchAsync(search);
-				}, cts.Token).LogExceptions().WaitForTask(Activity, "Searching...", "Error retrieving search results", null, cts);
+				}, cts.Token).LogExceptions(), "Searching...", "Error retrieving search results", null, cts);
 				if (search.RecentSearch != null)
 				{
 					Analytics.Event(new AnalyticsEvent
@@ -306,7 +306,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 				return (position < adapter.Results.Count) ? adapter.Results[position] : null;
 			}, delegate(SwipeDirection direction, int position)
 			{
-				if (adapter.Results[position].Type == CombinedSearchResultType.RecentSearch)
+				if (adapter.Results[position].Type == CombinedSearchResultType.SearchCriteria)
 				{
 					return 1;
 				}

@@ -45,8 +45,8 @@ namespace ZENDENIX.Mobile.Droid.Activities {
             var cts = new CancellationTokenSource();
             TaskActionsDroid.LogExceptions(Task.Run(async () => {
                 await MaintenanceMessageHelper.CheckForBlockingMessages(
-                    onMessage: message => SetupForm(message),
-                    onSuccess: () => {
+                    showMessage: message => SetupForm(message),
+                    closeLockedScreen: () => {
                         // We only want to proceed to the next screen if we don't have any cached users. 
                         // If we have cached users, we want to let the user log back in to get back to the app.
                         // This prevents true maintenance from being a barrier to getting to the app and back out into the case of false positive.
@@ -55,7 +55,7 @@ namespace ZENDENIX.Mobile.Droid.Activities {
                         else
                             this.RedirectToHome();
                     }, 
-                    cancellationTokenSource: cts);
+                    cts: cts);
             }, cts.Token));
         }
 

@@ -23,7 +23,7 @@ namespace ZENDENIX.Mobile.Droid.Activities {
             this.FindViewById(Resource.Id.root_view).SetBackgroundResource(ApplicationTheme.Get(AuthContext.AnonymousPropertyMode).LoginBackgroundGradientDrawableId);
             this.SetupEvents();
 
-            Analytics.Event(new AnalyticsEvent() { Action = "Locked Out", Attributes = new Dictionary<string, string> { { "EmailAddress", emailAddress } } }, runAsync: true);
+            Analytics.Event(new AnalyticsEvent() { Action = "Locked Out", Attributes = new Dictionary<string, string> { { "EmailAddress", emailAddress } } }, upload: true);
         }
 
         private void SetupEvents() {

@@ -65,7 +65,7 @@ namespace ZENDENIX.Mobile.Droid.Activities {
             // Update the background based on the anonymous session property mode.
             var theme = ApplicationTheme.Get(AuthContext.AnonymousPropertyMode);
             this.FindViewById<CachedImageView>(Resource.Id.login_background).SetImageResource(theme.LoginBackgroundDrawableId);
-            this.applicationModeSwitch.Checked = (profile.PreferredPropertyMode == PropertyMode.RentalManagement);
+            this.applicationModeSwitch.Checked = (profile.PreferredPropertyMode == PropertyMode.Commercial);
 
             // Logo
             var logoUrl = profile.CoBrand?.LogoPreferredFullSizeUrl;
@@ -81,7 +81,7 @@ namespace ZENDENIX.Mobile.Droid.Activities {
 
         private void SetupEvents() {
             this.applicationModeSwitch.CheckedChange += (sender, e) => {
-                var ModeChanged = applicationModeSwitch.Checked ? PropertyMode.RentalManagement : PropertyMode.Sale;
+                var ModeChanged = applicationModeSwitch.Checked ? PropertyMode.Commercial : PropertyMode.Residential;
                 AuthContext.AnonymousPropertyMode = ModeChanged;
                 FindViewById<CachedImageView>(Resource.Id.login_background).SetImageResource(ApplicationTheme.Get(ModeChanged).LoginBackgroundDrawableId);
             };
@@ -147,7 +147,7 @@ namespace ZENDENIX.Mobile.Droid.Activities {
 
         private SigninModel GetSigninModel(String fingerprintCredential = null) {
             return new SigninModel() {
-                PropertyMode = this.applicationModeSwitch.Checked ? PropertyMode.RentalManagement : PropertyMode.Sale,
+                PropertyMode = this.applicationModeSwitch.Checked ? PropertyMode.Commercial : PropertyMode.Residential,
                 Username = this.emailText.Text,
                 Password = (fingerprintCredential ?? this.passwordText.Text), // Use fingerprint credential first, if non-null.
                 FingerprintUsed = !String.IsNullOrEmpty(fingerprintCredential)

@@ -227,7 +227,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
         {
             return (cancellationToken) =>
             {
-                adapterBundle.Plugin.QueryByGeometry(point, isDrawnPolygon: true, showLoadingPin: true, cancellationToken: cancellationToken);
+                adapterBundle.Plugin.QueryByGeometry(point, isDrawingRequest: true, cancelToken: cancellationToken);
             };
         }
 
@@ -235,7 +235,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
         {
             return (cancellationToken) =>
             {
-                adapterBundle.Plugin.QueryByGeometry(polygons, isDrawnPolygon: true, showLoadingPin: true, cancellationToken: cancellationToken);
+                adapterBundle.Plugin.QueryByGeometry(polygons, isDrawingRequest: true, cancelToken: cancellationToken);
             };
         }
 

@@ -34,7 +34,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                 imageView.SetBackgroundColor(Resource.Color.rootBackground);
             }
             var url = photoUrls[position];
-            imageView.SetUrl(url, cachedSource: false);
+            imageView.SetUrl(url);
 
             if (propertySelected != null)
             {

@@ -39,7 +39,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                         Action = "Map Actions Reloaded",
                         Attributes = new Dictionary<string, string>() { { "Type", "School" } }
                     },
-                    incrementSessionCounter: true);
+                    upload: true);
 
                 HideMenu(false, true);
                 bundle.ChangeStateManager.ToggleRedoSearchButtonVisibility(false);

@@ -28,7 +28,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
             Subscriptions.Add<FragmentRefreshMessage>(m =>
             {
-                if (m.Content == CommonEnums.RefreshType.PropertyViewChanged)
+                if (m.Content == CommonEnums.RefreshType.ReportPropertyChanged)
                 {
                     var property = m.CustomData as PropertySearchResultView;
 

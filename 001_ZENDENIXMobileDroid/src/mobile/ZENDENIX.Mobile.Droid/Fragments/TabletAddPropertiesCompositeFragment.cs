@@ -37,7 +37,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
             Subscriptions.Add<FragmentRefreshMessage>(m =>
             {
-                if (m.Content == CommonEnums.RefreshType.PropertyViewChanged)
+                if (m.Content == CommonEnums.RefreshType.ReportPropertyChanged)
                 {
                     var property = m.CustomData as PropertySearchResultView;
                     var selectedProperties = data.ReportConfig.State.Properties.Count();

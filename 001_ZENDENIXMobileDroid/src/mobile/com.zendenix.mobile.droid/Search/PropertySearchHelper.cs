@@ -65,7 +65,7 @@ namespace ZENDENIX.Mobile.Droid
             }
 
             /* Advanced Search */
-            var criteria = PropertySearchCriteriaBuilder.BuildForUserQuery(args.SearchQuery, includeMlsListingId: true);
+            var criteria = PropertySearchCriteriaBuilder.BuildForUserQuery(args.SearchQuery);
             PropertySearchCriteriaBuilder.UpdateWithAdvancedCriteria(criteria, args.ApnsOrTaxIds, args.OwnerOrCommercialTenantNames, args.Keywords);
 
             var searchRequestArgs = new PropertySearchRequestArgs { Criteria = criteria, IncludeSearchArea = true, SaveCriteria = false };
@@ -83,7 +83,7 @@ namespace ZENDENIX.Mobile.Droid
             {
                 switch (result.Action)
                 {
-                    case LocationStandardizationAction.RedirectToDetails:
+                    case LocationStandardizationAction.ViewProperty:
                         var property = await PropertySearchHelper.FillPropertyDetailsAsync(new PropertySearchResultView
                         {
                             PropertyMode = result.SingleMatch.PropertyMode ?? AuthContext.PropertyMode,
@@ -96,18 +96,18 @@ namespace ZENDENIX.Mobile.Droid
                         ServiceLocator.Get<ITinyMessengerHub>().PublishAsync(new FragmentRefreshMessage(new Object(), CommonEnums.RefreshType.ClearDetailsBackStack));
                         break;
 
-                    case LocationStandardizationAction.SearchOnNonUniqueSingleMatch:                        
+                    case LocationStandardizationAction.ViewSearchResults:                        
                         searchRequestArgs.Criteria = criteria = result.SingleMatchCriteria;
                         searchRequestArgs.RecentSearchLocation = result.SingleMatch;
                         await command.SearchAsync(searchRequestArgs, CompositeFragmentType.Map);
                         ServiceLocator.Get<ITinyMessengerHub>().PublishAsync(new FragmentRefreshMessage(new Object(), CommonEnums.RefreshType.ClearResultsBackStack));
                         break;
 
-                    case LocationStandardizationAction.ShowLocationSearchMatches:
+                    case LocationStandardizationAction.ViewSeveralMatches:
                         SearchMatchesHelper.Show(command, args.LayoutView, args.SearchQuery, result);
                         break;
 
-                    case LocationStandardizationAction.NoSearchResults:
+                    case LocationStandardizationAction.NoResults:
                         activity?.NotificationDialogBuilder().Warning("We were not able to find any matches. Please try another search.");
                         break;
                 }
@@ -129,22 +129,22 @@ namespace ZENDENIX.Mobile.Droid
 
             switch (search.Type)
             {
-                case CombinedSearchResultType.MlsNumber:
+                case SearchEnums.CombinedSearchResultType.MyListings:
                     activity.RunOnUi(() => NavigationHelper.Redirect<MyListingsFragment>());
                     break;
-                case CombinedSearchResultType.MarketArea:
+                case SearchEnums.CombinedSearchResultType.MarketArea:
                     await PropertySearchHelper.SearchMarketAreaAsync(search.MarketArea);
                     break;
-                case CombinedSearchResultType.AdvancedOwnerSearch:
+                case SearchEnums.CombinedSearchResultType.OwnerName:
                     activity.RunOnUi(() => NavigationHelper.Redirect<SearchAdvancedOwnerNameFragment>());
                     break;
-                case CombinedSearchResultType.AdvancedKeywordSearch:
+                case SearchEnums.CombinedSearchResultType.Keyword:
                     activity.RunOnUi(() => NavigationHelper.Redirect<SearchAdvancedKeywordFragment>());
                     break;
-                case CombinedSearchResultType.School:
+                case SearchEnums.CombinedSearchResultType.Schools:
                     activity.RunOnUi(() => NavigationHelper.Redirect<SearchAdvancedSchoolFragment>());
                     break;
-                case CombinedSearchResultType.Property:
+                case SearchEnums.CombinedSearchResultType.Property:
                     var property = await PropertySearchHelper.FillPropertyDetailsAsync(search.Property.ToPropertySearchResultView());
                     activity.RunOnUi(() => PropertySearchHelper.RedirectToPropertyDetails(property));
                     break;

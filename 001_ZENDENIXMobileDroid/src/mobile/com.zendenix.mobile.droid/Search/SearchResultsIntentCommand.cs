@@ -24,7 +24,7 @@ namespace ZENDENIX.Mobile.Droid
         {
             if (this.Metadata == null) { return; }
 
-            if (this.Metadata.SearchType != SearchType.SchoolSearch)
+            if (this.Metadata.SearchType != SearchType.Schools)
             { this.ExecutePropertySearch(); return; }
 
             this.ExecuteSchoolSearch();
@@ -38,7 +38,7 @@ namespace ZENDENIX.Mobile.Droid
            {
                await this.CheckPropertyMode();
 
-               var criteria = PropertySearchCriteriaBuilder.BuildForUserQuery(this.Metadata.Address, includeMlsListingId: true);
+               var criteria = PropertySearchCriteriaBuilder.BuildForUserQuery(this.Metadata.Address);
                var location = GpsHelper.GetCurrentLocation(false) ?? AuthContext.SigninData.UserCentroid;
 
                var input = new PropertyAddressStandardizationInputModel
@@ -50,7 +50,7 @@ namespace ZENDENIX.Mobile.Droid
                {
                    switch (result.Action)
                    {
-                       case LocationStandardizationAction.RedirectToDetails:
+                       case LocationStandardizationAction.ViewProperty:
                            var property = await PropertySearchHelper.FillPropertyDetailsAsync(new PropertySearchResultView
                            {
                                PropertyMode = AuthContext.PropertyMode,
@@ -62,7 +62,7 @@ namespace ZENDENIX.Mobile.Droid
                            activity.RunOnUi(() => this.RedirectToPropertyDetails(property, result.SingleMatch));
                            break;
 
-                       case LocationStandardizationAction.SearchOnNonUniqueSingleMatch:
+                       case LocationStandardizationAction.ViewSearchResults:
                            var redirectSearchCommand = RedirectPropertySearchCommand.Instance;
                            var searchType = this.Metadata.IsListView ? CompositeFragmentType.List : CompositeFragmentType.Map;
                            await redirectSearchCommand.SearchAsync(new PropertySearchRequestArgs
@@ -72,11 +72,11 @@ namespace ZENDENIX.Mobile.Droid
                            }, searchType);
                            break;
 
-                       case LocationStandardizationAction.ShowLocationSearchMatches:
+                       case LocationStandardizationAction.ViewSeveralMatches:
                            this.ShowMatches(result);
                            break;
 
-                       case LocationStandardizationAction.NoSearchResults:
+                       case LocationStandardizationAction.NoResults:
                            activity?.NotificationDialogBuilder().Warning("We were not able to find any search results");
                            break;
                    }
@@ -85,7 +85,7 @@ namespace ZENDENIX.Mobile.Droid
                {
                    activity?.NotificationDialogBuilder().Warning("Error searching properties");
                }
-           }, cts.Token)), "Searching properties...", "Error searching properties", cancellationToken: cts);
+           }, cts.Token)), "Searching properties...", "Error searching properties", cancellationTokenSource: cts);
         }
 
         private void RedirectToPropertyDetails(PropertySearchResultView property, LocationModel recentPropertyLocation)

@@ -160,7 +160,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                 layoutView.FindViewById<TextView>(Resource.Id.notephoto_updatedtext).Text = latestDate.ToString("M/d/yyyy h:mm tt");
             }
 
-            var listAdapter = new NotePhotoListAdapter(Resource.Layout.list_item_notephoto, data.Notes, shouldAllowEditing: true);
+            var listAdapter = new NotePhotoListAdapter(Resource.Layout.list_item_notephoto, data.Notes, isEditable: true);
 
             listAdapter.ReportCoverSelected += (sender, e) =>
             {
@@ -216,7 +216,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
             {
                 FilePath = filePath,
                 NoteType = NoteType.Photo,
-                ContentType = ContentType.JPG,
+                ContentType = ContentType.ImageJpg,
                 IsBinary = true,
                 Product = Product.ZendenixPhotoNote,
                 IsNotePublic = true
@@ -269,7 +269,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
         void OpenGallery()
         {
-            AddPhotoHelper.OpenGallery(this, "Select photos to add to Notes", 1390, isMultiSelect: true);
+            AddPhotoHelper.OpenGallery(this, "Select photos to add to Notes", 1390, multiple: true);
         }
 
         void AddPhotosFromAlbum(System.Collections.Generic.List<SavePhotoResult> results)

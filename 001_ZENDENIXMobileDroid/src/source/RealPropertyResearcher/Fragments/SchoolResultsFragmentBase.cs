@@ -31,7 +31,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
             {
                 if (data.FilterSortingBundle.SortOptions == null)
                 {
-                    var results = await DataSdk.PropertySearches.GetSortColumnsAsync(SearchType.School, PropertyMode, cts.Token);
+                    var results = await DataSdk.PropertySearches.GetSortColumnsAsync(SearchType.Schools, PropertyMode, cts.Token);
                     data.FilterSortingBundle.SortOptions = results;
                 }
 

@@ -180,8 +180,7 @@ public class ProfileViewBuilder : SettingsViewBuilderBase
 		if (!string.IsNullOrEmpty(profile.PhotoFullSizeUrl))
 		{
 			profileImage.SetUrl(profile.PhotoFullSizeUrl,
-				placeholderResId: Resource.Drawable.image_placeholder,
-				allowDebugResources: false);
+				loadingResourceId: Resource.Drawable.image_placeholder);
 		}
 		else
 		{
@@ -192,8 +191,7 @@ public class ProfileViewBuilder : SettingsViewBuilderBase
 		if (!string.IsNullOrEmpty(profile.LogoFullSizeUrl))
 		{
 			profileLogoImage.SetUrl(profile.LogoFullSizeUrl,
-				placeholderResId: Resource.Drawable.image_placeholder,
-				allowDebugResources: false);
+				loadingResourceId: Resource.Drawable.image_placeholder);
 		}
 		else
 		{
@@ -293,7 +291,7 @@ public class ProfileViewBuilder : SettingsViewBuilderBase
 				{ "Photo Added", (profile.PhotoBytes != null && profile.PhotoBytes.Any()).ToString() },
 				{ "Logo Added", (profile.LogoBytes != null && profile.LogoBytes.Any()).ToString() }
 			}
-		}, sendNow: true);
+		}, upload: true);
 	}
 
 	void Refresh()
@@ -303,14 +301,14 @@ public class ProfileViewBuilder : SettingsViewBuilderBase
 
 	public void AddPhoto()
 	{
-		if (!PermissionHelper.Check(new string[] { Android.Manifest.Permission.WriteExternalStorage, Android.Manifest.Permission.Camera }, 520, Resource.String.permission_camera_write, showRequest: true)) return;
+		if (!PermissionHelper.Check(new string[] { Android.Manifest.Permission.WriteExternalStorage, Android.Manifest.Permission.Camera }, 520, Resource.String.permission_camera_write, requestPermissions: true)) return;
 		this.photoFile = AddPhotoHelper.GenerateTempPhotoFile();
 		AddPhotoHelper.ShowPhotoOrAlbumToast("Add Photo", 100, photoFile);
 	}
 
 	public void AddLogo()
 	{
-		if (!PermissionHelper.Check(new string[] { Android.Manifest.Permission.WriteExternalStorage, Android.Manifest.Permission.Camera }, 521, Resource.String.permission_camera_write, showRequest: true)) return;
+		if (!PermissionHelper.Check(new string[] { Android.Manifest.Permission.WriteExternalStorage, Android.Manifest.Permission.Camera }, 521, Resource.String.permission_camera_write, requestPermissions: true)) return;
 		this.photoFile = AddPhotoHelper.GenerateTempPhotoFile();
 		AddPhotoHelper.ShowPhotoOrAlbumToast("Add Logo", 101, photoFile);
 	}

@@ -51,21 +51,21 @@ namespace ZENDENIX.Mobile.Droid
                     {
                         case 0:
                         {
-                            this.settings.ApiEnvironment = BuildEnvironment.Production;
+                            this.settings.ApiEnvironment = BuildEnvironment.Prod;
                             this.IsDirty = true;
                             break;
                         }
 
                         case 1:
                         {
-                            this.settings.ApiEnvironment = BuildEnvironment.Stage;
+                            this.settings.ApiEnvironment = BuildEnvironment.Test;
                             this.IsDirty = true;
                             break;
                         }
 
                         case 2:
                         {
-                            this.settings.ApiEnvironment = BuildEnvironment.Development;
+                            this.settings.ApiEnvironment = BuildEnvironment.Dev;
                             this.IsDirty = true;
                             break;
                         }
@@ -79,8 +79,8 @@ namespace ZENDENIX.Mobile.Droid
             int visibleTab;
             switch (this.settings.ApiEnvironment)
             {
-                case BuildEnvironment.Stage: visibleTab = 1; break;
-                case BuildEnvironment.Production: visibleTab = 0; break;
+                case BuildEnvironment.Test: visibleTab = 1; break;
+                case BuildEnvironment.Prod: visibleTab = 0; break;
                 default: visibleTab = 2; break;
             }
 

@@ -11,7 +11,7 @@ public static class InputValidationUtilities
     /// <summary>
     /// True when the whole input matches the pattern (letter case ignored); false for no input.
     /// </summary>
-    public static bool MatchesRegex(string input, string pattern)
+    public static bool MatchesRegex(this string input, string pattern)
     {
         if (string.IsNullOrEmpty(input) || string.IsNullOrEmpty(pattern))
         {

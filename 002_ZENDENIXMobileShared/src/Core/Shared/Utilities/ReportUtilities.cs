@@ -250,7 +250,7 @@ public static class ReportUtilities
     /// Return a report request for a Commercial Tenant Data Report containing just two report parts:
     ///    a section and an element.
     /// </summary>
-    public static ReportRequestInputModel ToTenantReportRequestInputModel(PropertySearchResultView property)
+    public static ReportRequestInputModel ToTenantReportRequestInputModel(this PropertySearchResultView property)
     {
         return new()
         {

@@ -157,7 +157,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                         ShowPropertyDetails(layoutView, property);
                     });
                 }
-                ApplicationContext.Activity.WaitForTask(Task.Run(TaskAsync, cts.Token).LogExceptions(), "Retrieving property...", "Error retrieving property details", cts: cts);
+                ApplicationContext.Activity.WaitForTask(Task.Run(TaskAsync, cts.Token).LogExceptions(), "Retrieving property...", "Error retrieving property details", cancellationTokenSource: cts);
             }
             else
             {
@@ -224,7 +224,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                     TaskActionsDroid.ToastError("Error retrieving search results");
                 }
             }
-            ApplicationContext.Activity.WaitForTask(Task.Run(TaskAsync, loadToken.Token).LogExceptions(), "Loading properties...", "Error retrieving search results", cts: loadToken);
+            ApplicationContext.Activity.WaitForTask(Task.Run(TaskAsync, loadToken.Token).LogExceptions(), "Loading properties...", "Error retrieving search results", cancellationTokenSource: loadToken);
         }
 
         public void ShowPropertyDetails(View layoutView, PropertySearchResultView property)

@@ -8,7 +8,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 {
     public class PropertyMapFooterEventManager : MapFooterEventManagerBase
     {
-        public void AttachEvents(View layoutView, MapAdapter adapter, bool hideLegend)
+        public void AttachEvents(View layoutView, MapAdapter adapter, bool hideLegend = false)
         {
             bundle = adapter.Bundle;
 

@@ -37,7 +37,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                         this.bundle.Plugin.ShowOverlayResults();
 
                         var hub = ServiceLocator.Get<ITinyMessengerHub>();
-                        var message = new FragmentRefreshMessage(this, CommonEnums.RefreshType.SearchTitle)
+                        var message = new FragmentRefreshMessage(this, CommonEnums.RefreshType.SavedSearchChanged)
                         {
                             SearchCriteriaId = data.FilterSortingBundle.SearchCriteriaId,
                             IsSaved = bundle.IsSaved,

@@ -139,7 +139,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                 currentLocationMarker.SetIcon(
                     BitmapDescriptorFactory.FromResource(
                         adapterBundle.CompassManager.OrientationMode ==
-                            MarkerOrientationMode.Direction ?
+                            MapOrientationMode.User ?
                         Resource.Drawable.ic_markerCurrentLocationFacing :
                         Resource.Drawable.ic_markerCurrentLocation)
                     );
@@ -174,7 +174,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
                         using (var icon = BitmapDescriptorFactory.FromResource(
                             adapterBundle.CompassManager.OrientationMode ==
-                            MarkerOrientationMode.Direction ?
+                            MapOrientationMode.User ?
                             Resource.Drawable.ic_markerCurrentLocationFacing :
                             Resource.Drawable.ic_markerCurrentLocation))
                         {

@@ -115,7 +115,7 @@ namespace ZENDENIX.Mobile.Droid
 		{
 			if (index == 0)
 			{
-				var searchCriteriaId = (search.SavedSearch ?? (SearchCriteriaBaseModel)search.RecentSearch)?.SearchCriteriaId;
+				var searchCriteriaId = search.SavedSearch?.SearchCriteriaId ?? search.RecentSearch?.SearchCriteriaId;
 
 				var criteria = new PropertySearchCriteriaModel { SourceSearchCriteriaId = searchCriteriaId.Value };
 				SavedHelper.ToggleSearch(criteria, search.IsSaved, (result) => {
@@ -148,7 +148,7 @@ namespace ZENDENIX.Mobile.Droid
 				CanSwipe = (position, direction, view) =>
 				{
 					var search = searchGetter(position);
-					if (search == null || search.Type != SearchEnums.CombinedSearchResultType.COMBINED_SEARCH_RESULT_TYPE_PROPERTY_DETAIL || !search.IsSaved)
+					if (search == null || search.Type != SearchEnums.CombinedSearchResultType.Property || !search.IsSaved)
 						return (SwipeabilityResult)false;
 
 					var result = (SwipeabilityResult)(direction == SwipeDirection.Left);

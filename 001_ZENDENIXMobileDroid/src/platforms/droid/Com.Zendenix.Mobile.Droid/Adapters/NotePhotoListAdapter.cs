@@ -160,7 +160,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 					var size = ScreenHelper.GetDimensions();
 					var url = result.GetImageUrl(width: size.X/2);
 
-					viewHolder.Photo.SetUrl(url, scaled: true);
+					viewHolder.Photo.SetUrl(url, requiresAuth: true);
 				}
 			}
 			else
@@ -205,7 +205,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                 var activity = ApplicationContext.Activity;
                 activity.WaitForTask(TaskActionsDroid.LogExceptions(Task.Run(async () =>
                 {
-                    var noteType = PropertyPhotoType.Note;
+                    var noteType = PropertyPhotoType.ReportCoverPage;
                     var noteId = selected ? note.NoteId : default(int?);
                     await DataSdk.Properties.SavePropertyPhotoAsync(note.PropertyId, noteType, noteId);
 

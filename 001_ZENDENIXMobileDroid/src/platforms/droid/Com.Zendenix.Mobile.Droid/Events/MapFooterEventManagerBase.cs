@@ -20,7 +20,7 @@ namespace ZENDENIX.Mobile.Droid
 			enableLogging = false;
 		}
 
-		public virtual void AttachEvents(View layoutView, MapAdapter adapter, bool hideLegend)
+		public virtual void AttachEvents(View layoutView, MapAdapter adapter, bool hideLegend = false)
 		{
 			this.layoutView = layoutView;
 			this.adapter = adapter;

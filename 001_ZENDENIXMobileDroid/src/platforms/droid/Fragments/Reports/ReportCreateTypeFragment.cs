@@ -52,7 +52,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                     Resource.Id.search_microphone,
                     1111,
                     "Speak address to search",
-                    LocationSearchType.Stacked,
+                    LocationSearchType.Report,
                     Search,
                     SearchBySuggestion,
                     true,
@@ -221,7 +221,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
             listView!.Visibility = ViewStates.Invisible;
             ApplicationContext.Activity.WaitForTask(TaskActionsDroid.LogExceptions(Task.Run(async () =>
             {
-                var userLocation = GpsHelper.GetCurrentLocation(allowDefault: false) ?? AuthContext.SigninData!.UserCentroid;
+                var userLocation = GpsHelper.GetCurrentLocation() ?? AuthContext.SigninData!.UserCentroid;
 
                 // Interpret the query
                 var analyzedSearch = await DataSdk.Reports.StandardizeUserQueryForReportsAsync(
@@ -235,10 +235,10 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
                 switch (analyzedSearch.Action)
                 {
-                    case LocationStandardizationAction.MatchAddress:
+                    case LocationStandardizationAction.ViewProperty:
                         FilterReportTypesByProperty(analyzedSearch);
                         break;
-                    case LocationStandardizationAction.FoundSingle:
+                    case LocationStandardizationAction.ViewSearchResults:
                         if (analyzedSearch.SingleMatch.PlaceId > 0)
                             FilterReportTypesByPlace(analyzedSearch.SingleMatch.PlaceId.Value, persistSearchCriteria);
                         else if (analyzedSearch.SingleMatch.SearchAreaId > 0)
@@ -246,10 +246,10 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                         else
                             Activity.NotificationDialogBuilder().Warning("A report can only be run on a property, place, or search area. Please try another search.", ToastLength.Short);
                         break;
-                    case LocationStandardizationAction.Multiple:
+                    case LocationStandardizationAction.ViewSeveralMatches:
                         SearchMatchesHelper.Show(layoutView!, searchQuery, analyzedSearch, null, (match) => SearchByMatch(match));
                         break;
-                    case LocationStandardizationAction.NoMatches:
+                    case LocationStandardizationAction.NoResults:
                         Activity.NotificationDialogBuilder().Warning("We were not able to find any matches. Please try another search.", ToastLength.Short);
                         break;
                 }
@@ -344,7 +344,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
         {
             if (data!.State.SelectedType != null)
             {
-                if (data!.State.SelectedType!.ReportType == ReportType.Comps && data!.State.SelectedSchool == null)
+                if (data!.State.SelectedType!.ReportType == ReportType.ResidentialSchoolReport && data!.State.SelectedSchool == null)
                     Next<ReportCreateSchoolListFragment>();
                 else if (data!.State.IsCompAnalysis)
                     RedirectToCompAnalysis();

@@ -1,4 +1,5 @@
 using Android.Views;
+using Android.Widget;
 using ZENDENIX.Mobile.Droid.Activities;
 using ZENDENIX.Mobile.Shared;
 using ZENDENIX.Mobile.Droid.Adapters;

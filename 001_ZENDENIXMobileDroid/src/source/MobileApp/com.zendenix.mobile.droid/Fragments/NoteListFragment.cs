@@ -9,7 +9,6 @@ using Android.OS;
 using Android.Widget;
 using ZENDENIX.Mobile.Droid.Adapters;
 using ZENDENIX.Mobile.Shared;
-using AbstractUi;
 using ZENDENIX.Mobile.Shared.Sdk;
 
 namespace ZENDENIX.Mobile.Droid.Fragments
@@ -27,7 +26,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 		{
 			base.SubscribeToMessages();
 			Subscriptions.Add<FragmentRefreshMessage>((FragmentRefreshMessage m) => {
-				if (m.Content == CommonEnums.RefreshType.Notes) {
+				if (m.Content == CommonEnums.RefreshType.NotesChanged) {
 					data.Notes = null;
 				}
 			});

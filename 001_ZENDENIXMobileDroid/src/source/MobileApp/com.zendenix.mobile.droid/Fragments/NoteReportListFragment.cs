@@ -9,7 +9,6 @@ using AndroidX.SwipeRefreshLayout.Widget;
 using Android.Widget;
 using ZENDENIX.Mobile.Droid.Adapters;
 using ZENDENIX.Mobile.Shared;
-using AbstractUi;
 
 namespace ZENDENIX.Mobile.Droid.Fragments
 {
@@ -26,7 +25,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 		{
 			base.SubscribeToMessages();
 			Subscriptions.Add<FragmentRefreshMessage>((FragmentRefreshMessage m) => {
-				if (m.Content == CommonEnums.RefreshType.Reports) {
+				if (m.Content == CommonEnums.RefreshType.ReportsChanged) {
 					data.Reports = null;
 					if (IsTopFragment) Refresh();
 				}
@@ -36,7 +35,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 		override protected void Initialize (Bundle savedInstanceState) {
 			base.Initialize(savedInstanceState);
 
-			layoutView.FindViewById<DrawableButton>(Resource.Id.report_list_report_btn).Click += (sender, e) => ReportHelper.CreateReport(data.Property, analyticsView: Message.Analytics.Ui.ReportList);
+			layoutView.FindViewById<DrawableButton>(Resource.Id.report_list_report_btn).Click += (sender, e) => ReportHelper.CreateReport(data.Property, source: Message.Analytics.Ui.ReportList);
 
 			var notesBtn = layoutView.FindViewById<DrawableButton>(Resource.Id.note_report_switch_btn);
 			notesBtn.Text = "Notes";
@@ -71,7 +70,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 		{
 			var tasks = new List<DataTask>();
 
-			var reportTask = ZENDENIX.Mobile.Shared.Sdk.DataSdk.Reports.GetMyReportsByPropertyAsync(data.Property.PropertyId, PropertyMode.ToReportMode(), cts.Token);
+			var reportTask = ZENDENIX.Mobile.Shared.DataSdk.Reports.GetMyReportsByPropertyAsync(data.Property.PropertyId, PropertyMode.ToReportMode(), cts.Token);
 			tasks.Add(new DataTask {
 				TaskFactory = () => reportTask,
 				Success = () => {

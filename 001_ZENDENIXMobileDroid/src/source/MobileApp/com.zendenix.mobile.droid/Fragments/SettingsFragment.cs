@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Widget;
 using ZENDENIX.Mobile.Droid.Adapters;
 using ZENDENIX.Mobile.Shared;
-using AbstractUi;
 
 namespace ZENDENIX.Mobile.Droid.Fragments
 {
@@ -32,10 +31,10 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 			Subscriptions.Add<PermissionsChangedMessage>((PermissionsChangedMessage m) => {
 				switch (m.Content)
 				{
-					case (int)CommonEnums.PermissionsRequestCode.ReadExternalStorageForPhoto:
+					case PermissionRequestCodes.AddProfilePhoto:
 						RunOnUi(() => adapter.ProfileViewBuilder.AddPhoto());
 						break;
-					case (int)CommonEnums.PermissionsRequestCode.ReadExternalStorageForLogo:
+					case PermissionRequestCodes.AddProfileLogo:
 						RunOnUi(() => adapter.ProfileViewBuilder.AddLogo());
 						break;
 				}
@@ -84,8 +83,8 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 		{
 			switch (requestCode)
 			{
-				case (int)CommonEnums.ActivityResultCode.PhotoPicked:
-				case (int)CommonEnums.ActivityResultCode.LogoPicked:
+				case AddPhotoHelper.REQUEST_CODE_PROFILE_PHOTO:
+				case AddPhotoHelper.REQUEST_CODE_PROFILE_LOGO:
 					adapter.ProfileViewBuilder.OnActivityResult(requestCode, resultCode, data);
 					break;
 				default:

@@ -40,7 +40,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
             int voiceToggleResourceId = Resource.Id.voiceToggle,
             int voiceCommandRequestCode = ApplicationConstants.VoiceResultRequestCode,
             string voiceCommandMessage = "Speak address to search",
-            LocationSearchType suggestionType = LocationSearchType.Suggestion,
+            LocationSearchType suggestionType = LocationSearchType.Property,
             Action<string> search = null,
             Action<CombinedSearchResultView> suggestionsSearch = null,
             bool handleSearchButtonClick = true,
@@ -79,11 +79,11 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
             if (this.suggestionsList != null)
             {
-                this.suggestionsAdapter = new SuggestionsSearchListAdapter(this.suggestionType, this.searchText, this.suggestionsList);
+                this.suggestionsAdapter = new SuggestionsSearchListAdapter(this.suggestionType, this.searchText, this.suggestionsList, Resource.Layout.list_advanced_view, 0);
                 this.suggestionsList.Adapter = this.suggestionsAdapter;
             }
 
-            if (AuthContext.PropertyMode == PropertyMode.Sale)
+            if (AuthContext.PropertyMode == PropertyMode.Commercial)
             {
                 this.searchText.Hint = this.searchText.Hint.Replace(" MLS", " CIE/MLS");
             }
@@ -115,7 +115,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                 e.Handled = false;
             };
 
-            if (AuthContext.PropertyMode == PropertyMode.Sale && this.searchButton != null)
+            if (AuthContext.PropertyMode == PropertyMode.Commercial && this.searchButton != null)
             {
                 this.searchButton.SetBackgroundColor(Color.White);
                 this.searchButton.SetTextColor(Resource.Color.rep_red);
@@ -147,7 +147,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
                         CancellationTokenSource tokenSource = new CancellationTokenSource();
 
-                        ApplicationContext.Activity.WaitForTask(Task.Run(async () => await PropertySearchHelper.SearchAsync(args), tokenSource.Token).LogExceptions(), "Searching...", "Error retrieving search results", cancelTokenSource: tokenSource);
+                        ApplicationContext.Activity.WaitForTask(Task.Run(async () => await PropertySearchHelper.SearchAsync(args), tokenSource.Token).LogExceptions(), "Searching...", "Error retrieving search results", cancellationTokenSource: tokenSource);
                     }
                     else
                     {
@@ -211,7 +211,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
                 CancellationTokenSource tokenSource = new CancellationTokenSource();
 
-                ApplicationContext.Activity.WaitForTask(Task.Run(async () => await PropertySearchHelper.SearchAsync(args), tokenSource.Token).LogExceptions(), "Searching...", "Error retrieving search results", cancelTokenSource: tokenSource);
+                ApplicationContext.Activity.WaitForTask(Task.Run(async () => await PropertySearchHelper.SearchAsync(args), tokenSource.Token).LogExceptions(), "Searching...", "Error retrieving search results", cancellationTokenSource: tokenSource);
             }
             else
             {

@@ -28,7 +28,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 				activity.WaitForTask(TaskActionsDroid.LogExceptions(Task.Run(async () =>
 				{
 					var request = data.Property.ToTenantReportRequestInputModel();
-					var report = await Shared.Sdk.DataSdk.Reports.RequestReportAsync(request);
+					var report = await DataSdk.Reports.RequestReportAsync(request);
 					if (report != null)
 					{
 						if (report.ReportId > 0)

@@ -90,11 +90,11 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 		public void SetupHeaderAndFooter()
 		{
 			this.propertyModeSwitch = headerView.FindViewById<CustomToggleSwitch>(Resource.Id.switchPropertyMode);
-			this.propertyModeSwitch.Checked = propertyMode == PropertyMode.Agent;
+			this.propertyModeSwitch.Checked = propertyMode == PropertyMode.Commercial;
 			headerView.SetBackgroundColor(this.propertyModeSwitch.Checked ? Resource.Color.zendenix_red_bright : Resource.Color.zendenix_teal2);
 			this.propertyModeSwitch.CheckedChange += (sender, e) =>
 			{
-				this.propertyMode = e ? PropertyMode.Agent : PropertyMode.Homeowner;
+				this.propertyMode = e ? PropertyMode.Commercial : PropertyMode.Residential;
 				headerView.SetBackgroundColor(e ? Resource.Color.zendenix_red_bright : Resource.Color.zendenix_teal2);
 			};
 
@@ -244,7 +244,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 			{
 				case SettingsGroupType.Welcome_Guide:
 					this.welcomePager = view.FindViewById<ViewPager>(Resource.Id.pager);
-					this.welcomePager.Adapter = new WelcomePagerAdapter((Activity)ApplicationContext.Activity, this.welcomePager, isLogin: false, screenSource: "Settings");
+					this.welcomePager.Adapter = new WelcomePagerAdapter((Activity)ApplicationContext.Activity, this.welcomePager, canCloseWizard: false, source: "Settings");
 					var welcomePagerIndicator = view.FindViewById<CirclePageIndicator>(Resource.Id.welcomePagerIndicator);
 					welcomePagerIndicator.SetViewPager(this.welcomePager);
 					break;
@@ -368,7 +368,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
 			if (ScreenHelper.IsTablet)
 			{
-				if (AuthContext.PropertyMode == PropertyMode.Homeowner)
+				if (AuthContext.PropertyMode == PropertyMode.Residential)
 				{
 					resourceId = Resource.String.faq_tablet_public;
 				}
@@ -379,7 +379,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 			}
 			else
 			{
-				if (AuthContext.PropertyMode == PropertyMode.Homeowner)
+				if (AuthContext.PropertyMode == PropertyMode.Residential)
 				{
 					resourceId = Resource.String.faq_phone_public;
 				}
@@ -512,7 +512,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 		public void Refresh()
 		{
 			this.propertyMode = AuthContext.Profile.PreferredPropertyMode.Value;
-			this.propertyModeSwitch.Checked = this.propertyMode == PropertyMode.Agent;
+			this.propertyModeSwitch.Checked = this.propertyMode == PropertyMode.Commercial;
 			this.headerView.SetBackgroundColor(this.propertyModeSwitch.Checked ? Resource.Color.zendenix_red_bright : Resource.Color.zendenix_teal2);
 
 			if (this.userSettingsViewBuilder != null)

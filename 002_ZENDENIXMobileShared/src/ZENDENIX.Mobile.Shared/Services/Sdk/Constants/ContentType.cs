@@ -9,5 +9,7 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         ImagePng = 5,
         AudioMp4 = 6,
         AudioWav = 7,
+        AudioThreeGpp = 8,
+        MultiPartFormData = 9,
     }
 }

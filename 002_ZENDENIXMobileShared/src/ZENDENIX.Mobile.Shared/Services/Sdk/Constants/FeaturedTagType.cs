@@ -22,5 +22,11 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         /// The recently closed property tag
         /// </summary>
         RecentlyClosed =5,
+        JustUpdated = 6,
+        PricedReduced = 7,
+        Pending = 8,
+        InSchoolPrimarySchool = 9,
+        InSchoolBoundary = 10,
+        InSchoolHighSchool = 11,
     }
 }

@@ -166,7 +166,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
         public void HideRedoSearchButton()
         {
-            Adapter.Bundle.ChangeStateManager.ToggleRedoSearchButtonVisibility(visible: false);
+            Adapter.Bundle.ChangeStateManager.ToggleRedoSearchButtonVisibility(show: false);
         }
 
         protected override void OnSortChanged(SortColumnViewModel sortOption)
@@ -196,7 +196,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
             {
                 ToggleSavedSearch((bundle) =>
                 {
-                    MessageHub.PublishAsync(new FragmentRefreshMessage(this, CommonEnums.RefreshType.Saved)
+                    MessageHub.PublishAsync(new FragmentRefreshMessage(this, CommonEnums.RefreshType.SavedSearchChanged)
                     {
                         SearchCriteriaId = bundle.SearchCriteriaId,
                         IsSaved = bundle.IsSaved
@@ -281,7 +281,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                 {
                     var actionBar = Activity.ActionBar;
 
-                    if (actionBar != null && message.Content == MapActionBarChangedMessage.ContentType.Map)
+                    if (actionBar != null && message.Content == UIEnums.PropertyMapActionBar.Default)
                     {
                         actionBar.SetCustomView(Resource.Layout.FragmentTabletActionBarLayout);
                         SetupDefaultActionBarEvents(actionBar);
@@ -569,7 +569,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                 ApplicationContext.Activity.WaitForTask(Task.Run(async () =>
                 {
                     await PropertySearchHelper.ExecuteSearchByRadiusAsync();
-                }).LogExceptions(), loadingMessage: "Searching for properties...", errorMessage: "Error searching for properties");
+                }).LogExceptions(), waitMessage: "Searching for properties...", errorMessage: "Error searching for properties");
             };
         }
 

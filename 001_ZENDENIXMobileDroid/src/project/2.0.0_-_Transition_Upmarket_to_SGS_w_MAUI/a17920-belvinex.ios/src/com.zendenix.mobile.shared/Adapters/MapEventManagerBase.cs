@@ -60,7 +60,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
             return false;
         }
 
-        public virtual bool DeselectTrafficCount(Android.Views.View layoutView, bool disableEventBubble, bool showEmptyTrafficCountDetails)
+        public virtual bool DeselectTrafficCount(Android.Views.View layoutView, bool disableEventBubble = false, bool showEmptyTrafficCountDetails = false)
         {
             this.plugin.RemoveHighlight();
             if (disableEventBubble == false)
