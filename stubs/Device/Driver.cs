@@ -81,46 +81,57 @@ namespace Device
                 }
                 current = this;
             }
-            if (this.options.DataDirectory != null)
+            try
             {
-                System.Environment.SetEnvironmentVariable("ZENDENIX_DEVICE_DATA", Path.GetFullPath(this.options.DataDirectory));
-            }
-            DataDirectory = Context.DataDirectory;
-            if (this.options.Reset)
-            {
-                foreach (string entry in Directory.GetFileSystemEntries(DataDirectory))
+                if (this.options.DataDirectory != null)
                 {
-                    if (Directory.Exists(entry))
+                    System.Environment.SetEnvironmentVariable("ZENDENIX_DEVICE_DATA", Path.GetFullPath(this.options.DataDirectory));
+                }
+                DataDirectory = Context.DataDirectory;
+                if (this.options.Reset)
+                {
+                    foreach (string entry in Directory.GetFileSystemEntries(DataDirectory))
                     {
-                        Directory.Delete(entry, true);
-                    }
-                    else
-                    {
-                        File.Delete(entry);
+                        if (Directory.Exists(entry))
+                        {
+                            Directory.Delete(entry, true);
+                        }
+                        else
+                        {
+                            File.Delete(entry);
+                        }
                     }
                 }
-            }
-            App = this.options.App ?? Assembly.Load("ZENDENIX.Mobile.Droid");
-            Resources = new AppResources(App);
-            Inflater = new Inflater(Resources);
-            Printer = new ScreenPrinter(Resources);
+                App = this.options.App ?? Assembly.Load("ZENDENIX.Mobile.Droid");
+                Resources = new AppResources(App);
+                Inflater = new Inflater(Resources);
+                Printer = new ScreenPrinter(Resources) { Failed = Crash };
 
-            DeviceHooks.Reset();
-            UiQueue.Clear();
-            DeviceHooks.StartActivity = (from, intent, requestCode) => StartActivityNow(from, intent, requestCode);
-            DeviceHooks.FinishActivity = FinishNow;
-            LayoutInflater.InflateHook = Inflater.Inflate;
-            MenuInflater.InflateHook = Inflater.InflateMenu;
-            Toast.Shown += OnToast;
-            if (this.options.Log != null)
-            {
-                Android.Util.Log.Written = entry =>
+                DeviceHooks.Reset();
+                UiQueue.Clear();
+                DeviceHooks.StartActivity = (from, intent, requestCode) => StartActivityNow(from, intent, requestCode);
+                DeviceHooks.FinishActivity = FinishNow;
+                LayoutInflater.InflateHook = Inflater.Inflate;
+                MenuInflater.InflateHook = Inflater.InflateMenu;
+                Toast.Shown += OnToast;
+                if (this.options.Log != null)
                 {
-                    lock (this.options.Log)
+                    Android.Util.Log.Written = entry =>
                     {
-                        this.options.Log.WriteLine(entry.ToString());
-                    }
-                };
+                        lock (this.options.Log)
+                        {
+                            this.options.Log.WriteLine(entry.ToString());
+                        }
+                    };
+                }
+            }
+            catch
+            {
+                lock (Running)
+                {
+                    current = null;
+                }
+                throw;
             }
 
             uiThread = new Thread(Loop) { Name = "main", IsBackground = true };
@@ -140,7 +151,22 @@ namespace Device
 
         public Activity CurrentActivity => Invoke(() => stack.Count == 0 ? null : stack[stack.Count - 1].Activity);
 
-        public IReadOnlyList<Dialog> Dialogs => DeviceHooks.Dialogs;
+        // The dialogs shown over the top activity (a dialog of an activity further down is behind it).
+        public IReadOnlyList<Dialog> Dialogs => Invoke(() => ShownDialogs().ToArray());
+
+        private IEnumerable<Dialog> ShownDialogs()
+        {
+            Activity top = Top?.Activity;
+            return DeviceHooks.Dialogs.Where(d =>
+            {
+                Activity owner = d.OwnerActivity;
+                for (Context context = d.Context; owner == null && context != null; context = (context as ContextWrapper)?.BaseContext)
+                {
+                    owner = context as Activity;
+                }
+                return owner == null || owner == top;
+            });
+        }
 
         public string LastToast => Toast.LastShown?.Text;
 
@@ -256,7 +282,10 @@ namespace Device
         {
             lock (notes)
             {
-                notes.Add(text);
+                if (!notes.Contains(text))
+                {
+                    notes.Add(text);
+                }
             }
         }
 
@@ -264,6 +293,9 @@ namespace Device
         {
             toastShown = toast;
         }
+
+        // As Android's "application not responding": how long the host waits for the main thread.
+        private static readonly TimeSpan NotResponding = TimeSpan.FromSeconds(60);
 
         // Runs the function on the main thread and returns its result (exceptions come back to the caller).
         public T Invoke<T>(Func<T> function)
@@ -274,28 +306,29 @@ namespace Device
             }
             T result = default;
             Exception failure = null;
-            using (ManualResetEventSlim done = new ManualResetEventSlim(false))
+            ManualResetEventSlim done = new ManualResetEventSlim(false); // not disposed: a late answer may still set it
+            lock (hostGate)
             {
-                lock (hostGate)
+                hostWork.Enqueue(() =>
                 {
-                    hostWork.Enqueue(() =>
+                    try
                     {
-                        try
-                        {
-                            result = function();
-                        }
-                        catch (Exception e)
-                        {
-                            failure = e;
-                        }
-                        finally
-                        {
-                            done.Set();
-                        }
-                    });
-                }
-                wake.Set();
-                done.Wait();
+                        result = function();
+                    }
+                    catch (Exception e)
+                    {
+                        failure = e;
+                    }
+                    finally
+                    {
+                        done.Set();
+                    }
+                });
+            }
+            wake.Set();
+            if (!done.Wait(NotResponding))
+            {
+                throw new DeviceException("the app is not responding: its main thread has been busy for " + NotResponding.TotalSeconds.ToString(CultureInfo.InvariantCulture) + " s");
             }
             if (failure != null)
             {
@@ -648,11 +681,11 @@ namespace Device
                 }
                 else
                 {
-                    Printer.PrintActivity(output, top.Activity);
+                    Print(output, () => Printer.PrintActivity(output, top.Activity));
                 }
-                foreach (Dialog dialog in DeviceHooks.Dialogs)
+                foreach (Dialog dialog in ShownDialogs())
                 {
-                    Printer.PrintDialog(output, dialog);
+                    Print(output, () => Printer.PrintDialog(output, dialog));
                 }
                 Toast toast = toastShown;
                 toastShown = null;
@@ -670,6 +703,20 @@ namespace Device
                 }
                 return output.ToString();
             });
+        }
+
+        // Reading the screen runs the app's adapters: what they throw is a crash, and the rest still prints.
+        private void Print(StringBuilder output, Action print)
+        {
+            try
+            {
+                print();
+            }
+            catch (Exception e)
+            {
+                output.AppendLine("(the screen could not be read to the end)");
+                Crash(e);
+            }
         }
 
         // ---- finding views --------------------------------------------------------------------------
@@ -696,10 +743,7 @@ namespace Device
                 bool hidden = false;
                 foreach (View root in Roots())
                 {
-                    if (root is ViewGroup group)
-                    {
-                        group.LayoutRows();
-                    }
+                    Printer.LayoutRows(root);
                     found.AddRange(ScreenPrinter.Visible(root).Where(v => v.Id == id));
                     hidden |= root.FindViewById(id) != null;
                 }
@@ -719,7 +763,7 @@ namespace Device
 
         private IEnumerable<View> Roots()
         {
-            foreach (Dialog dialog in DeviceHooks.Dialogs.Reverse())
+            foreach (Dialog dialog in ShownDialogs().Reverse())
             {
                 yield return dialog.Window.DecorView;
             }
@@ -915,7 +959,7 @@ namespace Device
         {
             Invoke(() =>
             {
-                Dialog dialog = DeviceHooks.Dialogs.LastOrDefault();
+                Dialog dialog = ShownDialogs().LastOrDefault();
                 if (dialog != null)
                 {
                     dialog.OnBackPressed();
@@ -930,7 +974,7 @@ namespace Device
         {
             Invoke(() =>
             {
-                Dialog dialog = DeviceHooks.Dialogs.LastOrDefault() ?? throw new DeviceException("no dialog is open");
+                Dialog dialog = ShownDialogs().LastOrDefault() ?? throw new DeviceException("no dialog is open");
                 int button;
                 switch (which?.ToLowerInvariant())
                 {
@@ -1097,7 +1141,7 @@ namespace Device
                     Need(words, 2);
                     // TEXT is the rest of the line, spaces kept.
                     int start = line.IndexOf(words[1], line.IndexOf(words[0], StringComparison.Ordinal) + words[0].Length, StringComparison.Ordinal) + words[1].Length;
-                    string text = start < line.Length ? line.Substring(start + 1) : string.Empty;
+                    string text = start < line.Length ? line.Substring(start).TrimStart() : string.Empty;
                     TypeText(words[1], text);
                     break;
                 case "check":

@@ -51,7 +51,14 @@ namespace Device
                         break;
                     }
                     Console.WriteLine("> " + command);
-                    Console.Write(driver.Execute(command));
+                    try
+                    {
+                        Console.Write(driver.Execute(command));
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine("crash: " + e);
+                    }
                     Console.Out.Flush();
                 }
             }

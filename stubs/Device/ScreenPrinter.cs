@@ -23,6 +23,34 @@ namespace Device
             this.resources = resources;
         }
 
+        // Told what a list's adapter threw while the rows were made (the rest of the screen still prints).
+        public Action<Exception> Failed { get; set; }
+
+        // ViewGroup.LayoutRows on each list of the tree, one at a time, so one failing adapter spoils only its own list.
+        public void LayoutRows(View view)
+        {
+            if (!(view is ViewGroup group) || view.Visibility == ViewStates.Gone)
+            {
+                return;
+            }
+            if (view.GetType().GetMethod("LayoutRows", Type.EmptyTypes).DeclaringType != typeof(ViewGroup))
+            {
+                try
+                {
+                    group.LayoutRows();
+                }
+                catch (Exception e)
+                {
+                    Failed?.Invoke(e);
+                }
+                return;
+            }
+            for (int i = 0; i < group.ChildCount; i++)
+            {
+                LayoutRows(group.GetChildAt(i));
+            }
+        }
+
         // The visible views of a tree, in print order (Gone subtrees skipped).
         public static IEnumerable<View> Visible(View root)
         {
@@ -56,7 +84,7 @@ namespace Device
                 output.Append("action bar: \"").Append(Clip(activity.ActionBar.Title)).AppendLine("\"");
             }
             ViewGroup decor = (ViewGroup)activity.Window.DecorView;
-            decor.LayoutRows();
+            LayoutRows(decor);
             PrintChildren(output, decor, 0);
         }
 
@@ -96,7 +124,7 @@ namespace Device
                 }
             }
             ViewGroup decor = (ViewGroup)dialog.Window.DecorView;
-            decor.LayoutRows();
+            LayoutRows(decor);
             PrintChildren(output, decor, 1);
         }
 

@@ -22,7 +22,7 @@ namespace ZENDENIX.Mobile.Droid
         private static Lazy<string> deviceUUIDGenerator = new Lazy<string>(() =>
         {
             var androidId = Android.Provider.Settings.Secure.GetString(Android.App.Application.Context.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
-            return androidId.EnsureNotNull().GetHashCode().ToString();
+            return System.BitConverter.ToInt32(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(androidId.EnsureNotNull())), 0).ToString();
         }, LazyThreadSafetyMode.PublicationOnly);
 
         public static string DeviceName => deviceNameGenerator.Value;
