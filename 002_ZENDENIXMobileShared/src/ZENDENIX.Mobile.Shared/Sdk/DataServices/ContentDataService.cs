@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Web;
 
 namespace ZENDENIX.Mobile.Shared.Sdk
 {
@@ -11,9 +12,13 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         /// </summary>
         public async Task<List<MaintenanceMessageViewModel>> GetMaintenanceMessagesAsync(MobileDevicePlatform platform, string mobileAppVersion, CancellationToken cancellationToken = default)
         {
-            var query = DataServiceUrl.NewQuery();
+            var urlBuilder_ = new UriBuilder("/content/maintenanceMessages");
+
+            var query = HttpUtility.ParseQueryString(urlBuilder_.Query);
             query["platform"] = string.Format("{0}", (int)platform);
             query["mobileAppVersion"] = mobileAppVersion ?? "";
+
+            urlBuilder_.Query = query.ToString();
 
             var cachePolicy = CacheService.GetMethodCachePolicy(nameof(ContentDataService), nameof(GetMaintenanceMessagesAsync));
 
@@ -21,7 +26,7 @@ namespace ZENDENIX.Mobile.Shared.Sdk
             result = await GetAsync<List<MaintenanceMessageViewModel>>(new QueryRequest
             {
                 Method = nameof(GetMaintenanceMessagesAsync),
-                Url = DataServiceUrl.Build("/content/maintenanceMessages", query),
+                Url = urlBuilder_.Uri.PathAndQuery,
                 CacheKey = CacheService.GetKey(nameof(GetMaintenanceMessagesAsync), new object[]
                     {
                         platform,

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Web;
 
 namespace ZENDENIX.Mobile.Shared.Sdk
 {
@@ -12,10 +13,14 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         /// </summary>
         public async Task<MapToolPolygonViewModel> GetMapToolDistanceCircleAsync(GeoPointModel centroid, int selectedRadiusInMiles, CancellationToken cancellationToken = default)
         {
-            var query = DataServiceUrl.NewQuery();
+            var urlBuilder_ = new UriBuilder("/maps/tools/distanceCircle");
+
+            var query = HttpUtility.ParseQueryString(urlBuilder_.Query);
             query["latitude"] = centroid.Latitude.ToString(CultureInfo.InvariantCulture);
             query["longitude"] = centroid.Longitude.ToString(CultureInfo.InvariantCulture);
             query["selectedRadiusInMiles"] = string.Format("{0}", selectedRadiusInMiles);
+
+            urlBuilder_.Query = query.ToString();
 
             var cachePolicy = CacheService.GetMethodCachePolicy(nameof(MapsDataService), nameof(GetMapToolDistanceCircleAsync));
 
@@ -23,7 +28,7 @@ namespace ZENDENIX.Mobile.Shared.Sdk
             result = await GetAsync<MapToolPolygonViewModel>(new QueryRequest
             {
                 Method = nameof(GetMapToolDistanceCircleAsync),
-                Url = DataServiceUrl.Build("/maps/tools/distanceCircle", query),
+                Url = urlBuilder_.Uri.PathAndQuery,
                 CacheKey = CacheService.GetKey(nameof(GetMapToolDistanceCircleAsync), new object[]
                     {
                         centroid.Latitude,
@@ -45,7 +50,9 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         /// </summary>
         public async Task<MapToolPolygonViewModel> GetMapToolDriveTimePolygonAsync(GeoPointModel centroid, int selectedMinutes, int? dayOfWeek, int? hourOfDay, int? travelModeId, CancellationToken cancellationToken = default)
         {
-            var query = DataServiceUrl.NewQuery();
+            var urlBuilder_ = new UriBuilder("/maps/tools/driveTimePolygon");
+
+            var query = HttpUtility.ParseQueryString(urlBuilder_.Query);
             query["latitude"] = centroid.Latitude.ToString(CultureInfo.InvariantCulture);
             query["longitude"] = centroid.Longitude.ToString(CultureInfo.InvariantCulture);
             query["selectedMinutes"] = string.Format("{0}", selectedMinutes);
@@ -62,13 +69,15 @@ namespace ZENDENIX.Mobile.Shared.Sdk
                 query["travelModeId"] = string.Format("{0}", travelModeId);
             }
 
+            urlBuilder_.Query = query.ToString();
+
             var cachePolicy = CacheService.GetMethodCachePolicy(nameof(MapsDataService), nameof(GetMapToolDriveTimePolygonAsync));
 
             MapToolPolygonViewModel result = default;
             result = await GetAsync<MapToolPolygonViewModel>(new QueryRequest
             {
                 Method = nameof(GetMapToolDriveTimePolygonAsync),
-                Url = DataServiceUrl.Build("/maps/tools/driveTimePolygon", query),
+                Url = urlBuilder_.Uri.PathAndQuery,
                 CacheKey = CacheService.GetKey(nameof(GetMapToolDriveTimePolygonAsync), new object[]
                     {
                         centroid.Latitude,
@@ -99,7 +108,7 @@ namespace ZENDENIX.Mobile.Shared.Sdk
             result = await GetAsync<TrafficPointDetailsViewModel>(new QueryRequest
             {
                 Method = nameof(GetTrafficPointDetailAsync),
-                Url = DataServiceUrl.Build(string.Format("/maps/trafficPoints/{0}", trafficPointId)),
+                Url = string.Format("/maps/trafficPoints/{0}", trafficPointId),
                 CacheKey = CacheService.GetKey(nameof(GetTrafficPointDetailAsync), new object[]
                     {
                         trafficPointId
@@ -126,7 +135,7 @@ namespace ZENDENIX.Mobile.Shared.Sdk
             {
                 Method = nameof(GetTrafficPointsAsync),
                 Body = request,
-                Url = DataServiceUrl.Build("/maps/trafficPoints"),
+                Url = "/maps/trafficPoints",
                 CacheKey = CacheService.GetKey(nameof(GetTrafficPointsAsync), new object[]
                     {
                         request

@@ -17,7 +17,7 @@ namespace ZENDENIX.Mobile.Shared.Sdk
             await DeleteAsync(new QueryRequest
             {
                 Method = nameof(DeleteMarketAreaAsync),
-                Url = DataServiceUrl.Build(string.Format("/marketAreas/{0}", id)),
+                Url = string.Format("/marketAreas/{0}", id),
                 CacheKey = CacheService.GetKey(nameof(DeleteMarketAreaAsync), new object[]
                     {
                         id
@@ -44,7 +44,7 @@ namespace ZENDENIX.Mobile.Shared.Sdk
             result = await GetAsync<List<MarketAreaModel>>(new QueryRequest
             {
                 Method = nameof(GetMarketAreasAsync),
-                Url = DataServiceUrl.Build("/marketAreas"),
+                Url = "/marketAreas",
                 CacheKey = CacheService.GetKey(nameof(GetMarketAreasAsync), Array.Empty<object>()),
                 CacheExpiration = cachePolicy.ExpirationTimeSpan,
                 CancellationToken = cancellationToken,
@@ -71,7 +71,7 @@ namespace ZENDENIX.Mobile.Shared.Sdk
             {
                 Method = nameof(SaveMarketAreaAsync),
                 Body = input,
-                Url = DataServiceUrl.Build("/marketAreas"),
+                Url = "/marketAreas",
                 CacheKey = CacheService.GetKey(nameof(SaveMarketAreaAsync), new object[]
                     {
                         input

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Web;
 
 namespace ZENDENIX.Mobile.Shared.Sdk
 {
@@ -12,8 +13,12 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         /// </summary>
         public async Task<List<OrgLookupViewModel>> GetOrgLookupsAsync(int statePlaceId, CancellationToken cancellationToken = default)
         {
-            var query = DataServiceUrl.NewQuery();
+            var urlBuilder_ = new UriBuilder("/orgs/lookups");
+
+            var query = HttpUtility.ParseQueryString(urlBuilder_.Query);
             query["statePlaceId"] = string.Format("{0}", statePlaceId);
+
+            urlBuilder_.Query = query.ToString();
 
             var cachePolicy = CacheService.GetMethodCachePolicy(nameof(OrgsDataService), nameof(GetOrgLookupsAsync));
 
@@ -21,7 +26,7 @@ namespace ZENDENIX.Mobile.Shared.Sdk
             result = await GetAsync<List<OrgLookupViewModel>>(new QueryRequest
             {
                 Method = nameof(GetOrgLookupsAsync),
-                Url = DataServiceUrl.Build("/orgs/lookups", query),
+                Url = urlBuilder_.Uri.PathAndQuery,
                 CacheKey = CacheService.GetKey(nameof(GetOrgLookupsAsync), new object[]
                     {
                         statePlaceId
@@ -47,7 +52,7 @@ namespace ZENDENIX.Mobile.Shared.Sdk
             result = await GetAsync<List<LookupViewModelOfNullableInt32>>(new QueryRequest
             {
                 Method = nameof(GetOrgStateLookupsAsync),
-                Url = DataServiceUrl.Build("/orgs/lookups/states"),
+                Url = "/orgs/lookups/states",
                 CacheKey = CacheService.GetKey(nameof(GetOrgStateLookupsAsync), Array.Empty<object>()),
                 CacheExpiration = cachePolicy.ExpirationTimeSpan,
                 CancellationToken = cancellationToken,
@@ -64,10 +69,14 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         /// </summary>
         public async Task<bool> IsAgentIdValidAsync(string orgId, string agentId, int nrdsId, string nrdsLastName, CancellationToken cancellationToken = default)
         {
-            var query = DataServiceUrl.NewQuery();
+            var urlBuilder_ = new UriBuilder(string.Format("/orgs/{0}/agents/valid", Uri.EscapeDataString(orgId ?? "")));
+
+            var query = HttpUtility.ParseQueryString(urlBuilder_.Query);
             query["agentId"] = agentId ?? "";
             query["nrdsId"] = string.Format("{0}", nrdsId);
             query["nrdsLastName"] = nrdsLastName ?? "";
+
+            urlBuilder_.Query = query.ToString();
 
             var cachePolicy = CacheService.GetMethodCachePolicy(nameof(OrgsDataService), nameof(IsAgentIdValidAsync));
 
@@ -75,7 +84,7 @@ namespace ZENDENIX.Mobile.Shared.Sdk
             result = await GetAsync<bool>(new QueryRequest
             {
                 Method = nameof(IsAgentIdValidAsync),
-                Url = DataServiceUrl.Build(string.Format("/orgs/{0}/agents/valid", Uri.EscapeDataString(orgId ?? "")), query),
+                Url = urlBuilder_.Uri.PathAndQuery,
                 CacheKey = CacheService.GetKey(nameof(IsAgentIdValidAsync), new object[]
                     {
                         orgId,

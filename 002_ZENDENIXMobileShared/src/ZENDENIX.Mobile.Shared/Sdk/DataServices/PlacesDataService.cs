@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Web;
 
 namespace ZENDENIX.Mobile.Shared.Sdk
 {
@@ -12,12 +13,16 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         /// </summary>
         public async Task<List<LocationModel>> GetLocationSuggestionsAsync(PropertyMode propertyMode, string userQuery, decimal userLatitude, decimal userLongitude, LocationSearchType searchType, CancellationToken cancellationToken = default)
         {
-            var query = DataServiceUrl.NewQuery();
+            var urlBuilder_ = new UriBuilder("/places/suggestions");
+
+            var query = HttpUtility.ParseQueryString(urlBuilder_.Query);
             query["propertyMode"] = string.Format("{0}", (int)propertyMode);
             query["userQuery"] = userQuery ?? "";
             query["userLatitude"] = userLatitude.ToString(CultureInfo.InvariantCulture);
             query["userLongitude"] = userLongitude.ToString(CultureInfo.InvariantCulture);
             query["searchType"] = string.Format("{0}", (int)searchType);
+
+            urlBuilder_.Query = query.ToString();
 
             var cachePolicy = CacheService.GetMethodCachePolicy(nameof(PlacesDataService), nameof(GetLocationSuggestionsAsync));
 
@@ -25,7 +30,7 @@ namespace ZENDENIX.Mobile.Shared.Sdk
             result = await GetAsync<List<LocationModel>>(new QueryRequest
             {
                 Method = nameof(GetLocationSuggestionsAsync),
-                Url = DataServiceUrl.Build("/places/suggestions", query),
+                Url = urlBuilder_.Uri.PathAndQuery,
                 CacheKey = CacheService.GetKey(nameof(GetLocationSuggestionsAsync), new object[]
                     {
                         propertyMode,
@@ -49,7 +54,9 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         /// </summary>
         public async Task<AmbientSearchCountsViewModel> GetMarketDataCountsAsync(decimal latitude, decimal longitude, decimal radiusInMiles, int? listedWithinDays = null, int? closedWithinDays = null, PropertyMode propertyMode = PropertyMode.Residential, CancellationToken cancellationToken = default)
         {
-            var query = DataServiceUrl.NewQuery();
+            var urlBuilder_ = new UriBuilder("/places/marketData/counts");
+
+            var query = HttpUtility.ParseQueryString(urlBuilder_.Query);
             query["latitude"] = latitude.ToString(CultureInfo.InvariantCulture);
             query["longitude"] = longitude.ToString(CultureInfo.InvariantCulture);
             query["radiusInMiles"] = radiusInMiles.ToString(CultureInfo.InvariantCulture);
@@ -63,13 +70,15 @@ namespace ZENDENIX.Mobile.Shared.Sdk
             }
             query["propertyMode"] = string.Format("{0}", (int)propertyMode);
 
+            urlBuilder_.Query = query.ToString();
+
             var cachePolicy = CacheService.GetMethodCachePolicy(nameof(PlacesDataService), nameof(GetMarketDataCountsAsync));
 
             AmbientSearchCountsViewModel result = default;
             result = await GetAsync<AmbientSearchCountsViewModel>(new QueryRequest
             {
                 Method = nameof(GetMarketDataCountsAsync),
-                Url = DataServiceUrl.Build("/places/marketData/counts", query),
+                Url = urlBuilder_.Uri.PathAndQuery,
                 CacheKey = CacheService.GetKey(nameof(GetMarketDataCountsAsync), new object[]
                     {
                         latitude,
@@ -94,9 +103,13 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         /// </summary>
         public async Task<List<LocationModel>> GetMarketDataLocationsAsync(decimal latitude, decimal longitude, CancellationToken cancellationToken = default)
         {
-            var query = DataServiceUrl.NewQuery();
+            var urlBuilder_ = new UriBuilder("/places/marketData/locations");
+
+            var query = HttpUtility.ParseQueryString(urlBuilder_.Query);
             query["latitude"] = latitude.ToString(CultureInfo.InvariantCulture);
             query["longitude"] = longitude.ToString(CultureInfo.InvariantCulture);
+
+            urlBuilder_.Query = query.ToString();
 
             var cachePolicy = CacheService.GetMethodCachePolicy(nameof(PlacesDataService), nameof(GetMarketDataLocationsAsync));
 
@@ -104,7 +117,7 @@ namespace ZENDENIX.Mobile.Shared.Sdk
             result = await GetAsync<List<LocationModel>>(new QueryRequest
             {
                 Method = nameof(GetMarketDataLocationsAsync),
-                Url = DataServiceUrl.Build("/places/marketData/locations", query),
+                Url = urlBuilder_.Uri.PathAndQuery,
                 CacheKey = CacheService.GetKey(nameof(GetMarketDataLocationsAsync), new object[]
                     {
                         latitude,
@@ -125,7 +138,9 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         /// </summary>
         public async Task<IndicatorsViewModel> GetPlaceMarketDataAsync(int placeId, List<IndicatorKey> indicatorKeys, PropertyType? propertyType = null, PropertyMode propertyMode = PropertyMode.Residential, CancellationToken cancellationToken = default)
         {
-            var query = DataServiceUrl.NewQuery();
+            var urlBuilder_ = new UriBuilder(string.Format("/places/{0}/marketData", placeId));
+
+            var query = HttpUtility.ParseQueryString(urlBuilder_.Query);
             if (indicatorKeys != null)
             {
                 foreach (var indicatorKey in indicatorKeys)
@@ -139,13 +154,15 @@ namespace ZENDENIX.Mobile.Shared.Sdk
             }
             query["propertyMode"] = string.Format("{0}", (int)propertyMode);
 
+            urlBuilder_.Query = query.ToString();
+
             var cachePolicy = CacheService.GetMethodCachePolicy(nameof(PlacesDataService), nameof(GetPlaceMarketDataAsync));
 
             IndicatorsViewModel result = default;
             result = await GetAsync<IndicatorsViewModel>(new QueryRequest
             {
                 Method = nameof(GetPlaceMarketDataAsync),
-                Url = DataServiceUrl.Build(string.Format("/places/{0}/marketData", placeId), query),
+                Url = urlBuilder_.Uri.PathAndQuery,
                 CacheKey = CacheService.GetKey(nameof(GetPlaceMarketDataAsync), new object[]
                     {
                         placeId,
