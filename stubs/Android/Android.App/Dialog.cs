@@ -104,14 +104,21 @@ namespace Android.App
             IsShowing = false;
             DeviceHooks.DialogDismissed(this);
             OnStop();
-            dismissListener?.OnDismiss(this);
-            DismissEvent?.Invoke(this, EventArgs.Empty);
+            // as on Android, the dismiss and cancel callbacks arrive later, as messages on the UI queue
+            Android.OS.UiQueue.Post(() =>
+            {
+                dismissListener?.OnDismiss(this);
+                DismissEvent?.Invoke(this, EventArgs.Empty);
+            });
         }
 
         public virtual void Cancel()
         {
-            cancelListener?.OnCancel(this);
-            CancelEvent?.Invoke(this, EventArgs.Empty);
+            Android.OS.UiQueue.Post(() =>
+            {
+                cancelListener?.OnCancel(this);
+                CancelEvent?.Invoke(this, EventArgs.Empty);
+            });
             Dismiss();
         }
 
