@@ -419,6 +419,7 @@ namespace Device
                 Crash(e);
             }
             Wait(timers);
+            EnsureOptionsMenu();
         }
 
         private void BootNow()
@@ -906,16 +907,7 @@ namespace Device
             Invoke(() =>
             {
                 Activity activity = RequireTop().Activity;
-                if (activity.OptionsMenu == null)
-                {
-                    SimpleMenu menu = new SimpleMenu();
-                    activity.OnCreateOptionsMenu(menu);
-                    foreach (Fragment fragment in Fragments(activity.FragmentManager).Where(f => f.HasOptionsMenu))
-                    {
-                        fragment.OnCreateOptionsMenu(menu, activity.MenuInflater);
-                    }
-                    activity.OptionsMenu = menu;
-                }
+                EnsureOptionsMenu(activity);
                 IMenuItem item = activity.OptionsMenu.FindItem(itemId) ?? new SimpleMenuItem(0, itemId, id);
                 if (!item.IsVisible || !item.IsEnabled)
                 {
@@ -933,6 +925,34 @@ namespace Device
                     }
                 }
                 Note("menu: nothing handled #" + id);
+            });
+        }
+
+        // As Android once an activity is resumed (and again after InvalidateOptionsMenu): the activity
+        // and its fragments with a menu build the options menu.
+        private void EnsureOptionsMenu(Activity activity)
+        {
+            if (activity.OptionsMenu == null)
+            {
+                SimpleMenu menu = new SimpleMenu();
+                activity.OptionsMenu = menu;
+                activity.OnCreateOptionsMenu(menu);
+                foreach (Fragment fragment in Fragments(activity.FragmentManager).Where(f => f.HasOptionsMenu))
+                {
+                    fragment.OnCreateOptionsMenu(menu, activity.MenuInflater);
+                }
+            }
+        }
+
+        private void EnsureOptionsMenu()
+        {
+            Invoke(() =>
+            {
+                Activity activity = stack.Count == 0 ? null : stack[stack.Count - 1].Activity;
+                if (activity != null && activity.State == ActivityState.Resumed)
+                {
+                    EnsureOptionsMenu(activity);
+                }
             });
         }
 
@@ -1124,6 +1144,7 @@ namespace Device
             {
                 Settle(timers);
             }
+            EnsureOptionsMenu();
             string screen = Screen();
             return error == null ? screen : error + System.Environment.NewLine + screen;
         }

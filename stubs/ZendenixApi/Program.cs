@@ -66,6 +66,10 @@ namespace ZendenixApi
         private static IResult Json(object value, int status = 200) => Results.Content(JsonConvert.SerializeObject(value, Settings), "application/json", Encoding.UTF8, status);
         private static IResult Fail(int status, string message) => Results.Content(JsonConvert.SerializeObject(new { Message = message }), "application/json", Encoding.UTF8, status);
         private static User U(HttpContext c) => (User)c.Items["user"];
+
+        /// <summary>What the screens before sign-in ask for: the app's config (password rules), a sample password, the MLS organisations.</summary>
+        private static bool IsOpenBeforeSignIn(PathString path) =>
+            path == "/v20190417/settings/config" || path == "/v20190417/users/passwords/sample" || path.StartsWithSegments("/v20190417/orgs");
         private static string Base(HttpContext c) => $"{c.Request.Scheme}://{c.Request.Host}";
         private static string Q(HttpContext c, string name) => c.Request.Query[name].FirstOrDefault();
         private static int? QInt(HttpContext c, string name) => int.TryParse(Q(c, name), out var v) ? v : null;
@@ -117,7 +121,7 @@ namespace ZendenixApi
             var api = v.MapGroup("").AddEndpointFilter(async (context, next) =>
             {
                 var (user, _) = auth.Authenticate(context.HttpContext.Request);
-                if (user == null)
+                if (user == null && !IsOpenBeforeSignIn(context.HttpContext.Request.Path))
                 {
                     context.HttpContext.Response.Headers.WWWAuthenticate = "Bearer error=\"invalid_token\"";
                     return Results.StatusCode(401);

@@ -107,15 +107,16 @@ public class JobTests : IClassFixture<ApiFixture>
     }
 
     [Fact]
-    public void Signing_in_goes_to_the_welcome_guide_and_a_second_start_signs_in_silently()
+    public void Signing_in_goes_to_the_welcome_guide_then_home_and_a_second_start_signs_in_silently()
     {
         var data = Device.NewData();
-        var first = Device.Run(api.Url, data, Device.Signin("agent@example.com", "Agent#2024"));
-        Assert.StartsWith("== WelcomeActivity", Device.Last(first).Split('\n')[1]);
+        var first = Device.Run(api.Url, data, Device.Signin("agent@example.com", "Agent#2024").Concat(new[] { "tap skip_welcome_wizard", "wait" }).ToArray());
+        Assert.Contains("== WelcomeActivity", Regex.Split(first, "\n> ").First(s => s.StartsWith("wait")));
+        Assert.StartsWith("== SecureActivity", Device.Last(first).Split('\n')[1]);
 
         var second = Device.Run(api.Url, data, "wait");
-        Assert.StartsWith("== WelcomeActivity", Device.Last(second).Split('\n')[1]);
-        Assert.DoesNotContain("crash:", second);
+        Assert.StartsWith("== SecureActivity", Device.Last(second).Split('\n')[1]);
+        Assert.DoesNotContain("crash:", first + second);
     }
 
     [Fact]

@@ -162,7 +162,7 @@ namespace Android.App
         }
 
         public void OverridePendingTransition(int enterAnim, int exitAnim) { }
-        public void InvalidateOptionsMenu() { }
+        public void InvalidateOptionsMenu() { OptionsMenu = null; }
         public bool MoveTaskToBack(bool nonRoot) => true;
 
         // The stand-in device grants every permission: the answer comes on the UI queue, as from the system dialog.

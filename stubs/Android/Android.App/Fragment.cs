@@ -65,7 +65,7 @@ namespace Android.App
 
         public LayoutInflater LayoutInflater => LayoutInflater.From(Activity);
 
-        public void SetHasOptionsMenu(bool hasMenu) { HasOptionsMenu = hasMenu; }
+        public void SetHasOptionsMenu(bool hasMenu) { HasOptionsMenu = hasMenu; Activity?.InvalidateOptionsMenu(); }
         public void SetMenuVisibility(bool menuVisible) { }
 
         public void SetTargetFragment(Fragment fragment, int requestCode)
