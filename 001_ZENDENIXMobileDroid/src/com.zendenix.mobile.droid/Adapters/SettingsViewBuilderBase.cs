@@ -69,6 +69,10 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
 				if (text.InputWatcher != null)
 				{
+					if (text.InputWatcher is TextWatcherBase watcher)
+					{
+						watcher.EditText = text.Input;
+					}
 					text.Input.AddTextChangedListener(text.InputWatcher);
 				}
 
