@@ -828,6 +828,8 @@ namespace Device
                     throw new DeviceException("#" + id + " is disabled");
                 }
                 view.RequestFocus();
+                // typing is key events: as on Android, they clear the field's error
+                view.Error = null;
                 view.Text = text ?? string.Empty;
             });
         }
