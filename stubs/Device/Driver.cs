@@ -1080,6 +1080,59 @@ namespace Device
             });
         }
 
+        // `open URL`: a link delivered as Android delivers it: a VIEW intent (browsable) to the app's
+        // activity whose [IntentFilter] takes its scheme, host and path; a link no filter takes goes to the browser.
+        public void OpenUrl(string url)
+        {
+            Android.Net.Uri uri = Android.Net.Uri.Parse(url);
+            Intent intent = new Intent(Intent.ActionView, uri);
+            intent.AddCategory(Intent.CategoryBrowsable);
+            intent.AddFlags(ActivityFlags.NewTask);
+            Type target = App.GetTypes().FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t) && !t.IsAbstract
+                && t.GetCustomAttributes<IntentFilterAttribute>(false).Any(f => Matches(f, url)));
+            if (target != null)
+            {
+                intent.SetComponent(new ComponentName(Application, target));
+            }
+            Invoke(() => StartActivityNow(Application, intent, -1));
+        }
+
+        // As Android's intent resolution for a VIEW link: the action, the scheme, the host and the path.
+        private static bool Matches(IntentFilterAttribute filter, string url)
+        {
+            if (filter.Actions == null || !filter.Actions.Contains(Intent.ActionView) || filter.DataScheme == null)
+            {
+                return false;
+            }
+            int colon = url.IndexOf(':');
+            if (colon <= 0 || !string.Equals(url.Substring(0, colon), filter.DataScheme, StringComparison.OrdinalIgnoreCase))
+            {
+                return false;
+            }
+            string rest = url.Substring(colon + 1);
+            string host = string.Empty;
+            string path = string.Empty;
+            if (rest.StartsWith("//", StringComparison.Ordinal))
+            {
+                int end = rest.IndexOfAny(new[] { '/', '?', '#' }, 2);
+                host = end < 0 ? rest.Substring(2) : rest.Substring(2, end - 2);
+                int at = host.LastIndexOf('@');
+                host = at < 0 ? host : host.Substring(at + 1);
+                int port = host.IndexOf(':');
+                host = port < 0 ? host : host.Substring(0, port);
+                path = end < 0 || rest[end] != '/' ? string.Empty : rest.Substring(end).Split('?', '#')[0];
+            }
+            if (filter.DataHost != null && !string.Equals(host, filter.DataHost, StringComparison.OrdinalIgnoreCase))
+            {
+                return false;
+            }
+            if (!string.IsNullOrEmpty(filter.DataPath) && path != filter.DataPath)
+            {
+                return false;
+            }
+            return string.IsNullOrEmpty(filter.DataPathPrefix) || path.StartsWith(filter.DataPathPrefix, StringComparison.Ordinal);
+        }
+
         // The map of the current screen (the visible MapView, else the last map handed to the app).
         public Android.Gms.Maps.GoogleMap Map()
         {
@@ -1118,7 +1171,7 @@ namespace Device
         // ---- the typed commands ---------------------------------------------------------------------
 
         public const string Help = "commands: screen | tap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
-            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | wait | quit";
+            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | open URL | wait | quit";
 
         // Runs one command line, lets the app settle and returns the screen (errors first).
         public string Execute(string line)
@@ -1213,6 +1266,10 @@ namespace Device
                     {
                         throw new DeviceException("map takes: tap LAT LNG | marker INDEX");
                     }
+                    break;
+                case "open":
+                    Need(words, 2);
+                    OpenUrl(words[1]);
                     break;
                 case "wait":
                     Wait();
