@@ -1097,6 +1097,36 @@ namespace Device
             Invoke(() => StartActivityNow(Application, intent, -1));
         }
 
+        // `shortcut ID`: the launcher's shortcut with this id (the launcher activity's "android.app.shortcuts"
+        // meta-data, from Resources/xml): its intents are started as the launcher does, in a new, cleared task.
+        public void Shortcut(string id)
+        {
+            Type launcher = App.GetTypes().FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>(false)?.MainLauncher == true);
+            string resource = launcher?.GetCustomAttributes<MetaDataAttribute>(false).FirstOrDefault(m => m.Name == "android.app.shortcuts")?.Resource
+                ?? throw new DeviceException("the launcher activity declares no shortcuts");
+            System.Xml.Linq.XDocument xml = Resources.Xml(resource) ?? throw new DeviceException("no resource " + resource);
+            System.Xml.Linq.XElement[] shortcuts = xml.Root.Elements("shortcut").Where(e => AppResources.AndroidAttribute(e, "enabled") != "false").ToArray();
+            System.Xml.Linq.XElement shortcut = shortcuts.FirstOrDefault(e => AppResources.AndroidAttribute(e, "shortcutId") == id)
+                ?? throw new DeviceException("no shortcut '" + id + "'; the shortcuts are: " + string.Join(", ", shortcuts.Select(e => AppResources.AndroidAttribute(e, "shortcutId"))));
+            Invoke(() =>
+            {
+                ActivityFlags flags = ActivityFlags.NewTask | ActivityFlags.ClearTask;
+                foreach (System.Xml.Linq.XElement element in shortcut.Elements("intent"))
+                {
+                    Intent intent = new Intent(AppResources.AndroidAttribute(element, "action") ?? Intent.ActionView);
+                    string data = AppResources.AndroidAttribute(element, "data");
+                    if (data != null)
+                    {
+                        intent.SetData(Android.Net.Uri.Parse(data));
+                    }
+                    intent.SetComponent(new ComponentName(AppResources.AndroidAttribute(element, "targetPackage") ?? Application.PackageName, AppResources.AndroidAttribute(element, "targetClass")));
+                    intent.AddFlags(flags);
+                    flags = ActivityFlags.NewTask;
+                    StartActivityNow(Application, intent, -1);
+                }
+            });
+        }
+
         // As Android's intent resolution for a VIEW link: the action, the scheme, the host and the path.
         private static bool Matches(IntentFilterAttribute filter, string url)
         {
@@ -1171,7 +1201,7 @@ namespace Device
         // ---- the typed commands ---------------------------------------------------------------------
 
         public const string Help = "commands: screen | tap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
-            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | open URL | wait | quit";
+            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | open URL | shortcut ID | wait | quit";
 
         // Runs one command line, lets the app settle and returns the screen (errors first).
         public string Execute(string line)
@@ -1270,6 +1300,10 @@ namespace Device
                 case "open":
                     Need(words, 2);
                     OpenUrl(words[1]);
+                    break;
+                case "shortcut":
+                    Need(words, 2);
+                    Shortcut(words[1]);
                     break;
                 case "wait":
                     Wait();

@@ -93,6 +93,9 @@ namespace Device
 
         public XDocument Menu(int id) => menuNames.TryGetValue(id, out string name) ? Load("menu", name) : null;
 
+        // An xml resource ("@xml/shortcuts" or "shortcuts").
+        public XDocument Xml(string name) => Load("xml", name.StartsWith("@xml/", StringComparison.Ordinal) ? name.Substring(5) : name);
+
         private XDocument Load(string folder, string name)
         {
             string key = folder + "/" + name;

@@ -83,9 +83,25 @@ namespace Device
             {
                 output.Append("action bar: \"").Append(Clip(activity.ActionBar.Title)).AppendLine("\"");
             }
+            List<string> shown = new List<string>();
+            VisibleFragments(activity.FragmentManager, shown);
+            if (shown.Count > 0)
+            {
+                output.Append("fragments: ").AppendLine(string.Join(", ", shown));
+            }
             ViewGroup decor = (ViewGroup)activity.Window.DecorView;
             LayoutRows(decor);
             PrintChildren(output, decor, 0);
+        }
+
+        // The fragments on the screen (added, shown, with a view), each before its child fragments.
+        private static void VisibleFragments(FragmentManager manager, List<string> names)
+        {
+            foreach (Fragment fragment in manager.Fragments.Where(f => f.IsVisible))
+            {
+                names.Add(fragment.GetType().Name);
+                VisibleFragments(fragment.ChildFragmentManager, names);
+            }
         }
 
         public void PrintDialog(StringBuilder output, Dialog dialog)
@@ -240,6 +256,12 @@ namespace Device
                     break;
                 case Android.Webkit.WebView web when web.Url != null:
                     line.Append(" url=").Append(web.Url);
+                    if (web.Data != null)
+                    {
+                        // a page loaded from data: its text, as the user reads it
+                        string page = System.Text.RegularExpressions.Regex.Replace(web.Data, "<(style|script)[^>]*>.*?</\\1>|<[^>]+>", " ", System.Text.RegularExpressions.RegexOptions.Singleline);
+                        line.Append(" \"").Append(Clip(System.Text.RegularExpressions.Regex.Replace(System.Net.WebUtility.HtmlDecode(page), "\\s+", " ").Trim())).Append('"');
+                    }
                     break;
                 case AndroidX.ViewPager.Widget.ViewPager pager when pager.Adapter != null:
                     line.Append(" page ").Append(pager.CurrentItem.ToString(CultureInfo.InvariantCulture)).Append(" of ").Append(pager.Adapter.Count.ToString(CultureInfo.InvariantCulture));

@@ -679,6 +679,16 @@ namespace Android.Widget
             LayoutChildRows();
         }
 
+        // As Android's ExpandableListView.performItemClick: a group or child row is handled as a click on it.
+        public override bool PerformItemClick(View view, int position, long id)
+        {
+            if (expandableAdapter == null || GetExpandableListPosition(position) == PackedPositionValueNull)
+            {
+                return base.PerformItemClick(view, position, id);
+            }
+            return PerformItemClick(position);
+        }
+
         // Clicks the flat-list row at the position: a group header expands or collapses unless
         // GroupClick handles it, a child raises ChildClick.
         public override bool PerformItemClick(int position)

@@ -10,12 +10,12 @@ namespace ZENDENIX.Mobile.Shared
 {
     public class IntegrationMetadataBase
     {
-        public const string DeepLinkHost = "www.portal.example";
-        public const string DeepLinkHostQa = "qa.portal.example";
-        public const string DeepLinkHostQa2 = "qa2.portal.example";
-        public const string DeepLinkHostQa3 = "qa-ext.portal.example";
-        public const string DeepLinkHostInt = "int.portal.example";
-        protected const string DeepLinkHostRegex = @"^[a-zA-Z0-9-]{0,63}\.portal\.example$";
+        public const string DeepLinkHost = "www.propertydata.example";
+        public const string DeepLinkHostQa = "qa.propertydata.example";
+        public const string DeepLinkHostQa2 = "qa2.propertydata.example";
+        public const string DeepLinkHostQa3 = "qa-ext.propertydata.example";
+        public const string DeepLinkHostInt = "int.propertydata.example";
+        protected const string DeepLinkHostRegex = @"^[a-zA-Z0-9-]{0,63}\.propertydata\.example$";
 
         public Uri Uri { get; protected set; }
 
@@ -381,7 +381,7 @@ namespace ZENDENIX.Mobile.Shared
         public static string GenerateDeepLink(string address, string listingId)
         {
             var properUrl = address.Replace(" ", "%20").Replace(",", "");
-            var uri = $@"https://www.portal.example/find/?action=propertydetails&query={properUrl}&listingid={listingId}";
+            var uri = $@"https://www.propertydata.example/find/?action=propertydetails&query={properUrl}&listingid={listingId}";
             return uri;
         }
 
@@ -458,7 +458,7 @@ namespace ZENDENIX.Mobile.Shared
         public static string GenerateDeepLink(string token)
         {
             var uri =
-                $@"https://www.portal.example/reset-password?tokentype=ResetPassword&{QueryStringKeys.TokenKey}={token}";
+                $@"https://www.propertydata.example/reset-password?tokentype=ResetPassword&{QueryStringKeys.TokenKey}={token}";
             return uri;
         }
 
