@@ -1097,6 +1097,36 @@ namespace Device
             Invoke(() => StartActivityNow(Application, intent, -1));
         }
 
+        // `pause`: the app goes to the background (home pressed): the top activity is paused, saves its state and stops.
+        public void Pause()
+        {
+            Invoke(() =>
+            {
+                Record top = RequireTop();
+                if (top.Activity.State != ActivityState.Resumed)
+                {
+                    throw new DeviceException("the app is not in the foreground");
+                }
+                top.Activity.PerformPause();
+                top.Activity.PerformSaveInstanceState(new Bundle());
+                top.Activity.PerformStop();
+            });
+        }
+
+        // `resume`: the app comes back from the background: the top activity restarts and resumes.
+        public void Resume()
+        {
+            Invoke(() =>
+            {
+                Record top = RequireTop();
+                if (top.Activity.State != ActivityState.Stopped)
+                {
+                    throw new DeviceException("the app is not in the background");
+                }
+                BringToFront(top);
+            });
+        }
+
         // `shortcut ID`: the launcher's shortcut with this id (the launcher activity's "android.app.shortcuts"
         // meta-data, from Resources/xml): its intents are started as the launcher does, in a new, cleared task.
         public void Shortcut(string id)
@@ -1201,7 +1231,7 @@ namespace Device
         // ---- the typed commands ---------------------------------------------------------------------
 
         public const string Help = "commands: screen | tap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
-            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | open URL | shortcut ID | wait | quit";
+            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | open URL | shortcut ID | pause | resume | wait | quit";
 
         // Runs one command line, lets the app settle and returns the screen (errors first).
         public string Execute(string line)
@@ -1304,6 +1334,12 @@ namespace Device
                 case "shortcut":
                     Need(words, 2);
                     Shortcut(words[1]);
+                    break;
+                case "pause":
+                    Pause();
+                    break;
+                case "resume":
+                    Resume();
                     break;
                 case "wait":
                     Wait();

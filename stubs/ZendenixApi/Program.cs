@@ -138,6 +138,7 @@ namespace ZendenixApi
             MapReports(api);
             MapSchools(api);
             MapPlacesMapsAreas(api);
+            Usage.Map(api, app, store);
             app.MapFallback(context => { context.Response.StatusCode = 404; return context.Response.WriteAsync($"No such path in the ZENDENIX API stand-in: {context.Request.Method} {context.Request.Path}"); });
         }
 
@@ -397,8 +398,6 @@ namespace ZendenixApi
                         EffectiveDateTime = m.StartsInDays == null ? null : Store.Today.AddDays(m.StartsInDays.Value), ExpirationDateTime = m.EndsInDays == null ? null : Store.Today.AddDays(m.EndsInDays.Value)
                     }).ToList());
             });
-            api.MapPost("/usage/logins/revisits", (HttpContext c) => { U(c).State.RevisitLogins++; return Json(new object()); });
-            api.MapPost("/usage/sessions", (HttpContext c) => { U(c).State.Sessions++; return Json(new object()); });
             api.MapGet("/orgs/lookups", (HttpContext c) => Json(store.Data.Orgs.Where(o => o.StatePlaceId == QInt(c, "statePlaceId"))
                 .OrderBy(o => o.Name).Select(o => new OrgLookupViewModel { OrgId = o.OrgId, Name = o.Name, StatusType = o.StatusType }).ToList()));
             api.MapGet("/orgs/lookups/states", () => Json(store.Data.Orgs.Select(o => o.StatePlaceId).Distinct().Select(id => store.Place(id)).Where(p => p != null)
