@@ -139,6 +139,7 @@ namespace ZendenixApi
             MapSchools(api);
             MapPlacesMapsAreas(api);
             Usage.Map(api, app, store);
+            Links.Map(app, store, auth);
             app.MapFallback(context => { context.Response.StatusCode = 404; return context.Response.WriteAsync($"No such path in the ZENDENIX API stand-in: {context.Request.Method} {context.Request.Path}"); });
         }
 
@@ -1029,7 +1030,7 @@ namespace ZendenixApi
                         ? (report.Request.DeliveryMethod == ReportDeliveryMethod.Email ? ReportStatus.Delivered : ReportStatus.Generated)
                         : ReportStatus.Generating;
                     if (report.Status == ReportStatus.Delivered)
-                        Console.WriteLine($"[mail] report {report.ReportId} '{report.Title}' to {string.Join(", ", report.Request.DeliveryRecipientEmails ?? new List<string>())}");
+                        Console.WriteLine($"[mail] report {report.ReportId} '{report.Title}' to {string.Join(", ", report.Request.DeliveryRecipientEmails ?? new List<string>())}: {Links.ReportLink(report)}");
                 }
                 return Json(new ReportStatusViewModel { ReportStatus = report.Status });
             });
