@@ -31,6 +31,9 @@ namespace Device
         // Where the app's log (Android.Util.Log) goes; null: nowhere.
         public TextWriter Log { get; set; }
 
+        // A large screen (--tablet): the values-large resources apply, so ScreenHelper.IsTablet holds.
+        public bool Tablet { get; set; }
+
         // How long `wait` waits at most for the app to settle.
         public TimeSpan WaitTimeout { get; set; } = TimeSpan.FromSeconds(30);
     }
@@ -83,6 +86,7 @@ namespace Device
             }
             try
             {
+                Android.Content.Res.ResourceValues.LargeScreen = this.options.Tablet;
                 if (this.options.DataDirectory != null)
                 {
                     System.Environment.SetEnvironmentVariable("ZENDENIX_DEVICE_DATA", Path.GetFullPath(this.options.DataDirectory));

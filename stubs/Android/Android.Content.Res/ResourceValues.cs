@@ -296,10 +296,10 @@ namespace Android.Content.Res
                 {
                     valuesLoaded = true;
                     Assembly assembly = resourceClass.Assembly;
-                    foreach (string name in assembly.GetManifestResourceNames())
+                    // as Android picks resources: values/ first, then values-large/ over it on a large screen
+                    string[] folders = LargeScreen ? new[] { "values", "values-large" } : new[] { "values" };
+                    foreach (string name in folders.SelectMany(folder => assembly.GetManifestResourceNames().Where(n => InFolder(n, folder))))
                     {
-                        string lower = name.ToLowerInvariant().Replace('\\', '/');
-                        if (lower.EndsWith(".xml", StringComparison.Ordinal) && (lower.StartsWith("resources/values/", StringComparison.Ordinal) || lower.Contains(".resources.values.")))
                         {
                             using (Stream stream = assembly.GetManifestResourceStream(name))
                             using (StreamReader reader = new StreamReader(stream))
@@ -310,6 +310,28 @@ namespace Android.Content.Res
                     }
                 }
             }
+        }
+
+        // A large screen (a tablet): the values-large resources apply and the screen is 1280 x 800 dp, landscape.
+        public static bool LargeScreen
+        {
+            get => largeScreen;
+            set
+            {
+                lock (Gate)
+                {
+                    largeScreen = value;
+                    valuesLoaded = false;
+                }
+            }
+        }
+
+        private static bool largeScreen;
+
+        private static bool InFolder(string resource, string folder)
+        {
+            string lower = resource.ToLowerInvariant().Replace('\\', '/');
+            return lower.EndsWith(".xml", StringComparison.Ordinal) && (lower.StartsWith("resources/" + folder + "/", StringComparison.Ordinal) || lower.Contains(".resources." + folder + "."));
         }
 
         private static Type FindResourceClass()

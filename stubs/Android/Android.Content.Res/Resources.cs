@@ -26,10 +26,10 @@ namespace Android.Content.Res
             SmallestScreenWidthDp = other.SmallestScreenWidthDp;
         }
 
-        public Orientation Orientation { get; set; } = Orientation.Portrait;
-        public int ScreenWidthDp { get; set; } = 411;
-        public int ScreenHeightDp { get; set; } = 731;
-        public int SmallestScreenWidthDp { get; set; } = 411;
+        public Orientation Orientation { get; set; } = ResourceValues.LargeScreen ? Orientation.Landscape : Orientation.Portrait;
+        public int ScreenWidthDp { get; set; } = ResourceValues.LargeScreen ? 1280 : 411;
+        public int ScreenHeightDp { get; set; } = ResourceValues.LargeScreen ? 800 : 731;
+        public int SmallestScreenWidthDp { get; set; } = ResourceValues.LargeScreen ? 800 : 411;
     }
 
     public partial class Resources : Java.Lang.Object

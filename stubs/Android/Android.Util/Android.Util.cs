@@ -27,8 +27,8 @@ namespace Android.Util
         public float Density { get; set; } = 1f;
         public float ScaledDensity { get; set; } = 1f;
         public int DensityDpi { get; set; } = 160;
-        public int WidthPixels { get; set; } = 1080;
-        public int HeightPixels { get; set; } = 1920;
+        public int WidthPixels { get; set; } = Android.Content.Res.ResourceValues.LargeScreen ? 1280 : 1080;
+        public int HeightPixels { get; set; } = Android.Content.Res.ResourceValues.LargeScreen ? 800 : 1920;
         public float Xdpi { get; set; } = 160f;
         public float Ydpi { get; set; } = 160f;
 

@@ -57,7 +57,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
                 container.AddFragment<TabletPropertyDetailsFragment>(Resource.Id.tablet_right_hand_side_details);
                 container.AddFragment<TabletTrafficCountDetailsFragment>(Resource.Id.tablet_right_hand_side_traffic_details);
 
-                var navContext = NavigationContext.Default(true, Resource.Animation.fade_out);
+                var navContext = NavigationContext.Default(true, Resource.Id.content_frame);
                 navContext.Data.PutBoolean("zendenix:property_list_is_homepage", true);
                 NavigationHelper.Redirect<TabletAmbientCompositeFragment, PropertyResultsFragmentBundle>(container, navContext);
             }
