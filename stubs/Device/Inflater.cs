@@ -106,9 +106,11 @@ namespace Device
                     return doc;
                 }
                 string resource = null;
-                foreach (string extension in new[] { ".xml", ".axml" })
+                // as Android picks resources: on a large screen, <folder>-large/ before <folder>/
+                string[] folders = Android.Content.Res.ResourceValues.LargeScreen ? new[] { folder + "-large", folder } : new[] { folder };
+                foreach (string candidate in folders.SelectMany(f => new[] { "Resources/" + f + "/" + name + ".xml", "Resources/" + f + "/" + name + ".axml" }))
                 {
-                    if (embedded.TryGetValue("Resources/" + key + extension, out resource))
+                    if (embedded.TryGetValue(candidate, out resource))
                     {
                         break;
                     }
