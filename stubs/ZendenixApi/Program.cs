@@ -665,6 +665,7 @@ namespace ZendenixApi
             c.CriteriaType ??= CriteriaType.AdHocSearch;
             c.PropertyMode ??= PropertyMode.Residential;
             c.SearchType ??= SearchType.Map;
+            c.Sorting ??= new SortingModel();
             c.Paging ??= new PagingInputModel { CurrentPageIndex = 0, CurrentPageSize = int.TryParse(store.Settings(user, c.PropertyMode.Value).FirstOrDefault(s => s.Key == "SearchResultsPageSize")?.Value, out var size) ? size : 50 };
             search.Complete(c);
             return store.SaveCriteria(user.UserId, c);

@@ -106,8 +106,12 @@ namespace Android.Views
 
         protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
-            SetMeasuredDimension(MeasureSpec.GetSize(widthMeasureSpec), MeasureSpec.GetSize(heightMeasureSpec));
+            // Nothing is drawn: a view asked for its own size (UNSPECIFIED) takes its minimum, at least one pixel, so bitmaps can be made of it
+            SetMeasuredDimension(DefaultSize(MinimumWidth, widthMeasureSpec), DefaultSize(MinimumHeight, heightMeasureSpec));
         }
+
+        private static int DefaultSize(int minimum, int measureSpec) =>
+            MeasureSpec.GetMode(measureSpec) == MeasureSpecMode.Unspecified ? System.Math.Max(1, minimum) : MeasureSpec.GetSize(measureSpec);
 
         protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
         {
