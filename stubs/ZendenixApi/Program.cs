@@ -757,9 +757,12 @@ namespace ZendenixApi
             {
                 var input = await Body<PropertyAddressStandardizationInputModel>(c.Request) ?? new PropertyAddressStandardizationInputModel();
                 var near = Point(QDec(c, "userLatitude"), QDec(c, "userLongitude"));
-                var query = input.Location?.Description ?? input.Criteria?.SearchArea?.UserQuery;
+                var query = input.Criteria?.SearchArea?.UserQuery ?? input.Location?.Description;
                 if (string.IsNullOrWhiteSpace(query) && input.Location?.PropertyId == null && input.Location?.PlaceId == null) return Fail(400, "Nothing to standardize.");
-                return Json(search.Standardize(query, input.Location, input.Criteria, near, input.Criteria?.PropertyMode ?? input.Location?.PropertyMode));
+                var result = search.Standardize(query, input.Location, input.Criteria, near, input.Criteria?.PropertyMode ?? input.Location?.PropertyMode);
+                // the single match's criteria are kept, as the app searches them by their id without saving them again
+                if (result.SingleMatchCriteria != null) result.SingleMatchCriteria = StoreCriteria(U(c), result.SingleMatchCriteria, null).Criteria;
+                return Json(result);
             });
         }
         #endregion

@@ -487,7 +487,9 @@ namespace ZendenixApi
 
         public PropertyAddressStandardizationResultModel Standardize(string query, LocationModel picked, PropertySearchCriteriaModel template, GeoPointModel near, PropertyMode? mode)
         {
-            var matches = picked != null && (picked.PlaceId != null || picked.PropertyId != null || picked.LocationType == LocationType.Street) ? new List<LocationModel> { picked }
+            // the location sent along is the app's top suggestion: it stands for the query when it reads as the query does
+            var matches = picked != null && (picked.PlaceId != null || picked.PropertyId != null || picked.LocationType == LocationType.Street)
+                && (string.IsNullOrWhiteSpace(query) || picked.Description?.StartsWith(query.Trim(), StringComparison.OrdinalIgnoreCase) == true) ? new List<LocationModel> { picked }
                 : Suggest(query ?? picked?.Description, near, LocationSearchType.Property, mode);
             if (matches.Count > 1 && !string.IsNullOrWhiteSpace(query))
             {
