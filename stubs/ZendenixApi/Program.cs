@@ -665,6 +665,7 @@ namespace ZendenixApi
             c.CriteriaType ??= CriteriaType.AdHocSearch;
             c.PropertyMode ??= PropertyMode.Residential;
             c.SearchType ??= SearchType.Map;
+            c.Sorting ??= search.DefaultSorting();
             c.Paging ??= new PagingInputModel { CurrentPageIndex = 0, CurrentPageSize = int.TryParse(store.Settings(user, c.PropertyMode.Value).FirstOrDefault(s => s.Key == "SearchResultsPageSize")?.Value, out var size) ? size : 50 };
             search.Complete(c);
             return store.SaveCriteria(user.UserId, c);
@@ -693,7 +694,7 @@ namespace ZendenixApi
                     criteria.SourceSearchAreaId = areaId;
                 }
                 var stored = StoreCriteria(user, criteria, previous?.Id ?? criteria.SearchCriteriaId);
-                return Json(new SaveSearchCriteriaViewModel { Criteria = stored.Criteria, HasDefaultSort = search.SortColumnOf(stored.Criteria.Sorting) == null, HasDefaultFilters = IsDefaultFilters(stored.Criteria) });
+                return Json(new SaveSearchCriteriaViewModel { Criteria = stored.Criteria, HasDefaultSort = search.IsDefaultSort(stored.Criteria.Sorting), HasDefaultFilters = IsDefaultFilters(stored.Criteria) });
             });
             s.MapGet("/criteria/{id:long}", (HttpContext c, long id) => Criteria(U(c), id) is StoredCriteria x ? Json(x.Criteria) : Results.NotFound());
             s.MapGet("/results/{id:long}", (HttpContext c, long id) => Criteria(U(c), id) is StoredCriteria x

@@ -266,6 +266,11 @@ namespace ZendenixApi
 
         public SortColumn SortColumnOf(SortingModel sorting) => store.Data.SortColumns.FirstOrDefault(s => s.Id == sorting?.CurrentSortColumnId);
 
+        /// <summary>The sort a new search starts with: the first column in its own direction.</summary>
+        public SortingModel DefaultSorting() => new SortingModel { CurrentSortColumnId = store.Data.SortColumns.First().Id, CurrentSortDirection = store.Data.SortColumns.First().Direction };
+
+        public bool IsDefaultSort(SortingModel sorting) => SortColumnOf(sorting) is not SortColumn column || (column == store.Data.SortColumns.First() && sorting.CurrentSortDirection == column.Direction);
+
         public List<(Property Property, Listing Listing)> Sort(List<(Property Property, Listing Listing)> items, SortingModel sorting, GeoPointModel from)
         {
             var column = SortColumnOf(sorting) ?? store.Data.SortColumns.First();
@@ -314,7 +319,7 @@ namespace ZendenixApi
                 Paging = paging,
                 Results = page.Select(x => Detail(x.Property, x.Listing, user, baseUrl)).ToList(),
                 HasTooManyResults = found.Count > 500,
-                HasDefaultSort = SortColumnOf(c.Sorting) == null,
+                HasDefaultSort = IsDefaultSort(c.Sorting),
                 HasDefaultFilters = isDefaultFilters
             };
         }

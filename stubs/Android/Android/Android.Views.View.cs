@@ -106,7 +106,13 @@ namespace Android.Views
 
         protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
-            SetMeasuredDimension(MeasureSpec.GetSize(widthMeasureSpec), MeasureSpec.GetSize(heightMeasureSpec));
+            SetMeasuredDimension(Measured(widthMeasureSpec, MinimumWidth), Measured(heightMeasureSpec, MinimumHeight));
+        }
+
+        // Nothing is drawn, so a view left free to choose (Unspecified) takes its minimum size, at least one pixel.
+        private static int Measured(int measureSpec, int minimum)
+        {
+            return MeasureSpec.GetMode(measureSpec) == MeasureSpecMode.Unspecified ? Math.Max(1, minimum) : MeasureSpec.GetSize(measureSpec);
         }
 
         protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)

@@ -229,7 +229,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
         protected override void Initialize(Bundle savedInstanceState)
         {
             // References
-            mapView = layoutView.FindViewById<TouchMapView>(Resource.Id.MapView);
+            mapView = layoutView.FindViewById<TouchMapView>(Resource.Id.mapView);
 
             // Fragment-level states
             plugin = new PropertyMapPlugin(layoutView, data, ContainerId);
