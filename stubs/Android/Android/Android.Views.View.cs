@@ -106,12 +106,14 @@ namespace Android.Views
 
         protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
-            // Nothing is drawn: a view asked for its own size (UNSPECIFIED) takes its minimum, at least one pixel, so bitmaps can be made of it
-            SetMeasuredDimension(DefaultSize(MinimumWidth, widthMeasureSpec), DefaultSize(MinimumHeight, heightMeasureSpec));
+            SetMeasuredDimension(Measured(widthMeasureSpec, MinimumWidth), Measured(heightMeasureSpec, MinimumHeight));
         }
 
-        private static int DefaultSize(int minimum, int measureSpec) =>
-            MeasureSpec.GetMode(measureSpec) == MeasureSpecMode.Unspecified ? System.Math.Max(1, minimum) : MeasureSpec.GetSize(measureSpec);
+        // Nothing is drawn, so a view left free to choose (Unspecified) takes its minimum size, at least one pixel.
+        private static int Measured(int measureSpec, int minimum)
+        {
+            return MeasureSpec.GetMode(measureSpec) == MeasureSpecMode.Unspecified ? Math.Max(1, minimum) : MeasureSpec.GetSize(measureSpec);
+        }
 
         protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
         {
