@@ -418,12 +418,13 @@ namespace ZendenixApi
         private List<HomeFactViewModel> Facts(Property p, Listing l, User user, bool lotConversionDisabled)
         {
             var overrides = user.State.FactOverrides.TryGetValue(p.PropertyId, out var o) ? o : new Dictionary<int, string>();
+            // the app's fact types: 1 the property type (its enum number), 6 the lot size and 8 the living area (square feet, formatted by the app)
             var facts = new List<(int Id, string Name, string Value)>
             {
-                (1, "Bedrooms", p.Bedrooms?.ToString()), (2, "Bathrooms", p.Bathrooms?.ToString()), (3, "Living area", p.LivingAreaSqFt == null ? null : $"{p.LivingAreaSqFt:N0} sq ft"),
-                (4, "Lot size", Search.LotText(p.LotSizeSqFt, lotConversionDisabled)), (5, "Year built", p.YearBuilt?.ToString()), (6, "Property type", Search.TypeText(p.PropertyType)),
-                (7, "Zoning", p.Zoning), (8, "Building size", p.BuildingSizeSqFt == null ? null : $"{p.BuildingSizeSqFt:N0} sq ft"), (9, "Units", p.Units?.ToString()),
-                (10, "HOA dues", p.HoaDues == null ? null : $"${p.HoaDues}/mo"), (11, "APN", p.Apn), (12, "Land use", p.LandUseCode)
+                (1, "Property Type", ((int)p.PropertyType).ToString()), (2, "Bedrooms", p.Bedrooms?.ToString()), (3, "Total Baths", p.Bathrooms?.ToString()),
+                (4, "Building Size (sq ft)", p.BuildingSizeSqFt?.ToString()), (5, "Year Built", p.YearBuilt?.ToString()),
+                (6, "Lot Size", p.LotSizeSqFt?.ToString()), (7, "Zoning", p.Zoning), (8, "Living Area (sq ft)", p.LivingAreaSqFt?.ToString()),
+                (9, "Units", p.Units?.ToString()), (10, "HOA Dues", p.HoaDues == null ? null : $"${p.HoaDues}/mo"), (11, "APN", p.Apn), (12, "Land Use", p.LandUseCode)
             };
             return facts.Where(f => f.Value != null || overrides.ContainsKey(f.Id)).Select(f => new HomeFactViewModel
             {

@@ -142,13 +142,17 @@ namespace Android.Content.PM
             };
         }
 
-        // No other app is installed on the stand-in device: only the app's own activities answer.
+        // The stand-in device has a phone's dialer (tel: links) and no other app: otherwise only the app's own activities answer.
         public virtual IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags)
         {
             List<ResolveInfo> found = new List<ResolveInfo>();
             if (intent?.Component != null)
             {
                 found.Add(new ResolveInfo { ActivityInfo = new ActivityInfo { Name = intent.Component.ClassName, PackageName = intent.Component.PackageName } });
+            }
+            else if (intent?.Data?.Scheme == "tel" && (intent.Action == Intent.ActionDial || intent.Action == Intent.ActionCall))
+            {
+                found.Add(new ResolveInfo { ActivityInfo = new ActivityInfo { Name = "com.android.dialer.DialtactsActivity", PackageName = "com.android.dialer" } });
             }
             return found;
         }

@@ -106,8 +106,12 @@ namespace Android.Views
 
         protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
-            SetMeasuredDimension(MeasureSpec.GetSize(widthMeasureSpec), MeasureSpec.GetSize(heightMeasureSpec));
+            // nothing is drawn, so content has no size; an unspecified measure still gives the smallest real size (1 px)
+            SetMeasuredDimension(Unbounded(widthMeasureSpec), Unbounded(heightMeasureSpec));
         }
+
+        private static int Unbounded(int measureSpec) =>
+            MeasureSpec.GetMode(measureSpec) == MeasureSpecMode.Unspecified ? Math.Max(1, MeasureSpec.GetSize(measureSpec)) : MeasureSpec.GetSize(measureSpec);
 
         protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
         {

@@ -88,7 +88,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                 }
             }
 
-            if (this.property.PropertyMode == PropertyMode.ActiveListing)
+            if (this.property.PropertyMode == PropertyMode.Residential)
             {
                 tabManager.AddTab(new Tab() { Type = CommonEnums.TabType.HomeFactsYourChanges, ButtonView = this.layoutView.FindViewById<Button>(Resource.Id.edit_button), ContainerView = this.layoutView.FindViewById<View>(Resource.Id.your_changes_container) });
                 if (homeFacts.HasOverrideRecords)
@@ -124,7 +124,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                 }
             }
 
-            if (this.property.PropertyMode == PropertyMode.ActiveListing || ScreenHelper.IsTablet)
+            if (this.property.PropertyMode == PropertyMode.Residential || ScreenHelper.IsTablet)
             {
                 ListView list = this.layoutView.FindViewById<ListView>(!ScreenHelper.IsTablet ? Resource.Id.your_changes_list : Resource.Id.custom_list);
                 list.Adapter = new HomeFactsListAdapter(Resource.Layout.fragment_property_details_home_facts_your_changes_item, homeFacts, this.property, !ScreenHelper.IsTablet);

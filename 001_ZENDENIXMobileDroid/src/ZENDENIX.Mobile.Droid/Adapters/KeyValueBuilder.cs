@@ -31,7 +31,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 		{
 			var layoutInflater = (LayoutInflater)ApplicationContext.Activity.GetSystemService(Context.LayoutInflaterService);
 			var view = layoutInflater.Inflate(Resource.Layout.partial_property_charecterisitics_pager, null);
-			var viewPager = view.FindViewById<ViewPager>(Resource.Id.vp_pager);
+			var viewPager = view.FindViewById<ViewPager>(Resource.Id.pager);
 
 			var items = list.ToLists();
 

@@ -22,7 +22,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
             bool hasPublicData = priorSalesList.PublicRecords.Any();
             bool hideSwitch = !hasMlsData || !hasPublicData;
 
-            var viewPager = view.FindViewById<ViewPager>(Resource.Id.viewpager);
+            var viewPager = view.FindViewById<ViewPager>(Resource.Id.pager);
             viewPager.Adapter = new PropertyDetailsPagerAdapter(
                 view,
                 priorSalesList.ActiveFacetedList.ToLists(),
