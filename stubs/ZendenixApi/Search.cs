@@ -178,7 +178,9 @@ namespace ZendenixApi
         {
             matched = null;
             var onMarket = p.Listings.Where(l => l.IsOnMarket).OrderBy(l => l.ListedDaysAgo).ToList();
-            if (c.IncludeDistressedStatuses?.Any(s => s is DistressedStatus.PreForeclosure or DistressedStatus.Foreclosure or DistressedStatus.Foreclosed) == true)
+            // a distressed search names distressed statuses only; the app's defaults name them all, non-distressed too
+            if (c.IncludeDistressedStatuses?.Any(s => s is DistressedStatus.PreForeclosure or DistressedStatus.Foreclosure or DistressedStatus.Foreclosed) == true
+                && !c.IncludeDistressedStatuses.Contains(DistressedStatus.NonDistressed))
             {
                 if (!c.IncludeDistressedStatuses.Contains(p.DistressedStatus)) return false;
                 if (!InWindow(p.DistressedDaysAgo == null ? null : Store.Today.AddDays(-p.DistressedDaysAgo.Value), c.DistressedRecordingDaysFrom, c.DistressedRecordingDaysTo)) return false;
@@ -488,7 +490,8 @@ namespace ZendenixApi
             if (c.SearchArea.CreatedDateTime == default) c.SearchArea.CreatedDateTime = DateTime.UtcNow;
         }
 
-        public static T Copy<T>(T value) where T : class => value == null ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<T>(Newtonsoft.Json.JsonConvert.SerializeObject(value));
+        // copied as the api reads and writes them, so a criteria model keeps the members its [DataContract] base does not list
+        public static T Copy<T>(T value) where T : class => value == null ? null : ZENDENIX.Mobile.Shared.ObjectSerializer.Api.JsonDeserialize<T>(ZENDENIX.Mobile.Shared.ObjectSerializer.Api.JsonSerialize(value));
 
         public PropertyAddressStandardizationResultModel Standardize(string query, LocationModel picked, PropertySearchCriteriaModel template, GeoPointModel near, PropertyMode? mode)
         {
