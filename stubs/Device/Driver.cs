@@ -63,6 +63,7 @@ namespace Device
         private readonly List<string> notes = new List<string>();
         private readonly List<Exception> errors = new List<Exception>();
         private readonly List<Intent> externalIntents = new List<Intent>();
+        private readonly List<DeviceHooks.StartRequest> picks = new List<DeviceHooks.StartRequest>();
         private readonly Thread uiThread;
         private long activity;
         private volatile bool stopping;
@@ -478,6 +479,13 @@ namespace Device
                 lock (externalIntents)
                 {
                     externalIntents.Add(intent);
+                }
+                if (requestCode >= 0 && PackageManager.IsPick(intent))
+                {
+                    // The device's camera or file picker: `pick FILE` answers it.
+                    picks.Add(new DeviceHooks.StartRequest(from as Activity ?? Top?.Activity, intent, requestCode));
+                    Note("intent: " + DescribeIntent(intent) + " (waiting for pick FILE)");
+                    return;
                 }
                 Note("intent: " + DescribeIntent(intent) + " (no activity of the app answers it)");
                 return;
@@ -1080,6 +1088,42 @@ namespace Device
             });
         }
 
+        // Answers the latest camera, gallery or file request with FILE: the camera writes it to the file the
+        // request names (its result holds no data, as a camera given EXTRA_OUTPUT); a picker returns its URI.
+        public void Pick(string file)
+        {
+            string path = Path.GetFullPath(file);
+            if (!File.Exists(path))
+            {
+                throw new DeviceException("no such file: " + path);
+            }
+            Invoke(() =>
+            {
+                DeviceHooks.StartRequest request = picks.LastOrDefault(r => stack.Any(record => record.Activity == r.From));
+                picks.Clear();
+                if (request == null)
+                {
+                    throw new DeviceException("pick: nothing is waiting for a file");
+                }
+                Intent asked = request.Intent.Action == Intent.ActionChooser ? (Intent)request.Intent.GetParcelableExtra(Intent.ExtraIntent) : request.Intent;
+                Intent data = null;
+                if (asked.Action == Android.Provider.MediaStore.ActionImageCapture)
+                {
+                    Android.Net.Uri output = asked.GetParcelableExtra(Android.Provider.MediaStore.ExtraOutput) as Android.Net.Uri;
+                    using (Stream target = ((Context)request.From).ContentResolver.OpenOutputStream(output))
+                    using (Stream source = File.OpenRead(path))
+                    {
+                        source.CopyTo(target);
+                    }
+                }
+                else
+                {
+                    data = new Intent().SetData(Android.Net.Uri.FromFile(new Java.IO.File(path)));
+                }
+                ((Activity)request.From).PerformActivityResult(request.RequestCode, Result.Ok, data);
+            });
+        }
+
         // The map of the current screen (the visible MapView, else the last map handed to the app).
         public Android.Gms.Maps.GoogleMap Map()
         {
@@ -1118,7 +1162,7 @@ namespace Device
         // ---- the typed commands ---------------------------------------------------------------------
 
         public const string Help = "commands: screen | tap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
-            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | wait | quit";
+            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | pick FILE | wait | quit";
 
         // Runs one command line, lets the app settle and returns the screen (errors first).
         public string Execute(string line)
@@ -1213,6 +1257,11 @@ namespace Device
                     {
                         throw new DeviceException("map takes: tap LAT LNG | marker INDEX");
                     }
+                    break;
+                case "pick":
+                    Need(words, 2);
+                    // FILE is the rest of the line, spaces kept.
+                    Pick(line.Substring(line.IndexOf(words[1], words[0].Length, StringComparison.Ordinal)));
                     break;
                 case "wait":
                     Wait();

@@ -142,7 +142,7 @@ namespace Android.Content.PM
             };
         }
 
-        // No other app is installed on the stand-in device: only the app's own activities answer.
+        // Besides the app's own activities only the device's camera and file picker answer (the Device's `pick FILE`).
         public virtual IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags)
         {
             List<ResolveInfo> found = new List<ResolveInfo>();
@@ -150,7 +150,22 @@ namespace Android.Content.PM
             {
                 found.Add(new ResolveInfo { ActivityInfo = new ActivityInfo { Name = intent.Component.ClassName, PackageName = intent.Component.PackageName } });
             }
+            else if (IsPick(intent))
+            {
+                found.Add(new ResolveInfo { ActivityInfo = new ActivityInfo { Name = "device.Picker", PackageName = "device" } });
+            }
             return found;
+        }
+
+        // A camera, gallery or file request (a chooser's too), which the device answers with a file.
+        public static bool IsPick(Intent intent)
+        {
+            if (intent?.Action == Intent.ActionChooser)
+            {
+                intent = intent.GetParcelableExtra(Intent.ExtraIntent) as Intent;
+            }
+            string action = intent?.Action;
+            return action == Android.Provider.MediaStore.ActionImageCapture || action == Intent.ActionGetContent;
         }
 
         public virtual ResolveInfo ResolveActivity(Intent intent, PackageInfoFlags flags)

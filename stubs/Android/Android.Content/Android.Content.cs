@@ -179,6 +179,10 @@ namespace Android.Content
             {
                 return new Uri(text).LocalPath;
             }
+            if (text.StartsWith("content://", StringComparison.Ordinal))
+            {
+                return AndroidX.Core.Content.FileProvider.PathOf(uri);
+            }
             return text.StartsWith("/", StringComparison.Ordinal) ? text : null;
         }
     }

@@ -18,12 +18,20 @@ namespace AndroidX.Core.Content
         }
     }
 
-    // Files are shared as content URIs: content://AUTHORITY/NAME.
+    // Files are shared as content URIs: content://AUTHORITY/NAME; the provider remembers which file each names,
+    // so the ContentResolver (and the Device's camera) can open it.
     public partial class FileProvider : Java.Lang.Object
     {
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, string> Files = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
+
         public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
         {
-            return Android.Net.Uri.Parse("content://" + authority + "/" + System.Uri.EscapeDataString(file.Name));
+            Android.Net.Uri uri = Android.Net.Uri.Parse("content://" + authority + "/" + System.Uri.EscapeDataString(file.Name));
+            Files[uri.ToString()] = file.AbsolutePath;
+            return uri;
         }
+
+        // The file a content URI of this provider stands for (null if it made no such URI).
+        public static string PathOf(Android.Net.Uri uri) => uri != null && Files.TryGetValue(uri.ToString(), out string path) ? path : null;
     }
 }
