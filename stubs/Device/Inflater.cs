@@ -212,7 +212,8 @@ namespace Device
         }
 
         public int AttributeCount => attributes.Count;
-        public string GetAttributeName(int index) => attributes[index].Key;
+        // As Android's XML parser: the attribute's name without its namespace prefix.
+        public string GetAttributeName(int index) => attributes[index].Key.Substring(attributes[index].Key.IndexOf(':') + 1);
         public string GetAttributeValue(int index) => attributes[index].Value;
 
         public string GetAttributeValue(string namespaceUri, string name)

@@ -45,6 +45,7 @@ namespace ZendenixApi
         public List<OrgAgentRef> OrgAgents = new();
         public List<Permission> Permissions = new();
         [JsonProperty("linkedDevices")] public List<Device> Devices = new();
+        [JsonProperty("notes")] public List<NoteSeed> SeedNotes = new();
         [JsonIgnore] public int RemainingAttempts = Auth.MaxAttempts;
         [JsonIgnore] public UserState State = new();
     }
@@ -76,6 +77,7 @@ namespace ZendenixApi
     public class SavedSearch { public long SearchCriteriaId; public string Name; public DateTime Modified; }
     public class RecentProperty { public int PropertyId; public string OrgId, ListingId, Description; public PropertyMode Mode; public DeviceMode DeviceMode; public DateTime Viewed; }
     public class Note { public int NoteId, PropertyId; public string PropertyAddress; public PropertyNoteViewModel View; public byte[] Binary; }
+    public class NoteSeed { public int PropertyId, DaysAgo; public NoteType NoteType; public string NoteText; }
 
     public class NrdsSeed { public int NrdsId; public string FirstName, LastName, EmailAddress; public List<OrgAgentRef> OrgAgents = new(); }
 
@@ -185,6 +187,17 @@ namespace ZendenixApi
                     device.IsLinked = true;
                     device.Created = DateTime.UtcNow.AddDays(-device.CreatedDaysAgo);
                     device.Expiration = device.Created.AddDays(Auth.DeviceLifeDays);
+                }
+                foreach (var seed in user.SeedNotes)
+                {
+                    var property = store.Data.Properties.FirstOrDefault(p => p.PropertyId == seed.PropertyId);
+                    var when = DateTime.UtcNow.AddDays(-seed.DaysAgo);
+                    var id = store.NewNoteId();
+                    user.State.Notes.Add(new Note { NoteId = id, PropertyId = seed.PropertyId, PropertyAddress = property?.FullAddress, View = new PropertyNoteViewModel
+                    {
+                        NoteId = id, NoteType = seed.NoteType, ContentType = ContentType.Text, NoteText = seed.NoteText, Product = Product.MobileApp,
+                        IsNotePublic = true, BatchId = Guid.NewGuid(), CreatedDateTime = when, LastModifiedDateTime = when
+                    } });
                 }
             }
             return store;

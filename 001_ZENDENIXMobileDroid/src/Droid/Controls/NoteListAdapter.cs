@@ -18,12 +18,17 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
         protected override bool ReuseView(View convertView, PropertyNotesGroupView noteGroup, int position)
         {
-            return convertView != null && noteGroup.NoteType.ToString() == convertView.GetTag(Resource.Id.noteType)?.ToString();
+            return convertView != null && noteGroup.NoteType.ToString() == convertView.GetTag(Resource.Id.noteTemplateType)?.ToString();
         }
 
         protected override View CreateView(PropertyNotesGroupView noteGroup, int position, ViewGroup parent)
         {
             return NoteHelper.CreateRow(noteGroup);
+        }
+
+        protected override void UpdateView(View view, PropertyNotesGroupView noteGroup, int position, ViewGroup parent)
+        {
+            NoteHelper.PopulateRow(view, propertyId, noteGroup, NotifyDataSetChanged, PropertyMode);
         }
     }
 }

@@ -37,13 +37,13 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
 			var address = AddressUtilities.FullAddress(data.Property);
 			layoutView.FindViewById<DrawableButton>(Resource.Id.note_list_pva_btn).Click += (sender, e) => {
-				NoteHelper.AddNote (data.Property.PropertyId, address, NoteType.PVAssessment, this.PropertyMode, data.Source);
+				NoteHelper.AddNote (data.Property.PropertyId, address, NoteType.Photo, this.PropertyMode, data.Source);
 			};
 			layoutView.FindViewById<DrawableButton>(Resource.Id.note_list_loan_btn).Click += (sender, e) => {
-				NoteHelper.AddNote (data.Property.PropertyId, address, NoteType.Loan, this.PropertyMode, data.Source);
+				NoteHelper.AddNote (data.Property.PropertyId, address, NoteType.VoiceMemo, this.PropertyMode, data.Source);
 			};
 			layoutView.FindViewById<DrawableButton> (Resource.Id.note_list_other_btn).Click += (sender, e) => {
-				NoteHelper.AddNote (data.Property.PropertyId, address, NoteType.Other, this.PropertyMode, data.Source);
+				NoteHelper.AddNote (data.Property.PropertyId, address, NoteType.TextNote, this.PropertyMode, data.Source);
 			};
 
 			var reportsButton = layoutView.FindViewById<DrawableButton>(Resource.Id.note_report_switch_btn);
