@@ -50,11 +50,30 @@ namespace Java.Lang
         public static explicit operator float(Object value) => Convert.ToSingle(value.ToNetObject());
         public static explicit operator double(Object value) => Convert.ToDouble(value.ToNetObject());
 
-        private sealed class Boxed : Object
+        // As Java.Lang.Integer, Boolean, … of Mono.Android, a boxed value converts with System.Convert.
+        private sealed class Boxed : Object, IConvertible
         {
             private readonly object value;
             public Boxed(object value) { this.value = value; }
             public override object ToNetObject() => value;
+            private IConvertible Value => (IConvertible)value;
+            public TypeCode GetTypeCode() => Value.GetTypeCode();
+            public bool ToBoolean(IFormatProvider provider) => Value.ToBoolean(provider);
+            public byte ToByte(IFormatProvider provider) => Value.ToByte(provider);
+            public char ToChar(IFormatProvider provider) => Value.ToChar(provider);
+            public DateTime ToDateTime(IFormatProvider provider) => Value.ToDateTime(provider);
+            public decimal ToDecimal(IFormatProvider provider) => Value.ToDecimal(provider);
+            public double ToDouble(IFormatProvider provider) => Value.ToDouble(provider);
+            public short ToInt16(IFormatProvider provider) => Value.ToInt16(provider);
+            public int ToInt32(IFormatProvider provider) => Value.ToInt32(provider);
+            public long ToInt64(IFormatProvider provider) => Value.ToInt64(provider);
+            public sbyte ToSByte(IFormatProvider provider) => Value.ToSByte(provider);
+            public float ToSingle(IFormatProvider provider) => Value.ToSingle(provider);
+            public string ToString(IFormatProvider provider) => Value.ToString(provider);
+            public object ToType(Type conversionType, IFormatProvider provider) => Value.ToType(conversionType, provider);
+            public ushort ToUInt16(IFormatProvider provider) => Value.ToUInt16(provider);
+            public uint ToUInt32(IFormatProvider provider) => Value.ToUInt32(provider);
+            public ulong ToUInt64(IFormatProvider provider) => Value.ToUInt64(provider);
             public override string ToString() => Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
             public override bool Equals(object obj) => obj is Boxed other ? Equals(value, other.value) : Equals(value, obj);
             public override int GetHashCode() => value.GetHashCode();
