@@ -115,6 +115,7 @@ namespace Device
                 LayoutInflater.InflateHook = Inflater.Inflate;
                 MenuInflater.InflateHook = Inflater.InflateMenu;
                 Toast.Shown += OnToast;
+                Android.Media.MediaPlayer.Reported = text => Note("media: " + text);
                 if (this.options.Log != null)
                 {
                     Android.Util.Log.Written = entry =>
@@ -1302,6 +1303,7 @@ namespace Device
                 uiThread.Join(TimeSpan.FromSeconds(5));
             }
             Toast.Shown -= OnToast;
+            Android.Media.MediaPlayer.Reported = null;
             DeviceHooks.StartActivity = null;
             DeviceHooks.FinishActivity = null;
             LayoutInflater.InflateHook = null;

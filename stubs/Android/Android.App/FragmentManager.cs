@@ -246,6 +246,11 @@ namespace Android.App
                         MoveToState(fragment, FragmentState.Initializing);
                     }
                 }
+                if (record.Fragments.Any(f => f.HasOptionsMenu))
+                {
+                    // As Android: fragments with a menu came or went, so the options menu is built again.
+                    HostActivity?.InvalidateOptionsMenu();
+                }
             }
             BackStackChanged?.Invoke(this, EventArgs.Empty);
         }

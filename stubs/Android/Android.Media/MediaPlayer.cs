@@ -11,6 +11,9 @@ namespace Android.Media
 
         public MediaPlayer() { }
 
+        // What the device's speaker is doing ("playing URI", "done URI"), for the host to show.
+        public static Action<string> Reported;
+
         public event EventHandler Completion;
         public event EventHandler SeekComplete;
 
@@ -29,6 +32,7 @@ namespace Android.Media
                 throw new Java.Lang.IllegalStateException("MediaPlayer has been released");
             }
             IsPlaying = true;
+            Reported?.Invoke("playing " + DataSource);
             new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() =>
             {
                 if (!IsPlaying || released)
@@ -36,6 +40,7 @@ namespace Android.Media
                     return;
                 }
                 IsPlaying = false;
+                Reported?.Invoke("done " + DataSource);
                 Completion?.Invoke(this, EventArgs.Empty);
             });
         }

@@ -1,5 +1,5 @@
 // Stand-in for Android.Media.MediaRecorder (Mono.Android): the stand-in device has no microphone signal,
-// so a recording is a file holding only its container header (silence of no length).
+// so a recording is a file holding its container header and, for AMR, one silent (no-data) frame per 20 ms recorded.
 using System.IO;
 
 namespace Android.Media
@@ -68,16 +68,30 @@ namespace Android.Media
             state = State.Prepared;
         }
 
+        private System.DateTime started;
+
         public void Start()
         {
             Check(state == State.Prepared, "start");
             state = State.Recording;
+            started = System.DateTime.UtcNow;
         }
 
         public void Stop()
         {
             Check(state == State.Recording, "stop");
             state = State.Initial;
+            if (format == OutputFormat.AmrNb || format == OutputFormat.AmrWb)
+            {
+                // AMR frame header of frame type 15 (NO_DATA): one byte a frame, a frame every 20 ms.
+                int frames = System.Math.Max(1, (int)((System.DateTime.UtcNow - started).TotalMilliseconds / 20));
+                byte[] silence = new byte[frames];
+                System.Array.Fill(silence, (byte)0x7C);
+                using (FileStream file = new FileStream(outputFile, FileMode.Append))
+                {
+                    file.Write(silence, 0, silence.Length);
+                }
+            }
         }
 
         public void Reset()
