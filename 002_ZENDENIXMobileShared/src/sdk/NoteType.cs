@@ -7,9 +7,6 @@ namespace ZENDENIX.Mobile.Shared.Sdk
         VoiceMemo = 3,
         Device = 4,
         Server = 5,
-        Local = 6,
-        PVAssessment = 7,
-        Loan = 8,
-        Other = 9
+        Local = 6
     }
 }

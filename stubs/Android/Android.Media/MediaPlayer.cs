@@ -1,5 +1,6 @@
 // Stand-in for Android.Media.MediaPlayer (Mono.Android): nothing is heard; playback ends at once and
-// Completion arrives through the UI queue, as Android delivers it on the main looper.
+// Completion arrives through the UI queue, as Android delivers it on the main looper. The host is told
+// what plays and when it is done (Reported).
 using System;
 using Android.Content;
 
