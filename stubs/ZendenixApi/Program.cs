@@ -418,12 +418,13 @@ namespace ZendenixApi
         private List<HomeFactViewModel> Facts(Property p, Listing l, User user, bool lotConversionDisabled)
         {
             var overrides = user.State.FactOverrides.TryGetValue(p.PropertyId, out var o) ? o : new Dictionary<int, string>();
+            // the app's fact types: 1 the property type (its enum number), 6 the lot size and 8 the living area (square feet, formatted by the app)
             var facts = new List<(int Id, string Name, string Value)>
             {
-                (1, "Bedrooms", p.Bedrooms?.ToString()), (2, "Bathrooms", p.Bathrooms?.ToString()), (3, "Living area", p.LivingAreaSqFt == null ? null : $"{p.LivingAreaSqFt:N0} sq ft"),
-                (4, "Lot size", Search.LotText(p.LotSizeSqFt, lotConversionDisabled)), (5, "Year built", p.YearBuilt?.ToString()), (6, "Property type", Search.TypeText(p.PropertyType)),
-                (7, "Zoning", p.Zoning), (8, "Building size", p.BuildingSizeSqFt == null ? null : $"{p.BuildingSizeSqFt:N0} sq ft"), (9, "Units", p.Units?.ToString()),
-                (10, "HOA dues", p.HoaDues == null ? null : $"${p.HoaDues}/mo"), (11, "APN", p.Apn), (12, "Land use", p.LandUseCode)
+                (1, "Property Type", ((int)p.PropertyType).ToString()), (2, "Bedrooms", p.Bedrooms?.ToString()), (3, "Total Baths", p.Bathrooms?.ToString()),
+                (4, "Building Size (sq ft)", p.BuildingSizeSqFt?.ToString()), (5, "Year Built", p.YearBuilt?.ToString()),
+                (6, "Lot Size", p.LotSizeSqFt?.ToString()), (7, "Zoning", p.Zoning), (8, "Living Area (sq ft)", p.LivingAreaSqFt?.ToString()),
+                (9, "Units", p.Units?.ToString()), (10, "HOA Dues", p.HoaDues == null ? null : $"${p.HoaDues}/mo"), (11, "APN", p.Apn), (12, "Land Use", p.LandUseCode)
             };
             return facts.Where(f => f.Value != null || overrides.ContainsKey(f.Id)).Select(f => new HomeFactViewModel
             {
@@ -665,6 +666,7 @@ namespace ZendenixApi
             c.CriteriaType ??= CriteriaType.AdHocSearch;
             c.PropertyMode ??= PropertyMode.Residential;
             c.SearchType ??= SearchType.Map;
+            c.Sorting ??= search.DefaultSorting();
             c.Paging ??= new PagingInputModel { CurrentPageIndex = 0, CurrentPageSize = int.TryParse(store.Settings(user, c.PropertyMode.Value).FirstOrDefault(s => s.Key == "SearchResultsPageSize")?.Value, out var size) ? size : 50 };
             search.Complete(c);
             return store.SaveCriteria(user.UserId, c);
@@ -693,7 +695,7 @@ namespace ZendenixApi
                     criteria.SourceSearchAreaId = areaId;
                 }
                 var stored = StoreCriteria(user, criteria, previous?.Id ?? criteria.SearchCriteriaId);
-                return Json(new SaveSearchCriteriaViewModel { Criteria = stored.Criteria, HasDefaultSort = search.SortColumnOf(stored.Criteria.Sorting) == null, HasDefaultFilters = IsDefaultFilters(stored.Criteria) });
+                return Json(new SaveSearchCriteriaViewModel { Criteria = stored.Criteria, HasDefaultSort = search.IsDefaultSort(stored.Criteria.Sorting), HasDefaultFilters = IsDefaultFilters(stored.Criteria) });
             });
             s.MapGet("/criteria/{id:long}", (HttpContext c, long id) => Criteria(U(c), id) is StoredCriteria x ? Json(x.Criteria) : Results.NotFound());
             s.MapGet("/results/{id:long}", (HttpContext c, long id) => Criteria(U(c), id) is StoredCriteria x
@@ -756,9 +758,12 @@ namespace ZendenixApi
             {
                 var input = await Body<PropertyAddressStandardizationInputModel>(c.Request) ?? new PropertyAddressStandardizationInputModel();
                 var near = Point(QDec(c, "userLatitude"), QDec(c, "userLongitude"));
-                var query = input.Location?.Description ?? input.Criteria?.SearchArea?.UserQuery;
+                var query = input.Criteria?.SearchArea?.UserQuery ?? input.Location?.Description;
                 if (string.IsNullOrWhiteSpace(query) && input.Location?.PropertyId == null && input.Location?.PlaceId == null) return Fail(400, "Nothing to standardize.");
-                return Json(search.Standardize(query, input.Location, input.Criteria, near, input.Criteria?.PropertyMode ?? input.Location?.PropertyMode));
+                var result = search.Standardize(query, input.Location, input.Criteria, near, input.Criteria?.PropertyMode ?? input.Location?.PropertyMode);
+                // the single match's criteria are kept, as the app searches them by their id without saving them again
+                if (result.SingleMatchCriteria != null) result.SingleMatchCriteria = StoreCriteria(U(c), result.SingleMatchCriteria, null).Criteria;
+                return Json(result);
             });
         }
         #endregion

@@ -178,7 +178,9 @@ namespace ZendenixApi
         {
             matched = null;
             var onMarket = p.Listings.Where(l => l.IsOnMarket).OrderBy(l => l.ListedDaysAgo).ToList();
-            if (c.IncludeDistressedStatuses?.Any(s => s is DistressedStatus.PreForeclosure or DistressedStatus.Foreclosure or DistressedStatus.Foreclosed) == true)
+            // a distressed search names distressed statuses only; the app's defaults name them all, non-distressed too
+            if (c.IncludeDistressedStatuses?.Any(s => s is DistressedStatus.PreForeclosure or DistressedStatus.Foreclosure or DistressedStatus.Foreclosed) == true
+                && !c.IncludeDistressedStatuses.Contains(DistressedStatus.NonDistressed))
             {
                 if (!c.IncludeDistressedStatuses.Contains(p.DistressedStatus)) return false;
                 if (!InWindow(p.DistressedDaysAgo == null ? null : Store.Today.AddDays(-p.DistressedDaysAgo.Value), c.DistressedRecordingDaysFrom, c.DistressedRecordingDaysTo)) return false;
@@ -266,6 +268,11 @@ namespace ZendenixApi
 
         public SortColumn SortColumnOf(SortingModel sorting) => store.Data.SortColumns.FirstOrDefault(s => s.Id == sorting?.CurrentSortColumnId);
 
+        /// <summary>The sort a new search starts with: the first column in its own direction.</summary>
+        public SortingModel DefaultSorting() => new SortingModel { CurrentSortColumnId = store.Data.SortColumns.First().Id, CurrentSortDirection = store.Data.SortColumns.First().Direction };
+
+        public bool IsDefaultSort(SortingModel sorting) => SortColumnOf(sorting) is not SortColumn column || (column == store.Data.SortColumns.First() && sorting.CurrentSortDirection == column.Direction);
+
         public List<(Property Property, Listing Listing)> Sort(List<(Property Property, Listing Listing)> items, SortingModel sorting, GeoPointModel from)
         {
             var column = SortColumnOf(sorting) ?? store.Data.SortColumns.First();
@@ -314,7 +321,7 @@ namespace ZendenixApi
                 Paging = paging,
                 Results = page.Select(x => Detail(x.Property, x.Listing, user, baseUrl)).ToList(),
                 HasTooManyResults = found.Count > 500,
-                HasDefaultSort = SortColumnOf(c.Sorting) == null,
+                HasDefaultSort = IsDefaultSort(c.Sorting),
                 HasDefaultFilters = isDefaultFilters
             };
         }
@@ -483,11 +490,14 @@ namespace ZendenixApi
             if (c.SearchArea.CreatedDateTime == default) c.SearchArea.CreatedDateTime = DateTime.UtcNow;
         }
 
-        public static T Copy<T>(T value) where T : class => value == null ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<T>(Newtonsoft.Json.JsonConvert.SerializeObject(value));
+        // copied as the api reads and writes them, so a criteria model keeps the members its [DataContract] base does not list
+        public static T Copy<T>(T value) where T : class => value == null ? null : ZENDENIX.Mobile.Shared.ObjectSerializer.Api.JsonDeserialize<T>(ZENDENIX.Mobile.Shared.ObjectSerializer.Api.JsonSerialize(value));
 
         public PropertyAddressStandardizationResultModel Standardize(string query, LocationModel picked, PropertySearchCriteriaModel template, GeoPointModel near, PropertyMode? mode)
         {
-            var matches = picked != null && (picked.PlaceId != null || picked.PropertyId != null || picked.LocationType == LocationType.Street) ? new List<LocationModel> { picked }
+            // the location sent along is the app's top suggestion: it stands for the query when it reads as the query does
+            var matches = picked != null && (picked.PlaceId != null || picked.PropertyId != null || picked.LocationType == LocationType.Street)
+                && (string.IsNullOrWhiteSpace(query) || picked.Description?.StartsWith(query.Trim(), StringComparison.OrdinalIgnoreCase) == true) ? new List<LocationModel> { picked }
                 : Suggest(query ?? picked?.Description, near, LocationSearchType.Property, mode);
             if (matches.Count > 1 && !string.IsNullOrWhiteSpace(query))
             {
