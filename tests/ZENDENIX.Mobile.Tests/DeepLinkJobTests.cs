@@ -110,7 +110,7 @@ public class DeepLinkJobTests : IClassFixture<ApiFixture>
     public void Started_with_the_API_down_the_splash_goes_to_login_and_signing_in_works_once_the_API_is_up()
     {
         var url = "http://127.0.0.1:" + ApiFixture.FreePort();
-        using var device = Interactive(url, Device.NewData());
+        using var device = new InteractiveDevice(url, Device.NewData());
         var offline = device.Send("wait");
         Assert.StartsWith("== LoginActivity", offline.Split('\n')[1]);
 
@@ -155,66 +155,5 @@ public class DeepLinkJobTests : IClassFixture<ApiFixture>
             http.GetStringAsync($"/v20190417/reports/{id}/status").Wait();
         }
         return $"{Site}/report/{id}";
-    }
-
-    /// <summary>The Device taking one command at a time, so that the world can change between commands.</summary>
-    static InteractiveDevice Interactive(string apiUrl, string dataDir) => new(apiUrl, dataDir);
-
-    sealed class InteractiveDevice : IDisposable
-    {
-        readonly Process process;
-        readonly StringBuilder output = new();
-        int read;
-
-        public InteractiveDevice(string apiUrl, string dataDir)
-        {
-            var configuration = Path.GetFileName(Path.GetDirectoryName(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)));
-            var dll = Path.Combine(Device.Root, "stubs", "Device", "bin", configuration, "net10.0", "Device.dll");
-            var start = new ProcessStartInfo("dotnet", $"\"{dll}\" --data \"{dataDir}\"")
-            {
-                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
-            };
-            start.Environment["ZENDENIX_API_URL"] = apiUrl;
-            process = Process.Start(start);
-            process.ErrorDataReceived += (s, e) => { };
-            process.OutputDataReceived += (s, e) => { lock (output) { output.Append(e.Data).Append('\n'); } };
-            process.BeginErrorReadLine();
-            process.BeginOutputReadLine();
-        }
-
-        /// <summary>Types one command and gives back what the Device printed for it (once its screen is printed and the output is quiet).</summary>
-        public string Send(string command)
-        {
-            process.StandardInput.WriteLine(command);
-            process.StandardInput.Flush();
-            var deadline = DateTime.UtcNow.AddSeconds(90);
-            var last = -1;
-            while (DateTime.UtcNow < deadline)
-            {
-                Thread.Sleep(500);
-                lock (output)
-                {
-                    var text = output.ToString();
-                    var at = text.IndexOf("> " + command + "\n", read, StringComparison.Ordinal);
-                    if (at >= 0 && text.IndexOf("\n== ", at, StringComparison.Ordinal) >= 0 && text.Length == last)
-                    {
-                        read = text.Length;
-                        return text.Substring(at);
-                    }
-                    last = text.Length;
-                }
-            }
-            throw new TimeoutException("the Device did not answer " + command);
-        }
-
-        public void Dispose()
-        {
-            process.StandardInput.Close();
-            if (!process.WaitForExit(30_000))
-            {
-                process.Kill();
-            }
-            process.Dispose();
-        }
     }
 }

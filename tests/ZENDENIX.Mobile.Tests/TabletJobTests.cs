@@ -1,0 +1,29 @@
+using System.Linq;
+using Xunit;
+
+namespace ZENDENIX.Mobile.Tests;
+
+/// <summary>The tablet screens, run from the app's start on the Device with a large screen (--tablet).</summary>
+[Collection("Device")]
+public class TabletJobTests : IClassFixture<ApiFixture>
+{
+    readonly ApiFixture api;
+
+    public TabletJobTests(ApiFixture api) => this.api = api;
+
+    [Fact]
+    public void Signing_in_on_a_tablet_shows_the_vertical_home_beside_the_map_of_the_users_area()
+    {
+        var output = TabletDevice.Run(api.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024")
+            .Concat(new[] { "tap skip_welcome_wizard", "wait", "geo 38.907101 -104.817153", "wait" }).ToArray());
+
+        var home = Device.Last(output);
+        Assert.Contains("fragments: TabletAmbientCompositeFragment, TabletAmbientVerticalFragment, TabletPropertyMapFragment", home);
+        Assert.Matches("#indicator_neighborhood \"80911, CO\"", home);
+        Assert.Matches("#row_label \"For Sale\"\\s+TextView #value \"2\"", home);
+        Assert.Contains("#ambient_indicators_description \"MLS market activity in 80911, CO\"", home);
+        Assert.Contains("map: camera 38.907101,-104.817153", home);
+        Assert.Contains("marker 0 38.907101,-104.817153", home);
+        Assert.DoesNotContain("crash:", output);
+    }
+}
