@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace ZENDENIX.Mobile.Tests;
@@ -24,6 +25,22 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         Assert.Contains("#ambient_indicators_description \"MLS market activity in 80911, CO\"", home);
         Assert.Contains("map: camera 38.907101,-104.817153", home);
         Assert.Contains("marker 0 38.907101,-104.817153", home);
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
+    public void Settings_on_a_tablet_list_the_sections_beside_the_chosen_one_and_sign_out_from_there()
+    {
+        var output = TabletDevice.Run(api.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024")
+            .Concat(new[] { "tap skip_welcome_wizard", "wait", "tap action_settings", "wait", "tap Title:6", "wait", "tap settings_logout", "wait" }).ToArray());
+
+        var screens = Regex.Split(output, "\n> ");
+        var settings = screens.First(s => s.StartsWith("tap action_settings"));
+        Assert.Contains("fragments: SettingsFragment", settings);
+        Assert.Contains("#actionbar_title \"Settings\"", settings);
+        Assert.Matches("#settingsScrollView\\s+LinearLayout\\s+CustomEditText #profile_address_line2_text", settings);
+        Assert.Matches("#legalWebView url=data:text/html[^\n]*Terms of Use", screens.First(s => s.StartsWith("tap Title:6")));
+        Assert.StartsWith("== LoginActivity", Device.Last(output).Split('\n')[1]);
         Assert.DoesNotContain("crash:", output);
     }
 }
