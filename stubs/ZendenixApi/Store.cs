@@ -45,6 +45,10 @@ namespace ZendenixApi
         public List<OrgAgentRef> OrgAgents = new();
         public List<Permission> Permissions = new();
         [JsonProperty("linkedDevices")] public List<Device> Devices = new();
+        /// <summary>The MLS orgs whose office broker opted out of sharing listings, on whose opt-in this user (a broker) has a vote to cast.</summary>
+        public List<string> BrokerOptOutOrgIds = new();
+        /// <summary>Residential settings the user starts with (key to value), over the defaults.</summary>
+        [JsonProperty("settings")] public Dictionary<string, string> SeedSettings = new();
         [JsonIgnore] public int RemainingAttempts = Auth.MaxAttempts;
         [JsonIgnore] public UserState State = new();
     }
@@ -180,6 +184,10 @@ namespace ZendenixApi
             var store = new Store { Data = JsonConvert.DeserializeObject<Seed>(File.ReadAllText(path)) };
             foreach (var user in store.Data.Users)
             {
+                foreach (var setting in user.SeedSettings)
+                {
+                    user.State.Settings[SettingKey(setting.Key, PropertyMode.Residential)] = setting.Value;
+                }
                 foreach (var device in user.Devices)
                 {
                     device.IsLinked = true;
@@ -260,7 +268,8 @@ namespace ZendenixApi
                 OrgAgents = user.OrgAgents.Select(OrgAgentModel).ToList(),
                 HomeSearchAreaId = null
             };
-            p.HasMlsOfficeBrokerOptInVotes = user.State.MlsOfficeBrokerOptInVote != null;
+            p.OrgNamesForMlsOfficeBrokerOptOuts = user.BrokerOptOutOrgIds.Select(id => Data.Orgs.FirstOrDefault(o => o.OrgId == id)?.Name ?? id).ToList();
+            p.HasMlsOfficeBrokerOptInVotes = user.BrokerOptOutOrgIds.Count > 0 && user.State.MlsOfficeBrokerOptInVote == null;
             return p;
         }
 

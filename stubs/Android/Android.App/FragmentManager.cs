@@ -99,19 +99,50 @@ namespace Android.App
             }
         }
 
+        // As on Android, a pop is queued in order with the commits: it runs after those made before it, before those made after it.
         public void PopBackStack()
         {
-            UiQueue.Post(() => PopBackStackImmediate());
+            List<FragmentTransaction> earlier = PendingNow();
+            UiQueue.Post(() => { ExecuteEarlier(earlier); PopLast(); });
         }
 
         public void PopBackStack(string name, PopBackStackFlags flags)
         {
-            UiQueue.Post(() => PopBackStackImmediate(name, flags));
+            List<FragmentTransaction> earlier = PendingNow();
+            UiQueue.Post(() => { ExecuteEarlier(earlier); PopNamed(name, flags); });
+        }
+
+        private List<FragmentTransaction> PendingNow()
+        {
+            lock (pending)
+            {
+                return pending.ToList();
+            }
+        }
+
+        private void ExecuteEarlier(List<FragmentTransaction> earlier)
+        {
+            foreach (FragmentTransaction transaction in earlier)
+            {
+                lock (pending)
+                {
+                    if (!pending.Remove(transaction))
+                    {
+                        continue;
+                    }
+                }
+                Execute(transaction);
+            }
         }
 
         public bool PopBackStackImmediate()
         {
             ExecutePendingTransactions();
+            return PopLast();
+        }
+
+        private bool PopLast()
+        {
             if (backStack.Count == 0)
             {
                 return false;
@@ -123,6 +154,11 @@ namespace Android.App
         public bool PopBackStackImmediate(string name, PopBackStackFlags flags)
         {
             ExecutePendingTransactions();
+            return PopNamed(name, flags);
+        }
+
+        private bool PopNamed(string name, PopBackStackFlags flags)
+        {
             int index;
             if (name == null)
             {
