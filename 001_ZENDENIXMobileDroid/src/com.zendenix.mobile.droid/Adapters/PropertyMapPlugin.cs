@@ -433,7 +433,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                     layoutView.FindViewById<ImageButton>(Resource.Id.results_overlay_remove).Visibility = filterData.IsSaved || hasForcedDescription ? Android.Views.ViewStates.Visible : Android.Views.ViewStates.Gone;
                     layoutView.FindViewById<TextView>(Resource.Id.results_overlay_pagination_text).Text = PropertySearchCriteriaUtilities.Format(SearchResponse.Paging,
                         SearchResponse.ItemCount, SearchResponse.Paging.ItemsCount, offMarketCount);
-                    layoutView.FindViewById<Button>(Resource.Id.results_overlay_pagination_more_button).Enabled = !SearchResponse.FullyLoaded;
+                    layoutView.FindViewById<Button>(Resource.Id.map_overlay_load_more).Enabled = !SearchResponse.FullyLoaded;
                     layoutView.FindViewById<ViewGroup>(Resource.Id.results_overlay_pagination_controls_container).Visibility = hasSearchDescription
                         ? Android.Views.ViewStates.Visible
                         : Android.Views.ViewStates.Invisible;

@@ -130,7 +130,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
         public void PlotMarkersPaged(bool animateCameraToMarkerBounds = false)
         {
-            var start = Math.Min(pageResultIndex + 1, plugin.SearchResponse.ItemCount);
+            var start = Math.Min(pageResultIndex, plugin.SearchResponse.ItemCount);
             var count = plugin.SearchResponse.ItemCount - start;
             var range = plugin.SearchResponse.Properties.GetRange(start, count);
 
