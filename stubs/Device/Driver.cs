@@ -1102,6 +1102,33 @@ namespace Device
             Invoke(() => map.RaiseMapClick(new Android.Gms.Maps.Model.LatLng(latitude, longitude)));
         }
 
+        // A pan and zoom by the user's fingers: a touch goes down on the map, the camera moves there, the touch comes up.
+        public void MapMove(double latitude, double longitude, float zoom)
+        {
+            Android.Gms.Maps.GoogleMap map = Map();
+            Invoke(() =>
+            {
+                View view = Roots().SelectMany(root => ScreenPrinter.Visible(root).OfType<Android.Gms.Maps.MapView>()).FirstOrDefault(v => v.Map == map);
+                view?.DispatchTouchEvent(new MotionEvent(MotionEventActions.Down, 1, 1));
+                map.MoveCamera(Android.Gms.Maps.CameraUpdateFactory.NewLatLngZoom(new Android.Gms.Maps.Model.LatLng(latitude, longitude), zoom));
+                view?.DispatchTouchEvent(new MotionEvent(MotionEventActions.Up, 1, 1));
+            });
+        }
+
+        // Drags a seek bar's thumb to the value, as the user would.
+        public void Slide(string id, int value)
+        {
+            View view = Find(id);
+            Invoke(() =>
+            {
+                if (view is not SeekBar seekBar)
+                {
+                    throw new DeviceException("#" + id + " is not a seek bar");
+                }
+                seekBar.SlideTo(value);
+            });
+        }
+
         public void MapMarker(int index)
         {
             Android.Gms.Maps.GoogleMap map = Map();
@@ -1118,7 +1145,7 @@ namespace Device
         // ---- the typed commands ---------------------------------------------------------------------
 
         public const string Help = "commands: screen | tap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
-            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | wait | quit";
+            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | map move LAT LNG ZOOM | slide ID VALUE | wait | quit";
 
         // Runs one command line, lets the app settle and returns the screen (errors first).
         public string Execute(string line)
@@ -1209,10 +1236,19 @@ namespace Device
                     {
                         MapMarker(Int(words[2]));
                     }
+                    else if (words[1] == "move")
+                    {
+                        Need(words, 5);
+                        MapMove(Number(words[2]), Number(words[3]), (float)Number(words[4]));
+                    }
                     else
                     {
-                        throw new DeviceException("map takes: tap LAT LNG | marker INDEX");
+                        throw new DeviceException("map takes: tap LAT LNG | marker INDEX | move LAT LNG ZOOM");
                     }
+                    break;
+                case "slide":
+                    Need(words, 3);
+                    Slide(words[1], Int(words[2]));
                     break;
                 case "wait":
                     Wait();

@@ -681,7 +681,6 @@ namespace ZendenixApi
                 var user = U(c);
                 var criteria = await Body<PropertySearchCriteriaModel>(c.Request) ?? new PropertySearchCriteriaModel();
                 var previous = criteria.SearchCriteriaId is long id ? Criteria(user, id) : null;
-                if (!QBool(c, "includeSearchArea", true) && previous != null) criteria.SearchArea = Search.Copy(previous.Criteria.SearchArea);
                 if (QBool(c, "resetFilters")) criteria = Defaults(criteria, user);
                 if (QInt(c, "placeId") is int placeId) criteria.SearchArea = PlaceArea(placeId) ?? criteria.SearchArea;
                 if (QLong(c, "searchAreaId") is long areaId)
@@ -694,6 +693,8 @@ namespace ZendenixApi
                     criteria.SourceSearchAreaId = areaId;
                 }
                 var stored = StoreCriteria(user, criteria, previous?.Id ?? criteria.SearchCriteriaId);
+                // the search runs in the area sent; without includeSearchArea its outline is not handed back to be drawn
+                if (!QBool(c, "includeSearchArea", true)) stored.Criteria.SearchArea.SearchAreaMapPolygons = null;
                 return Json(new SaveSearchCriteriaViewModel { Criteria = stored.Criteria, HasDefaultSort = search.IsDefaultSort(stored.Criteria.Sorting), HasDefaultFilters = IsDefaultFilters(stored.Criteria) });
             });
             s.MapGet("/criteria/{id:long}", (HttpContext c, long id) => Criteria(U(c), id) is StoredCriteria x ? Json(x.Criteria) : Results.NotFound());

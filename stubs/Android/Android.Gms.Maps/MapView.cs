@@ -18,9 +18,12 @@ namespace Android.Gms.Maps
         private readonly object sync = new object();
         private GoogleMap map;
 
-        public MapView(Context context) : base(context) { }
-        public MapView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public MapView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
+        // A map fills the screen: it is laid out at the size its map's viewport assumes.
+        public MapView(Context context) : base(context) { Fill(); }
+        public MapView(Context context, IAttributeSet attrs) : base(context, attrs) { Fill(); }
+        public MapView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { Fill(); }
+
+        private void Fill() => Layout(0, 0, GoogleMap.DefaultViewportWidth, GoogleMap.DefaultViewportHeight);
         protected MapView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public GoogleMap Map
