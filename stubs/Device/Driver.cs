@@ -1115,17 +1115,24 @@ namespace Device
             });
         }
 
-        // Drags a seek bar's thumb to the value, as the user would.
+        // Drags a seek bar's thumb, or spins a number picker, to the value, as the user would.
         public void Slide(string id, int value)
         {
             View view = Find(id);
             Invoke(() =>
             {
-                if (view is not SeekBar seekBar)
+                if (view is SeekBar seekBar)
                 {
-                    throw new DeviceException("#" + id + " is not a seek bar");
+                    seekBar.SlideTo(value);
                 }
-                seekBar.SlideTo(value);
+                else if (view is NumberPicker picker)
+                {
+                    picker.Value = Math.Max(picker.MinValue, Math.Min(picker.MaxValue, value));
+                }
+                else
+                {
+                    throw new DeviceException("#" + id + " is neither a seek bar nor a number picker");
+                }
             });
         }
 

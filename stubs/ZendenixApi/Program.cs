@@ -1210,8 +1210,8 @@ namespace ZendenixApi
                 var at = Point(QDec(c, "latitude"), QDec(c, "longitude"));
                 var minutes = QInt(c, "selectedMinutes") ?? 0;
                 if (at == null || minutes <= 0) return Fail(400, "A centre and a number of minutes are required.");
-                // Average speed by travel mode (1 driving, 2 transit, 3 walking, 4 cycling), slower at rush hours; roads reach farther north-south and east-west.
-                var mph = (QInt(c, "travelModeId") ?? 1) switch { 2 => 14.0, 3 => 3.0, 4 => 10.0, _ => 28.0 };
+                // Average speed by travel mode (the app's SearchEnums.TravelMode: 1 walking, 2 driving), slower at rush hours; roads reach farther north-south and east-west.
+                var mph = (QInt(c, "travelModeId") ?? 2) switch { 1 => 3.0, _ => 28.0 };
                 var hour = QInt(c, "hourOfDay");
                 var weekday = QInt(c, "dayOfWeek") is int day && day >= 1 && day <= 5;
                 if (hour is 7 or 8 or 16 or 17 && weekday) mph *= 0.7;
