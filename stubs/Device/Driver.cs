@@ -827,6 +827,23 @@ namespace Device
             });
         }
 
+        /// <summary>A long press on a view (its LongClick listeners).</summary>
+        public void LongTap(string id)
+        {
+            View view = Find(id);
+            Invoke(() =>
+            {
+                if (!view.Enabled)
+                {
+                    throw new DeviceException("#" + id + " is disabled");
+                }
+                if (!view.PerformLongClick())
+                {
+                    Note("longtap: nothing on #" + id + " listens for long presses");
+                }
+            });
+        }
+
         public void TypeText(string id, string text)
         {
             TextView view = Find<TextView>(id);
@@ -1162,7 +1179,7 @@ namespace Device
 
         // ---- the typed commands ---------------------------------------------------------------------
 
-        public const string Help = "commands: screen | tap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
+        public const string Help = "commands: screen | tap ID | longtap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
             + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | pick FILE | wait | quit";
 
         // Runs one command line, lets the app settle and returns the screen (errors first).
@@ -1204,6 +1221,10 @@ namespace Device
                 case "tap":
                     Need(words, 2);
                     Tap(words[1]);
+                    break;
+                case "longtap":
+                    Need(words, 2);
+                    LongTap(words[1]);
                     break;
                 case "type":
                     Need(words, 2);
