@@ -948,7 +948,14 @@ namespace ZendenixApi
             : area?.PlaceId is int plid && store.Place(plid) is Place pl ? pl.FullName
             : area?.SearchAreaId is int aid ? store.Criteria.TryGetValue(aid, out var sc) ? sc.Criteria.SearchArea?.AreaName : null : null;
 
+        /// <summary>A photo selector's choices: the subject property's photos (value: its number, text: its address).</summary>
+        private List<LookupViewModelOfString> Photos(HttpContext c, ReportRequestSearchAreaInputModel area) =>
+            area?.PropertyId is int pid && Prop(pid) is Property p
+                ? Enumerable.Range(1, Math.Max(1, p.Primary?.PhotoCount ?? 1)).Select(n => new LookupViewModelOfString { Value = n.ToString(), Description = search.PhotoUrl(Base(c), pid, n) }).ToList()
+                : new List<LookupViewModelOfString>();
+
         private string Fill(string template, ReportRequestSearchAreaInputModel area) => (template ?? "")
+            .Replace("{photo}", area?.PropertyId != null ? "1" : "")
             .Replace("{address}", area?.PropertyId is int pid ? Prop(pid)?.FullAddress : Subject(area))
             .Replace("{place}", Subject(area)).Replace("{school}", Subject(area));
 
@@ -974,7 +981,7 @@ namespace ZendenixApi
                     ReportParameters = types.SelectMany(t => t.Parameters.Select(p => new ReportMetadataParameterViewModel
                     {
                         ReportType = t.ReportType, ReportParameterId = p.Id, ReportParameterType = p.Type, Label = p.Label, IsRequired = p.IsRequired, MaxLength = p.MaxLength,
-                        Value = Fill(p.Value, area), ResetValue = Fill(p.Value, area), Choices = p.Choices, ReportSectionIds = t.Parts.Select(x => x.PartId).ToList()
+                        Value = Fill(p.Value, area), ResetValue = Fill(p.Value, area), Choices = p.Type == ReportParameterType.PhotoSelector ? Photos(c, area) : p.Choices, ReportSectionIds = t.Parts.Select(x => x.PartId).ToList()
                     })).ToList()
                 });
             });
