@@ -102,6 +102,8 @@ namespace Device
                         }
                     }
                 }
+                // the app's own files (.NET's LocalApplicationData: on Android the app's files folder) live in the device's data folder
+                System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(DataDirectory, "files")).FullName);
                 App = this.options.App ?? Assembly.Load("ZENDENIX.Mobile.Droid");
                 Resources = new AppResources(App);
                 Inflater = new Inflater(Resources);
@@ -1118,7 +1120,7 @@ namespace Device
         // ---- the typed commands ---------------------------------------------------------------------
 
         public const string Help = "commands: screen | tap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
-            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | wait | quit";
+            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | wait [SECONDS] | quit";
 
         // Runs one command line, lets the app settle and returns the screen (errors first).
         public string Execute(string line)
@@ -1215,6 +1217,11 @@ namespace Device
                     }
                     break;
                 case "wait":
+                    // `wait SECONDS`: time passes first (the app's timers run), then as `wait`.
+                    if (words.Length > 1)
+                    {
+                        Thread.Sleep(TimeSpan.FromSeconds(double.Parse(words[1], CultureInfo.InvariantCulture)));
+                    }
                     Wait();
                     break;
                 default:

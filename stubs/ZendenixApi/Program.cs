@@ -959,6 +959,21 @@ namespace ZendenixApi
             .Replace("{address}", area?.PropertyId is int pid ? Prop(pid)?.FullAddress : Subject(area))
             .Replace("{place}", Subject(area)).Replace("{school}", Subject(area));
 
+        /// <summary>A poll of a requested report: it is generated after ReportPollsUntilComplete polls (an emailed one is mailed then,
+        /// and shows as delivered from the next poll on).</summary>
+        private void Poll(Report report)
+        {
+            if (report.Status is ReportStatus.Pending or ReportStatus.Queued or ReportStatus.Generating)
+            {
+                report.Polls++;
+                report.Status = report.Polls >= store.ReportPollsUntilComplete ? ReportStatus.Generated : ReportStatus.Generating;
+                if (report.Status == ReportStatus.Generated && report.Request.DeliveryMethod == ReportDeliveryMethod.Email)
+                    Console.WriteLine($"[mail] report {report.ReportId} '{report.Title}' to {string.Join(", ", report.Request.DeliveryRecipientEmails ?? new List<string>())}");
+            }
+            else if (report.Status == ReportStatus.Generated && report.Request.DeliveryMethod == ReportDeliveryMethod.Email)
+                report.Status = ReportStatus.Delivered;
+        }
+
         private void MapReports(RouteGroupBuilder api)
         {
             var r = api.MapGroup("/reports");
@@ -1008,7 +1023,8 @@ namespace ZendenixApi
                 var values = request.ReportParameterValues ?? new List<KeyValuePairOfInt32AndString>();
                 var titleParameter = type.Parameters.FirstOrDefault(p => p.Type == ReportParameterType.Text);
                 var title = values.FirstOrDefault(v => v.Key == titleParameter?.Id)?.Value ?? Fill(titleParameter?.Value, area) ?? type.Name;
-                var parts = type.Parts.SelectMany(p => new[] { p }.Concat(p.Children)).Where(p => request.IncludedReportParts == null || request.IncludedReportParts.Count == 0 || request.IncludedReportParts.Any(i => i.PartId == p.PartId)).Select(p => p.Label);
+                IEnumerable<ReportPartSeed> All(ReportPartSeed p) => new[] { p }.Concat(p.Children.SelectMany(All));
+                var parts = type.Parts.SelectMany(All).Where(p => request.IncludedReportParts == null || request.IncludedReportParts.Count == 0 || request.IncludedReportParts.Any(i => i.PartId == p.PartId)).Select(p => p.Label);
                 var report = new Report { ReportId = store.NewReportId(), UserId = user.UserId, Key = Auth.RandomToken(9), Request = request, Type = type, Requested = DateTime.UtcNow, Title = title };
                 report.Lines.Add($"{type.Name} - {subject}");
                 if (area?.PropertyId is int propId && Prop(propId) is Property prop)
@@ -1030,18 +1046,16 @@ namespace ZendenixApi
             r.MapGet("/{id:long}/status", (HttpContext c, long id) =>
             {
                 if (!store.Reports.TryGetValue(id, out var report) || report.UserId != U(c).UserId) return Results.NotFound();
-                if (report.Status is ReportStatus.Pending or ReportStatus.Queued or ReportStatus.Generating)
-                {
-                    report.Polls++;
-                    report.Status = report.Polls >= store.ReportPollsUntilComplete
-                        ? (report.Request.DeliveryMethod == ReportDeliveryMethod.Email ? ReportStatus.Delivered : ReportStatus.Generated)
-                        : ReportStatus.Generating;
-                    if (report.Status == ReportStatus.Delivered)
-                        Console.WriteLine($"[mail] report {report.ReportId} '{report.Title}' to {string.Join(", ", report.Request.DeliveryRecipientEmails ?? new List<string>())}");
-                }
+                Poll(report);
                 return Json(new ReportStatusViewModel { ReportStatus = report.Status });
             });
-            r.MapGet("/{id:long}", (HttpContext c, long id) => store.Reports.TryGetValue(id, out var report) && report.UserId == U(c).UserId ? Json(ReportView(report, Base(c))) : Results.NotFound());
+            // the app's polling service reads the whole report: each read is a poll
+            r.MapGet("/{id:long}", (HttpContext c, long id) =>
+            {
+                if (!store.Reports.TryGetValue(id, out var report) || report.UserId != U(c).UserId) return Results.NotFound();
+                Poll(report);
+                return Json(ReportView(report, Base(c)));
+            });
             r.MapPut("/{id:long}/rerun", (HttpContext c, long id) =>
             {
                 if (!store.Reports.TryGetValue(id, out var report) || report.UserId != U(c).UserId) return Results.NotFound();

@@ -81,7 +81,7 @@ namespace ZENDENIX.Mobile.Droid
                 DateFormatHandling = DateFormatHandling.IsoDateFormat,
                 Formatting = Formatting.None,
                 NullValueHandling = NullValueHandling.Ignore,
-                ContractResolver = new CamelCasePropertyNamesContractResolver(),
+                ContractResolver = new ZENDENIX.Mobile.Shared.ObjectSerializer.StorageResolver(),
                 TypeNameHandling = TypeNameHandling.Auto,
                 ReferenceLoopHandling = ReferenceLoopHandling.Ignore
             };

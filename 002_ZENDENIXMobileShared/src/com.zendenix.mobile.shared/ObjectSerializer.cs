@@ -30,6 +30,19 @@ namespace ZENDENIX.Mobile.Shared
             }
         }
 
+        /// <summary>
+        /// The device storage's names (camel case), keeping the members a [DataContract] view model inherits from
+        /// a base class without [DataContract] (a ReportViewModel handed on in an intent keeps its ReportId and ReportUrl)
+        /// </summary>
+        public class StorageResolver : CamelCasePropertyNamesContractResolver
+        {
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                var inherited = memberSerialization == MemberSerialization.OptIn && member.DeclaringType.GetCustomAttribute<System.Runtime.Serialization.DataContractAttribute>() == null;
+                return base.CreateProperty(member, inherited ? MemberSerialization.OptOut : memberSerialization);
+            }
+        }
+
         public static JsonSerializerBase Api { get; } = new ApiSerializer();
 
         public static JsonSerializerBase Default => ObjectSerializerDroid.Default;
