@@ -935,12 +935,16 @@ namespace ZendenixApi
         #endregion
 
         #region Reports
-        private ReportViewModel ReportView(Report r, string baseUrl) => new ReportViewModel
+        private ReportViewModel ReportView(Report r, string baseUrl)
         {
-            ReportId = r.ReportId, ReportType = r.Type.ReportType, ReportStatus = r.Status, PropertyId = r.PropertyId, RequestDateTime = r.Requested,
-            DeliveryMethod = r.Request.DeliveryMethod, DeliveryCCUser = r.Request.DeliveryCCUser, DeliveryRecipientEmails = r.Request.DeliveryRecipientEmails,
-            ReportUrl = r.Status is ReportStatus.Generated or ReportStatus.Delivered ? $"{baseUrl}/v20190417/reports/{r.ReportId}/document?key={r.Key}" : null
-        };
+            Expire(r);
+            return new ReportViewModel
+            {
+                ReportId = r.ReportId, ReportType = r.Type.ReportType, ReportStatus = r.Status, PropertyId = r.PropertyId, RequestDateTime = r.Requested,
+                DeliveryMethod = r.Request.DeliveryMethod, DeliveryCCUser = r.Request.DeliveryCCUser, DeliveryRecipientEmails = r.Request.DeliveryRecipientEmails,
+                ReportUrl = r.Status is ReportStatus.Generated or ReportStatus.Delivered ? $"{baseUrl}/v20190417/reports/{r.ReportId}/document?key={r.Key}" : null
+            };
+        }
 
         private string Subject(ReportRequestSearchAreaInputModel area) =>
             area?.PropertyId is int pid && Prop(pid) is Property p ? p.FullAddress
@@ -958,6 +962,13 @@ namespace ZendenixApi
             .Replace("{photo}", area?.PropertyId != null ? "1" : "")
             .Replace("{address}", area?.PropertyId is int pid ? Prop(pid)?.FullAddress : Subject(area))
             .Replace("{place}", Subject(area)).Replace("{school}", Subject(area));
+
+        /// <summary>A generated report's document is kept ReportDocumentDays; then its status says so (a re-run makes it anew).</summary>
+        private static void Expire(Report r)
+        {
+            if (r.Status is ReportStatus.Generated or ReportStatus.Delivered && r.Requested < DateTime.UtcNow.AddDays(-Store.ReportDocumentDays))
+                r.Status = ReportStatus.ReportDocumentNoLongerExists;
+        }
 
         /// <summary>A poll of a requested report: it is generated after ReportPollsUntilComplete polls (an emailed one is mailed then,
         /// and shows as delivered from the next poll on).</summary>

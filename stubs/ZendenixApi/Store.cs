@@ -26,7 +26,11 @@ namespace ZendenixApi
         public LookupsViewModel Lookups;
         public List<MaintenanceSeed> MaintenanceMessages = new();
         public string SpatialStreamDomain;
+        public List<ReportSeed> Reports = new();
     }
+
+    /// <summary>A report the user requested before (its document kept ReportDocumentDays).</summary>
+    public class ReportSeed { public string UserId; public ReportType ReportType; public int PropertyId; public string Title; public int RequestedDaysAgo; }
 
     public class OrgAgentRef { public string OrgId; public string AgentId; }
 
@@ -173,6 +177,7 @@ namespace ZendenixApi
         public readonly Dictionary<string, (string UserId, DateTime Expires)> ResetTokens = new();
         public readonly Dictionary<string, (NrdsSeed Member, DateTime Expires)> SignUpTokens = new();
         public int ReportPollsUntilComplete = 2;
+        public const int ReportDocumentDays = 30;
         private long nextCriteriaId = 5001, nextReportId = 70001; private int nextNoteId = 1, nextTourId = 1, nextMarketAreaId = 1, nextUserId = 2001;
 
         public static Store Load(string path)
@@ -186,6 +191,18 @@ namespace ZendenixApi
                     device.Created = DateTime.UtcNow.AddDays(-device.CreatedDaysAgo);
                     device.Expiration = device.Created.AddDays(Auth.DeviceLifeDays);
                 }
+            }
+            foreach (var r in store.Data.Reports)
+            {
+                var type = store.Data.ReportTypes.First(t => t.ReportType == r.ReportType);
+                var report = new Report
+                {
+                    ReportId = store.NewReportId(), UserId = r.UserId, Key = Auth.RandomToken(9), Type = type, Title = r.Title, Status = ReportStatus.Generated,
+                    Requested = DateTime.UtcNow.AddDays(-r.RequestedDaysAgo),
+                    Request = new ReportRequestInputModel { ReportType = r.ReportType, DeliveryMethod = ReportDeliveryMethod.DisplayNow, SearchArea = new ReportRequestSearchAreaInputModel { PropertyId = r.PropertyId } }
+                };
+                report.Lines.Add($"{type.Name} - {store.Property(r.PropertyId)?.FullAddress}");
+                store.Reports[report.ReportId] = report;
             }
             return store;
         }

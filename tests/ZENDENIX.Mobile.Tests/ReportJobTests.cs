@@ -10,6 +10,7 @@ using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using ZendenixApi;
+using ZENDENIX.Mobile.Shared.Sdk;
 
 namespace ZENDENIX.Mobile.Tests;
 
@@ -85,14 +86,38 @@ public class ReportJobTests : IClassFixture<ApiFixture>
         Assert.DoesNotContain("crash:", output);
 
         using var client = AgentReports.Client(own.Url);
-        var report = AgentReports.Recent(client).Single();
-        Assert.Equal("541 Fenwick Road, Harrow Vale, CO 80911", (string)report["DisplayName"]);
+        var report = AgentReports.Recent(client).Single(r => (string)r["DisplayName"] == "541 Fenwick Road, Harrow Vale, CO 80911");
         client.GetStringAsync($"/v20190417/reports/{report["ReportId"]}/status").Wait();
         client.GetStringAsync($"/v20190417/reports/{report["ReportId"]}/status").Wait();
-        var pdf = AgentReports.Document(client, (string)AgentReports.Recent(client).Single()["ReportUrl"]);
+        var pdf = AgentReports.Document(client, (string)AgentReports.Recent(client).Single(r => (long)r["ReportId"] == (long)report["ReportId"])["ReportUrl"]);
         Assert.StartsWith("Fenwick Road home\nProperty Report - 541 Fenwick Road", pdf);
         Assert.Contains("Contents: Cover page, Cover page elements, Agent photo, Company logo, Property facts, Home facts, Tax records, Sales history, Neighborhood", pdf);
         Assert.Contains("Cover photo: 1", pdf);
+    }
+
+    [Fact]
+    public void A_propertys_reports_list_opens_a_ready_pdf_and_resubmits_one_whose_file_is_gone()
+    {
+        using var own = new ApiFixture();
+        var output = Device.Run(own.Url, Device.NewData(), ToHome.Concat(new[]
+        {
+            "tap createReportTextView", "wait", "type search_panel 4613 Fenwick Road", "tap search_box", "wait", "item report_types_list 0", "wait",
+            "tap right_nav_button", "wait", "tap right_nav_button", "wait", "tap btn_view", "wait",
+            "tap report_view_button", "tap retryButton:2", "tap okButton", "wait"
+        }).ToArray());
+
+        var screens = Regex.Split(output, "\n> ");
+        var list = screens.First(s => s.StartsWith("tap report_view_button"));
+        Assert.Contains("#action_bar_home_txt \"Reports | 4613 Fenwick Road, Harrow Vale, CO 80911\"", list);
+        Assert.Matches("#report_description \"Property Report\"\\s+TextView #report_created \"[^\"]+\"\\s+TextView #report_status \"Processing...\"", list);
+        Assert.Matches("#report_description \"Property Report\"\\s+TextView #report_created \"[^\"]+\"\\s+Button #report_view_button \"View\" \\(disabled\\)", list);
+        Assert.Contains("intent: android.intent.action.CHOOSER android.intent.extra.INTENT=Intent { act=android.intent.action.VIEW dat=content://com.zendenix.mobile.droid.fileprovider/report-ResidentialSellersReport-", list);
+        Assert.Contains("TextView #message \"This report file no longer exists. Please resubmit.\"", screens.First(s => s.StartsWith("tap retryButton:2")));
+        Assert.DoesNotContain("crash:", output);
+
+        using var client = AgentReports.Client(own.Url);
+        // 70001: the seeded Property Report whose file is gone, requested again
+        Assert.Equal((int)ReportStatus.Pending, (int)AgentReports.Recent(client).Single(r => (long)r["ReportId"] == 70001)["ReportStatus"]);
     }
 }
 
