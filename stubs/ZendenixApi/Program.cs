@@ -1034,8 +1034,10 @@ namespace ZendenixApi
                 var values = request.ReportParameterValues ?? new List<KeyValuePairOfInt32AndString>();
                 var titleParameter = type.Parameters.FirstOrDefault(p => p.Type == ReportParameterType.Text);
                 var title = values.FirstOrDefault(v => v.Key == titleParameter?.Id)?.Value ?? Fill(titleParameter?.Value, area) ?? type.Name;
-                IEnumerable<ReportPartSeed> All(ReportPartSeed p) => new[] { p }.Concat(p.Children.SelectMany(All));
-                var parts = type.Parts.SelectMany(All).Where(p => request.IncludedReportParts == null || request.IncludedReportParts.Count == 0 || request.IncludedReportParts.Any(i => i.PartId == p.PartId)).Select(p => p.Label);
+                // a part is in the report when it is included and so is the part it belongs to
+                bool Included(ReportPartSeed p) => request.IncludedReportParts == null || request.IncludedReportParts.Count == 0 || request.IncludedReportParts.Any(i => i.PartId == p.PartId);
+                IEnumerable<ReportPartSeed> All(ReportPartSeed p) => Included(p) ? new[] { p }.Concat(p.Children.SelectMany(All)) : Enumerable.Empty<ReportPartSeed>();
+                var parts = type.Parts.SelectMany(All).Select(p => p.Label);
                 var report = new Report { ReportId = store.NewReportId(), UserId = user.UserId, Key = Auth.RandomToken(9), Request = request, Type = type, Requested = DateTime.UtcNow, Title = title };
                 report.Lines.Add($"{type.Name} - {subject}");
                 if (area?.PropertyId is int propId && Prop(propId) is Property prop)
