@@ -19,23 +19,24 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
     static string After(string output, string command) => Regex.Split(output, "\n> ").Last(s => s.StartsWith(command));
 
     [Fact]
-    public void A_listed_property_shows_its_header_photos_and_sections()
+    public void A_listed_property_shows_its_header_photos_sections_and_price_history()
     {
-        var output = Device.Run(api.Url, Device.NewData(), Open("541 Fenwick Road"));
+        var output = Device.Run(api.Url, Device.NewData(), Open("6026 Sable Avenue"));
 
-        var details = After(output, "tap ambient_search_button");
-        Assert.Contains("#actionbar_title \"541 Fenwick Road\"", details);
-        Assert.Contains("#actionbar_subtitle \"Harrow Vale, CO 80911\"", details);
+        var details = Device.Last(output);
+        Assert.Contains("#actionbar_title \"6026 Sable Avenue\"", details);
         Assert.Contains("#propertyDetailsStatus \"For Sale\"", details);
-        Assert.Contains("#propertyDetailsPrice \"$686,000\"", details);
-        Assert.Contains("#photo_mosaic_fragment_photo_1", details);
+        Assert.Contains("#propertyDetailsPrice \"$440,000\"", details);
+        Assert.Contains("#photo_pager_counter \"1/2\"", details);
         Assert.Contains("#primaryAttributes \"4 beds • 3 baths\"", details);
+        Assert.Contains("#avm \"$425,000\"", details);
         foreach (var section in new[] { "Open Houses", "Listing Details", "Description", "Location Details", "Home Facts", "Price Change History", "Prior Sales Transactions", "Schools", "Mortgage Records", "Tax Info" })
         {
             Assert.Contains($"#Title \"{section}\"", details);
         }
-        Assert.Contains("#listingAgentName \"Agent: Dana Marsh\"", details);
-        Assert.Contains("#avm \"$682,000\"", details);
+        Assert.Contains("#listingAgentName \"Agent: Ife Okonkwo\"", details);
+        Assert.Matches("#text_description \"Price reduced\"\\s+TextView #text_listing_change \"-4.1 ?%\"\\s+TextView #text_listing_price \"\\$440,000\"", details);
+        Assert.Matches("#text_description \"Listed\"\\s+TextView #text_listing_change \"—\"\\s+TextView #text_listing_price \"\\$459,000\"", details);
         Assert.DoesNotContain("crash:", output);
     }
 
