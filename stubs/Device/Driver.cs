@@ -103,6 +103,8 @@ namespace Device
                         }
                     }
                 }
+                // the app's own files (.NET's LocalApplicationData: on Android the app's files folder) live in the device's data folder
+                System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(DataDirectory, "files")).FullName);
                 App = this.options.App ?? Assembly.Load("ZENDENIX.Mobile.Droid");
                 Resources = new AppResources(App);
                 Inflater = new Inflater(Resources);
@@ -1180,7 +1182,7 @@ namespace Device
         // ---- the typed commands ---------------------------------------------------------------------
 
         public const string Help = "commands: screen | tap ID | longtap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
-            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | pick FILE | wait | quit";
+            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | pick FILE | wait [SECONDS] | quit";
 
         // Runs one command line, lets the app settle and returns the screen (errors first).
         public string Execute(string line)
@@ -1286,6 +1288,11 @@ namespace Device
                     Pick(line.Substring(line.IndexOf(words[1], words[0].Length, StringComparison.Ordinal)));
                     break;
                 case "wait":
+                    // `wait SECONDS`: time passes first (the app's timers run), then as `wait`.
+                    if (words.Length > 1)
+                    {
+                        Thread.Sleep(TimeSpan.FromSeconds(double.Parse(words[1], CultureInfo.InvariantCulture)));
+                    }
                     Wait();
                     break;
                 default:

@@ -940,12 +940,16 @@ namespace ZendenixApi
         #endregion
 
         #region Reports
-        private ReportViewModel ReportView(Report r, string baseUrl) => new ReportViewModel
+        private ReportViewModel ReportView(Report r, string baseUrl)
         {
-            ReportId = r.ReportId, ReportType = r.Type.ReportType, ReportStatus = r.Status, PropertyId = r.PropertyId, RequestDateTime = r.Requested,
-            DeliveryMethod = r.Request.DeliveryMethod, DeliveryCCUser = r.Request.DeliveryCCUser, DeliveryRecipientEmails = r.Request.DeliveryRecipientEmails,
-            ReportUrl = r.Status is ReportStatus.Generated or ReportStatus.Delivered ? $"{baseUrl}/v20190417/reports/{r.ReportId}/document?key={r.Key}" : null
-        };
+            Expire(r);
+            return new ReportViewModel
+            {
+                ReportId = r.ReportId, ReportType = r.Type.ReportType, ReportStatus = r.Status, PropertyId = r.PropertyId, RequestDateTime = r.Requested,
+                DeliveryMethod = r.Request.DeliveryMethod, DeliveryCCUser = r.Request.DeliveryCCUser, DeliveryRecipientEmails = r.Request.DeliveryRecipientEmails,
+                ReportUrl = r.Status is ReportStatus.Generated or ReportStatus.Delivered ? $"{baseUrl}/v20190417/reports/{r.ReportId}/document?key={r.Key}" : null
+            };
+        }
 
         private string Subject(ReportRequestSearchAreaInputModel area) =>
             area?.PropertyId is int pid && Prop(pid) is Property p ? p.FullAddress
@@ -953,9 +957,38 @@ namespace ZendenixApi
             : area?.PlaceId is int plid && store.Place(plid) is Place pl ? pl.FullName
             : area?.SearchAreaId is int aid ? store.Criteria.TryGetValue(aid, out var sc) ? sc.Criteria.SearchArea?.AreaName : null : null;
 
+        /// <summary>A photo selector's choices: the subject property's photos (value: its number, text: its address).</summary>
+        private List<LookupViewModelOfString> Photos(HttpContext c, ReportRequestSearchAreaInputModel area) =>
+            area?.PropertyId is int pid && Prop(pid) is Property p
+                ? Enumerable.Range(1, Math.Max(1, p.Primary?.PhotoCount ?? 1)).Select(n => new LookupViewModelOfString { Value = n.ToString(), Description = search.PhotoUrl(Base(c), pid, n) }).ToList()
+                : new List<LookupViewModelOfString>();
+
         private string Fill(string template, ReportRequestSearchAreaInputModel area) => (template ?? "")
+            .Replace("{photo}", area?.PropertyId != null ? "1" : "")
             .Replace("{address}", area?.PropertyId is int pid ? Prop(pid)?.FullAddress : Subject(area))
             .Replace("{place}", Subject(area)).Replace("{school}", Subject(area));
+
+        /// <summary>A generated report's document is kept ReportDocumentDays; then its status says so (a re-run makes it anew).</summary>
+        private static void Expire(Report r)
+        {
+            if (r.Status is ReportStatus.Generated or ReportStatus.Delivered && r.Requested < DateTime.UtcNow.AddDays(-Store.ReportDocumentDays))
+                r.Status = ReportStatus.ReportDocumentNoLongerExists;
+        }
+
+        /// <summary>A poll of a requested report: it is generated after ReportPollsUntilComplete polls (an emailed one is mailed then,
+        /// and shows as delivered from the next poll on).</summary>
+        private void Poll(Report report)
+        {
+            if (report.Status is ReportStatus.Pending or ReportStatus.Queued or ReportStatus.Generating)
+            {
+                report.Polls++;
+                report.Status = report.Polls >= store.ReportPollsUntilComplete ? ReportStatus.Generated : ReportStatus.Generating;
+                if (report.Status == ReportStatus.Generated && report.Request.DeliveryMethod == ReportDeliveryMethod.Email)
+                    Console.WriteLine($"[mail] report {report.ReportId} '{report.Title}' to {string.Join(", ", report.Request.DeliveryRecipientEmails ?? new List<string>())}");
+            }
+            else if (report.Status == ReportStatus.Generated && report.Request.DeliveryMethod == ReportDeliveryMethod.Email)
+                report.Status = ReportStatus.Delivered;
+        }
 
         private void MapReports(RouteGroupBuilder api)
         {
@@ -979,7 +1012,7 @@ namespace ZendenixApi
                     ReportParameters = types.SelectMany(t => t.Parameters.Select(p => new ReportMetadataParameterViewModel
                     {
                         ReportType = t.ReportType, ReportParameterId = p.Id, ReportParameterType = p.Type, Label = p.Label, IsRequired = p.IsRequired, MaxLength = p.MaxLength,
-                        Value = Fill(p.Value, area), ResetValue = Fill(p.Value, area), Choices = p.Choices, ReportSectionIds = t.Parts.Select(x => x.PartId).ToList()
+                        Value = Fill(p.Value, area), ResetValue = Fill(p.Value, area), Choices = p.Type == ReportParameterType.PhotoSelector ? Photos(c, area) : p.Choices, ReportSectionIds = t.Parts.Select(x => x.PartId).ToList()
                     })).ToList()
                 });
             });
@@ -1006,7 +1039,10 @@ namespace ZendenixApi
                 var values = request.ReportParameterValues ?? new List<KeyValuePairOfInt32AndString>();
                 var titleParameter = type.Parameters.FirstOrDefault(p => p.Type == ReportParameterType.Text);
                 var title = values.FirstOrDefault(v => v.Key == titleParameter?.Id)?.Value ?? Fill(titleParameter?.Value, area) ?? type.Name;
-                var parts = type.Parts.SelectMany(p => new[] { p }.Concat(p.Children)).Where(p => request.IncludedReportParts == null || request.IncludedReportParts.Count == 0 || request.IncludedReportParts.Any(i => i.PartId == p.PartId)).Select(p => p.Label);
+                // a part is in the report when it is included and so is the part it belongs to
+                bool Included(ReportPartSeed p) => request.IncludedReportParts == null || request.IncludedReportParts.Count == 0 || request.IncludedReportParts.Any(i => i.PartId == p.PartId);
+                IEnumerable<ReportPartSeed> All(ReportPartSeed p) => Included(p) ? new[] { p }.Concat(p.Children.SelectMany(All)) : Enumerable.Empty<ReportPartSeed>();
+                var parts = type.Parts.SelectMany(All).Select(p => p.Label);
                 var report = new Report { ReportId = store.NewReportId(), UserId = user.UserId, Key = Auth.RandomToken(9), Request = request, Type = type, Requested = DateTime.UtcNow, Title = title };
                 report.Lines.Add($"{type.Name} - {subject}");
                 if (area?.PropertyId is int propId && Prop(propId) is Property prop)
@@ -1028,18 +1064,16 @@ namespace ZendenixApi
             r.MapGet("/{id:long}/status", (HttpContext c, long id) =>
             {
                 if (!store.Reports.TryGetValue(id, out var report) || report.UserId != U(c).UserId) return Results.NotFound();
-                if (report.Status is ReportStatus.Pending or ReportStatus.Queued or ReportStatus.Generating)
-                {
-                    report.Polls++;
-                    report.Status = report.Polls >= store.ReportPollsUntilComplete
-                        ? (report.Request.DeliveryMethod == ReportDeliveryMethod.Email ? ReportStatus.Delivered : ReportStatus.Generated)
-                        : ReportStatus.Generating;
-                    if (report.Status == ReportStatus.Delivered)
-                        Console.WriteLine($"[mail] report {report.ReportId} '{report.Title}' to {string.Join(", ", report.Request.DeliveryRecipientEmails ?? new List<string>())}");
-                }
+                Poll(report);
                 return Json(new ReportStatusViewModel { ReportStatus = report.Status });
             });
-            r.MapGet("/{id:long}", (HttpContext c, long id) => store.Reports.TryGetValue(id, out var report) && report.UserId == U(c).UserId ? Json(ReportView(report, Base(c))) : Results.NotFound());
+            // the app's polling service reads the whole report: each read is a poll
+            r.MapGet("/{id:long}", (HttpContext c, long id) =>
+            {
+                if (!store.Reports.TryGetValue(id, out var report) || report.UserId != U(c).UserId) return Results.NotFound();
+                Poll(report);
+                return Json(ReportView(report, Base(c)));
+            });
             r.MapPut("/{id:long}/rerun", (HttpContext c, long id) =>
             {
                 if (!store.Reports.TryGetValue(id, out var report) || report.UserId != U(c).UserId) return Results.NotFound();
