@@ -63,6 +63,7 @@ namespace Device
         private readonly List<string> notes = new List<string>();
         private readonly List<Exception> errors = new List<Exception>();
         private readonly List<Intent> externalIntents = new List<Intent>();
+        private readonly List<DeviceHooks.StartRequest> picks = new List<DeviceHooks.StartRequest>();
         private readonly Thread uiThread;
         private long activity;
         private volatile bool stopping;
@@ -102,6 +103,8 @@ namespace Device
                         }
                     }
                 }
+                // the app's own files (.NET's LocalApplicationData: on Android the app's files folder) live in the device's data folder
+                System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(DataDirectory, "files")).FullName);
                 App = this.options.App ?? Assembly.Load("ZENDENIX.Mobile.Droid");
                 Resources = new AppResources(App);
                 Inflater = new Inflater(Resources);
@@ -114,6 +117,7 @@ namespace Device
                 LayoutInflater.InflateHook = Inflater.Inflate;
                 MenuInflater.InflateHook = Inflater.InflateMenu;
                 Toast.Shown += OnToast;
+                Android.Media.MediaPlayer.Reported = text => Note("media: " + text);
                 if (this.options.Log != null)
                 {
                     Android.Util.Log.Written = entry =>
@@ -479,6 +483,13 @@ namespace Device
                 {
                     externalIntents.Add(intent);
                 }
+                if (requestCode >= 0 && PackageManager.IsPick(intent))
+                {
+                    // The device's camera or file picker: `pick FILE` answers it.
+                    picks.Add(new DeviceHooks.StartRequest(from as Activity ?? Top?.Activity, intent, requestCode));
+                    Note("intent: " + DescribeIntent(intent) + " (waiting for pick FILE)");
+                    return;
+                }
                 Note("intent: " + DescribeIntent(intent) + " (no activity of the app answers it)");
                 return;
             }
@@ -818,6 +829,23 @@ namespace Device
             });
         }
 
+        /// <summary>A long press on a view (its LongClick listeners).</summary>
+        public void LongTap(string id)
+        {
+            View view = Find(id);
+            Invoke(() =>
+            {
+                if (!view.Enabled)
+                {
+                    throw new DeviceException("#" + id + " is disabled");
+                }
+                if (!view.PerformLongClick())
+                {
+                    Note("longtap: nothing on #" + id + " listens for long presses");
+                }
+            });
+        }
+
         public void TypeText(string id, string text)
         {
             TextView view = Find<TextView>(id);
@@ -1080,6 +1108,42 @@ namespace Device
             });
         }
 
+        // Answers the latest camera, gallery or file request with FILE: the camera writes it to the file the
+        // request names (its result holds no data, as a camera given EXTRA_OUTPUT); a picker returns its URI.
+        public void Pick(string file)
+        {
+            string path = Path.GetFullPath(file);
+            if (!File.Exists(path))
+            {
+                throw new DeviceException("no such file: " + path);
+            }
+            Invoke(() =>
+            {
+                DeviceHooks.StartRequest request = picks.LastOrDefault(r => stack.Any(record => record.Activity == r.From));
+                picks.Clear();
+                if (request == null)
+                {
+                    throw new DeviceException("pick: nothing is waiting for a file");
+                }
+                Intent asked = request.Intent.Action == Intent.ActionChooser ? (Intent)request.Intent.GetParcelableExtra(Intent.ExtraIntent) : request.Intent;
+                Intent data = null;
+                if (asked.Action == Android.Provider.MediaStore.ActionImageCapture)
+                {
+                    Android.Net.Uri output = asked.GetParcelableExtra(Android.Provider.MediaStore.ExtraOutput) as Android.Net.Uri;
+                    using (Stream target = ((Context)request.From).ContentResolver.OpenOutputStream(output))
+                    using (Stream source = File.OpenRead(path))
+                    {
+                        source.CopyTo(target);
+                    }
+                }
+                else
+                {
+                    data = new Intent().SetData(Android.Net.Uri.FromFile(new Java.IO.File(path)));
+                }
+                ((Activity)request.From).PerformActivityResult(request.RequestCode, Result.Ok, data);
+            });
+        }
+
         // The map of the current screen (the visible MapView, else the last map handed to the app).
         public Android.Gms.Maps.GoogleMap Map()
         {
@@ -1151,8 +1215,8 @@ namespace Device
 
         // ---- the typed commands ---------------------------------------------------------------------
 
-        public const string Help = "commands: screen | tap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
-            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | map move LAT LNG ZOOM | slide ID VALUE | wait | quit";
+        public const string Help = "commands: screen | tap ID | longtap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
+            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | map move LAT LNG ZOOM | slide ID VALUE | pick FILE | wait [SECONDS] | quit";
 
         // Runs one command line, lets the app settle and returns the screen (errors first).
         public string Execute(string line)
@@ -1193,6 +1257,10 @@ namespace Device
                 case "tap":
                     Need(words, 2);
                     Tap(words[1]);
+                    break;
+                case "longtap":
+                    Need(words, 2);
+                    LongTap(words[1]);
                     break;
                 case "type":
                     Need(words, 2);
@@ -1257,7 +1325,17 @@ namespace Device
                     Need(words, 3);
                     Slide(words[1], Int(words[2]));
                     break;
+                case "pick":
+                    Need(words, 2);
+                    // FILE is the rest of the line, spaces kept.
+                    Pick(line.Substring(line.IndexOf(words[1], words[0].Length, StringComparison.Ordinal)));
+                    break;
                 case "wait":
+                    // `wait SECONDS`: time passes first (the app's timers run), then as `wait`.
+                    if (words.Length > 1)
+                    {
+                        Thread.Sleep(TimeSpan.FromSeconds(double.Parse(words[1], CultureInfo.InvariantCulture)));
+                    }
                     Wait();
                     break;
                 default:
@@ -1296,6 +1374,7 @@ namespace Device
                 uiThread.Join(TimeSpan.FromSeconds(5));
             }
             Toast.Shown -= OnToast;
+            Android.Media.MediaPlayer.Reported = null;
             DeviceHooks.StartActivity = null;
             DeviceHooks.FinishActivity = null;
             LayoutInflater.InflateHook = null;

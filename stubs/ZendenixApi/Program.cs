@@ -418,12 +418,13 @@ namespace ZendenixApi
         private List<HomeFactViewModel> Facts(Property p, Listing l, User user, bool lotConversionDisabled)
         {
             var overrides = user.State.FactOverrides.TryGetValue(p.PropertyId, out var o) ? o : new Dictionary<int, string>();
+            // the app's fact types: 1 the property type (its enum number), 6 the lot size and 8 the living area (square feet, formatted by the app)
             var facts = new List<(int Id, string Name, string Value)>
             {
-                (1, "Bedrooms", p.Bedrooms?.ToString()), (2, "Bathrooms", p.Bathrooms?.ToString()), (3, "Living area", p.LivingAreaSqFt == null ? null : $"{p.LivingAreaSqFt:N0} sq ft"),
-                (4, "Lot size", Search.LotText(p.LotSizeSqFt, lotConversionDisabled)), (5, "Year built", p.YearBuilt?.ToString()), (6, "Property type", Search.TypeText(p.PropertyType)),
-                (7, "Zoning", p.Zoning), (8, "Building size", p.BuildingSizeSqFt == null ? null : $"{p.BuildingSizeSqFt:N0} sq ft"), (9, "Units", p.Units?.ToString()),
-                (10, "HOA dues", p.HoaDues == null ? null : $"${p.HoaDues}/mo"), (11, "APN", p.Apn), (12, "Land use", p.LandUseCode)
+                (1, "Property Type", ((int)p.PropertyType).ToString()), (2, "Bedrooms", p.Bedrooms?.ToString()), (3, "Total Baths", p.Bathrooms?.ToString()),
+                (4, "Building Size (sq ft)", p.BuildingSizeSqFt?.ToString()), (5, "Year Built", p.YearBuilt?.ToString()),
+                (6, "Lot Size", p.LotSizeSqFt?.ToString()), (7, "Zoning", p.Zoning), (8, "Living Area (sq ft)", p.LivingAreaSqFt?.ToString()),
+                (9, "Units", p.Units?.ToString()), (10, "HOA Dues", p.HoaDues == null ? null : $"${p.HoaDues}/mo"), (11, "APN", p.Apn), (12, "Land Use", p.LandUseCode)
             };
             return facts.Where(f => f.Value != null || overrides.ContainsKey(f.Id)).Select(f => new HomeFactViewModel
             {
@@ -758,9 +759,12 @@ namespace ZendenixApi
             {
                 var input = await Body<PropertyAddressStandardizationInputModel>(c.Request) ?? new PropertyAddressStandardizationInputModel();
                 var near = Point(QDec(c, "userLatitude"), QDec(c, "userLongitude"));
-                var query = input.Location?.Description ?? input.Criteria?.SearchArea?.UserQuery;
+                var query = input.Criteria?.SearchArea?.UserQuery ?? input.Location?.Description;
                 if (string.IsNullOrWhiteSpace(query) && input.Location?.PropertyId == null && input.Location?.PlaceId == null) return Fail(400, "Nothing to standardize.");
-                return Json(search.Standardize(query, input.Location, input.Criteria, near, input.Criteria?.PropertyMode ?? input.Location?.PropertyMode));
+                var result = search.Standardize(query, input.Location, input.Criteria, near, input.Criteria?.PropertyMode ?? input.Location?.PropertyMode);
+                // the single match's criteria are kept, as the app searches them by their id without saving them again
+                if (result.SingleMatchCriteria != null) result.SingleMatchCriteria = StoreCriteria(U(c), result.SingleMatchCriteria, null).Criteria;
+                return Json(result);
             });
         }
         #endregion
@@ -937,12 +941,16 @@ namespace ZendenixApi
         #endregion
 
         #region Reports
-        private ReportViewModel ReportView(Report r, string baseUrl) => new ReportViewModel
+        private ReportViewModel ReportView(Report r, string baseUrl)
         {
-            ReportId = r.ReportId, ReportType = r.Type.ReportType, ReportStatus = r.Status, PropertyId = r.PropertyId, RequestDateTime = r.Requested,
-            DeliveryMethod = r.Request.DeliveryMethod, DeliveryCCUser = r.Request.DeliveryCCUser, DeliveryRecipientEmails = r.Request.DeliveryRecipientEmails,
-            ReportUrl = r.Status is ReportStatus.Generated or ReportStatus.Delivered ? $"{baseUrl}/v20190417/reports/{r.ReportId}/document?key={r.Key}" : null
-        };
+            Expire(r);
+            return new ReportViewModel
+            {
+                ReportId = r.ReportId, ReportType = r.Type.ReportType, ReportStatus = r.Status, PropertyId = r.PropertyId, RequestDateTime = r.Requested,
+                DeliveryMethod = r.Request.DeliveryMethod, DeliveryCCUser = r.Request.DeliveryCCUser, DeliveryRecipientEmails = r.Request.DeliveryRecipientEmails,
+                ReportUrl = r.Status is ReportStatus.Generated or ReportStatus.Delivered ? $"{baseUrl}/v20190417/reports/{r.ReportId}/document?key={r.Key}" : null
+            };
+        }
 
         private string Subject(ReportRequestSearchAreaInputModel area) =>
             area?.PropertyId is int pid && Prop(pid) is Property p ? p.FullAddress
@@ -950,9 +958,38 @@ namespace ZendenixApi
             : area?.PlaceId is int plid && store.Place(plid) is Place pl ? pl.FullName
             : area?.SearchAreaId is int aid ? store.Criteria.TryGetValue(aid, out var sc) ? sc.Criteria.SearchArea?.AreaName : null : null;
 
+        /// <summary>A photo selector's choices: the subject property's photos (value: its number, text: its address).</summary>
+        private List<LookupViewModelOfString> Photos(HttpContext c, ReportRequestSearchAreaInputModel area) =>
+            area?.PropertyId is int pid && Prop(pid) is Property p
+                ? Enumerable.Range(1, Math.Max(1, p.Primary?.PhotoCount ?? 1)).Select(n => new LookupViewModelOfString { Value = n.ToString(), Description = search.PhotoUrl(Base(c), pid, n) }).ToList()
+                : new List<LookupViewModelOfString>();
+
         private string Fill(string template, ReportRequestSearchAreaInputModel area) => (template ?? "")
+            .Replace("{photo}", area?.PropertyId != null ? "1" : "")
             .Replace("{address}", area?.PropertyId is int pid ? Prop(pid)?.FullAddress : Subject(area))
             .Replace("{place}", Subject(area)).Replace("{school}", Subject(area));
+
+        /// <summary>A generated report's document is kept ReportDocumentDays; then its status says so (a re-run makes it anew).</summary>
+        private static void Expire(Report r)
+        {
+            if (r.Status is ReportStatus.Generated or ReportStatus.Delivered && r.Requested < DateTime.UtcNow.AddDays(-Store.ReportDocumentDays))
+                r.Status = ReportStatus.ReportDocumentNoLongerExists;
+        }
+
+        /// <summary>A poll of a requested report: it is generated after ReportPollsUntilComplete polls (an emailed one is mailed then,
+        /// and shows as delivered from the next poll on).</summary>
+        private void Poll(Report report)
+        {
+            if (report.Status is ReportStatus.Pending or ReportStatus.Queued or ReportStatus.Generating)
+            {
+                report.Polls++;
+                report.Status = report.Polls >= store.ReportPollsUntilComplete ? ReportStatus.Generated : ReportStatus.Generating;
+                if (report.Status == ReportStatus.Generated && report.Request.DeliveryMethod == ReportDeliveryMethod.Email)
+                    Console.WriteLine($"[mail] report {report.ReportId} '{report.Title}' to {string.Join(", ", report.Request.DeliveryRecipientEmails ?? new List<string>())}");
+            }
+            else if (report.Status == ReportStatus.Generated && report.Request.DeliveryMethod == ReportDeliveryMethod.Email)
+                report.Status = ReportStatus.Delivered;
+        }
 
         private void MapReports(RouteGroupBuilder api)
         {
@@ -976,7 +1013,7 @@ namespace ZendenixApi
                     ReportParameters = types.SelectMany(t => t.Parameters.Select(p => new ReportMetadataParameterViewModel
                     {
                         ReportType = t.ReportType, ReportParameterId = p.Id, ReportParameterType = p.Type, Label = p.Label, IsRequired = p.IsRequired, MaxLength = p.MaxLength,
-                        Value = Fill(p.Value, area), ResetValue = Fill(p.Value, area), Choices = p.Choices, ReportSectionIds = t.Parts.Select(x => x.PartId).ToList()
+                        Value = Fill(p.Value, area), ResetValue = Fill(p.Value, area), Choices = p.Type == ReportParameterType.PhotoSelector ? Photos(c, area) : p.Choices, ReportSectionIds = t.Parts.Select(x => x.PartId).ToList()
                     })).ToList()
                 });
             });
@@ -1003,7 +1040,10 @@ namespace ZendenixApi
                 var values = request.ReportParameterValues ?? new List<KeyValuePairOfInt32AndString>();
                 var titleParameter = type.Parameters.FirstOrDefault(p => p.Type == ReportParameterType.Text);
                 var title = values.FirstOrDefault(v => v.Key == titleParameter?.Id)?.Value ?? Fill(titleParameter?.Value, area) ?? type.Name;
-                var parts = type.Parts.SelectMany(p => new[] { p }.Concat(p.Children)).Where(p => request.IncludedReportParts == null || request.IncludedReportParts.Count == 0 || request.IncludedReportParts.Any(i => i.PartId == p.PartId)).Select(p => p.Label);
+                // a part is in the report when it is included and so is the part it belongs to
+                bool Included(ReportPartSeed p) => request.IncludedReportParts == null || request.IncludedReportParts.Count == 0 || request.IncludedReportParts.Any(i => i.PartId == p.PartId);
+                IEnumerable<ReportPartSeed> All(ReportPartSeed p) => Included(p) ? new[] { p }.Concat(p.Children.SelectMany(All)) : Enumerable.Empty<ReportPartSeed>();
+                var parts = type.Parts.SelectMany(All).Select(p => p.Label);
                 var report = new Report { ReportId = store.NewReportId(), UserId = user.UserId, Key = Auth.RandomToken(9), Request = request, Type = type, Requested = DateTime.UtcNow, Title = title };
                 report.Lines.Add($"{type.Name} - {subject}");
                 if (area?.PropertyId is int propId && Prop(propId) is Property prop)
@@ -1025,18 +1065,16 @@ namespace ZendenixApi
             r.MapGet("/{id:long}/status", (HttpContext c, long id) =>
             {
                 if (!store.Reports.TryGetValue(id, out var report) || report.UserId != U(c).UserId) return Results.NotFound();
-                if (report.Status is ReportStatus.Pending or ReportStatus.Queued or ReportStatus.Generating)
-                {
-                    report.Polls++;
-                    report.Status = report.Polls >= store.ReportPollsUntilComplete
-                        ? (report.Request.DeliveryMethod == ReportDeliveryMethod.Email ? ReportStatus.Delivered : ReportStatus.Generated)
-                        : ReportStatus.Generating;
-                    if (report.Status == ReportStatus.Delivered)
-                        Console.WriteLine($"[mail] report {report.ReportId} '{report.Title}' to {string.Join(", ", report.Request.DeliveryRecipientEmails ?? new List<string>())}");
-                }
+                Poll(report);
                 return Json(new ReportStatusViewModel { ReportStatus = report.Status });
             });
-            r.MapGet("/{id:long}", (HttpContext c, long id) => store.Reports.TryGetValue(id, out var report) && report.UserId == U(c).UserId ? Json(ReportView(report, Base(c))) : Results.NotFound());
+            // the app's polling service reads the whole report: each read is a poll
+            r.MapGet("/{id:long}", (HttpContext c, long id) =>
+            {
+                if (!store.Reports.TryGetValue(id, out var report) || report.UserId != U(c).UserId) return Results.NotFound();
+                Poll(report);
+                return Json(ReportView(report, Base(c)));
+            });
             r.MapPut("/{id:long}/rerun", (HttpContext c, long id) =>
             {
                 if (!store.Reports.TryGetValue(id, out var report) || report.UserId != U(c).UserId) return Results.NotFound();
