@@ -107,6 +107,8 @@ namespace Device
                         }
                     }
                 }
+                // the app's own files (.NET's LocalApplicationData: on Android the app's files folder) live in the device's data folder
+                System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(DataDirectory, "files")).FullName);
                 App = this.options.App ?? Assembly.Load("ZENDENIX.Mobile.Droid");
                 Resources = new AppResources(App);
                 Inflater = new Inflater(Resources);
@@ -831,6 +833,23 @@ namespace Device
             });
         }
 
+        /// <summary>A long press on a view (its LongClick listeners).</summary>
+        public void LongTap(string id)
+        {
+            View view = Find(id);
+            Invoke(() =>
+            {
+                if (!view.Enabled)
+                {
+                    throw new DeviceException("#" + id + " is disabled");
+                }
+                if (!view.PerformLongClick())
+                {
+                    Note("longtap: nothing on #" + id + " listens for long presses");
+                }
+            });
+        }
+
         public void TypeText(string id, string text)
         {
             TextView view = Find<TextView>(id);
@@ -1264,6 +1283,40 @@ namespace Device
             Invoke(() => map.RaiseMapClick(new Android.Gms.Maps.Model.LatLng(latitude, longitude)));
         }
 
+        // A pan and zoom by the user's fingers: a touch goes down on the map, the camera moves there, the touch comes up.
+        public void MapMove(double latitude, double longitude, float zoom)
+        {
+            Android.Gms.Maps.GoogleMap map = Map();
+            Invoke(() =>
+            {
+                View view = Roots().SelectMany(root => ScreenPrinter.Visible(root).OfType<Android.Gms.Maps.MapView>()).FirstOrDefault(v => v.Map == map);
+                view?.DispatchTouchEvent(new MotionEvent(MotionEventActions.Down, 1, 1));
+                map.MoveCamera(Android.Gms.Maps.CameraUpdateFactory.NewLatLngZoom(new Android.Gms.Maps.Model.LatLng(latitude, longitude), zoom));
+                view?.DispatchTouchEvent(new MotionEvent(MotionEventActions.Up, 1, 1));
+            });
+        }
+
+        // Drags a seek bar's thumb, or spins a number picker, to the value, as the user would.
+        public void Slide(string id, int value)
+        {
+            View view = Find(id);
+            Invoke(() =>
+            {
+                if (view is SeekBar seekBar)
+                {
+                    seekBar.SlideTo(value);
+                }
+                else if (view is NumberPicker picker)
+                {
+                    picker.Value = Math.Max(picker.MinValue, Math.Min(picker.MaxValue, value));
+                }
+                else
+                {
+                    throw new DeviceException("#" + id + " is neither a seek bar nor a number picker");
+                }
+            });
+        }
+
         public void MapMarker(int index)
         {
             Android.Gms.Maps.GoogleMap map = Map();
@@ -1279,8 +1332,8 @@ namespace Device
 
         // ---- the typed commands ---------------------------------------------------------------------
 
-        public const string Help = "commands: screen | tap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
-            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | open URL | shortcut ID | pause | resume | pick FILE | wait | quit";
+        public const string Help = "commands: screen | tap ID | longtap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
+            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | map move LAT LNG ZOOM | slide ID VALUE | open URL | shortcut ID | pause | resume | pick FILE | wait [SECONDS] | quit";
 
         // Runs one command line, lets the app settle and returns the screen (errors first).
         public string Execute(string line)
@@ -1321,6 +1374,10 @@ namespace Device
                 case "tap":
                     Need(words, 2);
                     Tap(words[1]);
+                    break;
+                case "longtap":
+                    Need(words, 2);
+                    LongTap(words[1]);
                     break;
                 case "type":
                     Need(words, 2);
@@ -1371,9 +1428,14 @@ namespace Device
                     {
                         MapMarker(Int(words[2]));
                     }
+                    else if (words[1] == "move")
+                    {
+                        Need(words, 5);
+                        MapMove(Number(words[2]), Number(words[3]), (float)Number(words[4]));
+                    }
                     else
                     {
-                        throw new DeviceException("map takes: tap LAT LNG | marker INDEX");
+                        throw new DeviceException("map takes: tap LAT LNG | marker INDEX | move LAT LNG ZOOM");
                     }
                     break;
                 case "open":
@@ -1390,12 +1452,21 @@ namespace Device
                 case "resume":
                     Resume();
                     break;
+                case "slide":
+                    Need(words, 3);
+                    Slide(words[1], Int(words[2]));
+                    break;
                 case "pick":
                     Need(words, 2);
                     // FILE is the rest of the line, spaces kept.
                     Pick(line.Substring(line.IndexOf(words[1], words[0].Length, StringComparison.Ordinal)));
                     break;
                 case "wait":
+                    // `wait SECONDS`: time passes first (the app's timers run), then as `wait`.
+                    if (words.Length > 1)
+                    {
+                        Thread.Sleep(TimeSpan.FromSeconds(double.Parse(words[1], CultureInfo.InvariantCulture)));
+                    }
                     Wait();
                     break;
                 default:

@@ -682,7 +682,6 @@ namespace ZendenixApi
                 var user = U(c);
                 var criteria = await Body<PropertySearchCriteriaModel>(c.Request) ?? new PropertySearchCriteriaModel();
                 var previous = criteria.SearchCriteriaId is long id ? Criteria(user, id) : null;
-                if (!QBool(c, "includeSearchArea", true) && previous != null) criteria.SearchArea = Search.Copy(previous.Criteria.SearchArea);
                 if (QBool(c, "resetFilters")) criteria = Defaults(criteria, user);
                 if (QInt(c, "placeId") is int placeId) criteria.SearchArea = PlaceArea(placeId) ?? criteria.SearchArea;
                 if (QLong(c, "searchAreaId") is long areaId)
@@ -695,6 +694,8 @@ namespace ZendenixApi
                     criteria.SourceSearchAreaId = areaId;
                 }
                 var stored = StoreCriteria(user, criteria, previous?.Id ?? criteria.SearchCriteriaId);
+                // the search runs in the area sent; without includeSearchArea its outline is not handed back to be drawn
+                if (!QBool(c, "includeSearchArea", true)) stored.Criteria.SearchArea.SearchAreaMapPolygons = null;
                 return Json(new SaveSearchCriteriaViewModel { Criteria = stored.Criteria, HasDefaultSort = search.IsDefaultSort(stored.Criteria.Sorting), HasDefaultFilters = IsDefaultFilters(stored.Criteria) });
             });
             s.MapGet("/criteria/{id:long}", (HttpContext c, long id) => Criteria(U(c), id) is StoredCriteria x ? Json(x.Criteria) : Results.NotFound());
@@ -940,12 +941,16 @@ namespace ZendenixApi
         #endregion
 
         #region Reports
-        private ReportViewModel ReportView(Report r, string baseUrl) => new ReportViewModel
+        private ReportViewModel ReportView(Report r, string baseUrl)
         {
-            ReportId = r.ReportId, ReportType = r.Type.ReportType, ReportStatus = r.Status, PropertyId = r.PropertyId, RequestDateTime = r.Requested,
-            DeliveryMethod = r.Request.DeliveryMethod, DeliveryCCUser = r.Request.DeliveryCCUser, DeliveryRecipientEmails = r.Request.DeliveryRecipientEmails,
-            ReportUrl = r.Status is ReportStatus.Generated or ReportStatus.Delivered ? $"{baseUrl}/v20190417/reports/{r.ReportId}/document?key={r.Key}" : null
-        };
+            Expire(r);
+            return new ReportViewModel
+            {
+                ReportId = r.ReportId, ReportType = r.Type.ReportType, ReportStatus = r.Status, PropertyId = r.PropertyId, RequestDateTime = r.Requested,
+                DeliveryMethod = r.Request.DeliveryMethod, DeliveryCCUser = r.Request.DeliveryCCUser, DeliveryRecipientEmails = r.Request.DeliveryRecipientEmails,
+                ReportUrl = r.Status is ReportStatus.Generated or ReportStatus.Delivered ? $"{baseUrl}/v20190417/reports/{r.ReportId}/document?key={r.Key}" : null
+            };
+        }
 
         private string Subject(ReportRequestSearchAreaInputModel area) =>
             area?.PropertyId is int pid && Prop(pid) is Property p ? p.FullAddress
@@ -953,9 +958,38 @@ namespace ZendenixApi
             : area?.PlaceId is int plid && store.Place(plid) is Place pl ? pl.FullName
             : area?.SearchAreaId is int aid ? store.Criteria.TryGetValue(aid, out var sc) ? sc.Criteria.SearchArea?.AreaName : null : null;
 
+        /// <summary>A photo selector's choices: the subject property's photos (value: its number, text: its address).</summary>
+        private List<LookupViewModelOfString> Photos(HttpContext c, ReportRequestSearchAreaInputModel area) =>
+            area?.PropertyId is int pid && Prop(pid) is Property p
+                ? Enumerable.Range(1, Math.Max(1, p.Primary?.PhotoCount ?? 1)).Select(n => new LookupViewModelOfString { Value = n.ToString(), Description = search.PhotoUrl(Base(c), pid, n) }).ToList()
+                : new List<LookupViewModelOfString>();
+
         private string Fill(string template, ReportRequestSearchAreaInputModel area) => (template ?? "")
+            .Replace("{photo}", area?.PropertyId != null ? "1" : "")
             .Replace("{address}", area?.PropertyId is int pid ? Prop(pid)?.FullAddress : Subject(area))
             .Replace("{place}", Subject(area)).Replace("{school}", Subject(area));
+
+        /// <summary>A generated report's document is kept ReportDocumentDays; then its status says so (a re-run makes it anew).</summary>
+        private static void Expire(Report r)
+        {
+            if (r.Status is ReportStatus.Generated or ReportStatus.Delivered && r.Requested < DateTime.UtcNow.AddDays(-Store.ReportDocumentDays))
+                r.Status = ReportStatus.ReportDocumentNoLongerExists;
+        }
+
+        /// <summary>A poll of a requested report: it is generated after ReportPollsUntilComplete polls (an emailed one is mailed then,
+        /// and shows as delivered from the next poll on).</summary>
+        private void Poll(Report report)
+        {
+            if (report.Status is ReportStatus.Pending or ReportStatus.Queued or ReportStatus.Generating)
+            {
+                report.Polls++;
+                report.Status = report.Polls >= store.ReportPollsUntilComplete ? ReportStatus.Generated : ReportStatus.Generating;
+                if (report.Status == ReportStatus.Generated && report.Request.DeliveryMethod == ReportDeliveryMethod.Email)
+                    Console.WriteLine($"[mail] report {report.ReportId} '{report.Title}' to {string.Join(", ", report.Request.DeliveryRecipientEmails ?? new List<string>())}: {Links.ReportLink(report)}");
+            }
+            else if (report.Status == ReportStatus.Generated && report.Request.DeliveryMethod == ReportDeliveryMethod.Email)
+                report.Status = ReportStatus.Delivered;
+        }
 
         private void MapReports(RouteGroupBuilder api)
         {
@@ -979,7 +1013,7 @@ namespace ZendenixApi
                     ReportParameters = types.SelectMany(t => t.Parameters.Select(p => new ReportMetadataParameterViewModel
                     {
                         ReportType = t.ReportType, ReportParameterId = p.Id, ReportParameterType = p.Type, Label = p.Label, IsRequired = p.IsRequired, MaxLength = p.MaxLength,
-                        Value = Fill(p.Value, area), ResetValue = Fill(p.Value, area), Choices = p.Choices, ReportSectionIds = t.Parts.Select(x => x.PartId).ToList()
+                        Value = Fill(p.Value, area), ResetValue = Fill(p.Value, area), Choices = p.Type == ReportParameterType.PhotoSelector ? Photos(c, area) : p.Choices, ReportSectionIds = t.Parts.Select(x => x.PartId).ToList()
                     })).ToList()
                 });
             });
@@ -1006,7 +1040,10 @@ namespace ZendenixApi
                 var values = request.ReportParameterValues ?? new List<KeyValuePairOfInt32AndString>();
                 var titleParameter = type.Parameters.FirstOrDefault(p => p.Type == ReportParameterType.Text);
                 var title = values.FirstOrDefault(v => v.Key == titleParameter?.Id)?.Value ?? Fill(titleParameter?.Value, area) ?? type.Name;
-                var parts = type.Parts.SelectMany(p => new[] { p }.Concat(p.Children)).Where(p => request.IncludedReportParts == null || request.IncludedReportParts.Count == 0 || request.IncludedReportParts.Any(i => i.PartId == p.PartId)).Select(p => p.Label);
+                // a part is in the report when it is included and so is the part it belongs to
+                bool Included(ReportPartSeed p) => request.IncludedReportParts == null || request.IncludedReportParts.Count == 0 || request.IncludedReportParts.Any(i => i.PartId == p.PartId);
+                IEnumerable<ReportPartSeed> All(ReportPartSeed p) => Included(p) ? new[] { p }.Concat(p.Children.SelectMany(All)) : Enumerable.Empty<ReportPartSeed>();
+                var parts = type.Parts.SelectMany(All).Select(p => p.Label);
                 var report = new Report { ReportId = store.NewReportId(), UserId = user.UserId, Key = Auth.RandomToken(9), Request = request, Type = type, Requested = DateTime.UtcNow, Title = title };
                 report.Lines.Add($"{type.Name} - {subject}");
                 if (area?.PropertyId is int propId && Prop(propId) is Property prop)
@@ -1028,18 +1065,16 @@ namespace ZendenixApi
             r.MapGet("/{id:long}/status", (HttpContext c, long id) =>
             {
                 if (!store.Reports.TryGetValue(id, out var report) || report.UserId != U(c).UserId) return Results.NotFound();
-                if (report.Status is ReportStatus.Pending or ReportStatus.Queued or ReportStatus.Generating)
-                {
-                    report.Polls++;
-                    report.Status = report.Polls >= store.ReportPollsUntilComplete
-                        ? (report.Request.DeliveryMethod == ReportDeliveryMethod.Email ? ReportStatus.Delivered : ReportStatus.Generated)
-                        : ReportStatus.Generating;
-                    if (report.Status == ReportStatus.Delivered)
-                        Console.WriteLine($"[mail] report {report.ReportId} '{report.Title}' to {string.Join(", ", report.Request.DeliveryRecipientEmails ?? new List<string>())}: {Links.ReportLink(report)}");
-                }
+                Poll(report);
                 return Json(new ReportStatusViewModel { ReportStatus = report.Status });
             });
-            r.MapGet("/{id:long}", (HttpContext c, long id) => store.Reports.TryGetValue(id, out var report) && report.UserId == U(c).UserId ? Json(ReportView(report, Base(c))) : Results.NotFound());
+            // the app's polling service reads the whole report: each read is a poll
+            r.MapGet("/{id:long}", (HttpContext c, long id) =>
+            {
+                if (!store.Reports.TryGetValue(id, out var report) || report.UserId != U(c).UserId) return Results.NotFound();
+                Poll(report);
+                return Json(ReportView(report, Base(c)));
+            });
             r.MapPut("/{id:long}/rerun", (HttpContext c, long id) =>
             {
                 if (!store.Reports.TryGetValue(id, out var report) || report.UserId != U(c).UserId) return Results.NotFound();
@@ -1213,8 +1248,8 @@ namespace ZendenixApi
                 var at = Point(QDec(c, "latitude"), QDec(c, "longitude"));
                 var minutes = QInt(c, "selectedMinutes") ?? 0;
                 if (at == null || minutes <= 0) return Fail(400, "A centre and a number of minutes are required.");
-                // Average speed by travel mode (1 driving, 2 transit, 3 walking, 4 cycling), slower at rush hours; roads reach farther north-south and east-west.
-                var mph = (QInt(c, "travelModeId") ?? 1) switch { 2 => 14.0, 3 => 3.0, 4 => 10.0, _ => 28.0 };
+                // Average speed by travel mode (the app's SearchEnums.TravelMode: 1 walking, 2 driving), slower at rush hours; roads reach farther north-south and east-west.
+                var mph = (QInt(c, "travelModeId") ?? 2) switch { 1 => 3.0, _ => 28.0 };
                 var hour = QInt(c, "hourOfDay");
                 var weekday = QInt(c, "dayOfWeek") is int day && day >= 1 && day <= 5;
                 if (hour is 7 or 8 or 16 or 17 && weekday) mph *= 0.7;

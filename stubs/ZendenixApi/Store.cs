@@ -26,7 +26,11 @@ namespace ZendenixApi
         public LookupsViewModel Lookups;
         public List<MaintenanceSeed> MaintenanceMessages = new();
         public string SpatialStreamDomain;
+        public List<ReportSeed> Reports = new();
     }
+
+    /// <summary>A report the user requested before (its document kept ReportDocumentDays).</summary>
+    public class ReportSeed { public string UserId; public ReportType ReportType; public int PropertyId; public string Title; public int RequestedDaysAgo; }
 
     public class OrgAgentRef { public string OrgId; public string AgentId; }
 
@@ -45,6 +49,10 @@ namespace ZendenixApi
         public List<OrgAgentRef> OrgAgents = new();
         public List<Permission> Permissions = new();
         [JsonProperty("linkedDevices")] public List<Device> Devices = new();
+        /// <summary>The MLS orgs whose office broker opted out of sharing listings, on whose opt-in this user (a broker) has a vote to cast.</summary>
+        public List<string> BrokerOptOutOrgIds = new();
+        /// <summary>Residential settings the user starts with (key to value), over the defaults.</summary>
+        [JsonProperty("settings")] public Dictionary<string, string> SeedSettings = new();
         [JsonProperty("notes")] public List<NoteSeed> SeedNotes = new();
         [JsonIgnore] public int RemainingAttempts = Auth.MaxAttempts;
         [JsonIgnore] public UserState State = new();
@@ -175,6 +183,7 @@ namespace ZendenixApi
         public readonly Dictionary<string, (string UserId, DateTime Expires)> ResetTokens = new();
         public readonly Dictionary<string, (NrdsSeed Member, DateTime Expires)> SignUpTokens = new();
         public int ReportPollsUntilComplete = 2;
+        public const int ReportDocumentDays = 30;
         private long nextCriteriaId = 5001, nextReportId = 70001; private int nextNoteId = 1, nextTourId = 1, nextMarketAreaId = 1, nextUserId = 2001;
 
         public static Store Load(string path)
@@ -182,6 +191,10 @@ namespace ZendenixApi
             var store = new Store { Data = JsonConvert.DeserializeObject<Seed>(File.ReadAllText(path)) };
             foreach (var user in store.Data.Users)
             {
+                foreach (var setting in user.SeedSettings)
+                {
+                    user.State.Settings[SettingKey(setting.Key, PropertyMode.Residential)] = setting.Value;
+                }
                 foreach (var device in user.Devices)
                 {
                     device.IsLinked = true;
@@ -199,6 +212,18 @@ namespace ZendenixApi
                         IsNotePublic = true, BatchId = Guid.NewGuid(), CreatedDateTime = when, LastModifiedDateTime = when
                     } });
                 }
+            }
+            foreach (var r in store.Data.Reports)
+            {
+                var type = store.Data.ReportTypes.First(t => t.ReportType == r.ReportType);
+                var report = new Report
+                {
+                    ReportId = store.NewReportId(), UserId = r.UserId, Key = Auth.RandomToken(9), Type = type, Title = r.Title, Status = ReportStatus.Generated,
+                    Requested = DateTime.UtcNow.AddDays(-r.RequestedDaysAgo),
+                    Request = new ReportRequestInputModel { ReportType = r.ReportType, DeliveryMethod = ReportDeliveryMethod.DisplayNow, SearchArea = new ReportRequestSearchAreaInputModel { PropertyId = r.PropertyId } }
+                };
+                report.Lines.Add($"{type.Name} - {store.Property(r.PropertyId)?.FullAddress}");
+                store.Reports[report.ReportId] = report;
             }
             return store;
         }
@@ -273,7 +298,8 @@ namespace ZendenixApi
                 OrgAgents = user.OrgAgents.Select(OrgAgentModel).ToList(),
                 HomeSearchAreaId = null
             };
-            p.HasMlsOfficeBrokerOptInVotes = user.State.MlsOfficeBrokerOptInVote != null;
+            p.OrgNamesForMlsOfficeBrokerOptOuts = user.BrokerOptOutOrgIds.Select(id => Data.Orgs.FirstOrDefault(o => o.OrgId == id)?.Name ?? id).ToList();
+            p.HasMlsOfficeBrokerOptInVotes = user.BrokerOptOutOrgIds.Count > 0 && user.State.MlsOfficeBrokerOptInVote == null;
             return p;
         }
 
