@@ -106,7 +106,14 @@ namespace Android.Views
 
         protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
-            SetMeasuredDimension(MeasureSpec.GetSize(widthMeasureSpec), MeasureSpec.GetSize(heightMeasureSpec));
+            SetMeasuredDimension(DefaultSize(MinimumWidth, widthMeasureSpec), DefaultSize(MinimumHeight, heightMeasureSpec));
+        }
+
+        // Android's getDefaultSize, except that a view left free (Unspecified) takes at least one pixel:
+        // nothing measures content here, and a bitmap drawn from a view (a map marker's icon) may not be empty.
+        private static int DefaultSize(int minimum, int measureSpec)
+        {
+            return MeasureSpec.GetMode(measureSpec) == MeasureSpecMode.Unspecified ? Math.Max(minimum, 1) : MeasureSpec.GetSize(measureSpec);
         }
 
         protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)

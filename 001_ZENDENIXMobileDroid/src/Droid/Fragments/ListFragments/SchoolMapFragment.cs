@@ -84,7 +84,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments {
         }
 
         protected override void Initialize(Bundle savedInstanceState) {
-            mapView = layoutView.FindViewById<TouchMapView>( Resource.Id.MAPVIEW );
+            mapView = layoutView.FindViewById<TouchMapView>( Resource.Id.mapView );
 
             plugin = new SchoolMapPlugin( layoutView, data, ContainerId );
             LifetimeListeners.Add( new MapViewLifetimeListener( mapView ) );
