@@ -20,7 +20,8 @@ namespace Android.App
         private readonly Fragment parent;
         private readonly List<Fragment> added = new List<Fragment>();
         private readonly List<BackStackRecord> backStack = new List<BackStackRecord>();
-        private readonly List<FragmentTransaction> pending = new List<FragmentTransaction>();
+        // Commits and pops wait here in the order they were asked for, as Android queues them.
+        private readonly List<Action> pending = new List<Action>();
         private FragmentState state;
         private int nextCommitId;
 
@@ -84,7 +85,7 @@ namespace Android.App
             bool any = false;
             while (true)
             {
-                FragmentTransaction next;
+                Action next;
                 lock (pending)
                 {
                     if (pending.Count == 0)
@@ -94,35 +95,54 @@ namespace Android.App
                     next = pending[0];
                     pending.RemoveAt(0);
                 }
-                Execute(next);
+                next();
                 any = true;
             }
         }
 
         public void PopBackStack()
         {
-            UiQueue.Post(() => PopBackStackImmediate());
+            Later(() => Pop(null, 0));
         }
 
         public void PopBackStack(string name, PopBackStackFlags flags)
         {
-            UiQueue.Post(() => PopBackStackImmediate(name, flags));
+            Later(() => Pop(name, flags));
+        }
+
+        private void Later(Action action)
+        {
+            lock (pending)
+            {
+                pending.Add(action);
+            }
+            UiQueue.Post(() => ExecutePendingTransactions());
         }
 
         public bool PopBackStackImmediate()
         {
             ExecutePendingTransactions();
-            if (backStack.Count == 0)
-            {
-                return false;
-            }
-            PopTo(backStack.Count - 1);
-            return true;
+            return Pop(null, 0);
         }
 
         public bool PopBackStackImmediate(string name, PopBackStackFlags flags)
         {
             ExecutePendingTransactions();
+            return Pop(name, flags);
+        }
+
+        // Pops the top entry (no name, no flags), or back to the named entry (or all, Inclusive with no name).
+        private bool Pop(string name, PopBackStackFlags flags)
+        {
+            if (name == null && flags == 0)
+            {
+                if (backStack.Count == 0)
+                {
+                    return false;
+                }
+                PopTo(backStack.Count - 1);
+                return true;
+            }
             int index;
             if (name == null)
             {
@@ -157,11 +177,7 @@ namespace Android.App
                 Execute(transaction);
                 return id;
             }
-            lock (pending)
-            {
-                pending.Add(transaction);
-            }
-            UiQueue.Post(() => ExecutePendingTransactions());
+            Later(() => Execute(transaction));
             return id;
         }
 
