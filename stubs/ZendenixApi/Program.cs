@@ -749,7 +749,7 @@ namespace ZendenixApi
             s.MapGet("/lookups/sort-columns", (HttpContext c) =>
             {
                 var type = (SearchType)(QInt(c, "searchType") ?? 1);
-                return Json(store.Data.SortColumns.Where(x => x.Modes.Contains((int)Mode(c)) && (x.Field != "distance" || type is SearchType.Map or SearchType.ValuationCompProperties or SearchType.Properties))
+                return Json(store.Data.SortColumns.Where(x => x.Modes.Contains((int)Mode(c)) && (x.SearchTypes.Count == 0 ? type != SearchType.Schools : x.SearchTypes.Contains((int)type)) && (x.Field != "distance" || type is SearchType.Map or SearchType.ValuationCompProperties or SearchType.Properties))
                     .Select(x => new SortColumnViewModel { SortColumnId = x.Id, Description = x.Description, DefaultSortDirection = x.Direction }).ToList());
             });
             s.MapPost("/standardize", async Task<IResult> (HttpContext c) =>
@@ -1098,6 +1098,12 @@ namespace ZendenixApi
                 var previous = Criteria(U(c), id);
                 if (previous?.SchoolCriteria == null) return Results.NotFound();
                 var criteria = await Body<SchoolSearchCriteriaModel>(c.Request) ?? Search.Copy(previous.SchoolCriteria);
+                // what the request leaves unset (a new sort or page only) stays as the search had it
+                criteria.IncludeElementarySchools ??= previous.SchoolCriteria.IncludeElementarySchools;
+                criteria.IncludeMiddleSchools ??= previous.SchoolCriteria.IncludeMiddleSchools;
+                criteria.IncludeHighSchools ??= previous.SchoolCriteria.IncludeHighSchools;
+                criteria.SchoolName ??= previous.SchoolCriteria.SchoolName;
+                criteria.Sorting ??= previous.SchoolCriteria.Sorting;
                 if (QBool(c, "resetFilters")) { criteria.IncludeElementarySchools = criteria.IncludeMiddleSchools = criteria.IncludeHighSchools = true; criteria.SchoolName = null; criteria.Sorting = null; }
                 if (!QBool(c, "includeSearchArea") || criteria.SearchArea == null) criteria.SearchArea = Search.Copy(previous.SchoolCriteria.SearchArea);
                 criteria.SourceSearchCriteriaId = id;

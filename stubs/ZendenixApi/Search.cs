@@ -535,7 +535,9 @@ namespace ZendenixApi
             var found = store.Data.Schools.Where(s => levels.Contains(s.Level) && area.Contains(s.Centroid)
                 && (string.IsNullOrWhiteSpace(c.SchoolName) || s.Name.Contains(c.SchoolName.Trim(), StringComparison.OrdinalIgnoreCase)));
             var sortColumn = c.Sorting?.CurrentSortColumnId ?? 0;
-            found = sortColumn == 2 || center == null ? found.OrderBy(s => s.Name) : found.OrderBy(s => Geo.Miles(s.Centroid, center)).ThenBy(s => s.Name);
+            var field = SortColumnOf(c.Sorting)?.Field;
+            found = field == "schoolScore" ? found.OrderBy(s => s.Score).ThenBy(s => s.Name)
+                : field == "schoolName" || center == null ? found.OrderBy(s => s.Name) : found.OrderBy(s => Geo.Miles(s.Centroid, center)).ThenBy(s => s.Name);
             if (c.Sorting?.CurrentSortDirection == SortDirection.Descending) found = found.Reverse();
             var paging = Page(found.ToList(), c.Paging?.CurrentPageIndex ?? 0, c.Paging?.CurrentPageSize ?? 50, out var page);
             var polygons = area.AsPolygons();
