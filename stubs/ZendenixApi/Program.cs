@@ -845,7 +845,7 @@ namespace ZendenixApi
                 LocationType = location?.LocationType ?? LocationType.Other, AddressType = location?.AddressType ?? AddressType.UserDefinedCircle, PlaceId = location?.PlaceId, SearchAreaId = location?.SearchAreaId,
                 PropertyId = location?.PropertyId, OrgId = location?.OrgId, ListingId = location?.ListingId, ApnOrTaxId = location?.ApnOrTaxId, PropertyMode = mode,
                 Description = description ?? location?.Description ?? store.Criteria[id].Criteria.SearchArea?.AreaName, Centroid = Geo.Copy(center ?? location?.Centroid),
-                Type = type.ToString(), DeviceMode = DeviceMode.MobileApi, SearchCriteriaId = id, SearchDateTime = DateTime.UtcNow, UserDisplayName = $"{user.FirstName} {user.LastName}"
+                Type = type.ToString(), DeviceMode = DeviceMode.MobileApi, SearchCriteriaId = id, SearchDateTime = DateTime.UtcNow
             };
             user.State.RecentSearches.RemoveAll(r => r.Description == recent.Description && r.PropertyMode == mode && r.Type == recent.Type);
             user.State.RecentSearches.Insert(0, recent);
@@ -915,7 +915,7 @@ namespace ZendenixApi
             api.MapGet("/recent/searches", (HttpContext c) =>
             {
                 var type = QInt(c, "searchType");
-                var list = U(c).State.RecentSearches.Where(r => r.PropertyMode == Mode(c) && (type == null || r.Type == ((SearchType)type).ToString())).Take(QInt(c, "count") ?? 10).ToList();
+                var list = U(c).State.RecentSearches.Where(r => r.PropertyMode == Mode(c) && (type == null || type == (int)SearchType.Search || r.Type == ((SearchType)type).ToString())).Take(QInt(c, "count") ?? 10).ToList();
                 list.ForEach(r => r.IsSaved = r.SearchCriteriaId is long id && U(c).State.SavedSearches.Values.Any(ss => Criteria(U(c), ss.SearchCriteriaId)?.Criteria.SourceSearchCriteriaId == id || ss.SearchCriteriaId == id));
                 return Json(list);
             });
