@@ -299,6 +299,11 @@ namespace Android.App
             FragmentState target = keepForBackStack ? FragmentState.Created : FragmentState.Initializing;
             MoveToState(fragment, state < target ? state : target);
             fragment.IsRemoving = false;
+            if (fragment.HasOptionsMenu)
+            {
+                // as Android, the menu is built again without it (the fragments left build theirs)
+                HostActivity?.InvalidateOptionsMenu();
+            }
         }
 
         private void SetHidden(Fragment fragment, bool hidden)
