@@ -466,7 +466,12 @@ namespace ZendenixApi
                 ExteriorFeatures = p.ExteriorFeatures.Select(f => new FeatureViewModel { Name = f, Description = f }).ToList(),
                 ConfidentialListingData = l == null || !store.IsUsersListing(user, l) ? new List<FeatureViewModel>() : new List<FeatureViewModel> { new FeatureViewModel { Name = "Showing instructions", Description = l.ShowingInstructions } },
                 Units = p.Units == null ? new List<UnitViewModel>() : Enumerable.Range(1, Math.Min(p.Units.Value, 6)).Select(i => new UnitViewModel { UnitNumber = i.ToString(), NumberBeds = 2, NumberBaths = 1, ApproximateSqFtRangeLow = 700, ApproximateSqFtRangeHigh = 900 }).ToList(),
-                Suites = new List<SuiteViewModel>(),
+                // a commercial building's suites: its listings for lease that are on the market
+                Suites = p.PropertyMode != PropertyMode.Commercial ? new List<SuiteViewModel>() : p.Listings.Where(x => x.ForLease && x.IsOnMarket).Select((x, i) => new SuiteViewModel
+                {
+                    PropertyId = p.PropertyId, OrgId = x.OrgId, ListingId = x.ListingId, SuiteUnit = $"Suite {100 + i + 1}", DateAvailable = x.ListDate.AddDays(30),
+                    SuiteSize = (p.BuildingSizeSqFt ?? 0) / Math.Max(1, p.Listings.Count(y => y.ForLease)), ForLeasePriceDisplay = x.ListPrice, ForLeasePricePeriodInMonths = 1, LeaseTermInMonths = 12
+                }).ToList(),
                 LeaseDetails = l?.ForLease == true ? new LeaseViewModel { IsForLease = true, ForLeasePriceDisplay = l.ListPrice, ForLeasePricePeriodInMonths = 1, LeaseTermInMonths = 12, ForLeasePricePerUnitType = LeasePricePerUnitType.Total, LeaseDepositAmount = l.ListPrice } : null,
                 PriceChangeHistory = PriceChanges(p, l),
                 PriorSalesTransactions = new PropertySalesTransactionsViewModel
@@ -550,7 +555,7 @@ namespace ZendenixApi
                 var change = store.Place(x.CityPlaceId)?.ValueChange12MonthPercent ?? 0;
                 return Json(new PropertyHeaderDetailsViewModel
                 {
-                    PublicRemarks = l?.Remarks, SoldPrice = l?.Status == ListingStatus.Closed ? l.ClosePrice : x.LastSalePrice,
+                    PublicRemarks = l?.Remarks, VirtualTourLink = l?.VirtualTourUrl, SoldPrice = l?.Status == ListingStatus.Closed ? l.ClosePrice : x.LastSalePrice,
                     EstimatedValue = x.EstimatedValue, EstimateDate = new DateTime(Store.Today.Year, Store.Today.Month, 1), EstimateYearMonth = Store.Today.ToString("yyyy-MM"), EstimateType = "RVM",
                     EstimatedRangeFrom = (int)(x.EstimatedValue * 0.94), EstimatedRangeTo = (int)(x.EstimatedValue * 1.06), EstimatedValueConfidenceScore = x.Listings.Count > 0 ? 85 : 72,
                     Last12MonthChangePercent = change, Last1MonthChangeAmount = (int)(x.EstimatedValue * change / 100 / 12)

@@ -124,7 +124,7 @@ namespace ZendenixApi
 
     public class Listing
     {
-        public string OrgId, ListingId, AgentId, AgentName, AgentEmail, AgentPhone, OfficeName, OfficePhone, Remarks, ShowingInstructions;
+        public string OrgId, ListingId, AgentId, AgentName, AgentEmail, AgentPhone, OfficeName, OfficePhone, Remarks, ShowingInstructions, VirtualTourUrl;
         public ListingStatus Status; public bool ForLease; public int ListPrice, OriginalListPrice, PhotoCount;
         public int? ClosePrice, ClosedDaysAgo; public int ListedDaysAgo;
         public List<PriceChangeSeed> PriceChanges = new(); public List<OpenHouseSeed> OpenHouses = new();

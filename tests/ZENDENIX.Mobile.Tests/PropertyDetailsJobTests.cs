@@ -101,12 +101,14 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
     }
 
     [Fact]
-    public void ShowingTime_and_valuation_open_the_web_page_the_api_builds_for_the_property()
+    public void ShowingTime_valuation_and_virtual_tour_open_the_web_page_for_the_property()
     {
-        var output = Device.Run(api.Url, Device.NewData(), Open("541 Fenwick Road", "tap buttonShowingTime", "wait", "back", "wait", "tap buttonAvm", "wait"));
+        var output = Device.Run(api.Url, Device.NewData(), Open("6026 Sable Avenue",
+            "wait", "tap buttonShowingTime", "wait", "back", "wait", "tap virtual_tour", "wait", "back", "wait", "tap buttonAvm", "wait"));
 
-        Assert.Contains("WebView #WebView url=https://showings.service.example/schedule?mls=HVMLS&listing=HV25001&agent=agent%40example.com", After(output, "tap buttonShowingTime"));
-        Assert.Contains("WebView #WebView url=https://valuate.service.example/property/1001?mode=1&listing=HV25001", Device.Last(output));
+        Assert.Contains("WebView #WebView url=https://showings.service.example/schedule?mls=HVMLS&listing=HV25022&agent=agent%40example.com", After(output, "tap buttonShowingTime"));
+        Assert.Contains("WebView #WebView url=https://tours.service.example/HVMLS/HV25022", After(output, "tap virtual_tour"));
+        Assert.Contains("WebView #WebView url=https://valuate.service.example/property/1022?mode=1&listing=HV25022", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
     }
 }
