@@ -106,15 +106,12 @@ namespace Android.Views
 
         protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
-            SetMeasuredDimension(DefaultSize(MinimumWidth, widthMeasureSpec), DefaultSize(MinimumHeight, heightMeasureSpec));
+            // nothing is drawn, so content has no size; an unspecified measure still gives the smallest real size (1 px)
+            SetMeasuredDimension(Unbounded(widthMeasureSpec), Unbounded(heightMeasureSpec));
         }
 
-        // Android's getDefaultSize, except that a view left free (Unspecified) takes at least one pixel:
-        // nothing measures content here, and a bitmap drawn from a view (a map marker's icon) may not be empty.
-        private static int DefaultSize(int minimum, int measureSpec)
-        {
-            return MeasureSpec.GetMode(measureSpec) == MeasureSpecMode.Unspecified ? Math.Max(minimum, 1) : MeasureSpec.GetSize(measureSpec);
-        }
+        private static int Unbounded(int measureSpec) =>
+            MeasureSpec.GetMode(measureSpec) == MeasureSpecMode.Unspecified ? Math.Max(1, MeasureSpec.GetSize(measureSpec)) : MeasureSpec.GetSize(measureSpec);
 
         protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
         {
