@@ -671,6 +671,7 @@ namespace ZendenixApi
             c.CriteriaType ??= CriteriaType.AdHocSearch;
             c.PropertyMode ??= PropertyMode.Residential;
             c.SearchType ??= SearchType.Map;
+            c.Sorting ??= search.DefaultSorting();
             c.Paging ??= new PagingInputModel { CurrentPageIndex = 0, CurrentPageSize = int.TryParse(store.Settings(user, c.PropertyMode.Value).FirstOrDefault(s => s.Key == "SearchResultsPageSize")?.Value, out var size) ? size : 50 };
             search.Complete(c);
             return store.SaveCriteria(user.UserId, c);
@@ -686,7 +687,6 @@ namespace ZendenixApi
                 var user = U(c);
                 var criteria = await Body<PropertySearchCriteriaModel>(c.Request) ?? new PropertySearchCriteriaModel();
                 var previous = criteria.SearchCriteriaId is long id ? Criteria(user, id) : null;
-                if (!QBool(c, "includeSearchArea", true) && previous != null) criteria.SearchArea = Search.Copy(previous.Criteria.SearchArea);
                 if (QBool(c, "resetFilters")) criteria = Defaults(criteria, user);
                 if (QInt(c, "placeId") is int placeId) criteria.SearchArea = PlaceArea(placeId) ?? criteria.SearchArea;
                 if (QLong(c, "searchAreaId") is long areaId)
@@ -699,7 +699,9 @@ namespace ZendenixApi
                     criteria.SourceSearchAreaId = areaId;
                 }
                 var stored = StoreCriteria(user, criteria, previous?.Id ?? criteria.SearchCriteriaId);
-                return Json(new SaveSearchCriteriaViewModel { Criteria = stored.Criteria, HasDefaultSort = search.SortColumnOf(stored.Criteria.Sorting) == null, HasDefaultFilters = IsDefaultFilters(stored.Criteria) });
+                // the search runs in the area sent; without includeSearchArea its outline is not handed back to be drawn
+                if (!QBool(c, "includeSearchArea", true)) stored.Criteria.SearchArea.SearchAreaMapPolygons = null;
+                return Json(new SaveSearchCriteriaViewModel { Criteria = stored.Criteria, HasDefaultSort = search.IsDefaultSort(stored.Criteria.Sorting), HasDefaultFilters = IsDefaultFilters(stored.Criteria) });
             });
             s.MapGet("/criteria/{id:long}", (HttpContext c, long id) => Criteria(U(c), id) is StoredCriteria x ? Json(x.Criteria) : Results.NotFound());
             s.MapGet("/results/{id:long}", (HttpContext c, long id) => Criteria(U(c), id) is StoredCriteria x
@@ -1220,8 +1222,8 @@ namespace ZendenixApi
                 var at = Point(QDec(c, "latitude"), QDec(c, "longitude"));
                 var minutes = QInt(c, "selectedMinutes") ?? 0;
                 if (at == null || minutes <= 0) return Fail(400, "A centre and a number of minutes are required.");
-                // Average speed by travel mode (1 driving, 2 transit, 3 walking, 4 cycling), slower at rush hours; roads reach farther north-south and east-west.
-                var mph = (QInt(c, "travelModeId") ?? 1) switch { 2 => 14.0, 3 => 3.0, 4 => 10.0, _ => 28.0 };
+                // Average speed by travel mode (the app's SearchEnums.TravelMode: 1 walking, 2 driving), slower at rush hours; roads reach farther north-south and east-west.
+                var mph = (QInt(c, "travelModeId") ?? 2) switch { 1 => 3.0, _ => 28.0 };
                 var hour = QInt(c, "hourOfDay");
                 var weekday = QInt(c, "dayOfWeek") is int day && day >= 1 && day <= 5;
                 if (hour is 7 or 8 or 16 or 17 && weekday) mph *= 0.7;

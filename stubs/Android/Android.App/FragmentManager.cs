@@ -20,8 +20,7 @@ namespace Android.App
         private readonly Fragment parent;
         private readonly List<Fragment> added = new List<Fragment>();
         private readonly List<BackStackRecord> backStack = new List<BackStackRecord>();
-        // Commits and pops wait here in the order they were asked for, as Android queues them.
-        private readonly List<Action> pending = new List<Action>();
+        private readonly List<FragmentTransaction> pending = new List<FragmentTransaction>();
         private FragmentState state;
         private int nextCommitId;
 
@@ -85,7 +84,7 @@ namespace Android.App
             bool any = false;
             while (true)
             {
-                Action next;
+                FragmentTransaction next;
                 lock (pending)
                 {
                     if (pending.Count == 0)
@@ -95,54 +94,71 @@ namespace Android.App
                     next = pending[0];
                     pending.RemoveAt(0);
                 }
-                next();
+                Execute(next);
                 any = true;
             }
         }
 
+        // As on Android, a pop is queued in order with the commits: it runs after those made before it, before those made after it.
         public void PopBackStack()
         {
-            Later(() => Pop(null, 0));
+            List<FragmentTransaction> earlier = PendingNow();
+            UiQueue.Post(() => { ExecuteEarlier(earlier); PopLast(); });
         }
 
         public void PopBackStack(string name, PopBackStackFlags flags)
         {
-            Later(() => Pop(name, flags));
+            List<FragmentTransaction> earlier = PendingNow();
+            UiQueue.Post(() => { ExecuteEarlier(earlier); PopNamed(name, flags); });
         }
 
-        private void Later(Action action)
+        private List<FragmentTransaction> PendingNow()
         {
             lock (pending)
             {
-                pending.Add(action);
+                return pending.ToList();
             }
-            UiQueue.Post(() => ExecutePendingTransactions());
+        }
+
+        private void ExecuteEarlier(List<FragmentTransaction> earlier)
+        {
+            foreach (FragmentTransaction transaction in earlier)
+            {
+                lock (pending)
+                {
+                    if (!pending.Remove(transaction))
+                    {
+                        continue;
+                    }
+                }
+                Execute(transaction);
+            }
         }
 
         public bool PopBackStackImmediate()
         {
             ExecutePendingTransactions();
-            return Pop(null, 0);
+            return PopLast();
+        }
+
+        private bool PopLast()
+        {
+            if (backStack.Count == 0)
+            {
+                return false;
+            }
+            PopTo(backStack.Count - 1);
+            return true;
         }
 
         public bool PopBackStackImmediate(string name, PopBackStackFlags flags)
         {
             ExecutePendingTransactions();
-            return Pop(name, flags);
+            return PopNamed(name, flags);
         }
 
-        // Pops the top entry (no name, no flags), or back to the named entry (or all, Inclusive with no name).
-        private bool Pop(string name, PopBackStackFlags flags)
+        private bool PopNamed(string name, PopBackStackFlags flags)
         {
-            if (name == null && flags == 0)
-            {
-                if (backStack.Count == 0)
-                {
-                    return false;
-                }
-                PopTo(backStack.Count - 1);
-                return true;
-            }
             int index;
             if (name == null)
             {
@@ -177,7 +193,11 @@ namespace Android.App
                 Execute(transaction);
                 return id;
             }
-            Later(() => Execute(transaction));
+            lock (pending)
+            {
+                pending.Add(transaction);
+            }
+            UiQueue.Post(() => ExecutePendingTransactions());
             return id;
         }
 
