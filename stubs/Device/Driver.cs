@@ -871,6 +871,12 @@ namespace Device
                     {
                         throw new DeviceException("#" + id + " has " + list.Count + " rows");
                     }
+                    if (list is ListView rows && !(list is ExpandableListView) && rows.HeaderViewsCount == 0 && rows.Adapter != null && !rows.Adapter.IsEnabled(position))
+                    {
+                        // as Android: a touch on a row its adapter does not enable selects nothing
+                        Note("item: row " + position + " of #" + id + " is not enabled");
+                        return;
+                    }
                     bool handled = longPress ? list.PerformItemLongClick(position) : list.PerformItemClick(position);
                     if (!handled)
                     {

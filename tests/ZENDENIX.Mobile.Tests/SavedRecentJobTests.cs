@@ -60,7 +60,8 @@ public class SavedRecentJobTests
 
         var output = Device.Run(api.Url, Device.NewData(), Home.Concat(new[]
         {
-            "tap savedTextView", "wait", "tap tab_button_searches", "tap tab_button_properties", "tap MoreOpen", "tap Save", "wait", "back", "tap savedTextView", "wait"
+            "tap savedTextView", "wait", "tap tab_button_searches", "tap tab_button_properties", "tap Photo", "wait", "back",
+            "tap MoreOpen", "tap Save", "wait", "back", "tap savedTextView", "wait", "tap tab_button_searches", "item searches_list 0", "wait"
         }).ToArray());
 
         var favorites = Screen(output, "wait");
@@ -69,9 +70,11 @@ public class SavedRecentJobTests
         Assert.Contains("#Address \"541 Fenwick Road\"", saved);
         var searches = Screen(output, "tap tab_button_searches");
         Assert.Contains("#list_item_description \"Harrow homes\"", searches);
+        Assert.Contains("#actionbar_title \"541 Fenwick Road\"", Regex.Split(output, "\n> ").First(s => s.StartsWith("wait\n") && s.Contains("#propertyDetailsStatus")));
+        Assert.Contains("#results_overlay_text \"Harrow homes\"", Regex.Split(output, "\n> ").First(s => s.StartsWith("wait\n") && s.Contains("#results_overlay_text")));
         Assert.DoesNotContain("#properties_list", searches);
         Assert.Contains("toast: \"Removed from Saved\"", Screen(output, "tap Save"));
-        Assert.Contains("You haven't saved\\nany properties", Device.Last(output));
+        Assert.Contains("You haven't saved\\nany properties", Regex.Split(output, "\n> ").Last(s => s.StartsWith("wait\n") && s.Contains("#actionbar_title \"Saved\"")));
         Assert.Equal("[]", web.Send(HttpMethod.Get, "saved/properties?propertyMode=1"));
         Assert.DoesNotContain("crash:", output + favorites);
     }
@@ -88,7 +91,8 @@ public class SavedRecentJobTests
 
         var output = Device.Run(api.Url, Device.NewData(), Home.Concat(new[]
         {
-            "tap recentTextView", "wait", "tap tab_button_searches", "tap tab_button_reports", "tap tab_button_notes"
+            "tap recentTextView", "wait", "tap tab_button_searches", "tap tab_button_reports", "tap tab_button_notes", "tap tab_button_properties", "tap Photo:1", "wait",
+            "back", "tap tab_button_searches", "item searches_list 0", "wait"
         }).ToArray());
 
         var properties = Regex.Split(output, "\n> ").First(s => s.StartsWith("wait\n") && s.Contains("#actionbar_title \"Recent Activity\""));
@@ -100,7 +104,9 @@ public class SavedRecentJobTests
         Assert.Contains("You haven't created\\nany property reports\\nrecently", Screen(output, "tap tab_button_reports"));
         var notes = Screen(output, "tap tab_button_notes");
         Assert.Contains("#show_details_recent_notes \"1\"", notes);
-        Assert.Matches("#show_details_title \"\\d+ \\w+", notes);
+        Assert.Contains("#show_details_title \"922 Brookhollow Drive\"", notes);
+        Assert.Contains("#actionbar_title \"7867 Brookhollow Drive\"", Regex.Split(output, "\n> ").First(s => s.StartsWith("wait\n") && s.Contains("#propertyDetailsStatus")));
+        Assert.Contains("#results_overlay_text \"Residential properties in Quillan Springs, CO\"", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
     }
 
@@ -108,13 +114,14 @@ public class SavedRecentJobTests
     public void My_listings_from_the_home_search_page_show_the_agents_own_listings()
     {
         using var api = new ApiFixture();
-        var output = Device.Run(api.Url, Device.NewData(), Home.Concat(new[] { "swipe ambientViewPager right", "item advanced_list 4", "wait" }).ToArray());
+        var output = Device.Run(api.Url, Device.NewData(), Home.Concat(new[] { "swipe ambientViewPager right", "item advanced_list 4", "wait", "tap Photo", "wait" }).ToArray());
 
         Assert.Contains("#item_text \"My Listings\"", Screen(output, "swipe ambientViewPager right"));
-        var listings = Device.Last(output);
+        var listings = Regex.Split(output, "\n> ").First(s => s.StartsWith("wait\n") && s.Contains("#actionbar_title \"My Listings\""));
         Assert.Contains("#actionbar_title \"My Listings\"", listings);
         var addresses = Regex.Matches(listings, "#Address \"([^\"]+)\"").Select(m => m.Groups[1].Value).ToList();
         Assert.Equal(new[] { "7862 Larkspur Lane", "9768 Marlow Street", "1729 Marlow Street", "5370 Brookhollow Drive", "6163 Foundry Street" }, addresses.Select(a => a.Split(',')[0]).ToArray());
+        Assert.Contains("#actionbar_title \"7862 Larkspur Lane\"", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
     }
 }
