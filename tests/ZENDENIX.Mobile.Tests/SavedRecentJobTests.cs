@@ -64,7 +64,6 @@ public class SavedRecentJobTests
             "tap MoreOpen", "tap Save", "wait", "back", "tap savedTextView", "wait", "tap tab_button_searches", "item searches_list 0", "wait"
         }).ToArray());
 
-        var favorites = Screen(output, "wait");
         var saved = Regex.Split(output, "\n> ").First(s => s.StartsWith("wait\n") && s.Contains("#tab_button_properties \"Favorites\""));
         Assert.Contains("#actionbar_title \"Saved\"", saved);
         Assert.Contains("#Address \"541 Fenwick Road\"", saved);
@@ -76,7 +75,7 @@ public class SavedRecentJobTests
         Assert.Contains("toast: \"Removed from Saved\"", Screen(output, "tap Save"));
         Assert.Contains("You haven't saved\\nany properties", Regex.Split(output, "\n> ").Last(s => s.StartsWith("wait\n") && s.Contains("#actionbar_title \"Saved\"")));
         Assert.Equal("[]", web.Send(HttpMethod.Get, "saved/properties?propertyMode=1"));
-        Assert.DoesNotContain("crash:", output + favorites);
+        Assert.DoesNotContain("crash:", output);
     }
 
     [Fact]
