@@ -113,14 +113,18 @@ public class SavedRecentJobTests
     public void My_listings_from_the_home_search_page_show_the_agents_own_listings()
     {
         using var api = new ApiFixture();
-        var output = Device.Run(api.Url, Device.NewData(), Home.Concat(new[] { "swipe ambientViewPager right", "item advanced_list 4", "wait", "tap Photo", "wait" }).ToArray());
+        var output = Device.Run(api.Url, Device.NewData(), Home.Concat(new[] { "swipe ambientViewPager right", "item advanced_list 4", "wait", "tap Photo", "wait", "tap goToAdvancedSearch", "wait" }).ToArray());
 
         Assert.Contains("#item_text \"My Listings\"", Screen(output, "swipe ambientViewPager right"));
         var listings = Regex.Split(output, "\n> ").First(s => s.StartsWith("wait\n") && s.Contains("#actionbar_title \"My Listings\""));
         Assert.Contains("#actionbar_title \"My Listings\"", listings);
         var addresses = Regex.Matches(listings, "#Address \"([^\"]+)\"").Select(m => m.Groups[1].Value).ToList();
         Assert.Equal(new[] { "7862 Larkspur Lane", "9768 Marlow Street", "1729 Marlow Street", "5370 Brookhollow Drive", "6163 Foundry Street" }, addresses.Select(a => a.Split(',')[0]).ToArray());
-        Assert.Contains("#actionbar_title \"7862 Larkspur Lane\"", Device.Last(output));
+        var details = Screen(output, "tap Photo");
+        Assert.Contains("#actionbar_title \"7862 Larkspur Lane\"", details);
+        // the property's schools read as in the school results, and lead to the school search
+        Assert.Contains("#school_tv_name \"Larkspur Elementary School\"", details);
+        Assert.Contains("#actionbar_title \"School Search\"", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
     }
 }
