@@ -466,7 +466,12 @@ namespace ZendenixApi
                 ExteriorFeatures = p.ExteriorFeatures.Select(f => new FeatureViewModel { Name = f, Description = f }).ToList(),
                 ConfidentialListingData = l == null || !store.IsUsersListing(user, l) ? new List<FeatureViewModel>() : new List<FeatureViewModel> { new FeatureViewModel { Name = "Showing instructions", Description = l.ShowingInstructions } },
                 Units = p.Units == null ? new List<UnitViewModel>() : Enumerable.Range(1, Math.Min(p.Units.Value, 6)).Select(i => new UnitViewModel { UnitNumber = i.ToString(), NumberBeds = 2, NumberBaths = 1, ApproximateSqFtRangeLow = 700, ApproximateSqFtRangeHigh = 900 }).ToList(),
-                Suites = new List<SuiteViewModel>(),
+                // a commercial building's suites: its listings for lease that are on the market
+                Suites = p.PropertyMode != PropertyMode.Commercial ? new List<SuiteViewModel>() : p.Listings.Where(x => x.ForLease && x.IsOnMarket).Select((x, i) => new SuiteViewModel
+                {
+                    PropertyId = p.PropertyId, OrgId = x.OrgId, ListingId = x.ListingId, SuiteUnit = $"Suite {100 + i + 1}", DateAvailable = x.ListDate.AddDays(30),
+                    SuiteSize = (p.BuildingSizeSqFt ?? 0) / Math.Max(1, p.Listings.Count(y => y.ForLease)), ForLeasePriceDisplay = x.ListPrice, ForLeasePricePeriodInMonths = 1, LeaseTermInMonths = 12
+                }).ToList(),
                 LeaseDetails = l?.ForLease == true ? new LeaseViewModel { IsForLease = true, ForLeasePriceDisplay = l.ListPrice, ForLeasePricePeriodInMonths = 1, LeaseTermInMonths = 12, ForLeasePricePerUnitType = LeasePricePerUnitType.Total, LeaseDepositAmount = l.ListPrice } : null,
                 PriceChangeHistory = PriceChanges(p, l),
                 PriorSalesTransactions = new PropertySalesTransactionsViewModel
@@ -550,7 +555,7 @@ namespace ZendenixApi
                 var change = store.Place(x.CityPlaceId)?.ValueChange12MonthPercent ?? 0;
                 return Json(new PropertyHeaderDetailsViewModel
                 {
-                    PublicRemarks = l?.Remarks, SoldPrice = l?.Status == ListingStatus.Closed ? l.ClosePrice : x.LastSalePrice,
+                    PublicRemarks = l?.Remarks, VirtualTourLink = l?.VirtualTourUrl, SoldPrice = l?.Status == ListingStatus.Closed ? l.ClosePrice : x.LastSalePrice,
                     EstimatedValue = x.EstimatedValue, EstimateDate = new DateTime(Store.Today.Year, Store.Today.Month, 1), EstimateYearMonth = Store.Today.ToString("yyyy-MM"), EstimateType = "RVM",
                     EstimatedRangeFrom = (int)(x.EstimatedValue * 0.94), EstimatedRangeTo = (int)(x.EstimatedValue * 1.06), EstimatedValueConfidenceScore = x.Listings.Count > 0 ? 85 : 72,
                     Last12MonthChangePercent = change, Last1MonthChangeAmount = (int)(x.EstimatedValue * change / 100 / 12)
@@ -752,7 +757,7 @@ namespace ZendenixApi
             s.MapGet("/lookups/sort-columns", (HttpContext c) =>
             {
                 var type = (SearchType)(QInt(c, "searchType") ?? 1);
-                return Json(store.Data.SortColumns.Where(x => x.Modes.Contains((int)Mode(c)) && (x.Field != "distance" || type is SearchType.Map or SearchType.ValuationCompProperties or SearchType.Properties))
+                return Json(store.Data.SortColumns.Where(x => x.Modes.Contains((int)Mode(c)) && (x.SearchTypes.Count == 0 ? type != SearchType.Schools : x.SearchTypes.Contains((int)type)) && (x.Field != "distance" || type is SearchType.Map or SearchType.ValuationCompProperties or SearchType.Properties))
                     .Select(x => new SortColumnViewModel { SortColumnId = x.Id, Description = x.Description, DefaultSortDirection = x.Direction }).ToList());
             });
             s.MapPost("/standardize", async Task<IResult> (HttpContext c) =>
@@ -851,7 +856,7 @@ namespace ZendenixApi
                 LocationType = location?.LocationType ?? LocationType.Other, AddressType = location?.AddressType ?? AddressType.UserDefinedCircle, PlaceId = location?.PlaceId, SearchAreaId = location?.SearchAreaId,
                 PropertyId = location?.PropertyId, OrgId = location?.OrgId, ListingId = location?.ListingId, ApnOrTaxId = location?.ApnOrTaxId, PropertyMode = mode,
                 Description = description ?? location?.Description ?? store.Criteria[id].Criteria.SearchArea?.AreaName, Centroid = Geo.Copy(center ?? location?.Centroid),
-                Type = type.ToString(), DeviceMode = DeviceMode.MobileApi, SearchCriteriaId = id, SearchDateTime = DateTime.UtcNow, UserDisplayName = $"{user.FirstName} {user.LastName}"
+                Type = type.ToString(), DeviceMode = DeviceMode.MobileApi, SearchCriteriaId = id, SearchDateTime = DateTime.UtcNow
             };
             user.State.RecentSearches.RemoveAll(r => r.Description == recent.Description && r.PropertyMode == mode && r.Type == recent.Type);
             user.State.RecentSearches.Insert(0, recent);
@@ -921,7 +926,7 @@ namespace ZendenixApi
             api.MapGet("/recent/searches", (HttpContext c) =>
             {
                 var type = QInt(c, "searchType");
-                var list = U(c).State.RecentSearches.Where(r => r.PropertyMode == Mode(c) && (type == null || r.Type == ((SearchType)type).ToString())).Take(QInt(c, "count") ?? 10).ToList();
+                var list = U(c).State.RecentSearches.Where(r => r.PropertyMode == Mode(c) && (type == null || type == (int)SearchType.Search || r.Type == ((SearchType)type).ToString())).Take(QInt(c, "count") ?? 10).ToList();
                 list.ForEach(r => r.IsSaved = r.SearchCriteriaId is long id && U(c).State.SavedSearches.Values.Any(ss => Criteria(U(c), ss.SearchCriteriaId)?.Criteria.SourceSearchCriteriaId == id || ss.SearchCriteriaId == id));
                 return Json(list);
             });
@@ -1138,6 +1143,12 @@ namespace ZendenixApi
                 var previous = Criteria(U(c), id);
                 if (previous?.SchoolCriteria == null) return Results.NotFound();
                 var criteria = await Body<SchoolSearchCriteriaModel>(c.Request) ?? Search.Copy(previous.SchoolCriteria);
+                // what the request leaves unset (a new sort or page only) stays as the search had it
+                criteria.IncludeElementarySchools ??= previous.SchoolCriteria.IncludeElementarySchools;
+                criteria.IncludeMiddleSchools ??= previous.SchoolCriteria.IncludeMiddleSchools;
+                criteria.IncludeHighSchools ??= previous.SchoolCriteria.IncludeHighSchools;
+                criteria.SchoolName ??= previous.SchoolCriteria.SchoolName;
+                criteria.Sorting ??= previous.SchoolCriteria.Sorting;
                 if (QBool(c, "resetFilters")) { criteria.IncludeElementarySchools = criteria.IncludeMiddleSchools = criteria.IncludeHighSchools = true; criteria.SchoolName = null; criteria.Sorting = null; }
                 if (!QBool(c, "includeSearchArea") || criteria.SearchArea == null) criteria.SearchArea = Search.Copy(previous.SchoolCriteria.SearchArea);
                 criteria.SourceSearchCriteriaId = id;
