@@ -43,4 +43,19 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         Assert.StartsWith("== LoginActivity", Device.Last(output).Split('\n')[1]);
         Assert.DoesNotContain("crash:", output);
     }
+
+    [Fact]
+    public void Traffic_counts_on_the_tablet_map_open_a_points_details_in_their_column()
+    {
+        var output = TabletDevice.Run(api.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024").Concat(new[]
+        {
+            "tap skip_welcome_wizard", "wait", "geo 38.907101 -104.817153", "wait", "map move 38.9 -104.8 14", "wait", "tap redoSearchButton", "wait",
+            "tap btn_map_actions", "wait", "tap btn_traffic_counts", "wait", "map marker 7", "wait"
+        }).ToArray());
+
+        var details = Device.Last(output);
+        Assert.Contains("TabletTrafficCountDetailsFragment", details.Split('\n')[2]);
+        Assert.Matches("#tablet_right_hand_side_traffic_details[\\s\\S]*#streetName \"Larkspur Lane\"[\\s\\S]*#countDetails \"4,704\"", details);
+        Assert.DoesNotContain("crash:", output);
+    }
 }
