@@ -644,7 +644,8 @@ namespace ZendenixApi
         private PropertySearchCriteriaModel Defaults(PropertySearchCriteriaModel from, User user) => new PropertySearchCriteriaModel
         {
             PropertyMode = from.PropertyMode ?? PropertyMode.Residential, SearchType = from.SearchType ?? SearchType.Map, CriteriaType = CriteriaType.AdHocSearch,
-            SearchArea = from.SearchArea, Paging = from.Paging, IgnoreMapBoundingBox = true, IncludeTransactionTypeForSale = true, IncludeTransactionTypeForLease = true,
+            // the filters go back to the defaults; the area and the sort stay, the results start again from the first page
+            SearchArea = from.SearchArea, Sorting = from.Sorting, Paging = from.Paging == null ? null : new PagingInputModel { CurrentPageIndex = 0, CurrentPageSize = from.Paging.CurrentPageSize }, IgnoreMapBoundingBox = true, IncludeTransactionTypeForSale = true, IncludeTransactionTypeForLease = true,
             ListingStatusDateRanges = new[] { ListingStatus.Active, ListingStatus.ActiveUnderContract, ListingStatus.Pending }.Select(s => new ListingStatusDateRange { ListingStatus = s }).ToList()
         };
 
@@ -672,6 +673,14 @@ namespace ZendenixApi
             return store.SaveCriteria(user.UserId, c);
         }
 
+        /// <summary>What a search asks for (area, sort, filters), without its paging, ids and the names and outlines the server fills in.</summary>
+        private static string SearchKey(PropertySearchCriteriaModel criteria)
+        {
+            var json = Newtonsoft.Json.Linq.JObject.FromObject(criteria);
+            foreach (var name in new[] { "Paging", "SearchCriteriaId", "SourceSearchCriteriaId", "SearchArea", "SearchOrAreaName", "AsShortString", "AsUnambiguousString", "AsStringWithSearchAreaType", "AsStringWithAddressType" }) json.Remove(name);
+            return json.ToString(Formatting.None) + JsonConvert.SerializeObject(criteria.SearchArea?.AddressDetails);
+        }
+
         private StoredCriteria Criteria(User user, long id) => store.Criteria.TryGetValue(id, out var s) && s.UserId == user.UserId ? s : null;
 
         private void MapPropertySearches(RouteGroupBuilder api)
@@ -682,6 +691,8 @@ namespace ZendenixApi
                 var user = U(c);
                 var criteria = await Body<PropertySearchCriteriaModel>(c.Request) ?? new PropertySearchCriteriaModel();
                 var previous = criteria.SearchCriteriaId is long id ? Criteria(user, id) : null;
+                // the same search asks for its next pages; a search changed in area, sort or filters starts again from the first page
+                if (previous != null && criteria.Paging != null && SearchKey(previous.Criteria) != SearchKey(criteria)) criteria.Paging.CurrentPageIndex = 0;
                 if (QBool(c, "resetFilters")) criteria = Defaults(criteria, user);
                 if (QInt(c, "placeId") is int placeId) criteria.SearchArea = PlaceArea(placeId) ?? criteria.SearchArea;
                 if (QLong(c, "searchAreaId") is long areaId)

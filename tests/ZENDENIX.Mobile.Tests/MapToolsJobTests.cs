@@ -30,7 +30,7 @@ public class MapToolsJobTests : IClassFixture<ApiFixture>
         Assert.Contains("#redoSearchButton \"Redo search in this area\"", After(output, "map move"));
         var last = Device.Last(output);
         Assert.Contains("#results_overlay_text \"Residential properties in Map area\"", last);
-        Assert.Contains("#results_overlay_pagination_text \"No Results\"", last);
+        Assert.Contains("#results_overlay_pagination_text \"Showing 5 of 7\"", last);
         Assert.DoesNotContain("#redoSearchButton", last);
         Assert.DoesNotContain("crash:", output);
     }
@@ -80,12 +80,12 @@ public class MapToolsJobTests : IClassFixture<ApiFixture>
     public void Traffic_points_in_view_show_and_one_shows_its_count_history()
     {
         var output = Device.Run(api.Url, Device.NewData(), ResultsJobTests.NearbyResults("broker@example.com", "Broker#2024",
-            "map move 38.9 -104.8 14", "wait", "tap redoSearchButton", "wait", "tap btn_map_actions", "wait", "tap btn_traffic_counts", "wait", "map marker 3", "wait"));
+            "map move 38.9 -104.8 14", "wait", "tap redoSearchButton", "wait", "tap btn_map_actions", "wait", "tap btn_traffic_counts", "wait", "map marker 7", "wait"));
 
         var points = Settled(output, "tap btn_traffic_counts");
-        // the two seeded traffic points in view, after the user's spot and the result
-        Assert.Contains("marker 2 38.890771,-104.795476", points);
-        Assert.Contains("marker 3 38.903823,-104.804534", points);
+        // the two seeded traffic points in view, after the user's spot and the results
+        Assert.Contains("marker 6 38.890771,-104.795476", points);
+        Assert.Contains("marker 7 38.903823,-104.804534", points);
         Assert.Contains("LinearLayout #llLegend", points);
         var details = Device.Last(output);
         Assert.Contains("#streetName \"Fenwick Road\"", details);

@@ -27,21 +27,28 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
 
     static string[] Values(string screen, string id) => Regex.Matches(screen, "#" + id + " \"([^\"]*)\"").Select(m => m.Groups[1].Value).ToArray();
 
+    /// <summary>The first price of each row (the current one; a second is the original or the sold price).</summary>
+    static decimal[] RowPrices(string screen) => Regex.Split(screen, "\n +row \\d+:").Where(r => r.Contains("#Address "))
+        .Select(r => decimal.Parse(Regex.Match(r, "#Price \"\\$([0-9,]+)\"").Groups[1].Value.Replace(",", ""))).ToArray();
+
     [Fact]
     public void The_list_shows_the_count_and_each_result_pages_on_and_a_row_opens_its_details()
     {
-        // the broker's page size is one: the list asks for the next page as it reaches its end
+        // the broker's page holds five: the list asks for the next page as it reaches its end
         var output = Device.Run(api.Url, Device.NewData(), NearbyResults("broker@example.com", "Broker#2024", "tap BtnActionBarRight", "wait", "tap Photo:1", "wait"));
 
+        Assert.Contains("#ResultCount \"Showing 5 of 7\"", After(output, "tap BtnActionBarRight"));
         var list = Settled(output, "tap BtnActionBarRight");
-        Assert.Contains("#ResultCount \"Showing 2 of 2\"", list);
-        Assert.Equal(new[] { "9472 Fenwick Road, Harrow Vale, CO 80911", "5370 Brookhollow Drive, Harrow Vale, CO 80911" }, Values(list, "Address"));
-        Assert.Equal(new[] { "$613,000", "$544,000" }, Values(list, "Price"));
-        Assert.Equal(new[] { "For Sale", "Sold 7/13/2026" }, Values(list, "StatusAndType"));
-        Assert.Contains("#Stats \"3 beds • 3 baths • 1,946 sq ft • 0.27 acres\"", list);
-        Assert.DoesNotContain("crash:", output.Substring(0, output.IndexOf("\n> tap Photo:1")));
-        // the details screen of the second row (its sections are the details' own job)
-        Assert.Contains("#smallMapView", Device.Last(output));
+        Assert.Contains("#ResultCount \"Showing 7 of 7\"", list);
+        Assert.Equal(7, Values(list, "Address").Length);
+        Assert.Equal("7862 Larkspur Lane, Harrow Vale, CO 80911", Values(list, "Address")[0]);
+        Assert.Equal(new[] { "Coming Soon", "For Sale", "For Lease" }, Values(list, "StatusAndType").Take(3));
+        Assert.Equal(new[] { "$808,000", "$686,000", "$2,750" }, Values(list, "Price").Take(3));
+        Assert.Contains("#PriceSuffix \"/mo\"", list);
+        Assert.Contains("#Stats \"4 beds • 3 baths • 2,379 sq ft • 8,635 sq ft\"", list);
+        // the second row's details
+        Assert.Contains("541 Fenwick Road", Device.Last(output));
+        Assert.DoesNotContain("crash:", output);
     }
 
     [Fact]
@@ -50,15 +57,16 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
         var output = Device.Run(api.Url, Device.NewData(), NearbyResults("broker@example.com", "Broker#2024",
             "tap map_overlay_load_more", "wait", "map marker 1", "wait"));
 
-        Assert.Contains("#results_overlay_pagination_text \"Showing 1 of 2\"", Settled(output, "tap ambientNearbySearchButton"));
+        var first = Settled(output, "tap ambientNearbySearchButton");
+        Assert.Contains("#results_overlay_pagination_text \"Showing 5 of 7\"", first);
+        // five results and the user's own spot, then the other two
+        Assert.Contains("6 markers", first);
         var last = Device.Last(output);
-        Assert.Contains("#results_overlay_pagination_text \"Showing 2 of 2\"", last);
-        // two results and the user's own spot
-        Assert.Contains("3 markers", last);
-        Assert.Contains("marker 0 38.883641,-104.799787", last);
-        Assert.Contains("marker 1 38.912233,-104.803211", last);
+        Assert.Contains("#results_overlay_pagination_text \"Showing 7 of 7\"", last);
+        Assert.Contains("8 markers", last);
+        Assert.Contains("marker 1 38.907101,-104.817153", last);
         Assert.Contains("#mapPropertyDetailsView", last);
-        Assert.Contains("#Address \"5370 Brookhollow Drive, Harrow Vale, CO 80911\"", last);
+        Assert.Contains("#Address \"541 Fenwick Road, Harrow Vale, CO 80911\"", last);
         Assert.DoesNotContain("crash:", output);
     }
 
@@ -69,10 +77,11 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
             "tap BtnActionBarRight", "wait", "tap button:0", "wait", "item modalList 1", "wait"));
 
         Assert.Contains("ListView #modalList", After(output, "tap button:0"));
-        var prices = Values(Device.Last(output), "Price").Select(p => decimal.Parse(p.Trim('$').Replace(",", ""))).ToArray();
-        Assert.True(prices.Length >= 2);
+        Assert.NotEqual(RowPrices(Settled(output, "tap BtnActionBarRight")).OrderByDescending(p => p), RowPrices(Settled(output, "tap BtnActionBarRight")));
+        var prices = RowPrices(Device.Last(output));
+        Assert.Equal(8, prices.Length);
         Assert.Equal(prices.OrderByDescending(p => p), prices);
-        Assert.Equal(686000m, prices[0]);
+        Assert.Equal(808000m, prices[0]);
         Assert.DoesNotContain("crash:", output);
     }
 
