@@ -1179,6 +1179,24 @@ namespace Device
             });
         }
 
+        // A finger goes down on the view at FROM percent of its width, moves to TO percent and comes up (a range bar's thumb dragged).
+        // Nothing is laid out, so a view without a width is first laid out across the screen.
+        public void Drag(string id, double from, double to)
+        {
+            View view = Find(id);
+            Invoke(() =>
+            {
+                if (view.Width <= 0)
+                {
+                    view.Layout(0, 0, Android.Gms.Maps.GoogleMap.DefaultViewportWidth, Math.Max(view.Height, 1));
+                }
+                float At(double percent) => (float)(view.Width * Math.Max(0, Math.Min(100, percent)) / 100);
+                view.DispatchTouchEvent(new MotionEvent(MotionEventActions.Down, At(from), 0));
+                view.DispatchTouchEvent(new MotionEvent(MotionEventActions.Move, At(to), 0));
+                view.DispatchTouchEvent(new MotionEvent(MotionEventActions.Up, At(to), 0));
+            });
+        }
+
         // Drags a seek bar's thumb, or spins a number picker, to the value, as the user would.
         public void Slide(string id, int value)
         {
@@ -1216,7 +1234,7 @@ namespace Device
         // ---- the typed commands ---------------------------------------------------------------------
 
         public const string Help = "commands: screen | tap ID | longtap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
-            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | map move LAT LNG ZOOM | slide ID VALUE | pick FILE | wait [SECONDS] | quit";
+            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | map move LAT LNG ZOOM | slide ID VALUE | drag ID FROM TO | pick FILE | wait [SECONDS] | quit";
 
         // Runs one command line, lets the app settle and returns the screen (errors first).
         public string Execute(string line)
@@ -1320,6 +1338,10 @@ namespace Device
                     {
                         throw new DeviceException("map takes: tap LAT LNG | marker INDEX | move LAT LNG ZOOM");
                     }
+                    break;
+                case "drag":
+                    Need(words, 4);
+                    Drag(words[1], Number(words[2]), Number(words[3]));
                     break;
                 case "slide":
                     Need(words, 3);

@@ -644,8 +644,7 @@ namespace ZendenixApi
         private PropertySearchCriteriaModel Defaults(PropertySearchCriteriaModel from, User user) => new PropertySearchCriteriaModel
         {
             PropertyMode = from.PropertyMode ?? PropertyMode.Residential, SearchType = from.SearchType ?? SearchType.Map, CriteriaType = CriteriaType.AdHocSearch,
-            // the filters go back to the defaults; the area and the sort stay, the results start again from the first page
-            SearchArea = from.SearchArea, Sorting = from.Sorting, Paging = from.Paging == null ? null : new PagingInputModel { CurrentPageIndex = 0, CurrentPageSize = from.Paging.CurrentPageSize }, IgnoreMapBoundingBox = true, IncludeTransactionTypeForSale = true, IncludeTransactionTypeForLease = true,
+            SearchArea = from.SearchArea, Paging = from.Paging, IgnoreMapBoundingBox = true, IncludeTransactionTypeForSale = true, IncludeTransactionTypeForLease = true,
             ListingStatusDateRanges = new[] { ListingStatus.Active, ListingStatus.ActiveUnderContract, ListingStatus.Pending }.Select(s => new ListingStatusDateRange { ListingStatus = s }).ToList()
         };
 
@@ -691,9 +690,10 @@ namespace ZendenixApi
                 var user = U(c);
                 var criteria = await Body<PropertySearchCriteriaModel>(c.Request) ?? new PropertySearchCriteriaModel();
                 var previous = criteria.SearchCriteriaId is long id ? Criteria(user, id) : null;
+                // a stored search sent again without its area (new filters: resetFilters, the filters sent replace its own) keeps its area
+                if (criteria.SearchArea == null && previous != null) criteria.SearchArea = Search.Copy(previous.Criteria.SearchArea);
                 // the same search asks for its next pages; a search changed in area, sort or filters starts again from the first page
                 if (previous != null && criteria.Paging != null && SearchKey(previous.Criteria) != SearchKey(criteria)) criteria.Paging.CurrentPageIndex = 0;
-                if (QBool(c, "resetFilters")) criteria = Defaults(criteria, user);
                 if (QInt(c, "placeId") is int placeId) criteria.SearchArea = PlaceArea(placeId) ?? criteria.SearchArea;
                 if (QLong(c, "searchAreaId") is long areaId)
                 {

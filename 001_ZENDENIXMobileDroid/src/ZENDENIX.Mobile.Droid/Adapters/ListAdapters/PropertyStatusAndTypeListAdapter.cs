@@ -25,7 +25,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                     Container = view.FindViewById<ViewGroup>(Resource.Id.container),
                     Icon = view.FindViewById<CachedImageView>(Resource.Id.item_icon),
                     Label = view.FindViewById<TextView>(Resource.Id.item_label),
-                    Switch = view.FindViewById<CustomToggleSwitch>(Resource.Id.checkbox)
+                    Switch = view.FindViewById<CustomToggleSwitch>(Resource.Id.switch_view)
                 };
                 view.SetTag(Resource.Id.model_data, tag.Wrap());
             }
