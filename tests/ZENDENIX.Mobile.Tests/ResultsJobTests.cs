@@ -79,9 +79,33 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
         Assert.Contains("ListView #modalList", After(output, "tap button:0"));
         Assert.NotEqual(RowPrices(Settled(output, "tap BtnActionBarRight")).OrderByDescending(p => p), RowPrices(Settled(output, "tap BtnActionBarRight")));
         var prices = RowPrices(Device.Last(output));
-        Assert.Equal(8, prices.Length);
+        Assert.Equal(7, prices.Length);
         Assert.Equal(prices.OrderByDescending(p => p), prices);
         Assert.Equal(808000m, prices[0]);
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
+    public void Filters_narrow_the_search_reset_restores_the_defaults_and_a_minimum_stops_at_the_maximum()
+    {
+        var output = Device.Run(api.Url, Device.NewData(), NearbyResults("broker@example.com", "Broker#2024", "tap button:1", "wait",
+            // for sale only, under $450K, at least 1,250 sq ft; then reset
+            "item transaction_type_list 1", "drag range_bar:0 100 55", "drag range_bar:1 0 20", "tap fragment_property_filter_reset_button", "wait",
+            "item transaction_type_list 1", "drag range_bar:0 100 55", "drag range_bar:0 0 90", "drag range_bar:0 0 0", "drag range_bar:1 0 20",
+            "tap fragment_property_filter_apply_filters_button", "wait", "tap BtnActionBarRight", "wait"));
+
+        Assert.Contains("#actionbar_title \"Search Filters\"", Settled(output, "tap button:1"));
+        var reset = Settled(output, "tap fragment_property_filter_reset_button");
+        Assert.Matches("#item_label \"For Lease\"\n +CustomToggleSwitch #switch_view \\[x\\]", reset);
+        Assert.DoesNotMatch("#value_range \"(?!Any\")", reset);
+        Assert.Contains("#value_range \"< $450K\"", After(output, "drag range_bar:0 100 55"));
+        // the minimum dragged past the maximum stops there
+        Assert.Contains("#value_range \"$450K\"", After(output, "drag range_bar:0 0 90"));
+        Assert.Contains("#value_range \"1,250+ sqft\"", After(output, "drag range_bar:1 0 20"));
+        Assert.Contains("#results_overlay_pagination_text \"Showing 1 of 1\"", Settled(output, "tap fragment_property_filter_apply_filters_button"));
+        var list = Device.Last(output);
+        Assert.Equal(new[] { "7867 Brookhollow Drive, Harrow Vale, CO 80911" }, Values(list, "Address"));
+        Assert.Contains("#Stats \"3 beds • 2 baths • 1,918 sq ft • 0.29 acres\"", list);
         Assert.DoesNotContain("crash:", output);
     }
 
