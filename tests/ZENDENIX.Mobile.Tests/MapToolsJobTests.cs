@@ -36,6 +36,21 @@ public class MapToolsJobTests : IClassFixture<ApiFixture>
     }
 
     [Fact]
+    public void Zoomed_in_the_map_shows_the_surrounding_property_with_no_listing_and_its_row()
+    {
+        var output = Device.Run(api.Url, Device.NewData(), ResultsJobTests.NearbyResults("broker@example.com", "Broker#2024",
+            "map move 38.8806 -104.8192 17.5", "wait", "tap redoSearchButton", "wait", "map marker 1", "wait"));
+
+        var surrounding = Settled(output, "tap redoSearchButton");
+        Assert.Contains("#results_overlay_pagination_text \"Showing 1 off market properties\"", surrounding);
+        Assert.Contains("marker 1 38.880557,-104.819174", surrounding);
+        var row = Device.Last(output);
+        Assert.Contains("#Address \"4613 Fenwick Road, Harrow Vale, CO 80911\"", row);
+        Assert.Contains("#StatusAndType \"Public Record\"", row);
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
     public void Map_type_traffic_and_parcels_are_kept_for_the_next_start_and_the_legend_shows()
     {
         using var own = new ApiFixture();

@@ -110,6 +110,31 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
     }
 
     [Fact]
+    public void The_search_is_saved_by_name_an_empty_name_keeps_its_description_and_a_report_starts_from_it()
+    {
+        var data = Device.NewData();
+        var output = Device.Run(api.Url, data, NearbyResults("broker@example.com", "Broker#2024",
+            "tap savedButton", "wait", "type bodyText Harrow homes", "tap confirmButton", "wait",
+            "tap map_object_searchEdit", "wait", "tap removeButton", "wait", "tap reportButton", "wait"));
+
+        Assert.Contains("#messageHolTitle \"Save this Search\"", Settled(output, "tap savedButton"));
+        var saved = After(output, "tap confirmButton");
+        Assert.Contains("toast: \"Added to Saved searches\"", saved);
+        Assert.Contains("#results_overlay_text \"Harrow homes\"", saved);
+        Assert.Contains("#messageHolTitle \"Edit custom name\"", Settled(output, "tap map_object_searchEdit"));
+        var unnamed = Settled(output, "tap removeButton");
+        Assert.Contains("#results_overlay_text \"Residential properties in 3 miles around 38.9, -104.8\"", unnamed);
+        Assert.Contains("ImageButton #results_overlay_remove", unnamed);
+        var wizard = Device.Last(output);
+        Assert.Contains("#wizard_wiz_step_active_text_view \"Pick a Report...\"", wizard);
+        Assert.Contains("#search_panel \"Residential properties in 3 miles around 38.9, -104.8\"", wizard);
+
+        var again = Device.Run(api.Url, data, "wait", "tap savedTextView", "wait");
+        Assert.Contains("#list_item_description \"3 miles around 38.9, -104.8\"", Device.Last(again));
+        Assert.DoesNotContain("crash:", output + again);
+    }
+
+    [Fact]
     public void A_broker_with_a_pending_vote_sees_the_banner_votes_and_the_banner_goes()
     {
         using var own = new ApiFixture();

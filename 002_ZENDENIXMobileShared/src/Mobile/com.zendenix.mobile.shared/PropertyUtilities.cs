@@ -231,7 +231,8 @@ namespace ZENDENIX.Mobile.Shared
                 Centroid = surroundingProperty.Centroid,
                 PropertyStatusIcon = surroundingProperty.PropertyStatusIcon,
                 MapPinLabel = surroundingProperty.MapPinLabel,
-                IsSaved = surroundingProperty.IsSaved
+                IsSaved = surroundingProperty.IsSaved,
+                PropertyType = PropertyType.Unknown
             };
         }
     }
