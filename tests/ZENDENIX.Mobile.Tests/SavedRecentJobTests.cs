@@ -39,6 +39,8 @@ sealed class AgentElsewhere
 
     public void SaveSearch(string criteriaId, string name) => Send(HttpMethod.Post, $"saved/searches/{criteriaId}?displayName={System.Uri.EscapeDataString(name)}");
 
+    public void RequestReport(int propertyId) => Send(HttpMethod.Post, "reports/request", $"{{\"ReportType\":1,\"SearchArea\":{{\"PropertyId\":{propertyId}}},\"DeliveryMethod\":1}}");
+
     public void AddNote(int propertyId, string text) => Send(HttpMethod.Put, $"properties/{propertyId}/notes", $"{{\"NoteType\":2,\"NoteText\":\"{text}\"}}");
 }
 
@@ -87,6 +89,7 @@ public class SavedRecentJobTests
         web.ViewProperty(1003);
         web.SearchPlace(12, "Quillan Springs, CO");
         web.AddNote(1005, "Ask about the roof");
+        web.RequestReport(1002);
 
         var output = Device.Run(api.Url, Device.NewData(), Home.Concat(new[]
         {
@@ -100,7 +103,9 @@ public class SavedRecentJobTests
         Assert.StartsWith("4613 Fenwick Road", addresses[0]);
         Assert.StartsWith("7867 Brookhollow Drive", addresses[1]);
         Assert.Contains("#list_item_description \"Quillan Springs, CO\"", Screen(output, "tap tab_button_searches"));
-        Assert.Contains("You haven't created\\nany property reports\\nrecently", Screen(output, "tap tab_button_reports"));
+        var reports = Screen(output, "tap tab_button_reports");
+        Assert.Contains("#button8 \"7867 Brookhollow Drive, Harrow Vale, CO 80911\"", reports);
+        Assert.Contains("#report_description \"Property Report\"", reports);
         var notes = Screen(output, "tap tab_button_notes");
         Assert.Contains("#show_details_recent_notes \"1\"", notes);
         Assert.Contains("#show_details_title \"922 Brookhollow Drive\"", notes);
