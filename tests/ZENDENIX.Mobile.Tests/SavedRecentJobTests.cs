@@ -93,7 +93,7 @@ public class SavedRecentJobTests
 
         var output = Device.Run(api.Url, Device.NewData(), Home.Concat(new[]
         {
-            "tap recentTextView", "wait", "tap tab_button_searches", "tap tab_button_reports", "tap tab_button_notes", "tap tab_button_properties", "tap Photo:1", "wait",
+            "tap recentTextView", "wait", "tap tab_button_searches", "tap tab_button_reports", "tap tab_button_notes", "item notes_list 0", "wait", "back", "tap tab_button_properties", "tap Photo:1", "wait",
             "back", "tap tab_button_searches", "item searches_list 0", "wait"
         }).ToArray());
 
@@ -109,6 +109,7 @@ public class SavedRecentJobTests
         var notes = Screen(output, "tap tab_button_notes");
         Assert.Contains("#show_details_recent_notes \"1\"", notes);
         Assert.Contains("#show_details_title \"922 Brookhollow Drive\"", notes);
+        Assert.Contains("Notes | 922 Brookhollow Drive", Screen(output, "item notes_list 0"));
         Assert.Contains("#actionbar_title \"7867 Brookhollow Drive\"", Regex.Split(output, "\n> ").First(s => s.StartsWith("wait\n") && s.Contains("#propertyDetailsStatus")));
         Assert.Contains("#results_overlay_text \"Residential properties in Quillan Springs, CO\"", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
