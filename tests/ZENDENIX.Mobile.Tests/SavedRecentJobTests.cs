@@ -39,6 +39,8 @@ sealed class AgentElsewhere
 
     public void SaveSearch(string criteriaId, string name) => Send(HttpMethod.Post, $"saved/searches/{criteriaId}?displayName={System.Uri.EscapeDataString(name)}");
 
+    public void RequestReport(int propertyId) => Send(HttpMethod.Post, "reports/request", $"{{\"ReportType\":1,\"SearchArea\":{{\"PropertyId\":{propertyId}}},\"DeliveryMethod\":1}}");
+
     public void AddNote(int propertyId, string text) => Send(HttpMethod.Put, $"properties/{propertyId}/notes", $"{{\"NoteType\":2,\"NoteText\":\"{text}\"}}");
 }
 
@@ -87,10 +89,11 @@ public class SavedRecentJobTests
         web.ViewProperty(1003);
         web.SearchPlace(12, "Quillan Springs, CO");
         web.AddNote(1005, "Ask about the roof");
+        web.RequestReport(1002);
 
         var output = Device.Run(api.Url, Device.NewData(), Home.Concat(new[]
         {
-            "tap recentTextView", "wait", "tap tab_button_searches", "tap tab_button_reports", "tap tab_button_notes", "tap tab_button_properties", "tap Photo:1", "wait",
+            "tap recentTextView", "wait", "tap tab_button_searches", "tap tab_button_reports", "tap tab_button_notes", "item notes_list 0", "wait", "back", "tap tab_button_properties", "tap Photo:1", "wait",
             "back", "tap tab_button_searches", "item searches_list 0", "wait"
         }).ToArray());
 
@@ -100,10 +103,13 @@ public class SavedRecentJobTests
         Assert.StartsWith("4613 Fenwick Road", addresses[0]);
         Assert.StartsWith("7867 Brookhollow Drive", addresses[1]);
         Assert.Contains("#list_item_description \"Quillan Springs, CO\"", Screen(output, "tap tab_button_searches"));
-        Assert.Contains("You haven't created\\nany property reports\\nrecently", Screen(output, "tap tab_button_reports"));
+        var reports = Screen(output, "tap tab_button_reports");
+        Assert.Contains("#button8 \"7867 Brookhollow Drive, Harrow Vale, CO 80911\"", reports);
+        Assert.Contains("#report_description \"Property Report\"", reports);
         var notes = Screen(output, "tap tab_button_notes");
         Assert.Contains("#show_details_recent_notes \"1\"", notes);
         Assert.Contains("#show_details_title \"922 Brookhollow Drive\"", notes);
+        Assert.Contains("Notes | 922 Brookhollow Drive", Screen(output, "item notes_list 0"));
         Assert.Contains("#actionbar_title \"7867 Brookhollow Drive\"", Regex.Split(output, "\n> ").First(s => s.StartsWith("wait\n") && s.Contains("#propertyDetailsStatus")));
         Assert.Contains("#results_overlay_text \"Residential properties in Quillan Springs, CO\"", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
