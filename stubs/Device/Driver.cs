@@ -1015,7 +1015,12 @@ namespace Device
                     dialog.OnBackPressed();
                     return;
                 }
-                RequireTop().Activity.OnBackPressed();
+                Activity activity = RequireTop().Activity;
+                if (ScreenPrinter.Visible(activity.Window.DecorView).OfType<AndroidX.DrawerLayout.Widget.DrawerLayout>().Any(d => d.CloseDrawersOnBack()))
+                {
+                    return;
+                }
+                activity.OnBackPressed();
             });
         }
 

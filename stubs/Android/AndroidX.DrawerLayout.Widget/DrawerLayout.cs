@@ -65,6 +65,20 @@ namespace AndroidX.DrawerLayout.Widget
             }
         }
 
+        // As DrawerLayout's key handling: BACK while a drawer is open closes the drawers (the activity does not see it).
+        public bool CloseDrawersOnBack()
+        {
+            if (open.Count == 0)
+            {
+                return false;
+            }
+            foreach (View drawerView in new List<View>(open))
+            {
+                CloseDrawer(drawerView);
+            }
+            return true;
+        }
+
         public interface IDrawerListener : IJavaObject
         {
             void OnDrawerClosed(View drawerView);
