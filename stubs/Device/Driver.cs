@@ -899,6 +899,12 @@ namespace Device
                     {
                         throw new DeviceException("#" + id + " has " + list.Count + " rows");
                     }
+                    if (list is ListView rows && !(list is ExpandableListView) && rows.HeaderViewsCount == 0 && rows.Adapter != null && !rows.Adapter.IsEnabled(position))
+                    {
+                        // as Android: a touch on a row its adapter does not enable selects nothing
+                        Note("item: row " + position + " of #" + id + " is not enabled");
+                        return;
+                    }
                     bool handled = longPress ? list.PerformItemLongClick(position) : list.PerformItemClick(position);
                     if (!handled)
                     {
@@ -1171,6 +1177,40 @@ namespace Device
             Invoke(() => map.RaiseMapClick(new Android.Gms.Maps.Model.LatLng(latitude, longitude)));
         }
 
+        // A pan and zoom by the user's fingers: a touch goes down on the map, the camera moves there, the touch comes up.
+        public void MapMove(double latitude, double longitude, float zoom)
+        {
+            Android.Gms.Maps.GoogleMap map = Map();
+            Invoke(() =>
+            {
+                View view = Roots().SelectMany(root => ScreenPrinter.Visible(root).OfType<Android.Gms.Maps.MapView>()).FirstOrDefault(v => v.Map == map);
+                view?.DispatchTouchEvent(new MotionEvent(MotionEventActions.Down, 1, 1));
+                map.MoveCamera(Android.Gms.Maps.CameraUpdateFactory.NewLatLngZoom(new Android.Gms.Maps.Model.LatLng(latitude, longitude), zoom));
+                view?.DispatchTouchEvent(new MotionEvent(MotionEventActions.Up, 1, 1));
+            });
+        }
+
+        // Drags a seek bar's thumb, or spins a number picker, to the value, as the user would.
+        public void Slide(string id, int value)
+        {
+            View view = Find(id);
+            Invoke(() =>
+            {
+                if (view is SeekBar seekBar)
+                {
+                    seekBar.SlideTo(value);
+                }
+                else if (view is NumberPicker picker)
+                {
+                    picker.Value = Math.Max(picker.MinValue, Math.Min(picker.MaxValue, value));
+                }
+                else
+                {
+                    throw new DeviceException("#" + id + " is neither a seek bar nor a number picker");
+                }
+            });
+        }
+
         public void MapMarker(int index)
         {
             Android.Gms.Maps.GoogleMap map = Map();
@@ -1187,7 +1227,7 @@ namespace Device
         // ---- the typed commands ---------------------------------------------------------------------
 
         public const string Help = "commands: screen | tap ID | longtap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
-            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | pick FILE | wait [SECONDS] | quit";
+            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | map move LAT LNG ZOOM | slide ID VALUE | pick FILE | wait [SECONDS] | quit";
 
         // Runs one command line, lets the app settle and returns the screen (errors first).
         public string Execute(string line)
@@ -1282,10 +1322,19 @@ namespace Device
                     {
                         MapMarker(Int(words[2]));
                     }
+                    else if (words[1] == "move")
+                    {
+                        Need(words, 5);
+                        MapMove(Number(words[2]), Number(words[3]), (float)Number(words[4]));
+                    }
                     else
                     {
-                        throw new DeviceException("map takes: tap LAT LNG | marker INDEX");
+                        throw new DeviceException("map takes: tap LAT LNG | marker INDEX | move LAT LNG ZOOM");
                     }
+                    break;
+                case "slide":
+                    Need(words, 3);
+                    Slide(words[1], Int(words[2]));
                     break;
                 case "pick":
                     Need(words, 2);

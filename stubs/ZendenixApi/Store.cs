@@ -49,6 +49,10 @@ namespace ZendenixApi
         public List<OrgAgentRef> OrgAgents = new();
         public List<Permission> Permissions = new();
         [JsonProperty("linkedDevices")] public List<Device> Devices = new();
+        /// <summary>The MLS orgs whose office broker opted out of sharing listings, on whose opt-in this user (a broker) has a vote to cast.</summary>
+        public List<string> BrokerOptOutOrgIds = new();
+        /// <summary>Residential settings the user starts with (key to value), over the defaults.</summary>
+        [JsonProperty("settings")] public Dictionary<string, string> SeedSettings = new();
         [JsonProperty("notes")] public List<NoteSeed> SeedNotes = new();
         [JsonIgnore] public int RemainingAttempts = Auth.MaxAttempts;
         [JsonIgnore] public UserState State = new();
@@ -113,7 +117,7 @@ namespace ZendenixApi
         public decimal DistanceMiles; public List<TrafficCountSeed> Counts = new();
     }
 
-    public class SortColumn { public int Id; public string Description, Field; public SortDirection Direction; public List<int> Modes = new(); }
+    public class SortColumn { public int Id; public string Description, Field; public SortDirection Direction; public List<int> Modes = new(); public List<int> SearchTypes = new(); }
 
     public class ReportPartSeed { public int PartId; public string Label; public bool IsCoverPage; public List<ReportPartSeed> Children = new(); }
     public class ReportParameterSeed { public int Id; public ReportParameterType Type; public string Label, Value; public bool IsRequired; public int? MaxLength; public List<LookupViewModelOfString> Choices; }
@@ -130,7 +134,7 @@ namespace ZendenixApi
 
     public class Listing
     {
-        public string OrgId, ListingId, AgentId, AgentName, AgentEmail, AgentPhone, OfficeName, OfficePhone, Remarks, ShowingInstructions;
+        public string OrgId, ListingId, AgentId, AgentName, AgentEmail, AgentPhone, OfficeName, OfficePhone, Remarks, ShowingInstructions, VirtualTourUrl;
         public ListingStatus Status; public bool ForLease; public int ListPrice, OriginalListPrice, PhotoCount;
         public int? ClosePrice, ClosedDaysAgo; public int ListedDaysAgo;
         public List<PriceChangeSeed> PriceChanges = new(); public List<OpenHouseSeed> OpenHouses = new();
@@ -187,6 +191,10 @@ namespace ZendenixApi
             var store = new Store { Data = JsonConvert.DeserializeObject<Seed>(File.ReadAllText(path)) };
             foreach (var user in store.Data.Users)
             {
+                foreach (var setting in user.SeedSettings)
+                {
+                    user.State.Settings[SettingKey(setting.Key, PropertyMode.Residential)] = setting.Value;
+                }
                 foreach (var device in user.Devices)
                 {
                     device.IsLinked = true;
@@ -290,7 +298,8 @@ namespace ZendenixApi
                 OrgAgents = user.OrgAgents.Select(OrgAgentModel).ToList(),
                 HomeSearchAreaId = null
             };
-            p.HasMlsOfficeBrokerOptInVotes = user.State.MlsOfficeBrokerOptInVote != null;
+            p.OrgNamesForMlsOfficeBrokerOptOuts = user.BrokerOptOutOrgIds.Select(id => Data.Orgs.FirstOrDefault(o => o.OrgId == id)?.Name ?? id).ToList();
+            p.HasMlsOfficeBrokerOptInVotes = user.BrokerOptOutOrgIds.Count > 0 && user.State.MlsOfficeBrokerOptInVote == null;
             return p;
         }
 
