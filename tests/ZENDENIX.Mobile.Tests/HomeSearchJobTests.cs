@@ -56,15 +56,17 @@ public class HomeSearchJobTests : IClassFixture<ApiFixture>
     [Fact]
     public void Search_box_suggests_places_then_opens_results_details_matches_or_says_nothing_matched()
     {
-        var places = Device.Run(api.Url, Device.NewData(), Home("swipe ambientViewPager right", "wait",
+        var places = Device.Run(api.Url, Device.NewData(), Home("swipe ambientViewPager right", "wait", "tap ambient_search_button", "wait",
             "type suggestion_list Fenwick", "wait", "tap ambient_search_button", "wait",
             "type suggestion_list zzqqxx", "tap ambient_search_button", "wait",
             "type suggestion_list Harrow Vale", "tap ambient_search_button", "wait"));
+        // an empty box searches around the device, which has no location yet
+        Assert.Contains("toast: \"Could not find your current location\"", Screen(places, "tap ambient_search_button", 1));
         var suggested = After(places, "type suggestion_list Fenwick");
         Assert.Contains("#item_text \"541 Fenwick Road, Harrow Vale, CO 80911\"", suggested);
         Assert.Contains("#item_text \"Fenwick Road, Harrow Vale, CO 80911\"", suggested);
-        Assert.Contains("#search_matches_header_description \"Sorry, we found several matches.", After(places, "tap ambient_search_button", 1));
-        Assert.Contains("toast: \"We were not able to find any matches. Please try another search.\"", Screen(places, "tap ambient_search_button", 2));
+        Assert.Contains("#search_matches_header_description \"Sorry, we found several matches.", After(places, "tap ambient_search_button", 2));
+        Assert.Contains("toast: \"We were not able to find any matches. Please try another search.\"", Screen(places, "tap ambient_search_button", 3));
         Assert.Contains("#results_overlay_text \"Residential properties in Harrow Vale, CO\"", Device.Last(places));
         Assert.Contains("#results_overlay_pagination_text \"Showing 7 of 7\"", Device.Last(places));
 
