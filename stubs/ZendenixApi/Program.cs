@@ -677,6 +677,14 @@ namespace ZendenixApi
             return store.SaveCriteria(user.UserId, c);
         }
 
+        /// <summary>What a search asks for (area, sort, filters), without its paging, ids and the names and outlines the server fills in.</summary>
+        private static string SearchKey(PropertySearchCriteriaModel criteria)
+        {
+            var json = Newtonsoft.Json.Linq.JObject.FromObject(criteria);
+            foreach (var name in new[] { "Paging", "SearchCriteriaId", "SourceSearchCriteriaId", "SearchArea", "SearchOrAreaName", "AsShortString", "AsUnambiguousString", "AsStringWithSearchAreaType", "AsStringWithAddressType" }) json.Remove(name);
+            return json.ToString(Formatting.None) + JsonConvert.SerializeObject(criteria.SearchArea?.AddressDetails);
+        }
+
         private StoredCriteria Criteria(User user, long id) => store.Criteria.TryGetValue(id, out var s) && s.UserId == user.UserId ? s : null;
 
         private void MapPropertySearches(RouteGroupBuilder api)
@@ -687,7 +695,10 @@ namespace ZendenixApi
                 var user = U(c);
                 var criteria = await Body<PropertySearchCriteriaModel>(c.Request) ?? new PropertySearchCriteriaModel();
                 var previous = criteria.SearchCriteriaId is long id ? Criteria(user, id) : null;
-                if (QBool(c, "resetFilters")) criteria = Defaults(criteria, user);
+                // a stored search sent again without its area (new filters: resetFilters, the filters sent replace its own) keeps its area
+                if (criteria.SearchArea == null && previous != null) criteria.SearchArea = Search.Copy(previous.Criteria.SearchArea);
+                // the same search asks for its next pages; a search changed in area, sort or filters starts again from the first page
+                if (previous != null && criteria.Paging != null && SearchKey(previous.Criteria) != SearchKey(criteria)) criteria.Paging.CurrentPageIndex = 0;
                 if (QInt(c, "placeId") is int placeId) criteria.SearchArea = PlaceArea(placeId) ?? criteria.SearchArea;
                 if (QLong(c, "searchAreaId") is long areaId)
                 {
