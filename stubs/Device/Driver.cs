@@ -1025,7 +1025,12 @@ namespace Device
                     dialog.OnBackPressed();
                     return;
                 }
-                RequireTop().Activity.OnBackPressed();
+                Activity activity = RequireTop().Activity;
+                if (ScreenPrinter.Visible(activity.Window.DecorView).OfType<AndroidX.DrawerLayout.Widget.DrawerLayout>().Any(d => d.CloseDrawersOnBack()))
+                {
+                    return;
+                }
+                activity.OnBackPressed();
             });
         }
 
