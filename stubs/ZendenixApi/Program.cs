@@ -467,6 +467,7 @@ namespace ZendenixApi
                 ConfidentialListingData = l == null || !store.IsUsersListing(user, l) ? new List<FeatureViewModel>() : new List<FeatureViewModel> { new FeatureViewModel { Name = "Showing instructions", Description = l.ShowingInstructions } },
                 Units = p.Units == null ? new List<UnitViewModel>() : Enumerable.Range(1, Math.Min(p.Units.Value, 6)).Select(i => new UnitViewModel { UnitNumber = i.ToString(), NumberBeds = 2, NumberBaths = 1, ApproximateSqFtRangeLow = 700, ApproximateSqFtRangeHigh = 900 }).ToList(),
                 Suites = new List<SuiteViewModel>(),
+                HasTenantData = !p.OwnerOccupied, // a property its owner does not occupy has tenants
                 LeaseDetails = l?.ForLease == true ? new LeaseViewModel { IsForLease = true, ForLeasePriceDisplay = l.ListPrice, ForLeasePricePeriodInMonths = 1, LeaseTermInMonths = 12, ForLeasePricePerUnitType = LeasePricePerUnitType.Total, LeaseDepositAmount = l.ListPrice } : null,
                 PriceChangeHistory = PriceChanges(p, l),
                 PriorSalesTransactions = new PropertySalesTransactionsViewModel

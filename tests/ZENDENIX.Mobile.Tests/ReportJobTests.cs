@@ -60,6 +60,9 @@ public class ReportJobTests : IClassFixture<ApiFixture>
 
     static readonly string[] ToHome = Device.Signin("agent@example.com", "Agent#2024").Concat(new[] { "tap skip_welcome_wizard", "wait" }).ToArray();
 
+    /// <summary>The property's details, from the home's search box.</summary>
+    static string[] Details(string address) => ToHome.Concat(new[] { "swipe ambientViewPager right", "type suggestion_list " + address, "tap ambient_search_button", "wait" }).ToArray();
+
     static readonly string[] ToConfig = ToHome.Concat(new[]
     {
         "tap createReportTextView", "wait", "type search_panel 541 Fenwick Road", "tap search_box", "wait", "item report_types_list 0", "wait"
@@ -99,25 +102,51 @@ public class ReportJobTests : IClassFixture<ApiFixture>
     public void A_propertys_reports_list_opens_a_ready_pdf_and_resubmits_one_whose_file_is_gone()
     {
         using var own = new ApiFixture();
-        var output = Device.Run(own.Url, Device.NewData(), ToHome.Concat(new[]
+        var output = Device.Run(own.Url, Device.NewData(), Details("4613 Fenwick Road").Concat(new[]
         {
-            "tap createReportTextView", "wait", "type search_panel 4613 Fenwick Road", "tap search_box", "wait", "item report_types_list 0", "wait",
-            "tap right_nav_button", "wait", "tap right_nav_button", "wait", "tap btn_view", "wait",
-            "tap report_view_button", "tap retryButton:2", "tap okButton", "wait"
+            "tap scroll_footer_reports_button", "wait", "tap report_view_button", "tap retryButton:1", "tap okButton", "wait"
         }).ToArray());
 
         var screens = Regex.Split(output, "\n> ");
         var list = screens.First(s => s.StartsWith("tap report_view_button"));
         Assert.Contains("#action_bar_home_txt \"Reports | 4613 Fenwick Road, Harrow Vale, CO 80911\"", list);
-        Assert.Matches("#report_description \"Property Report\"\\s+TextView #report_created \"[^\"]+\"\\s+TextView #report_status \"Processing...\"", list);
         Assert.Matches("#report_description \"Property Report\"\\s+TextView #report_created \"[^\"]+\"\\s+Button #report_view_button \"View\" \\(disabled\\)", list);
         Assert.Contains("intent: android.intent.action.CHOOSER android.intent.extra.INTENT=Intent { act=android.intent.action.VIEW dat=content://com.zendenix.mobile.droid.fileprovider/report-ResidentialSellersReport-", list);
-        Assert.Contains("TextView #message \"This report file no longer exists. Please resubmit.\"", screens.First(s => s.StartsWith("tap retryButton:2")));
+        Assert.Contains("TextView #message \"This report file no longer exists. Please resubmit.\"", screens.First(s => s.StartsWith("tap retryButton:1")));
         Assert.DoesNotContain("crash:", output);
 
         using var client = AgentReports.Client(own.Url);
         // 70001: the seeded Property Report whose file is gone, requested again
         Assert.Equal((int)ReportStatus.Pending, (int)AgentReports.Recent(client).Single(r => (long)r["ReportId"] == 70001)["ReportStatus"]);
+    }
+
+    [Fact]
+    public void From_property_details_the_reports_button_offers_the_report_types_for_the_property()
+    {
+        var output = Device.Run(api.Url, Device.NewData(), Details("541 Fenwick Road").Concat(new[] { "tap scroll_footer_reports_button", "wait", "item report_types_list 0", "wait" }).ToArray());
+
+        var types = Regex.Split(output, "\n> ").First(s => s.StartsWith("tap scroll_footer_reports_button"));
+        Assert.Contains("#property_address_view \"541 Fenwick Road\"", types);
+        Assert.Contains("TextView #label \"Property Report\"", types);
+        Assert.DoesNotContain("#search_panel", types);
+        Assert.Contains("TextView #label \"Report title\"", Device.Last(output));
+        Assert.Contains("CustomEditText #input \"541 Fenwick Road, Harrow Vale, CO 80911\"", Device.Last(output));
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
+    public void Requesting_the_tenant_report_from_homeowner_facts_queues_it()
+    {
+        using var own = new ApiFixture();
+        var output = Device.Run(own.Url, Device.NewData(), Details("922 Brookhollow Drive").Concat(new[] { "tap buttonRequestReport", "wait" }).ToArray());
+
+        Assert.Contains("TextView #text1 \"Owner Occupied: No\"", output);
+        Assert.Contains("toast: \"Your report is generating.\"", Regex.Split(output, "\n> ").First(s => s.StartsWith("tap buttonRequestReport")));
+        Assert.DoesNotContain("crash:", output);
+
+        using var client = AgentReports.Client(own.Url);
+        var queued = (JArray)JObject.Parse(client.GetStringAsync("/v20190417/reports/recent?reportMode=2").Result)["Reports"];
+        Assert.Equal("Tenant Data Report: 922 Brookhollow Drive, Harrow Vale, CO 80911", $"{queued.Single()["ReportTypeName"]}: {queued.Single()["DisplayName"]}");
     }
 }
 
