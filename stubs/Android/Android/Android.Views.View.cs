@@ -106,12 +106,14 @@ namespace Android.Views
 
         protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
-            // nothing is drawn, so content has no size; an unspecified measure still gives the smallest real size (1 px)
-            SetMeasuredDimension(Unbounded(widthMeasureSpec), Unbounded(heightMeasureSpec));
+            SetMeasuredDimension(Measured(widthMeasureSpec, MinimumWidth), Measured(heightMeasureSpec, MinimumHeight));
         }
 
-        private static int Unbounded(int measureSpec) =>
-            MeasureSpec.GetMode(measureSpec) == MeasureSpecMode.Unspecified ? Math.Max(1, MeasureSpec.GetSize(measureSpec)) : MeasureSpec.GetSize(measureSpec);
+        // Nothing is drawn, so a view left free to choose (Unspecified) takes its minimum size, at least one pixel.
+        private static int Measured(int measureSpec, int minimum)
+        {
+            return MeasureSpec.GetMode(measureSpec) == MeasureSpecMode.Unspecified ? Math.Max(1, minimum) : MeasureSpec.GetSize(measureSpec);
+        }
 
         protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
         {
