@@ -115,7 +115,7 @@ namespace ZendenixApi
         public decimal DistanceMiles; public List<TrafficCountSeed> Counts = new();
     }
 
-    public class SortColumn { public int Id; public string Description, Field; public SortDirection Direction; public List<int> Modes = new(); }
+    public class SortColumn { public int Id; public string Description, Field; public SortDirection Direction; public List<int> Modes = new(); public List<int> SearchTypes = new(); }
 
     public class ReportPartSeed { public int PartId; public string Label; public bool IsCoverPage; public List<ReportPartSeed> Children = new(); }
     public class ReportParameterSeed { public int Id; public ReportParameterType Type; public string Label, Value; public bool IsRequired; public int? MaxLength; public List<LookupViewModelOfString> Choices; }
@@ -132,7 +132,7 @@ namespace ZendenixApi
 
     public class Listing
     {
-        public string OrgId, ListingId, AgentId, AgentName, AgentEmail, AgentPhone, OfficeName, OfficePhone, Remarks, ShowingInstructions;
+        public string OrgId, ListingId, AgentId, AgentName, AgentEmail, AgentPhone, OfficeName, OfficePhone, Remarks, ShowingInstructions, VirtualTourUrl;
         public ListingStatus Status; public bool ForLease; public int ListPrice, OriginalListPrice, PhotoCount;
         public int? ClosePrice, ClosedDaysAgo; public int ListedDaysAgo;
         public List<PriceChangeSeed> PriceChanges = new(); public List<OpenHouseSeed> OpenHouses = new();
