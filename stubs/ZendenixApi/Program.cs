@@ -1055,6 +1055,8 @@ namespace ZendenixApi
                     report.Lines.Add($"{Search.TypeText(prop.PropertyType)}: {prop.Bedrooms?.ToString() ?? "-"} beds, {prop.Bathrooms?.ToString() ?? "-"} baths, {(prop.LivingAreaSqFt ?? prop.BuildingSizeSqFt)?.ToString("N0") ?? "-"} sq ft, built {prop.YearBuilt?.ToString() ?? "-"}");
                     report.Lines.Add($"{Search.StatusText(prop, listing)}: {Search.Money(Search.PriceOf(prop, listing))}  (estimated value {Search.Money(prop.EstimatedValue)})");
                 }
+                if (request.BuyerTourId is int tourId && user.State.BuyerTours.TryGetValue(tourId, out var tour))
+                    report.Lines.AddRange(tour.Properties.Select((x, i) => $"Stop {i + 1}: {Prop(x.PropertyId)?.FullAddress}{(string.IsNullOrWhiteSpace(x.Note) ? "" : " - " + x.Note)}"));
                 if (!string.IsNullOrWhiteSpace(request.RecipientName)) report.Lines.Add($"Prepared for: {request.RecipientName}");
                 report.Lines.Add($"Prepared by: {user.FirstName} {user.LastName}, {store.Profile(user).OfficeName}");
                 report.Lines.Add($"Requested: {report.Requested:yyyy-MM-dd HH:mm} UTC");

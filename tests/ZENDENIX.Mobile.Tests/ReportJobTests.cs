@@ -135,6 +135,37 @@ public class ReportJobTests : IClassFixture<ApiFixture>
     }
 
     [Fact]
+    public void A_buyer_tour_picks_properties_on_the_map_is_saved_then_updated_and_submitted()
+    {
+        using var own = new ApiFixture();
+        var output = Device.Run(own.Url, Device.NewData(), Details("541 Fenwick Road").Concat(new[]
+        {
+            "tap scroll_footer_reports_button", "wait", "item report_types_list 3", "wait", "map marker 0", "wait", "tap CompsButton", "wait",
+            "tap right_nav_button", "wait", "tap right_nav_button", "wait", "tap left_nav_button", "wait",
+            "type comp_text_view Near the park", "tap right_nav_button", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait"
+        }).ToArray());
+
+        var screens = Regex.Split(output, "\n> ");
+        Assert.Contains("TextView #label \"Create Buyer Tour\"", screens.First(s => s.StartsWith("tap scroll_footer_reports_button")));
+        Assert.Contains("TouchMapView #mapView", screens.First(s => s.StartsWith("item report_types_list 3")));
+        Assert.Contains("TextView #report_selected_text \"1 Properties Added\"", screens.First(s => s.StartsWith("tap CompsButton")));
+        var confirm = screens.Where(s => s.StartsWith("tap right_nav_button")).First();
+        Assert.Contains("#wizard_wiz_step_active_text_view \"Confirm Properties\"", confirm);
+        Assert.Contains("TextView #Address1 \"5370 Brookhollow Drive\"", confirm);
+        Assert.Contains("#title \"Your report is being prepared.", Device.Last(output));
+        Assert.DoesNotContain("crash:", output);
+
+        using var client = AgentReports.Client(own.Url);
+        var tour = JArray.Parse(client.GetStringAsync("/v20190417/properties/buyerTours").Result).Single();
+        Assert.Equal("1012: Near the park", $"{tour["Properties"].Single()["PropertyId"]}: {tour["Properties"].Single()["Note"]}");
+        var report = AgentReports.Recent(client).Single(r => (int)r["ReportType"] == (int)ReportType.ResidentialBuyerTourReport);
+        client.GetStringAsync($"/v20190417/reports/{report["ReportId"]}/status").Wait();
+        client.GetStringAsync($"/v20190417/reports/{report["ReportId"]}/status").Wait();
+        var pdf = AgentReports.Document(client, (string)AgentReports.Recent(client).Single(r => (long)r["ReportId"] == (long)report["ReportId"])["ReportUrl"]);
+        Assert.Contains("Stop 1: 5370 Brookhollow Drive, Harrow Vale, CO 80911 - Near the park", pdf);
+    }
+
+    [Fact]
     public void Requesting_the_tenant_report_from_homeowner_facts_queues_it()
     {
         using var own = new ApiFixture();
