@@ -55,10 +55,11 @@ namespace ZENDENIX.Mobile.Droid.Fragments
         public string TypeName => SelectedType?.Name;
 
         /// <summary>
-        /// The seller's report, made from comparable properties the user picks.
+        /// The seller's report, made from comparable properties the user picks: chosen as its type, and once
+        /// the subject's home facts are confirmed (the report is then made as a property report with the comps).
         /// </summary>
         [JsonIgnore]
-        public bool IsCompAnalysis => SelectedType?.ReportType == ReportType.ResidentialSellersReport;
+        public bool IsCompAnalysis => SelectedType?.ReportType == ReportType.ResidentialSellersReport || CompAnalysis?.HomeFacts != null;
 
         /// <summary>
         /// The buyer tour, made from the properties the user picks.
