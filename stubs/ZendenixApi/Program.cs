@@ -537,7 +537,7 @@ namespace ZendenixApi
                 Value = value, ValueFrom = (long?)(value * 0.93), ValueTo = (long?)(value * 1.07), ValuePerSqFt = size > 0 ? (long?)(value / size) : null, LastModifiedDate = DateTime.UtcNow,
                 Comps = comps.Select(x => new PropertyAnalysisCompViewModel { PropertyId = x.Prop.PropertyId, OrgId = x.Item2.CompOrgId, ListingId = x.Item2.CompListingId, ComparisonIndex = x.Item2.ComparisonIndex, SortOrder = x.Item2.SortOrder, Note = x.Item2.Note, IsNotePublic = x.Item2.IsNotePublic }).ToList()
             };
-            if (user.State.Valuations.TryGetValue(p.PropertyId, out var own) && own.Valuation?.IsPopulated != false && own.Valuation?.Value != null)
+            if (user.State.Valuations.TryGetValue(p.PropertyId, out var own) && own.Valuation?.Value != null)
             {
                 model.Value = own.Valuation.Value; model.ValueFrom = own.Valuation.ValueFrom; model.ValueTo = own.Valuation.ValueTo;
                 model.ValuePerSqFt = own.Valuation.ValuePerSqFt ?? (size > 0 ? (long?)(own.Valuation.Value / size) : null);
@@ -1054,6 +1054,13 @@ namespace ZendenixApi
                     var listing = prop.Find(area.OrgId, area.ListingId);
                     report.Lines.Add($"{Search.TypeText(prop.PropertyType)}: {prop.Bedrooms?.ToString() ?? "-"} beds, {prop.Bathrooms?.ToString() ?? "-"} baths, {(prop.LivingAreaSqFt ?? prop.BuildingSizeSqFt)?.ToString("N0") ?? "-"} sq ft, built {prop.YearBuilt?.ToString() ?? "-"}");
                     report.Lines.Add($"{Search.StatusText(prop, listing)}: {Search.Money(Search.PriceOf(prop, listing))}  (estimated value {Search.Money(prop.EstimatedValue)})");
+                }
+                if (area?.PropertyId is int subjectId && Prop(subjectId) is Property analysed && user.State.Comps.ContainsKey(subjectId))
+                {
+                    // the user's comp analysis of the subject: its comps and the price the user settled on
+                    var valuation = Valuation(analysed, user);
+                    report.Lines.Add("Comps: " + string.Join("; ", valuation.Comps.Select(x => Prop(x.PropertyId)?.StreetAddress)));
+                    report.Lines.Add($"Suggested price: {Search.Money(valuation.Value ?? 0)} ({Search.Money(valuation.ValueFrom ?? 0)} - {Search.Money(valuation.ValueTo ?? 0)})");
                 }
                 if (request.BuyerTourId is int tourId && user.State.BuyerTours.TryGetValue(tourId, out var tour))
                     report.Lines.AddRange(tour.Properties.Select((x, i) => $"Stop {i + 1}: {Prop(x.PropertyId)?.FullAddress}{(string.IsNullOrWhiteSpace(x.Note) ? "" : " - " + x.Note)}"));

@@ -47,7 +47,7 @@ static class AgentReports
 
     /// <summary>The text lines of a report's PDF.</summary>
     public static string Document(HttpClient client, string url) =>
-        string.Join("\n", Regex.Matches(Encoding.Latin1.GetString(client.GetByteArrayAsync(url).Result), @"\((.*)\) Tj").Select(m => m.Groups[1].Value));
+        string.Join("\n", Regex.Matches(Encoding.Latin1.GetString(client.GetByteArrayAsync(url).Result), @"\((.*)\) Tj").Select(m => Regex.Replace(m.Groups[1].Value, @"\\(.)", "$1")));
 }
 
 /// <summary>The report jobs, each run from the app's start on the Device against the API stand-in.</summary>
@@ -163,6 +163,36 @@ public class ReportJobTests : IClassFixture<ApiFixture>
         client.GetStringAsync($"/v20190417/reports/{report["ReportId"]}/status").Wait();
         var pdf = AgentReports.Document(client, (string)AgentReports.Recent(client).Single(r => (long)r["ReportId"] == (long)report["ReportId"])["ReportUrl"]);
         Assert.Contains("Stop 1: 5370 Brookhollow Drive, Harrow Vale, CO 80911 - Near the park", pdf);
+    }
+
+    [Fact]
+    public void A_comp_analysis_confirms_home_facts_picks_comps_prices_them_and_submits()
+    {
+        using var own = new ApiFixture();
+        var output = Device.Run(own.Url, Device.NewData(), Details("541 Fenwick Road").Concat(new[]
+        {
+            "tap scroll_footer_reports_button", "wait", "item report_types_list 1", "wait", "tap right_nav_button", "wait",
+            "tap buttonActionBarNext", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait",
+            "tap comp_container", "wait", "type pricing_value 600000", "type pricing_range_from 580000", "type pricing_range_to 620000", "tap pricing_btn_save", "wait",
+            "tap right_nav_button", "wait"
+        }).ToArray());
+
+        var screens = Regex.Split(output, "\n> ");
+        Assert.Contains("TextView #key \"Living Area (sq ft)\"", screens.First(s => s.StartsWith("item report_types_list 1")));
+        Assert.Contains("TextView #report_selected_text \"5 Comps Added\"", screens.First(s => s.StartsWith("tap right_nav_button")));
+        Assert.Contains("Button #CompsButton \"Remove Comp\"", screens.First(s => s.StartsWith("tap buttonActionBarNext")));
+        Assert.Contains("TextView #comp_count_label \"Average of 5 Comps\"", screens.First(s => s.Contains("#comp_count_label")));
+        Assert.Contains("TextView #comp_range_price \"Range: ¤580,000 - ¤620,000\"", screens.Last(s => s.StartsWith("wait") && s.Contains("#comp_container")));
+        Assert.Contains("#title \"Your report is being prepared.", Device.Last(output));
+        Assert.DoesNotContain("crash:", output);
+
+        using var client = AgentReports.Client(own.Url);
+        var report = AgentReports.Recent(client).Single(r => (string)r["DisplayName"] == "541 Fenwick Road, Harrow Vale, CO 80911");
+        client.GetStringAsync($"/v20190417/reports/{report["ReportId"]}/status").Wait();
+        client.GetStringAsync($"/v20190417/reports/{report["ReportId"]}/status").Wait();
+        var pdf = AgentReports.Document(client, (string)AgentReports.Recent(client).Single(r => (long)r["ReportId"] == (long)report["ReportId"])["ReportUrl"]);
+        Assert.Matches("Comps: [^;]+(; [^;]+){4}\n", pdf);
+        Assert.Contains("Suggested price: $600,000 ($580,000 - $620,000)", pdf);
     }
 
     [Fact]
