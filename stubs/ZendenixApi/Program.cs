@@ -970,7 +970,7 @@ namespace ZendenixApi
         private string Fill(string template, ReportRequestSearchAreaInputModel area) => (template ?? "")
             .Replace("{photo}", area?.PropertyId != null ? "1" : "")
             .Replace("{address}", area?.PropertyId is int pid ? Prop(pid)?.FullAddress : Subject(area))
-            .Replace("{place}", Subject(area)).Replace("{school}", Subject(area));
+            .Replace("{place}", Subject(area)).Replace("{school}", Subject(area)).Trim();
 
         /// <summary>A generated report's document is kept ReportDocumentDays; then its status says so (a re-run makes it anew).</summary>
         private static void Expire(Report r)
@@ -1110,7 +1110,19 @@ namespace ZendenixApi
             r.MapGet("/standardize", (HttpContext c) =>
             {
                 var query = Q(c, "userQuery");
-                return string.IsNullOrWhiteSpace(query) ? Fail(400, "A query is required.") : Json(search.Standardize(query, null, null, Point(QDec(c, "userLatitude"), QDec(c, "userLongitude")), null));
+                if (string.IsNullOrWhiteSpace(query)) return Fail(400, "A query is required.");
+                // a search the user ran, by the name the app shows for it (the results' report button hands it on): its place (the one
+                // named, else the one its centre lies in), else the search area itself
+                var ran = store.Criteria.Values.Where(x => x.UserId == U(c).UserId && x.Criteria?.AsUnambiguousString == query).OrderByDescending(x => x.Created).FirstOrDefault();
+                if (ran != null)
+                {
+                    var centre = ran.Criteria.SearchArea?.SearchAreaCentroid;
+                    var placeId = ran.Criteria.SearchArea?.AddressDetails?.Select(d => d.PlaceId).FirstOrDefault(id => store.Place(id) != null)
+                        ?? (centre == null ? null : store.PlacesAt(centre).FirstOrDefault()?.PlaceId);
+                    var match = new LocationModel { Description = query, PlaceId = placeId, SearchAreaId = placeId == null ? (int)ran.Id : null, Centroid = ran.Criteria.SearchArea?.SearchAreaCentroid };
+                    return Json(new PropertyAddressStandardizationResultModel { Action = LocationStandardizationAction.ViewSearchResults, Matches = new List<LocationModel> { match }, SingleMatch = match });
+                }
+                return Json(search.Standardize(query, null, null, Point(QDec(c, "userLatitude"), QDec(c, "userLongitude")), null));
             });
         }
         #endregion

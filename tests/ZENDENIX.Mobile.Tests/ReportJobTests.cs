@@ -196,6 +196,27 @@ public class ReportJobTests : IClassFixture<ApiFixture>
     }
 
     [Fact]
+    public void From_search_results_the_report_button_offers_the_reports_of_the_searched_place()
+    {
+        using var own = new ApiFixture();
+        var output = Device.Run(own.Url, Device.NewData(), ToHome.Concat(new[]
+        {
+            "geo 38.9 -104.8", "tap ambientNearbySearchButton", "wait", "tap reportButton", "wait", "item report_types_list 2", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait"
+        }).ToArray());
+
+        var types = Regex.Split(output, "\n> ").First(s => s.StartsWith("wait") && s.Contains("#report_types_list"));
+        Assert.Contains("EditText #search_panel \"Residential properties in 1 miles around 38.9, -104.8\"", types);
+        Assert.Contains("TextView #label \"Neighborhood Report\"", types);
+        Assert.Contains("CustomEditText #input \"Neighborhood Report\"", Regex.Split(output, "\n> ").First(s => s.StartsWith("item report_types_list 2")));
+        Assert.Contains("#title \"Your report is being prepared.", Device.Last(output));
+        Assert.DoesNotContain("crash:", output);
+
+        using var client = AgentReports.Client(own.Url);
+        // the ZIP the searched circle's centre lies in
+        Assert.Contains(AgentReports.Recent(client), r => (string)r["ReportTypeName"] == "Neighborhood Report" && (string)r["DisplayName"] == "80911, CO");
+    }
+
+    [Fact]
     public void Requesting_the_tenant_report_from_homeowner_facts_queues_it()
     {
         using var own = new ApiFixture();
