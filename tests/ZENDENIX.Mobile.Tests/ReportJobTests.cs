@@ -31,13 +31,13 @@ public sealed class OnePollApiFixture : IDisposable
     public void Dispose() => app.StopAsync().GetAwaiter().GetResult();
 }
 
-/// <summary>What the API stand-in keeps of the agent's reports, read as the app would (signed in).</summary>
+/// <summary>What the API stand-in keeps of an agent's reports, read as the app would (signed in).</summary>
 static class AgentReports
 {
-    public static HttpClient Client(string apiUrl)
+    public static HttpClient Client(string apiUrl, string email = "agent@example.com", string password = "Agent#2024")
     {
         var client = new HttpClient { BaseAddress = new Uri(apiUrl) };
-        var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["grant_type"] = "password", ["username"] = "agent@example.com", ["password"] = "Agent#2024", ["device_id"] = "test" });
+        var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["grant_type"] = "password", ["username"] = email, ["password"] = password, ["device_id"] = "test" });
         var token = JObject.Parse(client.PostAsync("/connect/token", form).Result.Content.ReadAsStringAsync().Result)["access_token"].ToString();
         client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
         return client;
@@ -61,7 +61,7 @@ public class ReportJobTests : IClassFixture<ApiFixture>
     static readonly string[] ToHome = Device.Signin("agent@example.com", "Agent#2024").Concat(new[] { "tap skip_welcome_wizard", "wait" }).ToArray();
 
     /// <summary>The property's details, from the home's search box.</summary>
-    static string[] Details(string address) => ToHome.Concat(new[] { "swipe ambientViewPager right", "type suggestion_list " + address, "tap ambient_search_button", "wait" }).ToArray();
+    static string[] Details(string address, string[] home = null) => (home ?? ToHome).Concat(new[] { "swipe ambientViewPager right", "type suggestion_list " + address, "tap ambient_search_button", "wait" }).ToArray();
 
     static readonly string[] ToConfig = ToHome.Concat(new[]
     {
@@ -102,7 +102,8 @@ public class ReportJobTests : IClassFixture<ApiFixture>
     public void A_propertys_reports_list_opens_a_ready_pdf_and_resubmits_one_whose_file_is_gone()
     {
         using var own = new ApiFixture();
-        var output = Device.Run(own.Url, Device.NewData(), Details("4613 Fenwick Road").Concat(new[]
+        var reporter = Device.Signin("reporter@example.com", "Reporter#2024").Concat(new[] { "tap skip_welcome_wizard", "wait" }).ToArray();
+        var output = Device.Run(own.Url, Device.NewData(), Details("4613 Fenwick Road", reporter).Concat(new[]
         {
             "tap scroll_footer_reports_button", "wait", "tap report_view_button", "tap retryButton:1", "tap okButton", "wait"
         }).ToArray());
@@ -115,7 +116,7 @@ public class ReportJobTests : IClassFixture<ApiFixture>
         Assert.Contains("TextView #message \"This report file no longer exists. Please resubmit.\"", screens.First(s => s.StartsWith("tap retryButton:1")));
         Assert.DoesNotContain("crash:", output);
 
-        using var client = AgentReports.Client(own.Url);
+        using var client = AgentReports.Client(own.Url, "reporter@example.com", "Reporter#2024");
         // 70001: the seeded Property Report whose file is gone, requested again
         Assert.Equal((int)ReportStatus.Pending, (int)AgentReports.Recent(client).Single(r => (long)r["ReportId"] == 70001)["ReportStatus"]);
     }
