@@ -1015,7 +1015,7 @@ namespace ZendenixApi
                     ReportParts = types.SelectMany(t => t.Parts.Select(p => Part(t, p, ReportPartType.Section))).ToList(),
                     ReportParameters = types.SelectMany(t => t.Parameters.Select(p => new ReportMetadataParameterViewModel
                     {
-                        ReportType = t.ReportType, ReportParameterId = p.Id, ReportParameterType = p.Type, Label = p.Label, IsRequired = p.IsRequired, MaxLength = p.MaxLength,
+                        ReportType = t.ReportType, ReportParameterId = p.Id, ReportParameterType = p.Type, Label = p.Label, IsRequired = p.IsRequired, MaxLength = p.MaxLength, IsNumericalRangeSlider = p.IsNumericalRangeSlider, IsNumericalRangeBox = p.IsNumericalRangeBox,
                         Value = Fill(p.Value, area), ResetValue = Fill(p.Value, area), Choices = p.Type == ReportParameterType.PhotoSelector ? Photos(c, area) : p.Choices, ReportSectionIds = t.Parts.Select(x => x.PartId).ToList()
                     })).ToList()
                 });

@@ -118,7 +118,7 @@ namespace ZendenixApi
     public class SortColumn { public int Id; public string Description, Field; public SortDirection Direction; public List<int> Modes = new(); public List<int> SearchTypes = new(); }
 
     public class ReportPartSeed { public int PartId; public string Label; public bool IsCoverPage; public List<ReportPartSeed> Children = new(); }
-    public class ReportParameterSeed { public int Id; public ReportParameterType Type; public string Label, Value; public bool IsRequired; public int? MaxLength; public List<LookupViewModelOfString> Choices; }
+    public class ReportParameterSeed { public int Id; public ReportParameterType Type; public string Label, Value; public bool IsRequired, IsNumericalRangeSlider, IsNumericalRangeBox; public int? MaxLength; public List<LookupViewModelOfString> Choices; }
     public class ReportTypeSeed
     {
         public ReportType ReportType; public ReportMode Mode; public string Name, Abbreviation, Description, Area; public int SortOrder, SamplePageCount;

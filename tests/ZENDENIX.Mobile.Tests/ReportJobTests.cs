@@ -75,7 +75,7 @@ public class ReportJobTests : IClassFixture<ApiFixture>
         var output = Device.Run(own.Url, Device.NewData(), ToConfig.Concat(new[]
         {
             "type input:7", "tap right_nav_button",
-            "type input:7 Fenwick Road home", "check input:5", "tap right_nav_button", "wait",
+            "type input:7 Fenwick Road home", "check input:5", "item input:9 0", "type secondInput 5", "tap right_nav_button", "wait",
             "check delivery_method", "type to client@example.com", "tap right_nav_button", "wait"
         }).ToArray());
 
@@ -95,7 +95,7 @@ public class ReportJobTests : IClassFixture<ApiFixture>
         var pdf = AgentReports.Document(client, (string)AgentReports.Recent(client).Single(r => (long)r["ReportId"] == (long)report["ReportId"])["ReportUrl"]);
         Assert.StartsWith("Fenwick Road home\nProperty Report - 541 Fenwick Road", pdf);
         Assert.Contains("Contents: Cover page, Cover page elements, Agent photo, Company logo, Property facts, Home facts, Tax records, Sales history, Neighborhood", pdf);
-        Assert.Contains("Cover photo: 1", pdf);
+        Assert.Contains("Cover photo: 1\nSchools to show: 1\nSales history (years): 1,5", pdf);
     }
 
     [Fact]
