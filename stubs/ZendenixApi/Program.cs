@@ -472,6 +472,7 @@ namespace ZendenixApi
                     PropertyId = p.PropertyId, OrgId = x.OrgId, ListingId = x.ListingId, SuiteUnit = $"Suite {100 + i + 1}", DateAvailable = x.ListDate.AddDays(30),
                     SuiteSize = (p.BuildingSizeSqFt ?? 0) / Math.Max(1, p.Listings.Count(y => y.ForLease)), ForLeasePriceDisplay = x.ListPrice, ForLeasePricePeriodInMonths = 1, LeaseTermInMonths = 12
                 }).ToList(),
+                HasTenantData = !p.OwnerOccupied, // a property its owner does not occupy has tenants
                 LeaseDetails = l?.ForLease == true ? new LeaseViewModel { IsForLease = true, ForLeasePriceDisplay = l.ListPrice, ForLeasePricePeriodInMonths = 1, LeaseTermInMonths = 12, ForLeasePricePerUnitType = LeasePricePerUnitType.Total, LeaseDepositAmount = l.ListPrice } : null,
                 PriceChangeHistory = PriceChanges(p, l),
                 PriorSalesTransactions = new PropertySalesTransactionsViewModel
@@ -536,7 +537,7 @@ namespace ZendenixApi
                 Value = value, ValueFrom = (long?)(value * 0.93), ValueTo = (long?)(value * 1.07), ValuePerSqFt = size > 0 ? (long?)(value / size) : null, LastModifiedDate = DateTime.UtcNow,
                 Comps = comps.Select(x => new PropertyAnalysisCompViewModel { PropertyId = x.Prop.PropertyId, OrgId = x.Item2.CompOrgId, ListingId = x.Item2.CompListingId, ComparisonIndex = x.Item2.ComparisonIndex, SortOrder = x.Item2.SortOrder, Note = x.Item2.Note, IsNotePublic = x.Item2.IsNotePublic }).ToList()
             };
-            if (user.State.Valuations.TryGetValue(p.PropertyId, out var own) && own.Valuation?.IsPopulated != false && own.Valuation?.Value != null)
+            if (user.State.Valuations.TryGetValue(p.PropertyId, out var own) && own.Valuation?.Value != null)
             {
                 model.Value = own.Valuation.Value; model.ValueFrom = own.Valuation.ValueFrom; model.ValueTo = own.Valuation.ValueTo;
                 model.ValuePerSqFt = own.Valuation.ValuePerSqFt ?? (size > 0 ? (long?)(own.Valuation.Value / size) : null);
@@ -983,7 +984,7 @@ namespace ZendenixApi
         private string Fill(string template, ReportRequestSearchAreaInputModel area) => (template ?? "")
             .Replace("{photo}", area?.PropertyId != null ? "1" : "")
             .Replace("{address}", area?.PropertyId is int pid ? Prop(pid)?.FullAddress : Subject(area))
-            .Replace("{place}", Subject(area)).Replace("{school}", Subject(area));
+            .Replace("{place}", Subject(area)).Replace("{school}", Subject(area)).Trim();
 
         /// <summary>A generated report's document is kept ReportDocumentDays; then its status says so (a re-run makes it anew).</summary>
         private static void Expire(Report r)
@@ -1028,7 +1029,7 @@ namespace ZendenixApi
                     ReportParts = types.SelectMany(t => t.Parts.Select(p => Part(t, p, ReportPartType.Section))).ToList(),
                     ReportParameters = types.SelectMany(t => t.Parameters.Select(p => new ReportMetadataParameterViewModel
                     {
-                        ReportType = t.ReportType, ReportParameterId = p.Id, ReportParameterType = p.Type, Label = p.Label, IsRequired = p.IsRequired, MaxLength = p.MaxLength,
+                        ReportType = t.ReportType, ReportParameterId = p.Id, ReportParameterType = p.Type, Label = p.Label, IsRequired = p.IsRequired, MaxLength = p.MaxLength, IsNumericalRangeSlider = p.IsNumericalRangeSlider, IsNumericalRangeBox = p.IsNumericalRangeBox,
                         Value = Fill(p.Value, area), ResetValue = Fill(p.Value, area), Choices = p.Type == ReportParameterType.PhotoSelector ? Photos(c, area) : p.Choices, ReportSectionIds = t.Parts.Select(x => x.PartId).ToList()
                     })).ToList()
                 });
@@ -1068,6 +1069,15 @@ namespace ZendenixApi
                     report.Lines.Add($"{Search.TypeText(prop.PropertyType)}: {prop.Bedrooms?.ToString() ?? "-"} beds, {prop.Bathrooms?.ToString() ?? "-"} baths, {(prop.LivingAreaSqFt ?? prop.BuildingSizeSqFt)?.ToString("N0") ?? "-"} sq ft, built {prop.YearBuilt?.ToString() ?? "-"}");
                     report.Lines.Add($"{Search.StatusText(prop, listing)}: {Search.Money(Search.PriceOf(prop, listing))}  (estimated value {Search.Money(prop.EstimatedValue)})");
                 }
+                if (area?.PropertyId is int subjectId && Prop(subjectId) is Property analysed && user.State.Comps.ContainsKey(subjectId))
+                {
+                    // the user's comp analysis of the subject: its comps and the price the user settled on
+                    var valuation = Valuation(analysed, user);
+                    report.Lines.Add("Comps: " + string.Join("; ", valuation.Comps.Select(x => Prop(x.PropertyId)?.StreetAddress)));
+                    report.Lines.Add($"Suggested price: {Search.Money(valuation.Value ?? 0)} ({Search.Money(valuation.ValueFrom ?? 0)} - {Search.Money(valuation.ValueTo ?? 0)})");
+                }
+                if (request.BuyerTourId is int tourId && user.State.BuyerTours.TryGetValue(tourId, out var tour))
+                    report.Lines.AddRange(tour.Properties.Select((x, i) => $"Stop {i + 1}: {Prop(x.PropertyId)?.FullAddress}{(string.IsNullOrWhiteSpace(x.Note) ? "" : " - " + x.Note)}"));
                 if (!string.IsNullOrWhiteSpace(request.RecipientName)) report.Lines.Add($"Prepared for: {request.RecipientName}");
                 report.Lines.Add($"Prepared by: {user.FirstName} {user.LastName}, {store.Profile(user).OfficeName}");
                 report.Lines.Add($"Requested: {report.Requested:yyyy-MM-dd HH:mm} UTC");
@@ -1114,7 +1124,19 @@ namespace ZendenixApi
             r.MapGet("/standardize", (HttpContext c) =>
             {
                 var query = Q(c, "userQuery");
-                return string.IsNullOrWhiteSpace(query) ? Fail(400, "A query is required.") : Json(search.Standardize(query, null, null, Point(QDec(c, "userLatitude"), QDec(c, "userLongitude")), null));
+                if (string.IsNullOrWhiteSpace(query)) return Fail(400, "A query is required.");
+                // a search the user ran, by the name the app shows for it (the results' report button hands it on): its place (the one
+                // named, else the one its centre lies in), else the search area itself
+                var ran = store.Criteria.Values.Where(x => x.UserId == U(c).UserId && x.Criteria?.AsUnambiguousString == query).OrderByDescending(x => x.Created).FirstOrDefault();
+                if (ran != null)
+                {
+                    var centre = ran.Criteria.SearchArea?.SearchAreaCentroid;
+                    var placeId = ran.Criteria.SearchArea?.AddressDetails?.Select(d => d.PlaceId).FirstOrDefault(id => store.Place(id) != null)
+                        ?? (centre == null ? null : store.PlacesAt(centre).FirstOrDefault()?.PlaceId);
+                    var match = new LocationModel { Description = query, PlaceId = placeId, SearchAreaId = placeId == null ? (int)ran.Id : null, Centroid = ran.Criteria.SearchArea?.SearchAreaCentroid };
+                    return Json(new PropertyAddressStandardizationResultModel { Action = LocationStandardizationAction.ViewSearchResults, Matches = new List<LocationModel> { match }, SingleMatch = match });
+                }
+                return Json(search.Standardize(query, null, null, Point(QDec(c, "userLatitude"), QDec(c, "userLongitude")), null));
             });
         }
         #endregion

@@ -31,13 +31,13 @@ public sealed class OnePollApiFixture : IDisposable
     public void Dispose() => app.StopAsync().GetAwaiter().GetResult();
 }
 
-/// <summary>What the API stand-in keeps of the agent's reports, read as the app would (signed in).</summary>
+/// <summary>What the API stand-in keeps of an agent's reports, read as the app would (signed in).</summary>
 static class AgentReports
 {
-    public static HttpClient Client(string apiUrl)
+    public static HttpClient Client(string apiUrl, string email = "agent@example.com", string password = "Agent#2024")
     {
         var client = new HttpClient { BaseAddress = new Uri(apiUrl) };
-        var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["grant_type"] = "password", ["username"] = "agent@example.com", ["password"] = "Agent#2024", ["device_id"] = "test" });
+        var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["grant_type"] = "password", ["username"] = email, ["password"] = password, ["device_id"] = "test" });
         var token = JObject.Parse(client.PostAsync("/connect/token", form).Result.Content.ReadAsStringAsync().Result)["access_token"].ToString();
         client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
         return client;
@@ -47,7 +47,7 @@ static class AgentReports
 
     /// <summary>The text lines of a report's PDF.</summary>
     public static string Document(HttpClient client, string url) =>
-        string.Join("\n", Regex.Matches(Encoding.Latin1.GetString(client.GetByteArrayAsync(url).Result), @"\((.*)\) Tj").Select(m => m.Groups[1].Value));
+        string.Join("\n", Regex.Matches(Encoding.Latin1.GetString(client.GetByteArrayAsync(url).Result), @"\((.*)\) Tj").Select(m => Regex.Replace(m.Groups[1].Value, @"\\(.)", "$1")));
 }
 
 /// <summary>The report jobs, each run from the app's start on the Device against the API stand-in.</summary>
@@ -59,6 +59,9 @@ public class ReportJobTests : IClassFixture<ApiFixture>
     public ReportJobTests(ApiFixture api) => this.api = api;
 
     static readonly string[] ToHome = Device.Signin("agent@example.com", "Agent#2024").Concat(new[] { "tap skip_welcome_wizard", "wait" }).ToArray();
+
+    /// <summary>The property's details, from the home's search box.</summary>
+    static string[] Details(string address, string[] home = null) => (home ?? ToHome).Concat(new[] { "swipe ambientViewPager right", "type suggestion_list " + address, "tap ambient_search_button", "wait" }).ToArray();
 
     static readonly string[] ToConfig = ToHome.Concat(new[]
     {
@@ -72,7 +75,7 @@ public class ReportJobTests : IClassFixture<ApiFixture>
         var output = Device.Run(own.Url, Device.NewData(), ToConfig.Concat(new[]
         {
             "type input:7", "tap right_nav_button",
-            "type input:7 Fenwick Road home", "check input:5", "tap right_nav_button", "wait",
+            "type input:7 Fenwick Road home", "check input:5", "item input:9 0", "type secondInput 5", "tap right_nav_button", "wait",
             "check delivery_method", "type to client@example.com", "tap right_nav_button", "wait"
         }).ToArray());
 
@@ -92,32 +95,141 @@ public class ReportJobTests : IClassFixture<ApiFixture>
         var pdf = AgentReports.Document(client, (string)AgentReports.Recent(client).Single(r => (long)r["ReportId"] == (long)report["ReportId"])["ReportUrl"]);
         Assert.StartsWith("Fenwick Road home\nProperty Report - 541 Fenwick Road", pdf);
         Assert.Contains("Contents: Cover page, Cover page elements, Agent photo, Company logo, Property facts, Home facts, Tax records, Sales history, Neighborhood", pdf);
-        Assert.Contains("Cover photo: 1", pdf);
+        Assert.Contains("Cover photo: 1\nSchools to show: 1\nSales history (years): 1,5", pdf);
     }
 
     [Fact]
     public void A_propertys_reports_list_opens_a_ready_pdf_and_resubmits_one_whose_file_is_gone()
     {
         using var own = new ApiFixture();
-        var output = Device.Run(own.Url, Device.NewData(), ToHome.Concat(new[]
+        var reporter = Device.Signin("reporter@example.com", "Reporter#2024").Concat(new[] { "tap skip_welcome_wizard", "wait" }).ToArray();
+        var output = Device.Run(own.Url, Device.NewData(), Details("4613 Fenwick Road", reporter).Concat(new[]
         {
-            "tap createReportTextView", "wait", "type search_panel 4613 Fenwick Road", "tap search_box", "wait", "item report_types_list 0", "wait",
-            "tap right_nav_button", "wait", "tap right_nav_button", "wait", "tap btn_view", "wait",
-            "tap report_view_button", "tap retryButton:2", "tap okButton", "wait"
+            "tap scroll_footer_reports_button", "wait", "tap report_view_button", "tap retryButton:1", "tap okButton", "wait"
         }).ToArray());
 
         var screens = Regex.Split(output, "\n> ");
         var list = screens.First(s => s.StartsWith("tap report_view_button"));
         Assert.Contains("#action_bar_home_txt \"Reports | 4613 Fenwick Road, Harrow Vale, CO 80911\"", list);
-        Assert.Matches("#report_description \"Property Report\"\\s+TextView #report_created \"[^\"]+\"\\s+TextView #report_status \"Processing...\"", list);
         Assert.Matches("#report_description \"Property Report\"\\s+TextView #report_created \"[^\"]+\"\\s+Button #report_view_button \"View\" \\(disabled\\)", list);
         Assert.Contains("intent: android.intent.action.CHOOSER android.intent.extra.INTENT=Intent { act=android.intent.action.VIEW dat=content://com.zendenix.mobile.droid.fileprovider/report-ResidentialSellersReport-", list);
-        Assert.Contains("TextView #message \"This report file no longer exists. Please resubmit.\"", screens.First(s => s.StartsWith("tap retryButton:2")));
+        Assert.Contains("TextView #message \"This report file no longer exists. Please resubmit.\"", screens.First(s => s.StartsWith("tap retryButton:1")));
+        Assert.DoesNotContain("crash:", output);
+
+        using var client = AgentReports.Client(own.Url, "reporter@example.com", "Reporter#2024");
+        // 70001: the seeded Property Report whose file is gone, requested again
+        Assert.Equal((int)ReportStatus.Pending, (int)AgentReports.Recent(client).Single(r => (long)r["ReportId"] == 70001)["ReportStatus"]);
+    }
+
+    [Fact]
+    public void From_property_details_the_reports_button_offers_the_report_types_for_the_property()
+    {
+        var output = Device.Run(api.Url, Device.NewData(), Details("541 Fenwick Road").Concat(new[] { "tap scroll_footer_reports_button", "wait", "item report_types_list 0", "wait" }).ToArray());
+
+        var types = Regex.Split(output, "\n> ").First(s => s.StartsWith("tap scroll_footer_reports_button"));
+        Assert.Contains("#property_address_view \"541 Fenwick Road\"", types);
+        Assert.Contains("TextView #label \"Property Report\"", types);
+        Assert.DoesNotContain("#search_panel", types);
+        Assert.Contains("TextView #label \"Report title\"", Device.Last(output));
+        Assert.Contains("CustomEditText #input \"541 Fenwick Road, Harrow Vale, CO 80911\"", Device.Last(output));
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
+    public void A_buyer_tour_picks_properties_on_the_map_is_saved_then_updated_and_submitted()
+    {
+        using var own = new ApiFixture();
+        var output = Device.Run(own.Url, Device.NewData(), Details("541 Fenwick Road").Concat(new[]
+        {
+            "tap scroll_footer_reports_button", "wait", "item report_types_list 3", "wait", "map marker 0", "wait", "tap CompsButton", "wait",
+            "tap right_nav_button", "wait", "tap right_nav_button", "wait", "tap left_nav_button", "wait",
+            "type comp_text_view Near the park", "tap right_nav_button", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait"
+        }).ToArray());
+
+        var screens = Regex.Split(output, "\n> ");
+        Assert.Contains("TextView #label \"Create Buyer Tour\"", screens.First(s => s.StartsWith("tap scroll_footer_reports_button")));
+        Assert.Contains("TouchMapView #mapView", screens.First(s => s.StartsWith("item report_types_list 3")));
+        Assert.Contains("TextView #report_selected_text \"1 Properties Added\"", screens.First(s => s.StartsWith("tap CompsButton")));
+        var confirm = screens.Where(s => s.StartsWith("tap right_nav_button")).First();
+        Assert.Contains("#wizard_wiz_step_active_text_view \"Confirm Properties\"", confirm);
+        Assert.Contains("TextView #Address1 \"5370 Brookhollow Drive\"", confirm);
+        Assert.Contains("#title \"Your report is being prepared.", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
 
         using var client = AgentReports.Client(own.Url);
-        // 70001: the seeded Property Report whose file is gone, requested again
-        Assert.Equal((int)ReportStatus.Pending, (int)AgentReports.Recent(client).Single(r => (long)r["ReportId"] == 70001)["ReportStatus"]);
+        var tour = JArray.Parse(client.GetStringAsync("/v20190417/properties/buyerTours").Result).Single();
+        Assert.Equal("1012: Near the park", $"{tour["Properties"].Single()["PropertyId"]}: {tour["Properties"].Single()["Note"]}");
+        var report = AgentReports.Recent(client).Single(r => (int)r["ReportType"] == (int)ReportType.ResidentialBuyerTourReport);
+        client.GetStringAsync($"/v20190417/reports/{report["ReportId"]}/status").Wait();
+        client.GetStringAsync($"/v20190417/reports/{report["ReportId"]}/status").Wait();
+        var pdf = AgentReports.Document(client, (string)AgentReports.Recent(client).Single(r => (long)r["ReportId"] == (long)report["ReportId"])["ReportUrl"]);
+        Assert.Contains("Stop 1: 5370 Brookhollow Drive, Harrow Vale, CO 80911 - Near the park", pdf);
+    }
+
+    [Fact]
+    public void A_comp_analysis_confirms_home_facts_picks_comps_prices_them_and_submits()
+    {
+        using var own = new ApiFixture();
+        var output = Device.Run(own.Url, Device.NewData(), Details("541 Fenwick Road").Concat(new[]
+        {
+            "tap scroll_footer_reports_button", "wait", "item report_types_list 1", "wait", "tap right_nav_button", "wait",
+            "tap buttonActionBarNext", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait",
+            "tap comp_container", "wait", "type pricing_value 600000", "type pricing_range_from 580000", "type pricing_range_to 620000", "tap pricing_btn_save", "wait",
+            "tap right_nav_button", "wait"
+        }).ToArray());
+
+        var screens = Regex.Split(output, "\n> ");
+        Assert.Contains("TextView #key \"Living Area (sq ft)\"", screens.First(s => s.StartsWith("item report_types_list 1")));
+        Assert.Contains("TextView #report_selected_text \"5 Comps Added\"", screens.First(s => s.StartsWith("tap right_nav_button")));
+        Assert.Contains("Button #CompsButton \"Remove Comp\"", screens.First(s => s.StartsWith("tap buttonActionBarNext")));
+        Assert.Contains("TextView #comp_count_label \"Average of 5 Comps\"", screens.First(s => s.Contains("#comp_count_label")));
+        Assert.Contains("TextView #comp_range_price \"Range: ¤580,000 - ¤620,000\"", screens.Last(s => s.StartsWith("wait") && s.Contains("#comp_container")));
+        Assert.Contains("#title \"Your report is being prepared.", Device.Last(output));
+        Assert.DoesNotContain("crash:", output);
+
+        using var client = AgentReports.Client(own.Url);
+        var report = AgentReports.Recent(client).Single(r => (string)r["DisplayName"] == "541 Fenwick Road, Harrow Vale, CO 80911");
+        client.GetStringAsync($"/v20190417/reports/{report["ReportId"]}/status").Wait();
+        client.GetStringAsync($"/v20190417/reports/{report["ReportId"]}/status").Wait();
+        var pdf = AgentReports.Document(client, (string)AgentReports.Recent(client).Single(r => (long)r["ReportId"] == (long)report["ReportId"])["ReportUrl"]);
+        Assert.Matches("Comps: [^;]+(; [^;]+){4}\n", pdf);
+        Assert.Contains("Suggested price: $600,000 ($580,000 - $620,000)", pdf);
+    }
+
+    [Fact]
+    public void From_search_results_the_report_button_offers_the_reports_of_the_searched_place()
+    {
+        using var own = new ApiFixture();
+        var output = Device.Run(own.Url, Device.NewData(), ToHome.Concat(new[]
+        {
+            "geo 38.9 -104.8", "tap ambientNearbySearchButton", "wait", "tap reportButton", "wait", "item report_types_list 2", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait"
+        }).ToArray());
+
+        var types = Regex.Split(output, "\n> ").First(s => s.StartsWith("wait") && s.Contains("#report_types_list"));
+        Assert.Contains("EditText #search_panel \"Residential properties in 1 miles around 38.9, -104.8\"", types);
+        Assert.Contains("TextView #label \"Neighborhood Report\"", types);
+        Assert.Contains("CustomEditText #input \"Neighborhood Report\"", Regex.Split(output, "\n> ").First(s => s.StartsWith("item report_types_list 2")));
+        Assert.Contains("#title \"Your report is being prepared.", Device.Last(output));
+        Assert.DoesNotContain("crash:", output);
+
+        using var client = AgentReports.Client(own.Url);
+        // the ZIP the searched circle's centre lies in
+        Assert.Contains(AgentReports.Recent(client), r => (string)r["ReportTypeName"] == "Neighborhood Report" && (string)r["DisplayName"] == "80911, CO");
+    }
+
+    [Fact]
+    public void Requesting_the_tenant_report_from_homeowner_facts_queues_it()
+    {
+        using var own = new ApiFixture();
+        var output = Device.Run(own.Url, Device.NewData(), Details("922 Brookhollow Drive").Concat(new[] { "tap buttonRequestReport", "wait" }).ToArray());
+
+        Assert.Contains("TextView #text1 \"Owner Occupied: No\"", output);
+        Assert.Contains("toast: \"Your report is generating.\"", Regex.Split(output, "\n> ").First(s => s.StartsWith("tap buttonRequestReport")));
+        Assert.DoesNotContain("crash:", output);
+
+        using var client = AgentReports.Client(own.Url);
+        var queued = (JArray)JObject.Parse(client.GetStringAsync("/v20190417/reports/recent?reportMode=2").Result)["Reports"];
+        Assert.Equal("Tenant Data Report: 922 Brookhollow Drive, Harrow Vale, CO 80911", $"{queued.Single()["ReportTypeName"]}: {queued.Single()["DisplayName"]}");
     }
 }
 
