@@ -35,6 +35,7 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
             Assert.Contains($"#Title \"{section}\"", details);
         }
         Assert.Contains("#listingAgentName \"Agent: Ife Okonkwo\"", details);
+        Assert.Matches("#school_tv_name \"[^\"]+ Elementary School\"\\s+TextView #school_tv_level \"Level: Elementary\"", details);
         Assert.Matches("#text_description \"Price reduced\"\\s+TextView #text_listing_change \"-4.1 ?%\"\\s+TextView #text_listing_price \"\\$440,000\"", details);
         Assert.Matches("#text_description \"Listed\"\\s+TextView #text_listing_change \"—\"\\s+TextView #text_listing_price \"\\$459,000\"", details);
         Assert.DoesNotContain("crash:", output);

@@ -96,4 +96,11 @@ public class PropertyDetailsRulesTests
         Assert.Equal(new[] { "Listing ID", "Sale Price", "Sale Date", "Agent", "Original List Price" }, record.Skip(1).Select(kv => kv.Key));
         Assert.Equal("$659,000", record.Last().Value);
     }
+
+    [Fact]
+    public void A_school_lists_only_its_own_levels()
+    {
+        Assert.Equal(new[] { "Elementary", "Middle" }, new SchoolViewModel { SchoolLevel = SchoolLevelFlag.Elementary | SchoolLevelFlag.Middle }.SchoolLevelDescriptions());
+        Assert.Empty(new SchoolViewModel { SchoolLevel = SchoolLevelFlag.NotAssigned }.SchoolLevelDescriptions());
+    }
 }

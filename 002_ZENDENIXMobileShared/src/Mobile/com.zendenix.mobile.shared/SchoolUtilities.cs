@@ -16,7 +16,7 @@ namespace ZENDENIX.Mobile.Shared
         public static List<string> SchoolLevelDescriptions(this SchoolViewModel school)
         {
             return ((SchoolLevelFlag[])Enum.GetValues(typeof(SchoolLevelFlag)))
-                        .Where(flag => flag != SchoolLevelFlag.Unknown && flag != SchoolLevelFlag.Any).Select(flag => flag.ToDescription()).ToList();
+                        .Where(flag => flag != SchoolLevelFlag.Unknown && flag != SchoolLevelFlag.Any && flag != SchoolLevelFlag.NotAssigned && school.SchoolLevel.HasFlag(flag)).Select(flag => flag.ToDescription()).ToList();
         }
     }
 }
