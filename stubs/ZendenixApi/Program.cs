@@ -567,7 +567,12 @@ namespace ZendenixApi
                 if (Prop(id) == null) return Results.NotFound();
                 var input = await Body<HomeFactsInputModel>(c.Request);
                 var overrides = U(c).State.FactOverrides.TryGetValue(id, out var o) ? o : U(c).State.FactOverrides[id] = new Dictionary<int, string>();
-                foreach (var f in input?.HomeFacts ?? new List<PropertyFactOverrideValueInputModel>())
+                var facts = input?.HomeFacts ?? new List<PropertyFactOverrideValueInputModel>();
+                // counts, sizes and years are numbers
+                var bad = facts.FirstOrDefault(f => new[] { 2, 3, 4, 5, 6, 8, 9 }.Contains(f.FactTypeId) && !string.IsNullOrWhiteSpace(f.Value)
+                    && !(decimal.TryParse(f.Value.Trim(), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out var n) && n >= 0));
+                if (bad != null) return Fail(400, $"'{bad.Value}' is not a valid value for this fact.");
+                foreach (var f in facts)
                     if (string.IsNullOrWhiteSpace(f.Value)) overrides.Remove(f.FactTypeId); else overrides[f.FactTypeId] = f.Value.Trim();
                 return Json(new object());
             });

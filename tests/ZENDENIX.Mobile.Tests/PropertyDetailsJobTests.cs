@@ -70,15 +70,17 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
     }
 
     [Fact]
-    public void Home_facts_changed_under_your_changes_are_saved_and_shown_on_reopening()
+    public void Home_facts_changed_under_your_changes_are_checked_saved_and_shown_on_reopening()
     {
         using var own = new ApiFixture();
         var data = Device.NewData();
         var output = Device.Run(own.Url, data, Open("541 Fenwick Road",
-            "type homefact_value_edittext:1 5", "tap save_button", "wait", "back", "wait",
+            "type homefact_value_edittext:1 four", "tap save_button", "wait", "type homefact_value_edittext:1 5", "tap save_button", "wait", "back", "wait",
             "type suggestion_list 541 Fenwick Road", "tap ambient_search_button", "wait"));
 
-        Assert.Contains("Your home facts changes have been saved", output);
+        var saves = Regex.Split(output, "\n> ").Where(x => x.StartsWith("tap save_button")).ToList();
+        Assert.Contains("toast: \"Error saving home facts\"", saves[0]);
+        Assert.Contains("Your home facts changes have been saved", saves[1]);
         var reopened = Device.Last(output);
         Assert.Matches("#homefact_key \"Bedrooms\"\\s+TextView #homefact_value \"4\"\\s+TextView #homefact_value_2 \"4\"\\s+EditText #homefact_value_edittext \"5\"", reopened);
         Assert.DoesNotContain("crash:", output);
