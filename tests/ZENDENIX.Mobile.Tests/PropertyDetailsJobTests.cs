@@ -1,6 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json;
 using Xunit;
+using ZENDENIX.Mobile.Shared;
+using ZENDENIX.Mobile.Shared.Sdk;
 
 namespace ZENDENIX.Mobile.Tests;
 
@@ -18,10 +24,24 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
 
     static string After(string output, string command) => Regex.Split(output, "\n> ").Last(s => s.StartsWith(command));
 
-    [Fact]
-    public void A_listed_property_shows_its_header_photos_sections_and_price_history()
+    /// <summary>The agent's recent properties, as the API stand-in keeps them.</summary>
+    static List<int> RecentPropertyIds(string apiUrl)
     {
-        var output = Device.Run(api.Url, Device.NewData(), Open("6026 Sable Avenue"));
+        using var http = new HttpClient();
+        var token = http.PostAsync(apiUrl + "/connect/token", new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["grant_type"] = "password", ["username"] = "agent@example.com", ["password"] = "Agent#2024", ["device_id"] = "tests"
+        })).Result.Content.ReadAsStringAsync().Result;
+        http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", JsonConvert.DeserializeObject<TokenAuthorizationResponse>(token).AccessToken);
+        var recent = http.GetStringAsync(apiUrl + "/v20190417/recent/properties?propertyMode=1&pageIndex=0&pageSize=10").Result;
+        return JsonConvert.DeserializeObject<RecentPropertiesViewModel>(recent).Properties.Select(p => p.PropertyId).ToList();
+    }
+
+    [Fact]
+    public void A_listed_property_shows_its_header_photos_sections_and_price_history_and_is_logged_to_recent()
+    {
+        using var own = new ApiFixture();
+        var output = Device.Run(own.Url, Device.NewData(), Open("6026 Sable Avenue"));
 
         var details = Device.Last(output);
         Assert.Contains("#actionbar_title \"6026 Sable Avenue\"", details);
@@ -38,6 +58,7 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
         Assert.Matches("#school_tv_name \"[^\"]+ Elementary School\"\\s+TextView #school_tv_level \"Level: Elementary\"", details);
         Assert.Matches("#text_description \"Price reduced\"\\s+TextView #text_listing_change \"-4.1 ?%\"\\s+TextView #text_listing_price \"\\$440,000\"", details);
         Assert.Matches("#text_description \"Listed\"\\s+TextView #text_listing_change \"—\"\\s+TextView #text_listing_price \"\\$459,000\"", details);
+        Assert.Equal(new[] { 1022 }, RecentPropertyIds(own.Url));
         Assert.DoesNotContain("crash:", output);
     }
 
