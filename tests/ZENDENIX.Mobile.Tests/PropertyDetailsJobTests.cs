@@ -41,7 +41,7 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
     public void A_listed_property_shows_its_header_photos_sections_and_price_history_and_is_logged_to_recent()
     {
         using var own = new ApiFixture();
-        var output = Device.Run(own.Url, Device.NewData(), Open("6026 Sable Avenue"));
+        var output = Device.Run(own.Url, Device.NewData(), Open("6026 Sable Avenue", "tap buttonAvmDetails"));
 
         var details = Device.Last(output);
         Assert.Contains("#actionbar_title \"6026 Sable Avenue\"", details);
@@ -50,6 +50,7 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
         Assert.Contains("#photo_pager_counter \"1/2\"", details);
         Assert.Contains("#primaryAttributes \"4 beds • 3 baths\"", details);
         Assert.Contains("#avm \"$425,000\"", details);
+        Assert.Contains("#avmRange \"$399,500 - $450,500\"", details);
         foreach (var section in new[] { "Open Houses", "Listing Details", "Description", "Location Details", "Home Facts", "Price Change History", "Prior Sales Transactions", "Schools", "Mortgage Records", "Tax Info" })
         {
             Assert.Contains($"#Title \"{section}\"", details);
