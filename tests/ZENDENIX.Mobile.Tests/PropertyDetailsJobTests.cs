@@ -64,14 +64,15 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
     }
 
     [Fact]
-    public void A_public_record_property_shows_its_records_without_listing_sections()
+    public void A_public_record_multi_unit_property_shows_its_records_and_units_without_listing_sections()
     {
-        var output = Device.Run(api.Url, Device.NewData(), Open("4613 Fenwick Road"));
+        var output = Device.Run(api.Url, Device.NewData(), Open("8889 Cobble Ridge Road"));
 
         var details = Device.Last(output);
         Assert.Contains("#propertyDetailsStatus \"Public Record\"", details);
-        Assert.Contains("sold 8/2011", details);
+        Assert.Contains("#propertyDetailsPricePerSize \"sold 2/2016\"", details);
         Assert.Contains("#Title \"Tax Info\"", details);
+        Assert.Equal(3, Regex.Matches(details, "TextView #unitNumber \"\\d\"\\s+TextView #textViewValue2 \"2 bd / 1 ba\"\\s+TextView #textViewValue3 \"700 - 900 sqft\"").Count);
         Assert.DoesNotContain("#Title \"Listing Details\"", details);
         Assert.DoesNotContain("#Title \"Price Change History\"", details);
         Assert.DoesNotContain("crash:", output);
