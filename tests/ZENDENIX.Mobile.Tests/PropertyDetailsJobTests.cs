@@ -75,6 +75,7 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
         Assert.Equal(3, Regex.Matches(details, "TextView #unitNumber \"\\d\"\\s+TextView #textViewValue2 \"2 bd / 1 ba\"\\s+TextView #textViewValue3 \"700 - 900 sqft\"").Count);
         Assert.DoesNotContain("#Title \"Listing Details\"", details);
         Assert.DoesNotContain("#Title \"Price Change History\"", details);
+        Assert.DoesNotContain("#buttonShowingTime", details);
         Assert.DoesNotContain("crash:", output);
     }
 
