@@ -597,7 +597,7 @@ namespace ZendenixApi
                 Prop(id) is not Property x ? Results.NotFound()
                     : x.Find(Q(c, "orgId"), Q(c, "listingId")) is Listing l && l.IsOnMarket
                     ? Json($"https://showings.service.example/schedule?mls={Uri.EscapeDataString(l.OrgId)}&listing={Uri.EscapeDataString(l.ListingId)}&agent={Uri.EscapeDataString(U(c).Email)}")
-                    : Json("")); // no active listing: no showing to schedule (the app hides the button)
+                    : Results.Content("", "application/json")); // no active listing: no showing to schedule (an empty answer: the app hides the button)
             p.MapGet("/{id:int}/valuateUrl", (HttpContext c, int id) => Prop(id) is Property x
                 ? Json($"https://valuate.service.example/property/{x.PropertyId}?mode={QInt(c, "propertyMode") ?? 1}&listing={Uri.EscapeDataString(x.Find(Q(c, "orgId"), Q(c, "listingId"))?.ListingId ?? "")}&criteria={QLong(c, "searchCriteriaId")}&user={U(c).UserId}")
                 : Results.NotFound());
