@@ -41,16 +41,18 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
     public void A_listed_property_shows_its_header_photos_sections_and_price_history_and_is_logged_to_recent()
     {
         using var own = new ApiFixture();
-        var output = Device.Run(own.Url, Device.NewData(), Open("6026 Sable Avenue", "tap buttonAvmDetails"));
+        var output = Device.Run(own.Url, Device.NewData(), Open("6026 Sable Avenue", "tap buttonAvmDetails", "tap toggle_overhead_view_button"));
 
         var details = Device.Last(output);
         Assert.Contains("#actionbar_title \"6026 Sable Avenue\"", details);
         Assert.Contains("#propertyDetailsStatus \"For Sale\"", details);
         Assert.Contains("#propertyDetailsPrice \"$440,000\"", details);
-        Assert.Contains("#photo_pager_counter \"1/2\"", details);
+        Assert.Contains("#photo_pager_counter \"1/2\"", After(output, "tap buttonAvmDetails"));
         Assert.Contains("#primaryAttributes \"4 beds • 3 baths\"", details);
         Assert.Contains("#avm \"$425,000\"", details);
         Assert.Contains("#avmRange \"$399,500 - $450,500\"", details);
+        Assert.Matches("TouchMapView #PropertyOverheadMap\\s+map: camera 38.949404,-104.682895 zoom 19, 1 markers", details);
+        Assert.Matches("TouchMapView #mapProperty\\s+map: camera 38.949404,-104.682895 zoom 16, 1 markers", details);
         foreach (var section in new[] { "Open Houses", "Listing Details", "Description", "Location Details", "Home Facts", "Price Change History", "Prior Sales Transactions", "Schools", "Mortgage Records", "Tax Info" })
         {
             Assert.Contains($"#Title \"{section}\"", details);
