@@ -19,7 +19,7 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
     public PropertyDetailsJobTests(ApiFixture api) => this.api = api;
 
     static string[] Open(string address, params string[] then) => Device.Signin("agent@example.com", "Agent#2024")
-        .Concat(new[] { "tap skip_welcome_wizard", "wait", "swipe ambientViewPager right", "type suggestion_list " + address, "tap ambient_search_button", "wait" })
+        .Concat(new[] { "tap skip_welcome_wizard", "wait", "swipe ambientViewPager right", "type suggestion_list " + address, "tap ambient_search_button", "wait", "wait" })
         .Concat(then).ToArray();
 
     static string After(string output, string command) => Regex.Split(output, "\n> ").Last(s => s.StartsWith(command));
@@ -133,7 +133,7 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
     public void ShowingTime_valuation_and_virtual_tour_open_the_web_page_for_the_property()
     {
         var output = Device.Run(api.Url, Device.NewData(), Open("6026 Sable Avenue",
-            "wait", "tap buttonShowingTime", "wait", "back", "wait", "tap virtual_tour", "wait", "back", "wait", "tap buttonAvm", "wait"));
+            "tap buttonShowingTime", "wait", "back", "wait", "tap virtual_tour", "wait", "back", "wait", "tap buttonAvm", "wait"));
 
         Assert.Contains("WebView #WebView url=https://showings.service.example/schedule?mls=HVMLS&listing=HV25022&agent=agent%40example.com", After(output, "tap buttonShowingTime"));
         Assert.Contains("WebView #WebView url=https://tours.service.example/HVMLS/HV25022", After(output, "tap virtual_tour"));
