@@ -568,7 +568,12 @@ namespace ZendenixApi
                 if (Prop(id) == null) return Results.NotFound();
                 var input = await Body<HomeFactsInputModel>(c.Request);
                 var overrides = U(c).State.FactOverrides.TryGetValue(id, out var o) ? o : U(c).State.FactOverrides[id] = new Dictionary<int, string>();
-                foreach (var f in input?.HomeFacts ?? new List<PropertyFactOverrideValueInputModel>())
+                var facts = input?.HomeFacts ?? new List<PropertyFactOverrideValueInputModel>();
+                // counts, sizes and years are numbers
+                var bad = facts.FirstOrDefault(f => new[] { 2, 3, 4, 5, 6, 8, 9 }.Contains(f.FactTypeId) && !string.IsNullOrWhiteSpace(f.Value)
+                    && !(decimal.TryParse(f.Value.Trim(), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out var n) && n >= 0));
+                if (bad != null) return Fail(400, $"'{bad.Value}' is not a valid value for this fact.");
+                foreach (var f in facts)
                     if (string.IsNullOrWhiteSpace(f.Value)) overrides.Remove(f.FactTypeId); else overrides[f.FactTypeId] = f.Value.Trim();
                 return Json(new object());
             });
@@ -590,9 +595,10 @@ namespace ZendenixApi
                 : Results.NotFound());
             p.MapGet("/{id:int}/orgId", (HttpContext c, int id) => Prop(id)?.Listings.FirstOrDefault(l => l.ListingId == Q(c, "listingId")) is Listing l ? Json(new OrgIdViewModel { OrgId = l.OrgId }) : Results.NotFound());
             p.MapGet("/{id:int}/showingTimeUrl", (HttpContext c, int id) =>
-                Prop(id)?.Find(Q(c, "orgId"), Q(c, "listingId")) is Listing l && l.IsOnMarket
+                Prop(id) is not Property x ? Results.NotFound()
+                    : x.Find(Q(c, "orgId"), Q(c, "listingId")) is Listing l && l.IsOnMarket
                     ? Json($"https://showings.service.example/schedule?mls={Uri.EscapeDataString(l.OrgId)}&listing={Uri.EscapeDataString(l.ListingId)}&agent={Uri.EscapeDataString(U(c).Email)}")
-                    : Fail(404, "No active listing to schedule a showing for."));
+                    : Results.Content("", "application/json")); // no active listing: no showing to schedule (an empty answer: the app hides the button)
             p.MapGet("/{id:int}/valuateUrl", (HttpContext c, int id) => Prop(id) is Property x
                 ? Json($"https://valuate.service.example/property/{x.PropertyId}?mode={QInt(c, "propertyMode") ?? 1}&listing={Uri.EscapeDataString(x.Find(Q(c, "orgId"), Q(c, "listingId"))?.ListingId ?? "")}&criteria={QLong(c, "searchCriteriaId")}&user={U(c).UserId}")
                 : Results.NotFound());

@@ -1,6 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json;
 using Xunit;
+using ZENDENIX.Mobile.Shared;
+using ZENDENIX.Mobile.Shared.Sdk;
 
 namespace ZENDENIX.Mobile.Tests;
 
@@ -13,44 +19,65 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
     public PropertyDetailsJobTests(ApiFixture api) => this.api = api;
 
     static string[] Open(string address, params string[] then) => Device.Signin("agent@example.com", "Agent#2024")
-        .Concat(new[] { "tap skip_welcome_wizard", "wait", "swipe ambientViewPager right", "type suggestion_list " + address, "tap ambient_search_button", "wait" })
+        .Concat(new[] { "tap skip_welcome_wizard", "wait", "swipe ambientViewPager right", "type suggestion_list " + address, "tap ambient_search_button", "wait", "wait" })
         .Concat(then).ToArray();
 
     static string After(string output, string command) => Regex.Split(output, "\n> ").Last(s => s.StartsWith(command));
 
-    [Fact]
-    public void A_listed_property_shows_its_header_photos_sections_and_price_history()
+    /// <summary>The agent's recent properties, as the API stand-in keeps them.</summary>
+    static List<int> RecentPropertyIds(string apiUrl)
     {
-        var output = Device.Run(api.Url, Device.NewData(), Open("6026 Sable Avenue"));
+        using var http = new HttpClient();
+        var token = http.PostAsync(apiUrl + "/connect/token", new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["grant_type"] = "password", ["username"] = "agent@example.com", ["password"] = "Agent#2024", ["device_id"] = "tests"
+        })).Result.Content.ReadAsStringAsync().Result;
+        http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", JsonConvert.DeserializeObject<TokenAuthorizationResponse>(token).AccessToken);
+        var recent = http.GetStringAsync(apiUrl + "/v20190417/recent/properties?propertyMode=1&pageIndex=0&pageSize=10").Result;
+        return JsonConvert.DeserializeObject<RecentPropertiesViewModel>(recent).Properties.Select(p => p.PropertyId).ToList();
+    }
+
+    [Fact]
+    public void A_listed_property_shows_its_header_photos_sections_and_price_history_and_is_logged_to_recent()
+    {
+        using var own = new ApiFixture();
+        var output = Device.Run(own.Url, Device.NewData(), Open("6026 Sable Avenue", "tap buttonAvmDetails", "tap toggle_overhead_view_button"));
 
         var details = Device.Last(output);
         Assert.Contains("#actionbar_title \"6026 Sable Avenue\"", details);
         Assert.Contains("#propertyDetailsStatus \"For Sale\"", details);
         Assert.Contains("#propertyDetailsPrice \"$440,000\"", details);
-        Assert.Contains("#photo_pager_counter \"1/2\"", details);
+        Assert.Contains("#photo_pager_counter \"1/2\"", After(output, "tap buttonAvmDetails"));
         Assert.Contains("#primaryAttributes \"4 beds • 3 baths\"", details);
         Assert.Contains("#avm \"$425,000\"", details);
+        Assert.Contains("#avmRange \"$399,500 - $450,500\"", details);
+        Assert.Matches("TouchMapView #PropertyOverheadMap\\s+map: camera 38.949404,-104.682895 zoom 19, 1 markers", details);
+        Assert.Matches("TouchMapView #mapProperty\\s+map: camera 38.949404,-104.682895 zoom 16, 1 markers", details);
         foreach (var section in new[] { "Open Houses", "Listing Details", "Description", "Location Details", "Home Facts", "Price Change History", "Prior Sales Transactions", "Schools", "Mortgage Records", "Tax Info" })
         {
             Assert.Contains($"#Title \"{section}\"", details);
         }
         Assert.Contains("#listingAgentName \"Agent: Ife Okonkwo\"", details);
+        Assert.Matches("#school_tv_name \"[^\"]+ Elementary School\"\\s+TextView #school_tv_level \"Level: Elementary\"", details);
         Assert.Matches("#text_description \"Price reduced\"\\s+TextView #text_listing_change \"-4.1 ?%\"\\s+TextView #text_listing_price \"\\$440,000\"", details);
         Assert.Matches("#text_description \"Listed\"\\s+TextView #text_listing_change \"—\"\\s+TextView #text_listing_price \"\\$459,000\"", details);
+        Assert.Equal(new[] { 1022 }, RecentPropertyIds(own.Url));
         Assert.DoesNotContain("crash:", output);
     }
 
     [Fact]
-    public void A_public_record_property_shows_its_records_without_listing_sections()
+    public void A_public_record_multi_unit_property_shows_its_records_and_units_without_listing_sections()
     {
-        var output = Device.Run(api.Url, Device.NewData(), Open("4613 Fenwick Road"));
+        var output = Device.Run(api.Url, Device.NewData(), Open("8889 Cobble Ridge Road"));
 
         var details = Device.Last(output);
         Assert.Contains("#propertyDetailsStatus \"Public Record\"", details);
-        Assert.Contains("sold 8/2011", details);
+        Assert.Contains("#propertyDetailsPricePerSize \"sold 2/2016\"", details);
         Assert.Contains("#Title \"Tax Info\"", details);
+        Assert.Equal(3, Regex.Matches(details, "TextView #unitNumber \"\\d\"\\s+TextView #textViewValue2 \"2 bd / 1 ba\"\\s+TextView #textViewValue3 \"700 - 900 sqft\"").Count);
         Assert.DoesNotContain("#Title \"Listing Details\"", details);
         Assert.DoesNotContain("#Title \"Price Change History\"", details);
+        Assert.DoesNotContain("#buttonShowingTime", details);
         Assert.DoesNotContain("crash:", output);
     }
 
@@ -69,15 +96,17 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
     }
 
     [Fact]
-    public void Home_facts_changed_under_your_changes_are_saved_and_shown_on_reopening()
+    public void Home_facts_changed_under_your_changes_are_checked_saved_and_shown_on_reopening()
     {
         using var own = new ApiFixture();
         var data = Device.NewData();
         var output = Device.Run(own.Url, data, Open("541 Fenwick Road",
-            "type homefact_value_edittext:1 5", "tap save_button", "wait", "back", "wait",
+            "type homefact_value_edittext:1 four", "tap save_button", "wait", "type homefact_value_edittext:1 5", "tap save_button", "wait", "back", "wait",
             "type suggestion_list 541 Fenwick Road", "tap ambient_search_button", "wait"));
 
-        Assert.Contains("Your home facts changes have been saved", output);
+        var saves = Regex.Split(output, "\n> ").Where(x => x.StartsWith("tap save_button")).ToList();
+        Assert.Contains("toast: \"Error saving home facts\"", saves[0]);
+        Assert.Contains("Your home facts changes have been saved", saves[1]);
         var reopened = Device.Last(output);
         Assert.Matches("#homefact_key \"Bedrooms\"\\s+TextView #homefact_value \"4\"\\s+TextView #homefact_value_2 \"4\"\\s+EditText #homefact_value_edittext \"5\"", reopened);
         Assert.DoesNotContain("crash:", output);
@@ -104,7 +133,7 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
     public void ShowingTime_valuation_and_virtual_tour_open_the_web_page_for_the_property()
     {
         var output = Device.Run(api.Url, Device.NewData(), Open("6026 Sable Avenue",
-            "wait", "tap buttonShowingTime", "wait", "back", "wait", "tap virtual_tour", "wait", "back", "wait", "tap buttonAvm", "wait"));
+            "tap buttonShowingTime", "wait", "back", "wait", "tap virtual_tour", "wait", "back", "wait", "tap buttonAvm", "wait"));
 
         Assert.Contains("WebView #WebView url=https://showings.service.example/schedule?mls=HVMLS&listing=HV25022&agent=agent%40example.com", After(output, "tap buttonShowingTime"));
         Assert.Contains("WebView #WebView url=https://tours.service.example/HVMLS/HV25022", After(output, "tap virtual_tour"));
