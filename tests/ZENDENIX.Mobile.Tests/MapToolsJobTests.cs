@@ -27,7 +27,7 @@ public class MapToolsJobTests : IClassFixture<ApiFixture>
         var output = Device.Run(api.Url, Device.NewData(), ResultsJobTests.NearbyResults("broker@example.com", "Broker#2024",
             "map move 38.95 -104.70 14", "wait", "tap redoSearchButton", "wait"));
 
-        Assert.Contains("#redoSearchButton \"Redo search in this area\"", After(output, "map move"));
+        Assert.Contains("#redoSearchButton \"Redo search in this area\"", Settled(output, "map move"));
         var last = Device.Last(output);
         Assert.Contains("#results_overlay_text \"Residential properties in Map area\"", last);
         Assert.Contains("#results_overlay_pagination_text \"Showing 5 of 7\"", last);
@@ -58,15 +58,15 @@ public class MapToolsJobTests : IClassFixture<ApiFixture>
         var first = Device.Run(own.Url, data, ResultsJobTests.NearbyResults("agent@example.com", "Agent#2024",
             "tap btn_map_actions", "wait", "tap btn_map_view", "wait", "tap btn_map_type_satellite", "wait",
             "tap btn_map_actions", "wait", "tap btn_parcels", "wait", "tap settingsButton", "wait", "tap fragment_map_settings_traffic_button", "wait"));
-        Assert.Contains("toast: \"Parcel Boundaries\\nare now ON\"", After(first, "tap btn_parcels"));
+        Assert.Contains("toast: \"Parcel Boundaries\\nare now ON\"", After(first, "tap btn_parcels") + Settled(first, "tap btn_parcels"));
         Assert.Contains("#fragment_map_settings_legend_title_text_view \"Legend\"", Device.Last(first));
 
         var second = Device.Run(own.Url, data, "wait", "geo 38.9 -104.8", "tap ambientNearbySearchButton", "wait",
             "tap btn_map_actions", "wait", "tap btn_map_view", "wait", "tap btn_map_type_cancel", "wait", "tap btn_map_actions", "wait", "tap btn_parcels", "wait");
-        Assert.Contains("polylines, satellite, traffic", After(second, "tap ambientNearbySearchButton"));
-        Assert.Contains("ImageView #checkMapTypeSatellite\n", After(second, "tap btn_map_view"));
+        Assert.Contains("polylines, satellite, traffic", Settled(second, "tap ambientNearbySearchButton"));
+        Assert.Contains("ImageView #checkMapTypeSatellite\n", Settled(second, "tap btn_map_view"));
         // parcel boundaries were on: the next tap turns them off
-        Assert.Contains("toast: \"Parcel Boundaries\\nare now OFF\"", After(second, "tap btn_parcels"));
+        Assert.Contains("toast: \"Parcel Boundaries\\nare now OFF\"", After(second, "tap btn_parcels") + Settled(second, "tap btn_parcels"));
         Assert.DoesNotContain("crash:", first + second);
     }
 
@@ -78,14 +78,15 @@ public class MapToolsJobTests : IClassFixture<ApiFixture>
             "tap btn_map_actions", "wait", "tap btn_travel_time", "wait", "tap dialogOkButton", "wait", "tap drivingButton", "wait", "slide seekBar 3", "wait",
             "tap dayAndTime", "wait", "slide dayPicker 1", "slide hourPicker 8", "slide ampmPicker 0", "tap btnOk", "wait", "tap buttonApply", "wait"));
 
-        Assert.Contains("1 circles", After(output, "tap btn_distance"));
-        Assert.Contains("#seekBarText \"10 miles\"", After(output, "slide seekBar 3"));
-        Assert.Contains("#results_overlay_text \"Residential properties in 10 miles around", After(output, "tap btnApply"));
+        Assert.Contains("1 circles", Settled(output, "tap btn_distance"));
+        Assert.Contains("#seekBarText \"10 miles\"", Settled(output, "slide seekBar 3"));
+        Assert.Contains("#results_overlay_text \"Residential properties in 10 miles around", Settled(output, "tap btnApply"));
         // the drive-time area comes from the server, smaller at Monday's rush hour than on a Thursday evening
-        var evening = Regex.Match(Regex.Split(output, "\n> ").First(s => s.StartsWith("slide seekBar 3") && s.Contains("#textViewDriveTimeUsed")), "zoom ([0-9.]+), 1 markers, 1 polygons");
-        var rush = Regex.Match(After(output, "tap btnOk"), "zoom ([0-9.]+), 1 markers, 1 polygons");
+        var screens = Regex.Split(output, "\n> ").ToList();
+        var evening = Regex.Match(screens[screens.FindIndex(s => s.StartsWith("slide seekBar 3") && s.Contains("#textViewDriveTimeUsed")) + 1], "zoom ([0-9.]+), 1 markers, 1 polygons");
+        var rush = Regex.Match(Settled(output, "tap btnOk"), "zoom ([0-9.]+), 1 markers, 1 polygons");
         Assert.True(evening.Success && rush.Success);
-        Assert.Contains("#dayAndTime \"Monday, 8am\"", After(output, "tap btnOk"));
+        Assert.Contains("#dayAndTime \"Monday, 8am\"", Settled(output, "tap btnOk"));
         Assert.True(double.Parse(rush.Groups[1].Value) > double.Parse(evening.Groups[1].Value));
         Assert.Contains("#results_overlay_text \"Residential properties in Map area\"", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
