@@ -1069,11 +1069,12 @@ namespace Device
             Invoke(() => Android.Gms.Location.FusedLocationProviderClient.SetCurrentLocation(latitude, longitude));
         }
 
-        public void Finger()
+        // `finger` touches the sensor with the enrolled finger, `finger wrong` with one it does not know.
+        public void Finger(bool recognized = true)
         {
             Invoke(() =>
             {
-                if (!Android.Hardware.Fingerprints.FingerprintManager.TouchSensor())
+                if (!Android.Hardware.Fingerprints.FingerprintManager.TouchSensor(recognized))
                 {
                     Note("finger: nothing is waiting for a fingerprint");
                 }
@@ -1118,7 +1119,7 @@ namespace Device
         // ---- the typed commands ---------------------------------------------------------------------
 
         public const string Help = "commands: screen | tap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
-            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | wait | quit";
+            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger [wrong] | map tap LAT LNG | map marker INDEX | wait | quit";
 
         // Runs one command line, lets the app settle and returns the screen (errors first).
         public string Execute(string line)
@@ -1196,7 +1197,7 @@ namespace Device
                     Geo(Number(words[1]), Number(words[2]));
                     break;
                 case "finger":
-                    Finger();
+                    Finger(words.Length < 2 || words[1] != "wrong");
                     break;
                 case "map":
                     Need(words, 3);

@@ -112,13 +112,22 @@ namespace Android.Hardware.Fingerprints
 
         // Host: the enrolled finger touches the sensor. The waiting authentication (if any, and not cancelled)
         // succeeds, its callback called on its handler's thread (the UI thread when none was given).
-        public static bool TouchSensor()
+        // A finger not enrolled (recognized false) is reported as failed and the authentication goes on waiting.
+        public static bool TouchSensor(bool recognized = true)
         {
             Pending current;
             lock (Gate)
             {
                 current = pending;
-                pending = null;
+                if (recognized)
+                {
+                    pending = null;
+                }
+            }
+            if (!recognized && current != null && (current.Cancel == null || !current.Cancel.IsCanceled))
+            {
+                Deliver(current, callback => callback.OnAuthenticationFailed());
+                return true;
             }
             if (current == null || (current.Cancel != null && current.Cancel.IsCanceled))
             {

@@ -1,5 +1,7 @@
 // Stand-in for Android.Widget.AdapterView, AbsListView, ListView, ExpandableListView and Spinner (Mono.Android).
-// They hold their adapter; LayoutRows (called by the host when the screen is read) asks it for each row's view.
+// They hold their adapter; LayoutRows (called by the host when the screen is read) asks it for each row's view when
+// the list needs laying out, as Android does: a new adapter, its NotifyDataSetChanged, a group expanded or collapsed,
+// or a different number of rows. Reading the screen again keeps the rows (an adapter's loading is not run again).
 // Positions are Android's: a ListView's header views come first, then the adapter's rows, then its footer views.
 using System;
 using System.Collections.Generic;
@@ -108,9 +110,32 @@ namespace Android.Widget
             return HeaderOrFooterAt(position);
         }
 
+        private bool rowsLaidOut;
+        private int laidOutCount = -1;
+
+        // Whether the rows of the last LayoutRows still stand (nothing asked for a new layout since).
+        internal bool RowsCurrent => rowsLaidOut && laidOutCount == Count;
+
+        internal void RowsDone()
+        {
+            rowsLaidOut = true;
+            laidOutCount = Count;
+        }
+
+        // The adapter's data changed, or the rows to show did: the next LayoutRows asks the adapter again.
+        internal void InvalidateRows()
+        {
+            rowsLaidOut = false;
+        }
+
         // Asks the adapter for every row's view and makes them this list's children.
         public override void LayoutRows()
         {
+            if (RowsCurrent)
+            {
+                LayoutChildRows();
+                return;
+            }
             ClearRows();
             IAdapter adapter = RawAdapter;
             if (adapter != null)
@@ -118,6 +143,7 @@ namespace Android.Widget
                 BuildRows(adapter, rows);
             }
             AttachRows();
+            RowsDone();
             LayoutChildRows();
         }
 
@@ -148,6 +174,7 @@ namespace Android.Widget
 
         internal void ClearRows()
         {
+            rowsLaidOut = false;
             foreach (View row in rows)
             {
                 if (row != null && row.Parent == this)
@@ -305,7 +332,15 @@ namespace Android.Widget
             get => adapter;
             set
             {
+                if (adapter is BaseAdapter old)
+                {
+                    old.DataSetChanged -= InvalidateRows;
+                }
                 adapter = value;
+                if (adapter is BaseAdapter now)
+                {
+                    now.DataSetChanged += InvalidateRows;
+                }
                 ClearRows();
             }
         }
@@ -579,6 +614,14 @@ namespace Android.Widget
 
         public void SetAdapter(IExpandableListAdapter adapter)
         {
+            if (expandableAdapter is BaseExpandableListAdapter old)
+            {
+                old.DataSetChanged -= InvalidateRows;
+            }
+            if (adapter is BaseExpandableListAdapter now)
+            {
+                now.DataSetChanged += InvalidateRows;
+            }
             expandableAdapter = adapter;
             expanded.Clear();
             ClearRows();
@@ -590,6 +633,7 @@ namespace Android.Widget
             {
                 return false;
             }
+            InvalidateRows();
             expandableAdapter?.OnGroupExpanded(groupPos);
             return true;
         }
@@ -600,6 +644,7 @@ namespace Android.Widget
             {
                 return false;
             }
+            InvalidateRows();
             expandableAdapter?.OnGroupCollapsed(groupPos);
             return true;
         }
@@ -656,6 +701,11 @@ namespace Android.Widget
                 base.LayoutRows();
                 return;
             }
+            if (RowsCurrent)
+            {
+                LayoutChildRows();
+                return;
+            }
             ClearRows();
             flat.Clear();
             List<View> built = new List<View>();
@@ -676,6 +726,7 @@ namespace Android.Widget
             }
             SetRows(built);
             AttachRows();
+            RowsDone();
             LayoutChildRows();
         }
 

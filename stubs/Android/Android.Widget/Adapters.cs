@@ -58,8 +58,12 @@ namespace Android.Widget
             return GetView(position, convertView, parent);
         }
 
+        // Lists showing this adapter lay their rows out again (see AdapterView.LayoutRows).
+        internal event Action DataSetChanged;
+
         public virtual void NotifyDataSetChanged()
         {
+            DataSetChanged?.Invoke();
         }
     }
 
@@ -263,8 +267,11 @@ namespace Android.Widget
         {
         }
 
+        internal event Action DataSetChanged;
+
         public virtual void NotifyDataSetChanged()
         {
+            DataSetChanged?.Invoke();
         }
     }
 

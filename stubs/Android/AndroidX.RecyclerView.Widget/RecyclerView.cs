@@ -38,7 +38,25 @@ namespace AndroidX.RecyclerView.Widget
         public void SetAdapter(Adapter adapter)
         {
             ClearRows();
+            if (CurrentAdapter != null)
+            {
+                CurrentAdapter.DataSetChanged -= InvalidateRows;
+            }
             CurrentAdapter = adapter;
+            if (adapter != null)
+            {
+                adapter.DataSetChanged += InvalidateRows;
+            }
+        }
+
+        // As Android: the holders are made and bound again when the adapter or its data changed, not each time the
+        // screen is read.
+        private bool rowsLaidOut;
+        private int laidOutCount = -1;
+
+        private void InvalidateRows()
+        {
+            rowsLaidOut = false;
         }
 
         public void SetLayoutManager(LayoutManager layout)
@@ -48,7 +66,14 @@ namespace AndroidX.RecyclerView.Widget
 
         public override void LayoutRows()
         {
+            if (rowsLaidOut && laidOutCount == (CurrentAdapter?.ItemCount ?? 0))
+            {
+                LayoutChildRows();
+                return;
+            }
             ClearRows();
+            rowsLaidOut = true;
+            laidOutCount = CurrentAdapter?.ItemCount ?? 0;
             Adapter adapter = CurrentAdapter;
             if (adapter != null)
             {
@@ -69,6 +94,7 @@ namespace AndroidX.RecyclerView.Widget
 
         private void ClearRows()
         {
+            rowsLaidOut = false;
             foreach (ViewHolder holder in holders)
             {
                 if (holder.ItemView.Parent == this)
@@ -101,8 +127,11 @@ namespace AndroidX.RecyclerView.Widget
                 return 0;
             }
 
+            internal event Action DataSetChanged;
+
             public void NotifyDataSetChanged()
             {
+                DataSetChanged?.Invoke();
             }
         }
 

@@ -1,4 +1,5 @@
-// Stand-in for Java.Security (Mono.Android): the "AndroidKeyStore" key store, kept in memory, and its exceptions.
+// Stand-in for Java.Security (Mono.Android): the "AndroidKeyStore" key store, kept in memory and in a file of the
+// device's data folder (keys survive a restart of the app, as on Android), and its exceptions.
 using System;
 using System.Collections.Generic;
 
@@ -40,6 +41,7 @@ namespace Java.Security
             EnsureLoaded();
             lock (Stores)
             {
+                ReadFile();
                 return Stores.TryGetValue(type, out var keys) && keys.TryGetValue(alias, out IKey key) ? key : null;
             }
         }
@@ -51,10 +53,12 @@ namespace Java.Security
             EnsureLoaded();
             lock (Stores)
             {
+                ReadFile();
                 if (Stores.TryGetValue(type, out var keys))
                 {
                     keys.Remove(alias);
                 }
+                WriteFile();
             }
         }
 
@@ -62,13 +66,62 @@ namespace Java.Security
         {
             lock (Stores)
             {
+                ReadFile();
                 if (!Stores.TryGetValue(type, out var keys))
                 {
                     keys = new Dictionary<string, IKey>();
                     Stores[type] = keys;
                 }
                 keys[alias] = key;
+                WriteFile();
             }
+        }
+
+        // The file of the data folder the keys are kept in, read once per run (Context.DataDirectory).
+        private static string file;
+
+        private static void ReadFile()
+        {
+            string path = System.IO.Path.Combine(Android.Content.Context.DataDirectory, "keystore");
+            if (file == path)
+            {
+                return;
+            }
+            file = path;
+            Stores.Clear();
+            if (!System.IO.File.Exists(path))
+            {
+                return;
+            }
+            foreach (string line in System.IO.File.ReadAllLines(path))
+            {
+                string[] parts = line.Split('\t');
+                if (parts.Length == 4)
+                {
+                    if (!Stores.TryGetValue(parts[0], out var keys))
+                    {
+                        keys = new Dictionary<string, IKey>();
+                        Stores[parts[0]] = keys;
+                    }
+                    keys[parts[1]] = new Javax.Crypto.SecretKey(parts[2], Convert.FromBase64String(parts[3]));
+                }
+            }
+        }
+
+        private static void WriteFile()
+        {
+            var lines = new List<string>();
+            foreach (var store in Stores)
+            {
+                foreach (var key in store.Value)
+                {
+                    if (key.Value is Javax.Crypto.SecretKey secret)
+                    {
+                        lines.Add(store.Key + "\t" + key.Key + "\t" + secret.Algorithm + "\t" + Convert.ToBase64String(secret.Material));
+                    }
+                }
+            }
+            System.IO.File.WriteAllLines(file, lines);
         }
 
         // Forgets every stored key (a new run of the host, e.g. a device without enrolled keys).
@@ -77,6 +130,7 @@ namespace Java.Security
             lock (Stores)
             {
                 Stores.Clear();
+                file = null;
             }
         }
 

@@ -60,8 +60,9 @@ namespace ZENDENIX.Mobile.Droid
                                 { "Fingerprint", model.FingerprintUsed.ToString() }
                             }
                         }, true);
-                        (activity as FingerprintActivityBase)?.TryFingerprintEnrollment(model);
-                        activity.RedirectToHome();
+                        // an enrollment goes home from its dialog (ProcessSuccess)
+                        if ((activity as FingerprintActivityBase)?.TryFingerprintEnrollment(model) != true)
+                            activity.RedirectToHome();
                     }
                     break;
                 case AuthEnums.AuthorizationStatus.PasswordOrEmailInvalid:

@@ -178,6 +178,10 @@ namespace ZENDENIX.Mobile.Droid.Activities {
             };
         }
 
+        protected override void ProcessSuccess(SigninDataResponse response, SigninModel model) {
+            this.RedirectToHome();
+        }
+
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) {
             if (requestCode == 1001 && (int)resultCode == (int)Result.Ok) 
                 Login();
