@@ -164,9 +164,9 @@ namespace ZendenixApi
             {
                 var user = store.UserByEmail(Q(c, "emailAddress"));
                 if (user == null) return Json(AuthEnums.ForgotPasswordStatus.UnknownEmail);
-                var token = Auth.RandomToken(12);
+                var token = Guid.NewGuid().ToString("N"); // the app reads its links lower-cased
                 store.ResetTokens[token] = (user.UserId, DateTime.UtcNow.AddHours(1));
-                Console.WriteLine($"[mail] password reset for {user.Email}: token {token}");
+                Console.WriteLine($"[mail] password reset for {user.Email}: token {token} https://www.propertydata.example/reset-password?tokentype=ResetPassword&token={token}");
                 return Json(AuthEnums.ForgotPasswordStatus.Success);
             });
             a.MapPost("/passwords/token/{token}/validate", (string token) =>
@@ -192,9 +192,9 @@ namespace ZendenixApi
                 if (store.Data.Users.Any(u => u.NrdsId == member.NrdsId)) return Json(new NrdsMemberStep1Response { SignupStatus = AuthEnums.SignUpStatus.DuplicateNrds });
                 var email = Q(c, "nrdsEmailAddress");
                 if (string.IsNullOrWhiteSpace(member.EmailAddress)) return Json(new NrdsMemberStep1Response { SignupStatus = AuthEnums.SignUpStatus.MissingNrdsEmail });
-                var token = Auth.RandomToken(12);
+                var token = Guid.NewGuid().ToString("N"); // the app reads its links lower-cased
                 store.SignUpTokens[token] = (member, DateTime.UtcNow.AddDays(2));
-                Console.WriteLine($"[mail] sign-up link for NRDS {member.NrdsId} to {member.EmailAddress}: token {token}");
+                Console.WriteLine($"[mail] sign-up link for NRDS {member.NrdsId} to {member.EmailAddress}: token {token} https://www.propertydata.example/create-account?token={token}");
                 var masked = string.Equals(email, member.EmailAddress, StringComparison.OrdinalIgnoreCase) ? member.EmailAddress : member.EmailAddress[0] + "***" + member.EmailAddress[member.EmailAddress.IndexOf('@')..];
                 return Json(new NrdsMemberStep1Response { SignupStatus = AuthEnums.SignUpStatus.EmailSent, ActualNrdsEmailAddress = masked });
             });

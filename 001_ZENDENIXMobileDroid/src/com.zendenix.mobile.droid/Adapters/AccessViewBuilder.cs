@@ -9,7 +9,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 	using ZENDENIX.Mobile.Shared;
 
 	/// <summary>
-	/// The "Access to ZENDENIX" section of the settings: the devices linked to the user's account, and the way to link or unlink them.
+	/// The "Access to ZENDENIX" section of the settings: the devices linked to the user's account, the way to link or unlink them, and changing the password.
 	/// </summary>
 	public class AccessViewBuilder : SettingsViewBuilderBase
 	{
@@ -27,6 +27,9 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 					intent.PutExtra(DeviceRegistrationActivity.EXTRA_EMAIL_ADDRESS, AuthContext.Profile?.PrimaryEmailAddress);
 					activity.StartActivityForResult(intent, DeviceRegistrationActivity.ACTIVITY_DEVICE_REGISTRATION_1);
 				};
+
+				view.FindViewById<Button>(Resource.Id.accessChangePasswordButton).Click += (sender, e) =>
+					ApplicationContext.Activity.StartActivity(new Intent(ApplicationContext.Activity, typeof(ChangePasswordActivity)));
 			}
 
 			return view;

@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace ZENDENIX.Mobile.Tests;
+
+/// <summary>The links the API stand-in mails (its "[mail]" lines on the console of the process it runs in).</summary>
+static class Mail
+{
+    static readonly List<string> lines = new();
+
+    static Mail() => Console.SetOut(new Tee(Console.Out));
+
+    /// <summary>The link of the last mail whose line holds the text.</summary>
+    public static string Link(string about)
+    {
+        lock (lines)
+        {
+            var line = lines.LastOrDefault(l => l.Contains(about));
+            Assert.True(line != null, "no mail about " + about);
+            return line.Split(' ').Last();
+        }
+    }
+
+    public static void Listen() { }
+
+    sealed class Tee : TextWriter
+    {
+        readonly TextWriter inner;
+        readonly StringBuilder line = new();
+
+        public Tee(TextWriter inner) => this.inner = inner;
+
+        public override Encoding Encoding => inner.Encoding;
+
+        public override void Write(char value)
+        {
+            inner.Write(value);
+            if (value == '\n')
+            {
+                lock (lines) lines.Add(line.ToString().TrimEnd('\r'));
+                line.Clear();
+            }
+            else
+            {
+                line.Append(value);
+            }
+        }
+    }
+}
+
+static class Screens
+{
+    /// <summary>The screen printed after the first command that starts with the text.</summary>
+    public static string After(string output, string command) => Regex.Split(output, "\n> ").First(s => s.StartsWith(command));
+
+    public static string[] Home(string email, string password) =>
+        Device.Signin(email, password).Concat(new[] { "tap skip_welcome_wizard", "wait" }).ToArray();
+
+    public static readonly string[] SignOut = { "tap ambientSettingsButton", "tap btnlogout", "wait" };
+}
+
+/// <summary>The account jobs beyond signing in, each run from the app's start on the Device against the API stand-in.</summary>
+[Collection("Device")]
+public class AccountJobTests : IClassFixture<ApiFixture>
+{
+    readonly ApiFixture api;
+
+    public AccountJobTests(ApiFixture api)
+    {
+        this.api = api;
+        Mail.Listen();
+    }
+
+    [Fact]
+    public void Fingerprint_enrolled_at_sign_in_signs_in_on_the_next_start()
+    {
+        var data = Device.NewData();
+        var first = Device.Run(api.Url, data, new[] { "type login_email agent@example.com", "type login_password Agent#2024", "check UseFingerprint", "tap login_submit", "wait", "finger", "wait" }
+            .Concat(new[] { "tap skip_welcome_wizard", "wait" }).Concat(Screens.SignOut).ToArray());
+        Assert.Contains("-- dialog FingerprintAuthenticationDialog", Screens.After(first, "wait"));
+        Assert.Contains("== WelcomeActivity", Screens.After(first, "finger"));
+
+        var second = Device.Run(api.Url, data, "tap RequestFingerprintButton", "finger wrong", "finger", "wait");
+        Assert.Contains("ImageButton #RequestFingerprintButton", second.Split("\n> ")[0]);
+        Assert.Contains("toast: \"Fingerprint not recognized. Try again.\"", Screens.After(second, "finger wrong"));
+        Assert.StartsWith("== SecureActivity", Device.Last(second).Split('\n')[1]);
+        Assert.DoesNotContain("crash:", first + second);
+    }
+
+    [Fact]
+    public void Signing_out_goes_to_login_and_the_next_start_stays_there()
+    {
+        var data = Device.NewData();
+        var output = Device.Run(api.Url, data, Screens.Home("agent@example.com", "Agent#2024").Concat(Screens.SignOut).ToArray());
+        Assert.Contains("Button #btnlogout \"Sign Out\"", Screens.After(output, "tap ambientSettingsButton"));
+        Assert.StartsWith("== LoginActivity", Device.Last(output).Split('\n')[1]);
+
+        var next = Device.Run(api.Url, data, "wait");
+        Assert.StartsWith("== LoginActivity", Device.Last(next).Split('\n')[1]);
+        Assert.DoesNotContain("crash:", output + next);
+    }
+
+    [Fact]
+    public void A_forgotten_password_is_reset_from_the_mailed_link_once()
+    {
+        using var own = new ApiFixture();
+        var data = Device.NewData();
+        var sent = Device.Run(own.Url, data, "tap login_forgot_password_link", "type emailText agent@example.com", "tap nextButton", "wait");
+        Assert.Contains("== ResetPasswordEmailSentActivity", Device.Last(sent));
+        var link = Mail.Link("password reset for agent@example.com");
+
+        var output = Device.Run(own.Url, data, "open " + link, "wait",
+            "type resetPasswordNewPasswordText password1", "type resetPasswordNewPasswordConfirmText password1", "tap resetPasswordSaveButton",
+            "tap resetPasswordNewPasswordGenerateButton", "wait", "tap resetPasswordSaveButton", "wait", "open " + link, "wait");
+        Assert.Contains("== ResetPasswordNewPasswordActivity", Screens.After(output, "wait"));
+        Assert.Contains("TextView #text1 \"At least 8 characters\"", Screens.After(output, "wait"));
+        Assert.Contains("error=\"Your new password is too weak.\"", Screens.After(output, "tap resetPasswordSaveButton"));
+        Assert.Matches("EditText #resetPasswordNewPasswordText \"[A-Za-z]+[0-9]+", Screens.After(output, "tap resetPasswordNewPasswordGenerateButton"));
+        Assert.Contains("== WelcomeActivity", Regex.Split(output, "\n> ").Where(s => s.StartsWith("wait")).ElementAt(2));
+        Assert.Contains("== ResetPasswordInvalidTokenActivity", Device.Last(output));
+        Assert.DoesNotContain("crash:", sent + output);
+    }
+
+    [Fact]
+    public void Changing_the_password_from_the_access_settings_needs_the_current_one_and_holds_for_the_next_sign_in()
+    {
+        using var own = new ApiFixture();
+        var output = Device.Run(own.Url, Device.NewData(), Screens.Home("agent@example.com", "Agent#2024").Concat(new[]
+        {
+            "tap ambientSettingsButton", "item cblegalFooterItems 3", "wait", "screen", "tap accessChangePasswordButton",
+            "type currentPasswordText wrong", "type newPasswordText Brandnew#2025", "type newPasswordConfirmText Brandnew#2025", "tap updateButton", "wait",
+            "type currentPasswordText Agent#2024", "tap updateButton", "wait"
+        }).Concat(Screens.SignOut).Concat(Device.Signin("agent@example.com", "Agent#2024")).ToArray());
+
+        Assert.Contains("(this device)", Screens.After(output, "screen"));
+        Assert.DoesNotContain("Fetching devices...", Screens.After(output, "screen")); // printing the screen does not load the devices again
+        Assert.Contains("error=\"Your current password is invalid.\"", Screens.After(output, "tap updateButton"));
+        Assert.Contains("toast: \"Your password has been changed\"", Regex.Split(output, "\n> ").Where(s => s.StartsWith("tap updateButton")).Last());
+        Assert.Contains("Invalid email or password", Device.Last(output));
+
+        var again = Device.Run(own.Url, Device.NewData(), Device.Signin("agent@example.com", "Brandnew#2025"));
+        Assert.Contains("== WelcomeActivity", Device.Last(again));
+        Assert.DoesNotContain("crash:", output + again);
+    }
+}
