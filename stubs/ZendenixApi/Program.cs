@@ -187,7 +187,9 @@ namespace ZendenixApi
             a.MapPost("/sign-up/validate-and-send-email", (HttpContext c) =>
             {
                 var nrdsId = QInt(c, "nrdsId");
-                var member = store.Data.NrdsMembers.FirstOrDefault(m => m.NrdsId == nrdsId && string.Equals(m.LastName, Q(c, "nrdsLastName")?.Trim(), StringComparison.OrdinalIgnoreCase));
+                // the app sends the NRDS id, or else the e-mail address the member is known by
+                var member = store.Data.NrdsMembers.FirstOrDefault(m => (nrdsId == null ? string.Equals(m.EmailAddress, Q(c, "nrdsEmailAddress")?.Trim(), StringComparison.OrdinalIgnoreCase) : m.NrdsId == nrdsId)
+                    && string.Equals(m.LastName, Q(c, "nrdsLastName")?.Trim(), StringComparison.OrdinalIgnoreCase));
                 if (member == null) return Json(new NrdsMemberStep1Response { SignupStatus = AuthEnums.SignUpStatus.NrdsIdNotFound });
                 if (store.Data.Users.Any(u => u.NrdsId == member.NrdsId)) return Json(new NrdsMemberStep1Response { SignupStatus = AuthEnums.SignUpStatus.DuplicateNrds });
                 var email = Q(c, "nrdsEmailAddress");

@@ -147,4 +147,34 @@ public class AccountJobTests : IClassFixture<ApiFixture>
         Assert.Contains("== WelcomeActivity", Device.Last(again));
         Assert.DoesNotContain("crash:", output + again);
     }
+
+    [Fact]
+    public void A_new_NRDS_member_signs_up_in_four_steps_from_the_mailed_link()
+    {
+        using var own = new ApiFixture();
+        var data = Device.NewData();
+        var step1 = Device.Run(own.Url, data, "tap login_sign_up_link", "type lastNameText Pereira", "check provideNrdsIdButton", "type nrdsIdText 300300399", "tap submitStep1", "wait",
+            "type nrdsIdText 300300301", "tap submitStep1", "wait");
+        Assert.Contains("#errorMessageText \"We couldn't find your REALTOR® credentials", Screens.After(step1, "wait"));
+        Assert.Contains("== SignupEmailSentActivity", Device.Last(step1));
+        var link = Mail.Link("sign-up link for NRDS 300300301");
+
+        var output = Device.Run(own.Url, data, "open " + link, "wait", "type password Jonah#20255", "type passwordConfirm Jonah#20255", "tap nextButtonStep2", "wait",
+            "tap v_agent_id_add_another_container", "wait", "item v_state_select 1", "wait", "item v_organization_select 1", "wait",
+            "type v_agent_id_text HV1002", "tap v_listing_source_add", "wait", "tap v_step_3_next", "wait",
+            "type editProfileMobile 7195550177", "tap profileUpdateButton", "wait");
+        Assert.Contains("EditText #firstName \"Jonah\"", Screens.After(output, "wait"));
+        Assert.Contains("#item_text \"Agent ID: HV1009\"", Screens.After(output, "tap nextButtonStep2"));
+        Assert.Contains("TextView #android:Text1 \"Colorado\"", Screens.After(output, "item v_state_select"));
+        Assert.Contains("toast: \"Error validating Agent ID\"", Screens.After(output, "tap v_listing_source_add"));
+        Assert.Contains("\"Agent ID: HV1002 (not verified)\"", Screens.After(output, "tap v_listing_source_add"));
+        Assert.Contains("#editProfileMobile \"(719) 555-0177\"", Screens.After(output, "type editProfileMobile"));
+        Assert.Contains("== WelcomeActivity", Screens.After(output, "tap profileUpdateButton"));
+
+        var again = Device.Run(own.Url, Device.NewData(), Device.Signin("newagent@example.com", "Jonah#20255"));
+        Assert.Contains("== WelcomeActivity", Device.Last(again));
+        var spent = Device.Run(own.Url, Device.NewData(), "open " + link, "wait");
+        Assert.Contains("== SignupInvalidTokenActivity", Device.Last(spent));
+        Assert.DoesNotContain("crash:", step1 + output + again + spent);
+    }
 }
