@@ -731,7 +731,7 @@ namespace Device
         // ---- finding views --------------------------------------------------------------------------
 
         // The visible view with this Resource.Id name ("name" or "name:N" for the N-th, from 0), in the
-        // top dialog first, then the activity.
+        // top dialog first, then the activity; a view without id by its class name.
         public View Find(string name)
         {
             return Invoke(() =>
@@ -744,7 +744,9 @@ namespace Device
                     name = name.Substring(0, colon);
                 }
                 int id = Resources.IdOf(name);
-                if (id == 0)
+                // a view the app made without an id is named by its class ("ImageButton:1")
+                bool byType = id == 0 && Roots().Any(root => ScreenPrinter.Visible(root).Any(v => v.Id == 0 && v.GetType().Name == name));
+                if (id == 0 && !byType)
                 {
                     throw new DeviceException("no id named '" + name + "' in Resource.Id");
                 }
@@ -753,8 +755,8 @@ namespace Device
                 foreach (View root in Roots())
                 {
                     Printer.LayoutRows(root);
-                    found.AddRange(ScreenPrinter.Visible(root).Where(v => v.Id == id));
-                    hidden |= root.FindViewById(id) != null;
+                    found.AddRange(ScreenPrinter.Visible(root).Where(v => byType ? v.Id == 0 && v.GetType().Name == name : v.Id == id));
+                    hidden |= !byType && root.FindViewById(id) != null;
                 }
                 if (index < found.Count)
                 {

@@ -69,7 +69,7 @@ namespace ZendenixApi
 
         /// <summary>What the screens before sign-in ask for: the app's config (password rules), a sample password, the MLS organisations.</summary>
         private static bool IsOpenBeforeSignIn(PathString path) =>
-            path == "/v20190417/settings/config" || path == "/v20190417/users/passwords/sample" || path.StartsWithSegments("/v20190417/orgs");
+            path == "/v20190417/settings/config" || path == "/v20190417/users/passwords/sample" || path == "/v20190417/content/maintenanceMessages" || path.StartsWithSegments("/v20190417/orgs");
         private static string Base(HttpContext c) => $"{c.Request.Scheme}://{c.Request.Host}";
         private static string Q(HttpContext c, string name) => c.Request.Query[name].FirstOrDefault();
         private static int? QInt(HttpContext c, string name) => int.TryParse(Q(c, name), out var v) ? v : null;
@@ -115,6 +115,7 @@ namespace ZendenixApi
             });
 
             MapToken(app);
+            Maintenance.Map(app, store);
             var v = app.MapGroup("/v20190417");
             MapAccounts(v.MapGroup("/accounts"));
             MapFiles(v);

@@ -177,4 +177,54 @@ public class AccountJobTests : IClassFixture<ApiFixture>
         Assert.Contains("== SignupInvalidTokenActivity", Device.Last(spent));
         Assert.DoesNotContain("crash:", step1 + output + again + spent);
     }
+
+    [Fact]
+    public void The_promotions_open_each_page_and_a_video_goes_full_screen()
+    {
+        var output = Device.Run(api.Url, Device.NewData(), "tap login_promo_button", "tap realtors", "back", "tap valmetec", "wait", "tap videoView", "tap ImageButton", "wait",
+            "back", "back", "tap eLearning");
+        Assert.Contains("== PromosActivity", Screens.After(output, "tap login_promo_button"));
+        Assert.Contains("TextView #realtorName \"Ellen Brooks\"", Screens.After(output, "tap realtors"));
+        Assert.Contains("FullScreenMediaController", Screens.After(output, "tap videoView"));
+        Assert.Contains("== FullScreenVideoActivity", Screens.After(output, "tap ImageButton"));
+        Assert.Contains("== PromosZENDENIXActivity", Regex.Split(output, "\n> ").Where(s => s.StartsWith("back")).ElementAt(1));
+        Assert.Contains("== PromosELearningActivity", Device.Last(output));
+        Assert.Contains("WebView #webView url=http", Device.Last(output));
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
+    public void The_welcome_guide_pages_through_to_the_home_and_opens_again_from_the_settings()
+    {
+        var swipes = Enumerable.Repeat("swipe pager left", 10);
+        var output = Device.Run(api.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024").Concat(swipes)
+            .Concat(new[] { "tap action_step_close", "wait", "tap ambientSettingsButton", "item cblegalFooterItems 0" }).ToArray());
+        var pages = Regex.Split(output, "\n> ").Where(s => s.StartsWith("swipe")).ToList();
+        Assert.Contains("ViewPager #pager page 1 of 11", pages[0]);
+        Assert.Contains("#wizard_step_title \"Reports\"", pages[6]);
+        Assert.Contains("Button #action_step_close \"Get Started\"", pages[9]);
+        Assert.StartsWith("== SecureActivity", Screens.After(output, "tap action_step_close").Split('\n')[1]);
+        Assert.Contains("== WelcomeActivity", Device.Last(output));
+        Assert.Contains("ViewPager #pager page 0 of 11", Device.Last(output));
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
+    public void A_current_maintenance_message_shows_on_login_and_home_and_a_blocking_one_locks_the_app()
+    {
+        using var own = new ApiFixture();
+        using var http = new System.Net.Http.HttpClient();
+        http.PostAsync(own.Url + "/admin/maintenanceMessages/2/current", null).Result.EnsureSuccessStatusCode();
+        var data = Device.NewData();
+        var output = Device.Run(own.Url, data, new[] { "tap okButton" }.Concat(Screens.Home("agent@example.com", "Agent#2024")).ToArray());
+        Assert.Contains("TextView #message \"Scheduled maintenance this Sunday 2-4 AM MT.\"", output.Split("\n> ")[0]);
+        Assert.Contains("TextView #message \"Scheduled maintenance this Sunday 2-4 AM MT.\"", Device.Last(output));
+        Assert.StartsWith("== SecureActivity", Device.Last(output).Split('\n')[1]);
+
+        http.PostAsync(own.Url + "/admin/maintenanceMessages/3/current", null).Result.EnsureSuccessStatusCode();
+        var locked = Device.Run(own.Url, data, "wait");
+        Assert.Contains("== ErrorLockedActivity", Device.Last(locked));
+        Assert.Contains("#error_body \"ZENDENIX is down for an upgrade. Please try again in an hour.\"", Device.Last(locked));
+        Assert.DoesNotContain("crash:", output + locked);
+    }
 }

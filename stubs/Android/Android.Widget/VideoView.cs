@@ -1,5 +1,5 @@
 // Stand-in for Android.Widget.VideoView and MediaController (Mono.Android): nothing plays; a video is prepared
-// (Prepared, with its MediaPlayer as sender) on the UI queue after it is set.
+// (Prepared, with its MediaPlayer as sender) on the UI queue after it is set; a tap on the video shows its controller.
 using System;
 using Android.Content;
 using Android.Runtime;
@@ -54,9 +54,34 @@ namespace Android.Widget
             });
         }
 
+        private bool touchShowsController;
+
+        // As Android's attachMediaController: the controller is anchored to the video's parent, and a touch on the
+        // video shows or hides it.
         public void SetMediaController(MediaController controller)
         {
+            MediaController?.Hide();
             MediaController = controller;
+            controller?.SetAnchorView(Parent as View ?? this);
+            if (!touchShowsController)
+            {
+                touchShowsController = true;
+                Click += (sender, e) =>
+                {
+                    if (MediaController == null)
+                    {
+                        return;
+                    }
+                    if (MediaController.IsShowing)
+                    {
+                        MediaController.Hide();
+                    }
+                    else
+                    {
+                        MediaController.Show();
+                    }
+                };
+            }
         }
 
         public void Start()
@@ -97,19 +122,27 @@ namespace Android.Widget
         public View AnchorView { get; private set; }
         public bool IsShowing { get; private set; }
 
+        // As Android, anchoring builds the controller's views anew (a subclass adds its own after).
         public virtual void SetAnchorView(View view)
         {
             AnchorView = view;
+            RemoveAllViews();
         }
 
+        // Shown over its anchor: here, a child of the anchor while it shows.
         public virtual void Show()
         {
             IsShowing = true;
+            if (Parent == null && AnchorView is ViewGroup anchor)
+            {
+                anchor.AddView(this);
+            }
         }
 
         public virtual void Hide()
         {
             IsShowing = false;
+            (Parent as ViewGroup)?.RemoveView(this);
         }
     }
 }
