@@ -271,6 +271,7 @@ namespace Android.Content
         {
             return "Intent { " + (Action != null ? "act=" + Action + " " : string.Empty)
                 + (Data != null ? "dat=" + Data + " " : string.Empty)
+                + (Type != null ? "typ=" + Type + " " : string.Empty)
                 + (Component != null ? "cmp=" + Component.FlattenToString() + " " : string.Empty)
                 + (extras != null ? "(has extras) " : string.Empty) + "}";
         }

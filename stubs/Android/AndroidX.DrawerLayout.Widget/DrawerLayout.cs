@@ -1,4 +1,5 @@
-// Stand-in for AndroidX.DrawerLayout.Widget.DrawerLayout (Xamarin.AndroidX.DrawerLayout): it knows which drawers are open and tells its listeners.
+// Stand-in for AndroidX.DrawerLayout.Widget.DrawerLayout (Xamarin.AndroidX.DrawerLayout): it knows which drawers are open and tells its listeners;
+// a swipe to the left (Device) closes them.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -62,6 +63,19 @@ namespace AndroidX.DrawerLayout.Widget
             {
                 listener.OnDrawerSlide(drawerView, 0f);
                 listener.OnDrawerClosed(drawerView);
+            }
+        }
+
+        // The Device's swipe: to the left drags the open drawers shut, as a user does.
+        public void Swipe(bool toNext)
+        {
+            if (!toNext)
+            {
+                return;
+            }
+            foreach (View drawerView in new List<View>(open))
+            {
+                CloseDrawer(drawerView);
             }
         }
 

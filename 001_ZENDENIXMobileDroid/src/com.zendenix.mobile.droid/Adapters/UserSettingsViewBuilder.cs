@@ -74,7 +74,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 						settings.AmbientOverrideLocationLatitude = search.Location.Centroid.Latitude;
 						settings.AmbientOverrideLocationLongitude = search.Location.Centroid.Longitude;
 						overrideLocationIsDirty = false;
-					}, false, true);
+					}, false, true, false); // keep the chosen location in the box: clearing it would count as a new, empty, location
 
 				SetupEvents();
 				BuildSwitches();
