@@ -240,6 +240,12 @@ namespace Device
                     break;
                 case Android.Webkit.WebView web when web.Url != null:
                     line.Append(" url=").Append(web.Url);
+                    if (web.Data != null)
+                    {
+                        // the page's text, as a reader sees it
+                        string page = System.Net.WebUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Replace(web.Data, "<(style|script)[^>]*>.*?</\\1>|<[^>]*>", " ", System.Text.RegularExpressions.RegexOptions.Singleline | System.Text.RegularExpressions.RegexOptions.IgnoreCase));
+                        line.Append(" text=\"").Append(Clip(System.Text.RegularExpressions.Regex.Replace(page, "\\s+", " ").Trim())).Append('"');
+                    }
                     break;
                 case AndroidX.ViewPager.Widget.ViewPager pager when pager.Adapter != null:
                     line.Append(" page ").Append(pager.CurrentItem.ToString(CultureInfo.InvariantCulture)).Append(" of ").Append(pager.Adapter.Count.ToString(CultureInfo.InvariantCulture));

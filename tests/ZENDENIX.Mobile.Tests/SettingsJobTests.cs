@@ -70,4 +70,69 @@ public class SettingsJobTests : IClassFixture<ApiFixture>
         Assert.Contains("#indicator_neighborhood \"80911, CO\"", settings);
         Assert.DoesNotContain("crash:", output + again);
     }
+
+    [Fact]
+    public void The_wrench_opens_the_drawer_whose_groups_open_their_sections_including_the_MLS_sources()
+    {
+        var data = Home(api.Url, "agent@example.com", "Agent#2024");
+        var output = Device.Run(api.Url, data, Section(1, "item cblegalFooterItems 1", "item cblegalFooterItems 3", "wait", "item cblegalFooterItems 3", "item cblegalFooterItems 4", "wait"));
+        var drawer = Screens.After(output, "tap ambientSettingsButton");
+        foreach (var group in new[] { "Welcome Guide", "Profile", "User Settings", "Access to ZENDENIX", "MLS / CIE Sources", "FAQs", "Legal" })
+        {
+            Assert.Contains("TextView #Title \"" + group + "\"", drawer);
+        }
+        Assert.DoesNotContain("\"Testing\"", drawer); // not for a profile without the testing permission
+        Assert.Contains("Button #btnlogout \"Sign Out\"", drawer);
+        Assert.Contains("#profile_realtor_name_text \"Avery Lindqvist\"", Screens.After(output, "wait"));
+        Assert.Contains("#accessDevicesList \"Zendenix Console Device (this device)\"", Regex.Split(output, "\n> ").Where(s => s.StartsWith("wait")).ElementAt(1));
+        var sources = Device.Last(output);
+        Assert.Contains("#item_label \"Harrow Vale Regional MLS\"", sources);
+        Assert.Contains("#item_text \"Agent ID: HV1001", sources);
+        Assert.Contains("#item_label \"Kestrel County Commercial Exchange\"", sources);
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
+    public void The_FAQs_and_each_legal_document_open_with_their_text()
+    {
+        var data = Home(api.Url, "agent@example.com", "Agent#2024");
+        var output = Device.Run(api.Url, data, "tap ambientSettingsButton", "item cblegalFooterItems 5", "wait", "back", "item cblegalFooterItems 6", "wait",
+            "tap legalPrivacyButton", "tap legalCaPolicyButton");
+        Assert.Contains("== SettingsTextActivity", Screens.After(output, "item cblegalFooterItems 5"));
+        Assert.Contains("#textViewText \"Frequently asked questions", Screens.After(output, "item cblegalFooterItems 5"));
+        Assert.Contains("== SettingsLegalActivity", Screens.After(output, "item cblegalFooterItems 6"));
+        Assert.Contains("text=\"1. Introduction Welcome to the Brightfield Data", Screens.After(output, "item cblegalFooterItems 6"));
+        Assert.Contains("We at ZENDENIX recognize and respect the privacy expectations", Screens.After(output, "tap legalPrivacyButton"));
+        Assert.Contains("text=\"PRIVACY NOTICE FOR CALIFORNIA RESIDENTS", Device.Last(output));
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
+    public void Testing_settings_show_for_a_tester_are_saved_read_back_and_a_new_environment_signs_out()
+    {
+        using var own = new ApiFixture();
+        var data = Home(own.Url, "tester@example.com", "Tester#2024");
+        var output = Device.Run(own.Url, data, Section(7, "slide testSettingSliderCheckReportsEvery 4", "swipe drawerLayout left", "wait"));
+        Assert.Contains("TextView #Title \"Testing\"", Screens.After(output, "tap ambientSettingsButton"));
+        Assert.Contains("#testSettingSliderCheckReportsEveryValue \"5 mins\"", Screens.After(output, "slide"));
+        Assert.Contains("toast: \"Your test settings have been updated\"", Screens.After(output, "swipe"));
+
+        var again = Device.Run(own.Url, data, Section(7, "tap settingEnvironmentStageButton", "swipe drawerLayout left", "wait"));
+        Assert.Contains("SeekBar #testSettingSliderCheckReportsEvery progress=4/59", Screens.After(again, "wait"));
+        Assert.StartsWith("== LoginActivity", Device.Last(again).Split('\n')[1]);
+        Assert.DoesNotContain("crash:", output + again);
+    }
+
+    [Fact]
+    public void Support_is_called_from_login_and_the_settings_and_the_help_desk_added_to_the_contacts()
+    {
+        var login = Device.Run(api.Url, Device.NewData(), "tap contact_customer_support_link");
+        Assert.Contains("intent: android.intent.action.DIAL tel:5550100123", Device.Last(login));
+
+        var data = Home(api.Url, "agent@example.com", "Agent#2024");
+        var output = Device.Run(api.Url, data, "tap ambientSettingsButton", "tap contactAddButton", "tap contactCallButton");
+        Assert.Contains("toast: \"ZENDENIX Help Desk has been added to your contacts.\"", Screens.After(output, "tap contactAddButton"));
+        Assert.Contains("intent: android.intent.action.DIAL tel:5550100123", Device.Last(output));
+        Assert.DoesNotContain("crash:", login + output);
+    }
 }

@@ -10,6 +10,7 @@ namespace Android
             public const string Camera = "android.permission.CAMERA";
             public const string ReadContacts = "android.permission.READ_CONTACTS";
             public const string RecordAudio = "android.permission.RECORD_AUDIO";
+            public const string WriteContacts = "android.permission.WRITE_CONTACTS";
             public const string WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE";
         }
     }
