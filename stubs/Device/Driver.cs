@@ -103,6 +103,8 @@ namespace Device
                         }
                     }
                 }
+                // the app's own files (.NET's LocalApplicationData: on Android the app's files folder) live in the device's data folder
+                System.Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(DataDirectory, "files")).FullName);
                 App = this.options.App ?? Assembly.Load("ZENDENIX.Mobile.Droid");
                 Resources = new AppResources(App);
                 Inflater = new Inflater(Resources);
@@ -115,6 +117,7 @@ namespace Device
                 LayoutInflater.InflateHook = Inflater.Inflate;
                 MenuInflater.InflateHook = Inflater.InflateMenu;
                 Toast.Shown += OnToast;
+                Android.Media.MediaPlayer.Reported = text => Note("media: " + text);
                 if (this.options.Log != null)
                 {
                     Android.Util.Log.Written = entry =>
@@ -828,6 +831,23 @@ namespace Device
             });
         }
 
+        /// <summary>A long press on a view (its LongClick listeners).</summary>
+        public void LongTap(string id)
+        {
+            View view = Find(id);
+            Invoke(() =>
+            {
+                if (!view.Enabled)
+                {
+                    throw new DeviceException("#" + id + " is disabled");
+                }
+                if (!view.PerformLongClick())
+                {
+                    Note("longtap: nothing on #" + id + " listens for long presses");
+                }
+            });
+        }
+
         public void TypeText(string id, string text)
         {
             TextView view = Find<TextView>(id);
@@ -1215,17 +1235,42 @@ namespace Device
             });
         }
 
-        // Drags a seek bar's thumb to the value, as the user would.
+        // A finger goes down on the view at FROM percent of its width, moves to TO percent and comes up (a range bar's thumb dragged).
+        // Nothing is laid out, so a view without a width is first laid out across the screen.
+        public void Drag(string id, double from, double to)
+        {
+            View view = Find(id);
+            Invoke(() =>
+            {
+                if (view.Width <= 0)
+                {
+                    view.Layout(0, 0, Android.Gms.Maps.GoogleMap.DefaultViewportWidth, Math.Max(view.Height, 1));
+                }
+                float At(double percent) => (float)(view.Width * Math.Max(0, Math.Min(100, percent)) / 100);
+                view.DispatchTouchEvent(new MotionEvent(MotionEventActions.Down, At(from), 0));
+                view.DispatchTouchEvent(new MotionEvent(MotionEventActions.Move, At(to), 0));
+                view.DispatchTouchEvent(new MotionEvent(MotionEventActions.Up, At(to), 0));
+            });
+        }
+
+        // Drags a seek bar's thumb, or spins a number picker, to the value, as the user would.
         public void Slide(string id, int value)
         {
             View view = Find(id);
             Invoke(() =>
             {
-                if (view is not SeekBar seekBar)
+                if (view is SeekBar seekBar)
                 {
-                    throw new DeviceException("#" + id + " is not a seek bar");
+                    seekBar.SlideTo(value);
                 }
-                seekBar.SlideTo(value);
+                else if (view is NumberPicker picker)
+                {
+                    picker.Value = Math.Max(picker.MinValue, Math.Min(picker.MaxValue, value));
+                }
+                else
+                {
+                    throw new DeviceException("#" + id + " is neither a seek bar nor a number picker");
+                }
             });
         }
 
@@ -1244,8 +1289,8 @@ namespace Device
 
         // ---- the typed commands ---------------------------------------------------------------------
 
-        public const string Help = "commands: screen | tap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
-            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger [wrong] | map tap LAT LNG | map marker INDEX | map move LAT LNG ZOOM | slide ID VALUE | open URL | pick FILE | wait | quit";
+        public const string Help = "commands: screen | tap ID | longtap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
+            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger [wrong] | map tap LAT LNG | map marker INDEX | map move LAT LNG ZOOM | slide ID VALUE | drag ID FROM TO | open URL | pick FILE | wait [SECONDS] | quit";
 
         // Runs one command line, lets the app settle and returns the screen (errors first).
         public string Execute(string line)
@@ -1286,6 +1331,10 @@ namespace Device
                 case "tap":
                     Need(words, 2);
                     Tap(words[1]);
+                    break;
+                case "longtap":
+                    Need(words, 2);
+                    LongTap(words[1]);
                     break;
                 case "type":
                     Need(words, 2);
@@ -1350,16 +1399,25 @@ namespace Device
                     Need(words, 2);
                     OpenUrl(words[1]);
                     break;
-                case "pick":
-                    Need(words, 2);
-                    // FILE is the rest of the line, spaces kept.
-                    Pick(line.Substring(line.IndexOf(words[1], words[0].Length, StringComparison.Ordinal)));
+                case "drag":
+                    Need(words, 4);
+                    Drag(words[1], Number(words[2]), Number(words[3]));
                     break;
                 case "slide":
                     Need(words, 3);
                     Slide(words[1], Int(words[2]));
                     break;
+                case "pick":
+                    Need(words, 2);
+                    // FILE is the rest of the line, spaces kept.
+                    Pick(line.Substring(line.IndexOf(words[1], words[0].Length, StringComparison.Ordinal)));
+                    break;
                 case "wait":
+                    // `wait SECONDS`: time passes first (the app's timers run), then as `wait`.
+                    if (words.Length > 1)
+                    {
+                        Thread.Sleep(TimeSpan.FromSeconds(double.Parse(words[1], CultureInfo.InvariantCulture)));
+                    }
                     Wait();
                     break;
                 default:
@@ -1398,6 +1456,7 @@ namespace Device
                 uiThread.Join(TimeSpan.FromSeconds(5));
             }
             Toast.Shown -= OnToast;
+            Android.Media.MediaPlayer.Reported = null;
             DeviceHooks.StartActivity = null;
             DeviceHooks.FinishActivity = null;
             LayoutInflater.InflateHook = null;

@@ -26,7 +26,11 @@ namespace ZendenixApi
         public LookupsViewModel Lookups;
         public List<MaintenanceSeed> MaintenanceMessages = new();
         public string SpatialStreamDomain;
+        public List<ReportSeed> Reports = new();
     }
+
+    /// <summary>A report the user requested before (its document kept ReportDocumentDays).</summary>
+    public class ReportSeed { public string UserId; public ReportType ReportType; public int PropertyId; public string Title; public int RequestedDaysAgo; }
 
     public class OrgAgentRef { public string OrgId; public string AgentId; }
 
@@ -49,6 +53,7 @@ namespace ZendenixApi
         public List<string> BrokerOptOutOrgIds = new();
         /// <summary>Residential settings the user starts with (key to value), over the defaults.</summary>
         [JsonProperty("settings")] public Dictionary<string, string> SeedSettings = new();
+        [JsonProperty("notes")] public List<NoteSeed> SeedNotes = new();
         [JsonIgnore] public int RemainingAttempts = Auth.MaxAttempts;
         [JsonIgnore] public UserState State = new();
     }
@@ -80,6 +85,7 @@ namespace ZendenixApi
     public class SavedSearch { public long SearchCriteriaId; public string Name; public DateTime Modified; }
     public class RecentProperty { public int PropertyId; public string OrgId, ListingId, Description; public PropertyMode Mode; public DeviceMode DeviceMode; public DateTime Viewed; }
     public class Note { public int NoteId, PropertyId; public string PropertyAddress; public PropertyNoteViewModel View; public byte[] Binary; }
+    public class NoteSeed { public int PropertyId, DaysAgo; public NoteType NoteType; public string NoteText; }
 
     public class NrdsSeed { public int NrdsId; public string FirstName, LastName, EmailAddress; public List<OrgAgentRef> OrgAgents = new(); }
 
@@ -177,6 +183,7 @@ namespace ZendenixApi
         public readonly Dictionary<string, (string UserId, DateTime Expires)> ResetTokens = new();
         public readonly Dictionary<string, (NrdsSeed Member, DateTime Expires)> SignUpTokens = new();
         public int ReportPollsUntilComplete = 2;
+        public const int ReportDocumentDays = 30;
         private long nextCriteriaId = 5001, nextReportId = 70001; private int nextNoteId = 1, nextTourId = 1, nextMarketAreaId = 1, nextUserId = 2001;
 
         public static Store Load(string path)
@@ -194,6 +201,29 @@ namespace ZendenixApi
                     device.Created = DateTime.UtcNow.AddDays(-device.CreatedDaysAgo);
                     device.Expiration = device.Created.AddDays(Auth.DeviceLifeDays);
                 }
+                foreach (var seed in user.SeedNotes)
+                {
+                    var property = store.Data.Properties.FirstOrDefault(p => p.PropertyId == seed.PropertyId);
+                    var when = DateTime.UtcNow.AddDays(-seed.DaysAgo);
+                    var id = store.NewNoteId();
+                    user.State.Notes.Add(new Note { NoteId = id, PropertyId = seed.PropertyId, PropertyAddress = property?.FullAddress, View = new PropertyNoteViewModel
+                    {
+                        NoteId = id, NoteType = seed.NoteType, ContentType = ContentType.Text, NoteText = seed.NoteText, Product = Product.MobileApp,
+                        IsNotePublic = true, BatchId = Guid.NewGuid(), CreatedDateTime = when, LastModifiedDateTime = when
+                    } });
+                }
+            }
+            foreach (var r in store.Data.Reports)
+            {
+                var type = store.Data.ReportTypes.First(t => t.ReportType == r.ReportType);
+                var report = new Report
+                {
+                    ReportId = store.NewReportId(), UserId = r.UserId, Key = Auth.RandomToken(9), Type = type, Title = r.Title, Status = ReportStatus.Generated,
+                    Requested = DateTime.UtcNow.AddDays(-r.RequestedDaysAgo),
+                    Request = new ReportRequestInputModel { ReportType = r.ReportType, DeliveryMethod = ReportDeliveryMethod.DisplayNow, SearchArea = new ReportRequestSearchAreaInputModel { PropertyId = r.PropertyId } }
+                };
+                report.Lines.Add($"{type.Name} - {store.Property(r.PropertyId)?.FullAddress}");
+                store.Reports[report.ReportId] = report;
             }
             return store;
         }

@@ -1,5 +1,6 @@
 // Stand-in for Android.Media.MediaPlayer (Mono.Android): nothing is heard; playback ends at once and
-// Completion arrives through the UI queue, as Android delivers it on the main looper.
+// Completion arrives through the UI queue, as Android delivers it on the main looper. The host is told
+// what plays and when it is done (Reported).
 using System;
 using Android.Content;
 
@@ -10,6 +11,9 @@ namespace Android.Media
         private bool released;
 
         public MediaPlayer() { }
+
+        // What the device's speaker is doing ("playing URI", "done URI"), for the host to show.
+        public static Action<string> Reported;
 
         public event EventHandler Completion;
         public event EventHandler SeekComplete;
@@ -29,6 +33,7 @@ namespace Android.Media
                 throw new Java.Lang.IllegalStateException("MediaPlayer has been released");
             }
             IsPlaying = true;
+            Reported?.Invoke("playing " + DataSource);
             new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() =>
             {
                 if (!IsPlaying || released)
@@ -36,6 +41,7 @@ namespace Android.Media
                     return;
                 }
                 IsPlaying = false;
+                Reported?.Invoke("done " + DataSource);
                 Completion?.Invoke(this, EventArgs.Empty);
             });
         }
