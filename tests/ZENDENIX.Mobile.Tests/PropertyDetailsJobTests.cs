@@ -74,7 +74,7 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
         using var own = new ApiFixture();
         var data = Device.NewData();
         var output = Device.Run(own.Url, data, Open("541 Fenwick Road",
-            "type homefact_value_edittext:1 5", "tap save_button", "wait", "back", "wait",
+            "tap edit_button", "type homefact_value_edittext:1 5", "tap save_button", "wait", "back", "wait",
             "type suggestion_list 541 Fenwick Road", "tap ambient_search_button", "wait"));
 
         Assert.Contains("Your home facts changes have been saved", output);
