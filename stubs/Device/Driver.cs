@@ -738,7 +738,7 @@ namespace Device
         // ---- finding views --------------------------------------------------------------------------
 
         // The visible view with this Resource.Id name ("name" or "name:N" for the N-th, from 0), in the
-        // top dialog first, then the activity.
+        // top dialog first, then the activity; a view without id by its class name.
         public View Find(string name)
         {
             return Invoke(() =>
@@ -751,7 +751,9 @@ namespace Device
                     name = name.Substring(0, colon);
                 }
                 int id = Resources.IdOf(name);
-                if (id == 0)
+                // a view the app made without an id is named by its class ("ImageButton:1")
+                bool byType = id == 0 && Roots().Any(root => ScreenPrinter.Visible(root).Any(v => v.Id == 0 && v.GetType().Name == name));
+                if (id == 0 && !byType)
                 {
                     throw new DeviceException("no id named '" + name + "' in Resource.Id");
                 }
@@ -760,8 +762,8 @@ namespace Device
                 foreach (View root in Roots())
                 {
                     Printer.LayoutRows(root);
-                    found.AddRange(ScreenPrinter.Visible(root).Where(v => v.Id == id));
-                    hidden |= root.FindViewById(id) != null;
+                    found.AddRange(ScreenPrinter.Visible(root).Where(v => byType ? v.Id == 0 && v.GetType().Name == name : v.Id == id));
+                    hidden |= !byType && root.FindViewById(id) != null;
                 }
                 if (index < found.Count)
                 {
@@ -1112,11 +1114,12 @@ namespace Device
             Invoke(() => Android.Gms.Location.FusedLocationProviderClient.SetCurrentLocation(latitude, longitude));
         }
 
-        public void Finger()
+        // `finger` touches the sensor with the enrolled finger, `finger wrong` with one it does not know.
+        public void Finger(bool recognized = true)
         {
             Invoke(() =>
             {
-                if (!Android.Hardware.Fingerprints.FingerprintManager.TouchSensor())
+                if (!Android.Hardware.Fingerprints.FingerprintManager.TouchSensor(recognized))
                 {
                     Note("finger: nothing is waiting for a fingerprint");
                 }
@@ -1362,7 +1365,7 @@ namespace Device
         // ---- the typed commands ---------------------------------------------------------------------
 
         public const string Help = "commands: screen | tap ID | longtap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
-            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger | map tap LAT LNG | map marker INDEX | map move LAT LNG ZOOM | slide ID VALUE | drag ID FROM TO | open URL | shortcut ID | pause | resume | pick FILE | wait [SECONDS] | quit";
+            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger [wrong] | map tap LAT LNG | map marker INDEX | map move LAT LNG ZOOM | slide ID VALUE | drag ID FROM TO | open URL | shortcut ID | pause | resume | pick FILE | wait [SECONDS] | quit";
 
         // Runs one command line, lets the app settle and returns the screen (errors first).
         public string Execute(string line)
@@ -1444,7 +1447,7 @@ namespace Device
                     Geo(Number(words[1]), Number(words[2]));
                     break;
                 case "finger":
-                    Finger();
+                    Finger(words.Length < 2 || words[1] != "wrong");
                     break;
                 case "map":
                     Need(words, 3);

@@ -258,9 +258,9 @@ namespace Device
                     line.Append(" url=").Append(web.Url);
                     if (web.Data != null)
                     {
-                        // a page loaded from data: its text, as the user reads it
-                        string page = System.Text.RegularExpressions.Regex.Replace(web.Data, "<(style|script)[^>]*>.*?</\\1>|<[^>]+>", " ", System.Text.RegularExpressions.RegexOptions.Singleline);
-                        line.Append(" \"").Append(Clip(System.Text.RegularExpressions.Regex.Replace(System.Net.WebUtility.HtmlDecode(page), "\\s+", " ").Trim())).Append('"');
+                        // the page's text, as a reader sees it
+                        string page = System.Net.WebUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Replace(web.Data, "<(style|script)[^>]*>.*?</\\1>|<[^>]*>", " ", System.Text.RegularExpressions.RegexOptions.Singleline | System.Text.RegularExpressions.RegexOptions.IgnoreCase));
+                        line.Append(" text=\"").Append(Clip(System.Text.RegularExpressions.Regex.Replace(page, "\\s+", " ").Trim())).Append('"');
                     }
                     break;
                 case AndroidX.ViewPager.Widget.ViewPager pager when pager.Adapter != null:

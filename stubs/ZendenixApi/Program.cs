@@ -69,7 +69,7 @@ namespace ZendenixApi
 
         /// <summary>What the screens before sign-in ask for: the app's config (password rules), a sample password, the MLS organisations.</summary>
         private static bool IsOpenBeforeSignIn(PathString path) =>
-            path == "/v20190417/settings/config" || path == "/v20190417/users/passwords/sample" || path.StartsWithSegments("/v20190417/orgs");
+            path == "/v20190417/settings/config" || path == "/v20190417/users/passwords/sample" || path == "/v20190417/content/maintenanceMessages" || path.StartsWithSegments("/v20190417/orgs");
         private static string Base(HttpContext c) => $"{c.Request.Scheme}://{c.Request.Host}";
         private static string Q(HttpContext c, string name) => c.Request.Query[name].FirstOrDefault();
         private static int? QInt(HttpContext c, string name) => int.TryParse(Q(c, name), out var v) ? v : null;
@@ -115,6 +115,7 @@ namespace ZendenixApi
             });
 
             MapToken(app);
+            Maintenance.Map(app, store);
             var v = app.MapGroup("/v20190417");
             MapAccounts(v.MapGroup("/accounts"));
             MapFiles(v);
@@ -166,9 +167,9 @@ namespace ZendenixApi
             {
                 var user = store.UserByEmail(Q(c, "emailAddress"));
                 if (user == null) return Json(AuthEnums.ForgotPasswordStatus.UnknownEmail);
-                var token = Auth.RandomToken(12);
+                var token = Guid.NewGuid().ToString("N"); // the app reads its links lower-cased
                 store.ResetTokens[token] = (user.UserId, DateTime.UtcNow.AddHours(1));
-                Console.WriteLine($"[mail] password reset for {user.Email}: token {token}");
+                Console.WriteLine($"[mail] password reset for {user.Email}: token {token} https://www.propertydata.example/reset-password?tokentype=ResetPassword&token={token}");
                 return Json(AuthEnums.ForgotPasswordStatus.Success);
             });
             a.MapPost("/passwords/token/{token}/validate", (string token) =>
@@ -189,14 +190,16 @@ namespace ZendenixApi
             a.MapPost("/sign-up/validate-and-send-email", (HttpContext c) =>
             {
                 var nrdsId = QInt(c, "nrdsId");
-                var member = store.Data.NrdsMembers.FirstOrDefault(m => m.NrdsId == nrdsId && string.Equals(m.LastName, Q(c, "nrdsLastName")?.Trim(), StringComparison.OrdinalIgnoreCase));
+                // the app sends the NRDS id, or else the e-mail address the member is known by
+                var member = store.Data.NrdsMembers.FirstOrDefault(m => (nrdsId == null ? string.Equals(m.EmailAddress, Q(c, "nrdsEmailAddress")?.Trim(), StringComparison.OrdinalIgnoreCase) : m.NrdsId == nrdsId)
+                    && string.Equals(m.LastName, Q(c, "nrdsLastName")?.Trim(), StringComparison.OrdinalIgnoreCase));
                 if (member == null) return Json(new NrdsMemberStep1Response { SignupStatus = AuthEnums.SignUpStatus.NrdsIdNotFound });
                 if (store.Data.Users.Any(u => u.NrdsId == member.NrdsId)) return Json(new NrdsMemberStep1Response { SignupStatus = AuthEnums.SignUpStatus.DuplicateNrds });
                 var email = Q(c, "nrdsEmailAddress");
                 if (string.IsNullOrWhiteSpace(member.EmailAddress)) return Json(new NrdsMemberStep1Response { SignupStatus = AuthEnums.SignUpStatus.MissingNrdsEmail });
-                var token = Auth.RandomToken(12);
+                var token = Guid.NewGuid().ToString("N"); // the app reads its links lower-cased
                 store.SignUpTokens[token] = (member, DateTime.UtcNow.AddDays(2));
-                Console.WriteLine($"[mail] sign-up link for NRDS {member.NrdsId} to {member.EmailAddress}: token {token}");
+                Console.WriteLine($"[mail] sign-up link for NRDS {member.NrdsId} to {member.EmailAddress}: token {token} https://www.propertydata.example/create-account?token={token}");
                 var masked = string.Equals(email, member.EmailAddress, StringComparison.OrdinalIgnoreCase) ? member.EmailAddress : member.EmailAddress[0] + "***" + member.EmailAddress[member.EmailAddress.IndexOf('@')..];
                 return Json(new NrdsMemberStep1Response { SignupStatus = AuthEnums.SignUpStatus.EmailSent, ActualNrdsEmailAddress = masked });
             });
