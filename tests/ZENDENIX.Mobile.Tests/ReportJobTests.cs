@@ -152,18 +152,18 @@ public class ReportJobTests : IClassFixture<ApiFixture>
         Assert.Contains("TextView #report_selected_text \"1 Properties Added\"", screens.First(s => s.StartsWith("tap CompsButton")));
         var confirm = screens.Where(s => s.StartsWith("tap right_nav_button")).First();
         Assert.Contains("#wizard_wiz_step_active_text_view \"Confirm Properties\"", confirm);
-        Assert.Contains("TextView #Address1 \"5370 Brookhollow Drive\"", confirm);
+        Assert.Contains("TextView #Address1 \"541 Fenwick Road\"", confirm);
         Assert.Contains("#title \"Your report is being prepared.", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
 
         using var client = AgentReports.Client(own.Url);
         var tour = JArray.Parse(client.GetStringAsync("/v20190417/properties/buyerTours").Result).Single();
-        Assert.Equal("1012: Near the park", $"{tour["Properties"].Single()["PropertyId"]}: {tour["Properties"].Single()["Note"]}");
+        Assert.Equal("1001: Near the park", $"{tour["Properties"].Single()["PropertyId"]}: {tour["Properties"].Single()["Note"]}");
         var report = AgentReports.Recent(client).Single(r => (int)r["ReportType"] == (int)ReportType.ResidentialBuyerTourReport);
         client.GetStringAsync($"/v20190417/reports/{report["ReportId"]}/status").Wait();
         client.GetStringAsync($"/v20190417/reports/{report["ReportId"]}/status").Wait();
         var pdf = AgentReports.Document(client, (string)AgentReports.Recent(client).Single(r => (long)r["ReportId"] == (long)report["ReportId"])["ReportUrl"]);
-        Assert.Contains("Stop 1: 5370 Brookhollow Drive, Harrow Vale, CO 80911 - Near the park", pdf);
+        Assert.Contains("Stop 1: 541 Fenwick Road, Harrow Vale, CO 80911 - Near the park", pdf);
     }
 
     [Fact]

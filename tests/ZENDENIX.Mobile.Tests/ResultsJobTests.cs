@@ -128,7 +128,7 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
         Assert.Contains("#wizard_wiz_step_active_text_view \"Pick a Report...\"", wizard);
         Assert.Contains("#search_panel \"Residential properties in 3 miles around 38.9, -104.8\"", wizard);
 
-        var again = Device.Run(api.Url, data, "wait", "tap savedTextView", "wait");
+        var again = Device.Run(api.Url, data, "wait", "tap savedTextView", "wait", "tap tab_button_searches", "wait");
         Assert.Contains("#list_item_description \"3 miles around 38.9, -104.8\"", Device.Last(again));
         Assert.DoesNotContain("crash:", output + again);
     }
