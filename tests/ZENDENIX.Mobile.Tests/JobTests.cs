@@ -19,7 +19,8 @@ public sealed class ApiFixture : IDisposable
     public ApiFixture()
     {
         Url = "http://127.0.0.1:" + FreePort();
-        app = ApiServer.Create(new[] { "--urls=" + Url, "--SeedFile=" + Path.Combine(Device.Root, "stubs", "ZendenixApi", "data", "seed.json") });
+        // no config reload: each host would keep a file watcher (inotify instances are few per user)
+        app = ApiServer.Create(new[] { "--urls=" + Url, "--hostBuilder:reloadConfigOnChange=false", "--SeedFile=" + Path.Combine(Device.Root, "stubs", "ZendenixApi", "data", "seed.json") });
         app.StartAsync().GetAwaiter().GetResult();
     }
 
@@ -34,7 +35,11 @@ public sealed class ApiFixture : IDisposable
         return port;
     }
 
-    public void Dispose() => app.StopAsync().GetAwaiter().GetResult();
+    public void Dispose()
+    {
+        app.StopAsync().GetAwaiter().GetResult();
+        ((IDisposable)app).Dispose();
+    }
 }
 
 /// <summary>Starts the app on the Device, as a user would, types the commands and gives back the screens it printed.</summary>
