@@ -70,6 +70,25 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
     }
 
     [Fact]
+    public void Results_at_one_spot_show_as_a_group_marker_whose_list_opens_a_row_details()
+    {
+        // the three units of 1450 Heron Quay (Corvid Ridge) stand at one spot
+        var output = Device.Run(api.Url, Device.NewData(), Device.Signin("broker@example.com", "Broker#2024").Concat(new[] {
+            "tap skip_welcome_wizard", "wait", "geo 39.25 -104.85", "tap ambientNearbySearchButton", "wait", "map marker 0", "wait", "tap Photo:1", "wait" }).ToArray());
+
+        var map = Settled(output, "tap ambientNearbySearchButton");
+        Assert.Contains("#results_overlay_pagination_text \"Showing 3 of 3\"", map);
+        // one marker for the three, and the user's own spot
+        Assert.Contains("2 markers", map);
+        var group = Settled(output, "map marker 0");
+        Assert.Contains("#mapGroupListView_textView \"3 properties at this location\"", group);
+        Assert.Equal(new[] { "101", "204", "305" }.Select(u => $"1450 Heron Quay Unit {u}, Corvid Ridge, CO 80921"), Values(group, "Address"));
+        Assert.Contains("fragments: PropertyDetailsFragment", Device.Last(output));
+        Assert.Contains("#actionbar_title \"1450 Heron Quay Unit 204\"", Device.Last(output));
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
     public void Sorting_by_price_brings_the_results_back_dearest_first()
     {
         var output = Device.Run(api.Url, Device.NewData(), NearbyResults("broker@example.com", "Broker#2024",
