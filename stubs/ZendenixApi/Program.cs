@@ -141,6 +141,7 @@ namespace ZendenixApi
             MapPlacesMapsAreas(api);
             Usage.Map(api, app, store);
             Links.Map(app, store, auth);
+            PlatMaps.Map(app, store);
             app.MapFallback(context => { context.Response.StatusCode = 404; return context.Response.WriteAsync($"No such path in the ZENDENIX API stand-in: {context.Request.Method} {context.Request.Path}"); });
         }
 
@@ -489,7 +490,7 @@ namespace ZendenixApi
                 MortgageRecords = new List<MortgageRecordViewModel> { new MortgageRecordViewModel { RecordingDate = p.LastSaleDate, LoanAmount = (int)(p.LastSalePrice * 0.8), LoanType = "Conventional", LenderName = "Front Range Savings", BorrowerName = p.Owner1, InterestRate = 3.5m + p.LastSaleDate.Year % 5 * 0.5m, LoanTermYear = "30" } },
                 TaxInfo = Enumerable.Range(0, 3).Select(i => new TaxRecordViewModel { AssessmentYear = DateTime.UtcNow.Year - i, TaxYear = DateTime.UtcNow.Year - i, AssessedLandValue = assessed / 4, AssessedLandImprovement = assessed - assessed / 4, TotalAssessedValue = (int)(assessed * (1 - 0.03 * i)), MarketValueYear = DateTime.UtcNow.Year - i, TotalAssessorMarketValue = (int)(p.EstimatedValue * (1 - 0.04 * i)), TotalTaxAmount = (int)(assessed * (1 - 0.03 * i) * 0.011), TaxAccountID = p.Apn.Replace("-", "") }).ToList(),
                 Rooms = p.Bedrooms == null ? new List<RoomViewModel>() : Enumerable.Range(1, p.Bedrooms.Value).Select(i => new RoomViewModel { Room = i == 1 ? "Primary bedroom" : $"Bedroom {i}", Dimensions = i == 1 ? "14x16" : "11x12" }).ToList(),
-                LegalDescription = new LegalDescriptionViewModel { Apn = p.Apn, Zoning = p.Zoning, LegalTownship = place?.Name, CensusTract = $"08041{p.CityPlaceId:D2}{p.PropertyId % 100:D2}", LegalAbbrDescription = $"LOT {p.PropertyId % 40 + 1} BLK {p.PropertyId % 7 + 1} {p.City.ToUpperInvariant()} SUB" },
+                LegalDescription = new LegalDescriptionViewModel { Apn = p.Apn, Zoning = p.Zoning, LegalTownship = place?.Name, CensusTract = $"08041{p.CityPlaceId:D2}{p.PropertyId % 100:D2}", LegalAbbrDescription = PlatMaps.LegalDescription(p), PlatMapUrl = p.PlatMapUrl },
                 PlaceOverview = place == null ? null : new PlaceOverviewViewModel
                 {
                     MedianAgeChart = Chart(place, "Median age", "StatsAgeMedianAge"),

@@ -148,7 +148,7 @@ namespace ZendenixApi
 
     public class Property
     {
-        public int PropertyId, ZipPlaceId, CityPlaceId; public string StreetAddress, City, State, Zip, Zoning, LandUseCode, Apn, Owner1, Owner2;
+        public int PropertyId, ZipPlaceId, CityPlaceId; public string StreetAddress, City, State, Zip, Zoning, LandUseCode, Apn, Owner1, Owner2, PlatMapUrl;
         public GeoPointModel Centroid; public PropertyMode PropertyMode; public PropertyType PropertyType;
         public int? Bedrooms, Bathrooms, LivingAreaSqFt, BuildingSizeSqFt, YearBuilt, Units, HoaDues, DistressedDaysAgo;
         public long? LotSizeSqFt; public bool OwnerOccupied; public int OwnedSinceYear, EstimatedValue, LastSalePrice, LastSaleDaysAgo;

@@ -96,6 +96,20 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
     }
 
     [Fact]
+    public void The_plat_map_row_downloads_the_properties_plat_map_through_the_device_network_and_opens_it()
+    {
+        var data = Device.NewData();
+        var output = Device.Run(api.Url, data, Open("6026 Sable Avenue", "tap downloadButton:5", "wait"));
+
+        Assert.Contains("TextView #text1 \"Parcel Number: 61-654-51-022\"", output);
+        Assert.Contains("act=android.intent.action.VIEW dat=content://com.zendenix.mobile.droid.fileprovider/plat-6026%20Sable%20Avenue.pdf typ=application/pdf", After(output, "tap downloadButton"));
+        var pdf = System.Text.Encoding.Latin1.GetString(System.IO.File.ReadAllBytes(System.IO.Path.Combine(data, "files", "file-cache", "plat-6026 Sable Avenue.pdf")));
+        Assert.StartsWith("%PDF", pdf);
+        Assert.Contains("(LOT 23 BLK 1 QUILLAN SPRINGS SUB)", pdf);
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
     public void Home_facts_changed_under_your_changes_are_checked_saved_and_shown_on_reopening()
     {
         using var own = new ApiFixture();

@@ -88,7 +88,7 @@ namespace ZENDENIX.Mobile.Droid
             {
                 using (var client = new HttpClient { Timeout = FileDownloadTimeout })
                 {
-                    client.DefaultRequestHeaders.Add(HttpHeader.AcceptKey, acceptValue.ToString());
+                    client.DefaultRequestHeaders.TryAddWithoutValidation(HttpHeader.AcceptKey, acceptValue.ToString());
 
                     var response = await new HttpClient().GetAsync(uri.ToString());
 
