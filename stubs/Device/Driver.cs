@@ -1069,7 +1069,7 @@ namespace Device
         }
 
         // A swipe: a ViewPager turns a page (left = to the next), a SwipeRefreshLayout refreshes (down),
-        // other views take it through their own Swipe(bool toNext).
+        // other views take it through their own Swipe(bool toNext); a list row (or a view in one) is swiped across by a finger.
         public void Swipe(string id, string direction)
         {
             View view = Find(id);
@@ -1101,12 +1101,51 @@ namespace Device
                     return;
                 }
                 MethodInfo swipe = view.GetType().GetMethod("Swipe", BindingFlags.Instance | BindingFlags.Public, null, new[] { typeof(bool) }, null);
+                if (swipe == null && direction.ToLowerInvariant() != "down" && SwipeRow(view, toNext))
+                {
+                    return;
+                }
                 if (swipe == null)
                 {
                     throw new DeviceException("#" + id + " (" + view.GetType().Name + ") cannot be swiped");
                 }
                 swipe.Invoke(view, new object[] { toNext });
             });
+        }
+
+        // A list row (or a view in one) swiped: a finger slides across the row, the events going to its list as
+        // Android hands them to the list's touch listener. Rows get the places a laid-out list gives them (stacked,
+        // the list's width) so that the listener finds the row under the finger. False when the view is in no list row.
+        private static bool SwipeRow(View view, bool toNext)
+        {
+            View row = view;
+            while (row?.Parent is View parent && !(parent is AbsListView))
+            {
+                row = parent;
+            }
+            if (!(row?.Parent is AbsListView list))
+            {
+                return false;
+            }
+            int width = list.Width > 0 ? list.Width : Android.Gms.Maps.GoogleMap.DefaultViewportWidth;
+            int top = 0;
+            for (int i = 0; i < list.ChildCount; i++)
+            {
+                View child = list.GetChildAt(i);
+                int height = child.Height > 0 ? child.Height : 100;
+                child.Layout(0, top, width, top + height);
+                top += height;
+            }
+            list.Layout(list.Left, list.Top, list.Left + width, list.Top + Math.Max(list.Height, top));
+            int[] at = new int[2];
+            list.GetLocationOnScreen(at);
+            float y = at[1] + row.Top + row.Height / 2f;
+            MotionEvent Touch(MotionEventActions action, double fraction) =>
+                new MotionEvent(action, (float)(width * fraction), y - at[1]) { RawX = at[0] + (float)(width * fraction), RawY = y };
+            list.DispatchTouchEvent(Touch(MotionEventActions.Down, toNext ? 0.9 : 0.1));
+            list.DispatchTouchEvent(Touch(MotionEventActions.Move, toNext ? 0.1 : 0.9));
+            list.DispatchTouchEvent(Touch(MotionEventActions.Up, toNext ? 0.1 : 0.9));
+            return true;
         }
 
         public void Geo(double latitude, double longitude)

@@ -332,16 +332,35 @@ namespace Android.Widget
             get => adapter;
             set
             {
+                observer ??= new RowsObserver(this);
                 if (adapter is BaseAdapter old)
                 {
-                    old.DataSetChanged -= InvalidateRows;
+                    old.UnregisterDataSetObserver(observer);
                 }
                 adapter = value;
                 if (adapter is BaseAdapter now)
                 {
-                    now.DataSetChanged += InvalidateRows;
+                    now.RegisterDataSetObserver(observer);
                 }
                 ClearRows();
+            }
+        }
+
+        private Android.Database.DataSetObserver observer;
+
+        // The list's observer of its adapter: a change lays the rows out again.
+        private sealed class RowsObserver : Android.Database.DataSetObserver
+        {
+            private readonly AbsListView list;
+
+            public RowsObserver(AbsListView list)
+            {
+                this.list = list;
+            }
+
+            public override void OnChanged()
+            {
+                list.InvalidateRows();
             }
         }
 

@@ -61,6 +61,17 @@ namespace Android.Widget
         // Lists showing this adapter lay their rows out again (see AdapterView.LayoutRows).
         internal event Action DataSetChanged;
 
+        // A list registers its observer here (an adapter that wraps another may hand it on to the wrapped one).
+        public virtual void RegisterDataSetObserver(Android.Database.DataSetObserver observer)
+        {
+            DataSetChanged += observer.OnChanged;
+        }
+
+        public virtual void UnregisterDataSetObserver(Android.Database.DataSetObserver observer)
+        {
+            DataSetChanged -= observer.OnChanged;
+        }
+
         public virtual void NotifyDataSetChanged()
         {
             DataSetChanged?.Invoke();

@@ -30,6 +30,11 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
         public override bool IsEnabled(int position) => BaseAdapter.IsEnabled(position);
 
+        // Lists observe the wrapped adapter, so its own NotifyDataSetChanged reaches them.
+        public override void RegisterDataSetObserver(Android.Database.DataSetObserver observer) => BaseAdapter.RegisterDataSetObserver(observer);
+
+        public override void UnregisterDataSetObserver(Android.Database.DataSetObserver observer) => BaseAdapter.UnregisterDataSetObserver(observer);
+
         public override void NotifyDataSetChanged()
         {
             BaseAdapter.NotifyDataSetChanged();
