@@ -1404,7 +1404,7 @@ namespace Device
         // ---- the typed commands ---------------------------------------------------------------------
 
         public const string Help = "commands: screen | tap ID | longtap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
-            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down | geo LAT LNG | finger [wrong] | map tap LAT LNG | map marker INDEX | map move LAT LNG ZOOM | slide ID VALUE | drag ID FROM TO | open URL | shortcut ID | pause | resume | pick FILE | wait [SECONDS] | quit";
+            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down (also a list row) | geo LAT LNG | finger [wrong] | map tap LAT LNG | map marker INDEX | map move LAT LNG ZOOM | slide ID VALUE | drag ID FROM TO | open URL | shortcut ID | pause | resume | pick FILE | wait [SECONDS] | quit";
 
         // Runs one command line, lets the app settle and returns the screen (errors first).
         public string Execute(string line)
