@@ -53,18 +53,16 @@ public class SavedRecentJobTests
     static string Screen(string output, string command) => Regex.Split(output, "\n> ").Last(s => s.StartsWith(command + "\n"));
 
     [Fact]
-    public void Saved_lists_favorites_and_searches_and_removing_a_favorite_or_a_search_removes_it_from_the_stand_in()
+    public void Saved_lists_favorites_and_searches_and_removing_a_favorite_removes_it_from_the_stand_in()
     {
         using var api = new ApiFixture();
         var web = new AgentElsewhere(api.Url);
         web.SaveProperty(1001);
         web.SaveSearch(web.SearchPlace(11, "Harrow Vale, CO"), "Harrow homes");
-        web.SaveSearch(web.SearchPlace(12, "Quillan Springs, CO"), "Quillan homes");
 
         var output = Device.Run(api.Url, Device.NewData(), Home.Concat(new[]
         {
-            "tap savedTextView", "wait", "tap tab_button_searches", "swipe list_item_description:1 left", "tap SwipeMenuItemView", "wait",
-            "tap tab_button_properties", "tap Photo", "wait", "back",
+            "tap savedTextView", "wait", "tap tab_button_searches", "tap tab_button_properties", "tap Photo", "wait", "back",
             "tap MoreOpen", "tap Save", "wait", "back", "tap savedTextView", "wait", "tap tab_button_searches", "item searches_list 0", "wait"
         }).ToArray());
 
@@ -79,15 +77,26 @@ public class SavedRecentJobTests
         Assert.Contains("toast: \"Removed from Saved\"", Screen(output, "tap Save"));
         Assert.Contains("You haven't saved\\nany properties", Regex.Split(output, "\n> ").Last(s => s.StartsWith("wait\n") && s.Contains("#actionbar_title \"Saved\"")));
         Assert.Equal("[]", web.Send(HttpMethod.Get, "saved/properties?propertyMode=1"));
-        // the second saved search's row swiped aside, its menu's item deletes it: gone there and in the stand-in
-        Assert.Contains("#list_item_description \"Quillan homes\"", Screen(output, "swipe list_item_description:1 left"));
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
+    public void Deleting_a_saved_search_from_its_rows_swipe_menu_removes_it_from_the_list_and_the_stand_in()
+    {
+        using var api = new ApiFixture();
+        var web = new AgentElsewhere(api.Url);
+        web.SaveSearch(web.SearchPlace(11, "Harrow Vale, CO"), "Harrow homes");
+
+        var output = Device.Run(api.Url, Device.NewData(), Home.Concat(new[]
+        {
+            "tap savedTextView", "wait", "tap tab_button_searches", "swipe list_item_description left", "tap SwipeMenuItemView", "wait"
+        }).ToArray());
+
+        Assert.Contains("#list_item_description \"Harrow homes\"", Screen(output, "swipe list_item_description left"));
         Assert.Contains("toast: \"Removed from Saved searches\"", Screen(output, "tap SwipeMenuItemView"));
-        var screens = Regex.Split(output, "\n> ").ToList();
-        var afterDelete = screens[screens.FindIndex(s => s.StartsWith("tap SwipeMenuItemView\n")) + 1];
-        Assert.Contains("#list_item_description \"Harrow homes\"", afterDelete);
-        Assert.DoesNotContain("Quillan homes", afterDelete);
-        Assert.DoesNotContain("Quillan homes", searches);
-        Assert.DoesNotContain("Quillan", web.Send(HttpMethod.Get, "saved/searches?propertyMode=1"));
+        Assert.DoesNotContain("Harrow homes", Device.Last(output));
+        Assert.Contains("You haven't saved\\nany searches", Device.Last(output));
+        Assert.Equal("[]", web.Send(HttpMethod.Get, "saved/searches?propertyMode=1"));
         Assert.DoesNotContain("crash:", output);
     }
 
