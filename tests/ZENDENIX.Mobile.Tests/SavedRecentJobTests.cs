@@ -81,6 +81,26 @@ public class SavedRecentJobTests
     }
 
     [Fact]
+    public void Deleting_a_saved_search_from_its_rows_swipe_menu_removes_it_from_the_list_and_the_stand_in()
+    {
+        using var api = new ApiFixture();
+        var web = new AgentElsewhere(api.Url);
+        web.SaveSearch(web.SearchPlace(11, "Harrow Vale, CO"), "Harrow homes");
+
+        var output = Device.Run(api.Url, Device.NewData(), Home.Concat(new[]
+        {
+            "tap savedTextView", "wait", "tap tab_button_searches", "swipe list_item_description left", "tap SwipeMenuItemView", "wait"
+        }).ToArray());
+
+        Assert.Contains("#list_item_description \"Harrow homes\"", Screen(output, "swipe list_item_description left"));
+        Assert.Contains("toast: \"Removed from Saved searches\"", Screen(output, "tap SwipeMenuItemView"));
+        Assert.DoesNotContain("Harrow homes", Device.Last(output));
+        Assert.Contains("You haven't saved\\nany searches", Device.Last(output));
+        Assert.Equal("[]", web.Send(HttpMethod.Get, "saved/searches?propertyMode=1"));
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
     public void Recent_activity_lists_what_the_agent_viewed_searched_and_noted_newest_first()
     {
         using var api = new ApiFixture();
