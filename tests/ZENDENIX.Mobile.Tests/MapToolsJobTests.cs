@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static ZENDENIX.Mobile.Tests.ResultsJobTests;
 
 namespace ZENDENIX.Mobile.Tests;
 
@@ -11,15 +12,6 @@ public class MapToolsJobTests : IClassFixture<ApiFixture>
     readonly ApiFixture api;
 
     public MapToolsJobTests(ApiFixture api) => this.api = api;
-
-    static string After(string output, string command) => Regex.Split(output, "\n> ").First(s => s.StartsWith(command));
-
-    /// <summary>The screen after the wait that follows the command.</summary>
-    static string Settled(string output, string command)
-    {
-        var screens = Regex.Split(output, "\n> ").ToList();
-        return screens[screens.FindIndex(s => s.StartsWith(command)) + 1];
-    }
 
     [Fact]
     public void Panning_the_map_offers_to_redo_the_search_there()

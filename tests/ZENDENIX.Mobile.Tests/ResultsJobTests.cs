@@ -17,9 +17,9 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
         Device.Signin(email, password).Concat(new[] { "tap skip_welcome_wizard", "wait", "geo 38.9 -104.8", "tap ambientNearbySearchButton", "wait" }).Concat(then).ToArray();
 
     /// <summary>The screen printed after the first run of the command, and the one after the wait that follows it.</summary>
-    static string After(string output, string command) => Regex.Split(output, "\n> ").First(s => s.StartsWith(command));
+    internal static string After(string output, string command) => Regex.Split(output, "\n> ").First(s => s.StartsWith(command));
 
-    static string Settled(string output, string command)
+    internal static string Settled(string output, string command)
     {
         var screens = Regex.Split(output, "\n> ").ToList();
         return screens[screens.FindIndex(s => s.StartsWith(command)) + 1];
