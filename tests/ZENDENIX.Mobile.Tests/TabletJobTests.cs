@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -56,6 +57,27 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         var details = Device.Last(output);
         Assert.Contains("TabletTrafficCountDetailsFragment", details.Split('\n')[2]);
         Assert.Matches("#tablet_right_hand_side_traffic_details[\\s\\S]*#streetName \"Larkspur Lane\"[\\s\\S]*#countDetails \"4,704\"", details);
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
+    public void Searching_from_the_tablet_search_screen_shows_map_and_list_side_by_side_and_a_row_opens_its_summary_then_the_details()
+    {
+        var output = TabletDevice.Run(api.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024").Concat(new[]
+        {
+            "tap skip_welcome_wizard", "wait", "geo 38.907101 -104.817153", "wait", "tap actionbar_search", "wait",
+            "type searchText Harrow Vale", "tap searchButton", "wait", "tap Photo:1", "wait", "tap viewDetailsBtn", "wait"
+        }).ToArray());
+
+        var screens = Regex.Split(output, "\n> ");
+        Assert.Contains("fragments: SearchFragment", screens.First(s => s.StartsWith("tap actionbar_search")));
+        var results = screens[Array.FindIndex(screens, s => s.StartsWith("tap Photo:1")) - 1];
+        Assert.Contains("fragments: TabletPropertyResultsCompositeFragment, TabletPropertyMapFragment, TabletPropertyListFragment", results);
+        Assert.Matches("#fragmentFrame1[\\s\\S]*#mapView\\s+map: camera [^\\n]*8 markers[\\s\\S]*#fragmentFrame2[\\s\\S]*#Address \"541 Fenwick Road, Harrow Vale, CO 80911\"", results);
+        Assert.Matches("#tabletSnapstLine1 \"541 Fenwick Road\"[\\s\\S]*#propertyDetailsPrice \"\\$686,000\"", screens.First(s => s.StartsWith("tap Photo:1")));
+        var details = Device.Last(output);
+        Assert.Contains("fragments: PropertyDetailsFragment", details);
+        Assert.Contains("#actionbar_title \"541 Fenwick Road, Harrow Vale, CO 80911\"", details);
         Assert.DoesNotContain("crash:", output);
     }
 }
