@@ -80,4 +80,21 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         Assert.Contains("#actionbar_title \"541 Fenwick Road, Harrow Vale, CO 80911\"", details);
         Assert.DoesNotContain("crash:", output);
     }
+
+    [Fact]
+    public void A_school_search_on_a_tablet_shows_the_school_results_composite_and_a_school_opens_its_details_beside_them()
+    {
+        var output = TabletDevice.Run(api.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024").Concat(new[]
+        {
+            "tap skip_welcome_wizard", "wait", "geo 38.9058 -104.8095", "wait", "tap actionbar_search", "wait", "item advanced_list 1", "wait",
+            "check elementary", "check middle", "tap geographySearch", "wait", "map marker 0", "wait", "tap ActionBarBtnLeft", "wait", "item RESULTS_LIST 2", "wait"
+        }).ToArray());
+
+        var screens = Regex.Split(output, "\n> ");
+        var marker = screens.First(s => s.StartsWith("map marker 0"));
+        Assert.Contains("fragments: TabletSchoolResultsCompositeFragment, TabletSchoolMapFragment, TabletSchoolListFragment, TabletSchoolDetailsFragment", marker);
+        Assert.Matches("#ScrollableColumnMap[\\s\\S]*4 markers[\\s\\S]*#ScrollableColumnDetails[\\s\\S]*#school_tv_level \"Level: Elementary\"[\\s\\S]*#tabletSnapstLine1 \"Larkspur Elementary School\"", marker);
+        Assert.Matches("#ScrollableColumnSearchResults[\\s\\S]*#school_tv_name \"Fenwick Middle School\"[\\s\\S]*#ScrollableColumnDetails[\\s\\S]*#school_tv_gradesServed \"Grades Served: 6-8\"[\\s\\S]*#tabletSnapstLine1 \"Fenwick Middle School\"", Device.Last(output));
+        Assert.DoesNotContain("crash:", output);
+    }
 }
