@@ -97,4 +97,27 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         Assert.Matches("#ScrollableColumnSearchResults[\\s\\S]*#school_tv_name \"Fenwick Middle School\"[\\s\\S]*#ScrollableColumnDetails[\\s\\S]*#school_tv_gradesServed \"Grades Served: 6-8\"[\\s\\S]*#tabletSnapstLine1 \"Fenwick Middle School\"", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
     }
+
+    [Fact]
+    public void A_comp_report_on_a_tablet_adds_comps_on_the_add_properties_composite_and_goes_through_the_rest_of_the_wizard()
+    {
+        using var own = new ApiFixture();
+        var output = TabletDevice.Run(own.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024").Concat(new[]
+        {
+            "tap skip_welcome_wizard", "wait", "geo 38.907101 -104.817153", "wait", "tap actionbar_search", "wait", "type searchText 541 Fenwick Road", "tap searchButton", "wait",
+            "tap scroll_footer_reports_button", "wait", "item report_types_list 1", "wait", "tap right_nav_button:1", "wait", "tap right_nav_button:1", "wait",
+            "tap CustomActionBar_NavigationButton", "wait", "tap right_nav_button:1", "wait", "tap right_nav_button:1", "wait", "tap right_nav_button:1", "wait"
+        }).ToArray());
+
+        var screens = Regex.Split(output, "\n> ").Where(s => s.StartsWith("tap right_nav_button")).ToArray();
+        Assert.Contains("fragments: ConfirmHomeFactsFragment", screens[0]);
+        Assert.Contains("fragments: TabletAddPropertiesCompositeFragment, TabletPropertyMapFragment, TabletPropertyListFragment, TabletPropertyDetailsFragment", screens[1]);
+        Assert.Matches("#report_selected_text_tablet \"5 Comps Added\"[\\s\\S]*#CompositeFragment_MapColumn[\\s\\S]*#mapView\\s+map: [^\\n]*7 markers[\\s\\S]*#bottom_navigation", screens[1]);
+        Assert.Matches("#CompositeFragment_MapColumn[\\s\\S]*#CompositeFragment_ListColumn[\\s\\S]*#Address \"7867 Brookhollow Drive, Harrow Vale, CO 80911\"",
+            Regex.Split(output, "\\n> ").First(s => s.StartsWith("tap CustomActionBar_NavigationButton")));
+        Assert.Contains("fragments: ConfirmPropertiesFragment", screens[2]);
+        Assert.Contains("TextView #comp_count_label \"Average of 5 Comps\"", screens[3]);
+        Assert.Contains("#title \"Your report is being prepared.", Device.Last(output));
+        Assert.DoesNotContain("crash:", output);
+    }
 }
