@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -56,6 +57,67 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         var details = Device.Last(output);
         Assert.Contains("TabletTrafficCountDetailsFragment", details.Split('\n')[2]);
         Assert.Matches("#tablet_right_hand_side_traffic_details[\\s\\S]*#streetName \"Larkspur Lane\"[\\s\\S]*#countDetails \"4,704\"", details);
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
+    public void Searching_from_the_tablet_search_screen_shows_map_and_list_side_by_side_and_a_row_opens_its_summary_then_the_details()
+    {
+        var output = TabletDevice.Run(api.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024").Concat(new[]
+        {
+            "tap skip_welcome_wizard", "wait", "geo 38.907101 -104.817153", "wait", "tap actionbar_search", "wait",
+            "type searchText Harrow Vale", "tap searchButton", "wait", "tap Photo:1", "wait", "tap viewDetailsBtn", "wait"
+        }).ToArray());
+
+        var screens = Regex.Split(output, "\n> ");
+        Assert.Contains("fragments: SearchFragment", screens.First(s => s.StartsWith("tap actionbar_search")));
+        var results = screens[Array.FindIndex(screens, s => s.StartsWith("tap Photo:1")) - 1];
+        Assert.Contains("fragments: TabletPropertyResultsCompositeFragment, TabletPropertyMapFragment, TabletPropertyListFragment", results);
+        Assert.Matches("#fragmentFrame1[\\s\\S]*#mapView\\s+map: camera [^\\n]*8 markers[\\s\\S]*#fragmentFrame2[\\s\\S]*#Address \"541 Fenwick Road, Harrow Vale, CO 80911\"", results);
+        Assert.Matches("#tabletSnapstLine1 \"541 Fenwick Road\"[\\s\\S]*#propertyDetailsPrice \"\\$686,000\"", screens.First(s => s.StartsWith("tap Photo:1")));
+        var details = Device.Last(output);
+        Assert.Contains("fragments: PropertyDetailsFragment", details);
+        Assert.Contains("#actionbar_title \"541 Fenwick Road, Harrow Vale, CO 80911\"", details);
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
+    public void A_school_search_on_a_tablet_shows_the_school_results_composite_and_a_school_opens_its_details_beside_them()
+    {
+        var output = TabletDevice.Run(api.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024").Concat(new[]
+        {
+            "tap skip_welcome_wizard", "wait", "geo 38.9058 -104.8095", "wait", "tap actionbar_search", "wait", "item advanced_list 1", "wait",
+            "check elementary", "check middle", "tap geographySearch", "wait", "map marker 0", "wait", "tap ActionBarBtnLeft", "wait", "item RESULTS_LIST 2", "wait"
+        }).ToArray());
+
+        var screens = Regex.Split(output, "\n> ");
+        var marker = screens.First(s => s.StartsWith("map marker 0"));
+        Assert.Contains("fragments: TabletSchoolResultsCompositeFragment, TabletSchoolMapFragment, TabletSchoolListFragment, TabletSchoolDetailsFragment", marker);
+        Assert.Matches("#ScrollableColumnMap[\\s\\S]*4 markers[\\s\\S]*#ScrollableColumnDetails[\\s\\S]*#school_tv_level \"Level: Elementary\"[\\s\\S]*#tabletSnapstLine1 \"Larkspur Elementary School\"", marker);
+        Assert.Matches("#ScrollableColumnSearchResults[\\s\\S]*#school_tv_name \"Fenwick Middle School\"[\\s\\S]*#ScrollableColumnDetails[\\s\\S]*#school_tv_gradesServed \"Grades Served: 6-8\"[\\s\\S]*#tabletSnapstLine1 \"Fenwick Middle School\"", Device.Last(output));
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
+    public void A_comp_report_on_a_tablet_adds_comps_on_the_add_properties_composite_and_goes_through_the_rest_of_the_wizard()
+    {
+        using var own = new ApiFixture();
+        var output = TabletDevice.Run(own.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024").Concat(new[]
+        {
+            "tap skip_welcome_wizard", "wait", "geo 38.907101 -104.817153", "wait", "tap actionbar_search", "wait", "type searchText 541 Fenwick Road", "tap searchButton", "wait",
+            "tap scroll_footer_reports_button", "wait", "item report_types_list 1", "wait", "tap right_nav_button:1", "wait", "tap right_nav_button:1", "wait",
+            "tap CustomActionBar_NavigationButton", "wait", "tap right_nav_button:1", "wait", "tap right_nav_button:1", "wait", "tap right_nav_button:1", "wait"
+        }).ToArray());
+
+        var screens = Regex.Split(output, "\n> ").Where(s => s.StartsWith("tap right_nav_button")).ToArray();
+        Assert.Contains("fragments: ConfirmHomeFactsFragment", screens[0]);
+        Assert.Contains("fragments: TabletAddPropertiesCompositeFragment, TabletPropertyMapFragment, TabletPropertyListFragment, TabletPropertyDetailsFragment", screens[1]);
+        Assert.Matches("#report_selected_text_tablet \"5 Comps Added\"[\\s\\S]*#CompositeFragment_MapColumn[\\s\\S]*#mapView\\s+map: [^\\n]*7 markers[\\s\\S]*#bottom_navigation", screens[1]);
+        Assert.Matches("#CompositeFragment_MapColumn[\\s\\S]*#CompositeFragment_ListColumn[\\s\\S]*#Address \"7867 Brookhollow Drive, Harrow Vale, CO 80911\"",
+            Regex.Split(output, "\\n> ").First(s => s.StartsWith("tap CustomActionBar_NavigationButton")));
+        Assert.Contains("fragments: ConfirmPropertiesFragment", screens[2]);
+        Assert.Contains("TextView #comp_count_label \"Average of 5 Comps\"", screens[3]);
+        Assert.Contains("#title \"Your report is being prepared.", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
     }
 }
