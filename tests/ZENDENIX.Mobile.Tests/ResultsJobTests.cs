@@ -54,18 +54,20 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
     public void The_map_shows_a_marker_per_result_pages_on_and_a_marker_shows_its_row()
     {
         var output = Device.Run(api.Url, Device.NewData(), NearbyResults("broker@example.com", "Broker#2024",
-            "tap map_overlay_load_more", "wait", "map marker 1", "wait"));
+            "tap map_overlay_load_more", "wait", "map marker 1", "wait", "back", "wait"));
 
         var first = Settled(output, "tap ambientNearbySearchButton");
         Assert.Contains("#results_overlay_pagination_text \"Showing 5 of 7\"", first);
         // five results and the user's own spot, then the other two
         Assert.Contains("6 markers", first);
-        var last = Device.Last(output);
+        var last = Settled(output, "map marker 1");
         Assert.Contains("#results_overlay_pagination_text \"Showing 7 of 7\"", last);
         Assert.Contains("8 markers", last);
         Assert.Contains("marker 1 38.907101,-104.817153", last);
         Assert.Contains("#mapPropertyDetailsView", last);
         Assert.Contains("#Address \"541 Fenwick Road, Harrow Vale, CO 80911\"", last);
+        // back leaves the map for home, where the search started
+        Assert.Contains("fragments: AmbientFragment", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
     }
 

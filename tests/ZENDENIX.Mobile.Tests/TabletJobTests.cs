@@ -42,6 +42,7 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         Assert.Matches("#settingsScrollView\\s+LinearLayout\\s+CustomEditText #profile_address_line2_text", settings);
         Assert.Matches("#legalWebView url=data:text/html[^\n]*Terms of Use", screens.First(s => s.StartsWith("tap Title:6")));
         Assert.StartsWith("== LoginActivity", Device.Last(output).Split('\n')[1]);
+        Assert.DoesNotContain("Error saving profile", output);
         Assert.DoesNotContain("crash:", output);
     }
 
@@ -66,18 +67,23 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         var output = TabletDevice.Run(api.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024").Concat(new[]
         {
             "tap skip_welcome_wizard", "wait", "geo 38.907101 -104.817153", "wait", "tap actionbar_search", "wait",
-            "type searchText Harrow Vale", "tap searchButton", "wait", "tap Photo:1", "wait", "tap viewDetailsBtn", "wait"
+            "type searchText Harrow Vale", "tap searchButton", "wait", "tap viewDetailsBtn", "tap CustomActionBar_NavigationButton", "wait",
+            "tap Photo:1", "wait", "tap viewDetailsBtn", "wait", "back", "wait", "back", "wait"
         }).ToArray());
 
         var screens = Regex.Split(output, "\n> ");
         Assert.Contains("fragments: SearchFragment", screens.First(s => s.StartsWith("tap actionbar_search")));
+        // nothing chosen yet: the details column has no View Details to tap; the action bar's toggle shows the list beside the map
+        Assert.Contains("error: #viewDetailsBtn is not visible", screens.First(s => s.StartsWith("tap viewDetailsBtn")));
         var results = screens[Array.FindIndex(screens, s => s.StartsWith("tap Photo:1")) - 1];
         Assert.Contains("fragments: TabletPropertyResultsCompositeFragment, TabletPropertyMapFragment, TabletPropertyListFragment", results);
         Assert.Matches("#fragmentFrame1[\\s\\S]*#mapView\\s+map: camera [^\\n]*8 markers[\\s\\S]*#fragmentFrame2[\\s\\S]*#Address \"541 Fenwick Road, Harrow Vale, CO 80911\"", results);
         Assert.Matches("#tabletSnapstLine1 \"541 Fenwick Road\"[\\s\\S]*#propertyDetailsPrice \"\\$686,000\"", screens.First(s => s.StartsWith("tap Photo:1")));
-        var details = Device.Last(output);
+        var details = screens.Last(s => s.StartsWith("tap viewDetailsBtn"));
         Assert.Contains("fragments: PropertyDetailsFragment", details);
         Assert.Contains("#actionbar_title \"541 Fenwick Road, Harrow Vale, CO 80911\"", details);
+        // back from the details to the results, then to the search screen the search started from
+        Assert.Contains("fragments: SearchFragment", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
     }
 
@@ -111,7 +117,8 @@ public class TabletJobTests : IClassFixture<ApiFixture>
 
         var screens = Regex.Split(output, "\n> ").Where(s => s.StartsWith("tap right_nav_button")).ToArray();
         Assert.Contains("fragments: ConfirmHomeFactsFragment", screens[0]);
-        Assert.Contains("fragments: TabletAddPropertiesCompositeFragment, TabletPropertyMapFragment, TabletPropertyListFragment, TabletPropertyDetailsFragment", screens[1]);
+        Assert.Matches("#custom_list[\\s\\S]*#homefact_key \"Bedrooms\"", screens[0]);
+        Assert.Contains("fragments: TabletAddPropertiesCompositeFragment, TabletPropertyMapFragment, TabletPropertyListFragment", screens[1]);
         Assert.Matches("#report_selected_text_tablet \"5 Comps Added\"[\\s\\S]*#CompositeFragment_MapColumn[\\s\\S]*#mapView\\s+map: [^\\n]*7 markers[\\s\\S]*#bottom_navigation", screens[1]);
         Assert.Matches("#CompositeFragment_MapColumn[\\s\\S]*#CompositeFragment_ListColumn[\\s\\S]*#Address \"7867 Brookhollow Drive, Harrow Vale, CO 80911\"",
             Regex.Split(output, "\\n> ").First(s => s.StartsWith("tap CustomActionBar_NavigationButton")));

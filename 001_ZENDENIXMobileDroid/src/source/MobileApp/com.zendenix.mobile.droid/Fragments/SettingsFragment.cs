@@ -66,6 +66,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 			};
 			var btn = layoutView.FindViewById<Button>(Resource.Id.settings_logout);
 			btn.Click += (sender, e)  => {
+				closed = true;
 				NavigationHelper.Logout();
 			};
 		}
