@@ -34,6 +34,9 @@ namespace Device
         // A large screen (--tablet): the values-large resources apply, so ScreenHelper.IsTablet holds.
         public bool Tablet { get; set; }
 
+        // No active network (--offline): the device's Wi-Fi and mobile data are off.
+        public bool Offline { get; set; }
+
         // How long `wait` waits at most for the app to settle.
         public TimeSpan WaitTimeout { get; set; } = TimeSpan.FromSeconds(30);
     }
@@ -88,6 +91,7 @@ namespace Device
             try
             {
                 Android.Content.Res.ResourceValues.LargeScreen = this.options.Tablet;
+                Android.Net.ConnectivityManager.Connected = !this.options.Offline;
                 if (this.options.DataDirectory != null)
                 {
                     System.Environment.SetEnvironmentVariable("ZENDENIX_DEVICE_DATA", Path.GetFullPath(this.options.DataDirectory));

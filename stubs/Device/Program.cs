@@ -1,5 +1,5 @@
 // Stand-in for the Android host (the device): boots the app, then reads one command a line from
-// standard input and prints the screen after each (see Driver.Help). Options: --data DIR, --reset, --log, --tablet.
+// standard input and prints the screen after each (see Driver.Help). Options: --data DIR, --reset, --log, --tablet, --offline.
 using System;
 using System.Text;
 
@@ -23,11 +23,14 @@ namespace Device
                     case "--tablet":
                         options.Tablet = true;
                         break;
+                    case "--offline":
+                        options.Offline = true;
+                        break;
                     case "--log":
                         options.Log = Console.Error;
                         break;
                     default:
-                        Console.Error.WriteLine("usage: Device [--data DIR] [--reset] [--log] [--tablet]");
+                        Console.Error.WriteLine("usage: Device [--data DIR] [--reset] [--log] [--tablet] [--offline]");
                         Console.Error.WriteLine(Driver.Help);
                         return 2;
                 }

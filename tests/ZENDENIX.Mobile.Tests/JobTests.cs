@@ -109,6 +109,11 @@ public class JobTests : IClassFixture<ApiFixture>
         Assert.Contains("#login_email", output);
         Assert.Contains("#login_submit", output);
         Assert.Contains("#login_password error=\"Your password is required.\"", Device.Last(output));
+
+        // with no network at all (--offline) the app says so, and its button goes on to Login
+        using var offline = new InteractiveDevice(api.Url, Device.NewData(), "--offline");
+        Assert.Contains("#message \"Please check that you are connected to a network and try again\"", offline.Send("screen"));
+        Assert.StartsWith("== LoginActivity", offline.Send("tap okButton").Split('\n')[1]);
     }
 
     [Fact]

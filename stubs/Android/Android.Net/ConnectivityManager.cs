@@ -6,7 +6,10 @@ namespace Android.Net
     {
         public ConnectivityManager() { }
 
-        public virtual NetworkInfo ActiveNetworkInfo { get; } = new NetworkInfo();
+        // Off (the Device's --offline): no Wi-Fi, no mobile data, so no active network.
+        public static bool Connected { get; set; } = true;
+
+        public virtual NetworkInfo ActiveNetworkInfo => Connected ? new NetworkInfo() : null;
     }
 
     public partial class NetworkInfo : Java.Lang.Object
