@@ -170,12 +170,20 @@ public class CriteriaTests
     [Fact]
     public void PagingText_CountsOffMarketResults_AndRoundsLargeTotalsDownToWholePages()
     {
+        var culture = CultureInfo.CurrentCulture;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-        var firstPage = new PagingViewModel { CurrentPageIndex = 0, CurrentPageSize = 50, ItemsCount = 1234 };
-        Assert.Equal("No Results", firstPage.Format(0));
-        Assert.Equal("Showing 3 off market properties", firstPage.Format(0, offMarketCount: 3));
-        Assert.Equal("Showing 50 of 1,200+", firstPage.Format(50));
-        Assert.Equal("Showing 1,234 of 1,234", new PagingViewModel { CurrentPageIndex = 24, CurrentPageSize = 50, ItemsCount = 1234 }.Format(1234));
+        try
+        {
+            var firstPage = new PagingViewModel { CurrentPageIndex = 0, CurrentPageSize = 50, ItemsCount = 1234 };
+            Assert.Equal("No Results", firstPage.Format(0));
+            Assert.Equal("Showing 3 off market properties", firstPage.Format(0, offMarketCount: 3));
+            Assert.Equal("Showing 50 of 1,200+", firstPage.Format(50));
+            Assert.Equal("Showing 1,234 of 1,234", new PagingViewModel { CurrentPageIndex = 24, CurrentPageSize = 50, ItemsCount = 1234 }.Format(1234));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

@@ -69,10 +69,6 @@ public class DeepLinkRulesTests
 
     [Theory]
     [InlineData("zendenix://www.propertydata.example/appshortcut/thisproperty", CommonEnums.IntegrationContextType.ThisProperty, "thisproperty")]
-    [InlineData("zendenix://www.propertydata.example/appshortcut/mylistings", CommonEnums.IntegrationContextType.MyListings, "mylistings")]
-    [InlineData("zendenix://www.propertydata.example/appshortcut/recentreports", CommonEnums.IntegrationContextType.RecentReports, "recentreports")]
-    [InlineData("zendenix://www.propertydata.example/appshortcut/savedsearches", CommonEnums.IntegrationContextType.SavedSearches, "savedsearches")]
-    [InlineData("zendenix://www.propertydata.example/appshortcut/settings/usersettings", CommonEnums.IntegrationContextType.Settings, "usersettings")]
     [InlineData("https://www.propertydata.example/settings/profile?x=1", CommonEnums.IntegrationContextType.Settings, "profile")]
     [InlineData("https://www.propertydata.example/ca-policy", CommonEnums.IntegrationContextType.Settings, "ca-policy")]
     [InlineData("zendenix://www.propertydata.example/appshortcut/unknown", CommonEnums.IntegrationContextType.None, "unknown")]

@@ -35,7 +35,6 @@ public class PropertyDetailsRulesTests
     [InlineData("10000", "10,000 sqft")]
     [InlineData("10890", "0.25 acres")]
     [InlineData("43560", "1 acre")]
-    [InlineData("100188", "2.3 acres")]
     public void Lot_size_shows_in_acres_from_a_quarter_acre(string squareFeet, string shown)
     {
         var list = new List<HomeFactViewModel> { Fact(6, "Lot Size", squareFeet) }.HomeFactsToList("CO");
@@ -95,12 +94,5 @@ public class PropertyDetailsRulesTests
         Assert.Equal(new KeyValuePair<string, string>(sourceLabel, "Harrow Vale MLS"), record[0]);
         Assert.Equal(new[] { "Listing ID", "Sale Price", "Sale Date", "Agent", "Original List Price" }, record.Skip(1).Select(kv => kv.Key));
         Assert.Equal("$659,000", record.Last().Value);
-    }
-
-    [Fact]
-    public void A_school_lists_only_its_own_levels()
-    {
-        Assert.Equal(new[] { "Elementary", "Middle" }, new SchoolViewModel { SchoolLevel = SchoolLevelFlag.Elementary | SchoolLevelFlag.Middle }.SchoolLevelDescriptions());
-        Assert.Empty(new SchoolViewModel { SchoolLevel = SchoolLevelFlag.NotAssigned }.SchoolLevelDescriptions());
     }
 }

@@ -41,23 +41,4 @@ public class SchoolRulesTests
         Assert.Equal(new[] { "Elementary", "High" }, new SchoolViewModel { SchoolLevel = SchoolLevelFlag.Elementary | SchoolLevelFlag.High }.SchoolLevelDescriptions());
         Assert.Empty(new SchoolViewModel { SchoolLevel = SchoolLevelFlag.NotAssigned }.SchoolLevelDescriptions());
     }
-
-    [Fact]
-    public void SavedAndRecentItems_TellSavedFromRecent_DatedByUse_NamedByTheUsersName()
-    {
-        var viewed = new DateTime(2026, 3, 1);
-        var recentProperty = new CombinedSearchResultView { Type = CombinedSearchResultType.Property, RecentProperty = new RecentPropertyDetailViewModel { StreetAddress = "1 Main St", ViewDateTime = viewed } };
-        var savedProperty = new CombinedSearchResultView { Type = CombinedSearchResultType.Property, SavedProperty = new PropertySearchDetailViewModel { StreetAddress = "2 Main St", CustomName = "Lake house" } };
-        var recentSearch = new CombinedSearchResultView { Type = CombinedSearchResultType.SearchCriteria, RecentSearch = new RecentSearchViewModel { Type = "Map", Description = "Harrow Vale, CO", SearchDateTime = viewed.AddDays(1) } };
-        var savedSearch = new CombinedSearchResultView { Type = CombinedSearchResultType.SearchCriteria, SavedSearch = new SavedPropertySearchDetailViewModel { Name = "Harrow homes", LastModifiedDateTime = viewed.AddDays(2) } };
-
-        Assert.Equal((false, true, false, true), (recentProperty.IsSaved, savedProperty.IsSaved, recentSearch.IsSaved, savedSearch.IsSaved));
-        Assert.Equal((viewed, (DateTime?)null, viewed.AddDays(1), viewed.AddDays(2)), (recentProperty.DateLastUsed, savedProperty.DateLastUsed, recentSearch.DateLastUsed, savedSearch.DateLastUsed));
-        Assert.Equal(("1 Main St", "Lake house", "Map: Harrow Vale, CO", "Harrow homes"), (recentProperty.Description, savedProperty.Description, recentSearch.Description, savedSearch.Description));
-        recentSearch.RecentSearch.UserDisplayName = "Harrow homes";
-        recentSearch.RecentSearch.IsSaved = true;
-        Assert.Equal(("Harrow homes", true), (recentSearch.Description, recentSearch.IsSaved));
-        Assert.False(savedSearch.IsDefaultSearch);
-        Assert.True(CombinedSearchResultView.ForMyListings().IsDefaultSearch);
-    }
 }

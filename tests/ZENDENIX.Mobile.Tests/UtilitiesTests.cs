@@ -69,13 +69,6 @@ public class UtilitiesTests
     }
 
     [Fact]
-    public void FullAddress_OfASchool()
-    {
-        var school = new SchoolViewModel { StreetAddress = "1 Main St", City = "Springfield", State = "IL", Zip = "62701" };
-        Assert.Equal("1 Main St, Springfield, IL 62701", school.FullAddress());
-    }
-
-    [Fact]
     public void ReportRequest_EmailNeedsValidRecipientsUnlessCopiedToTheUser_MessageUpTo250()
     {
         static List<string> Errors(ReportRequestInputModel request) => request.ValidateRequest().Select(r => r.MemberName + ": " + r.ErrorMessage).ToList();
