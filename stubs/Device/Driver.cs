@@ -92,6 +92,8 @@ namespace Device
             {
                 Android.Content.Res.ResourceValues.LargeScreen = this.options.Tablet;
                 Android.Net.ConnectivityManager.Connected = !this.options.Offline;
+                // the device's locale: en-US ("$543,000")
+                CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("en-US");
                 if (this.options.DataDirectory != null)
                 {
                     System.Environment.SetEnvironmentVariable("ZENDENIX_DEVICE_DATA", Path.GetFullPath(this.options.DataDirectory));

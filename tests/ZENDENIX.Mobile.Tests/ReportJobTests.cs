@@ -183,7 +183,7 @@ public class ReportJobTests : IClassFixture<ApiFixture>
         Assert.Contains("TextView #report_selected_text \"5 Comps Added\"", screens.First(s => s.StartsWith("tap right_nav_button")));
         Assert.Contains("Button #CompsButton \"Remove Comp\"", screens.First(s => s.StartsWith("tap buttonActionBarNext")));
         Assert.Contains("TextView #comp_count_label \"Average of 5 Comps\"", screens.First(s => s.Contains("#comp_count_label")));
-        Assert.Contains("TextView #comp_range_price \"Range: ¤580,000 - ¤620,000\"", screens.Last(s => s.StartsWith("wait") && s.Contains("#comp_container")));
+        Assert.Contains("TextView #comp_range_price \"Range: $580,000 - $620,000\"", screens.Last(s => s.StartsWith("wait") && s.Contains("#comp_container")));
         Assert.Contains("#title \"Your report is being prepared.", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
 
