@@ -758,7 +758,7 @@ namespace Device
                 }
                 int id = Resources.IdOf(name);
                 // a view the app made without an id is named by its class ("ImageButton:1")
-                bool byType = id == 0 && Roots().Any(root => ScreenPrinter.Visible(root).Any(v => v.Id == 0 && v.GetType().Name == name));
+                bool byType = id == 0 && Roots().Any(root => ScreenPrinter.Visible(root, true).Any(v => v.Id == 0 && v.GetType().Name == name));
                 if (id == 0 && !byType)
                 {
                     throw new DeviceException("no id named '" + name + "' in Resource.Id");
@@ -768,7 +768,7 @@ namespace Device
                 foreach (View root in Roots())
                 {
                     Printer.LayoutRows(root);
-                    found.AddRange(ScreenPrinter.Visible(root).Where(v => byType ? v.Id == 0 && v.GetType().Name == name : v.Id == id));
+                    found.AddRange(ScreenPrinter.Visible(root, true).Where(v => byType ? v.Id == 0 && v.GetType().Name == name : v.Id == id));
                     hidden |= !byType && root.FindViewById(id) != null;
                 }
                 if (index < found.Count)

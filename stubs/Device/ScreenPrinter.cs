@@ -51,10 +51,10 @@ namespace Device
             }
         }
 
-        // The visible views of a tree, in print order (Gone subtrees skipped).
-        public static IEnumerable<View> Visible(View root)
+        // The visible views of a tree, in print order (Gone subtrees skipped; Invisible ones too if shownOnly: they take no touch).
+        public static IEnumerable<View> Visible(View root, bool shownOnly = false)
         {
-            if (root == null || root.Visibility == ViewStates.Gone)
+            if (root == null || root.Visibility == ViewStates.Gone || shownOnly && root.Visibility == ViewStates.Invisible)
             {
                 yield break;
             }
@@ -63,7 +63,7 @@ namespace Device
             {
                 for (int i = 0; i < group.ChildCount; i++)
                 {
-                    foreach (View view in Visible(group.GetChildAt(i)))
+                    foreach (View view in Visible(group.GetChildAt(i), shownOnly))
                     {
                         yield return view;
                     }

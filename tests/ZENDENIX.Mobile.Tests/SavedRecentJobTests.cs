@@ -86,13 +86,19 @@ public class SavedRecentJobTests
         using var api = new ApiFixture();
         var web = new AgentElsewhere(api.Url);
         web.SaveSearch(web.SearchPlace(11, "Harrow Vale, CO"), "Harrow homes");
+        web.SaveSearch(web.SearchPlace(12, "Quillan Springs, CO"), "Quillan homes");
 
         var output = Device.Run(api.Url, Device.NewData(), Home.Concat(new[]
         {
-            "tap savedTextView", "wait", "tap tab_button_searches", "swipe list_item_description left", "tap SwipeMenuItemView", "wait"
+            "tap savedTextView", "wait", "tap tab_button_searches", "swipe list_item_description:1 left", "tap SwipeMenuItemView", "wait",
+            "swipe list_item_description left", "tap SwipeMenuItemView", "wait"
         }).ToArray());
 
-        Assert.Contains("#list_item_description \"Harrow homes\"", Screen(output, "swipe list_item_description left"));
+        Assert.Contains("#list_item_description \"Harrow homes\"", Screen(output, "swipe list_item_description:1 left"));
+        // the swiped row's menu takes the tap, not row 0's hidden one
+        var first = Regex.Split(output, "\n> ").First(s => s.StartsWith("tap SwipeMenuItemView\n"));
+        Assert.Contains("#list_item_description \"Quillan homes\"", first);
+        Assert.DoesNotContain("Harrow homes", first);
         Assert.Contains("toast: \"Removed from Saved searches\"", Screen(output, "tap SwipeMenuItemView"));
         Assert.DoesNotContain("Harrow homes", Device.Last(output));
         Assert.Contains("You haven't saved\\nany searches", Device.Last(output));
