@@ -144,6 +144,9 @@ public class HomeSearchJobTests : IClassFixture<ApiFixture>
         var output = Device.Run(own.Url, data, Home(OstranderFlats, "wait", "tap ambientSettingsButton", "wait", "check switchPropertyMode", "back", "wait"));
         Assert.Matches("#row_label \"For Lease\"\\s+TextView #value \"0\"", After(output, OstranderFlats));
         Assert.Matches("#row_label \"For Lease\"\\s+TextView #value \"1\"", Device.Last(output));
+        // right after the switch the home takes the commercial settings, as after a restart: 3 miles, the commercial pages
+        Assert.Contains("#indicator_neighborhood_description \"Properties within 3 miles of me in:\"", Device.Last(output));
+        Assert.Contains("#ambientViewPager page 2 of 4", Device.Last(output));
 
         var later = Device.Run(own.Url, data, OstranderFlats, "wait", "tap ambientNearbySearchButton", "wait");
         Assert.Contains("#results_overlay_text \"Commercial properties in 3 miles around 38.85, -104.63\"", Device.Last(later));

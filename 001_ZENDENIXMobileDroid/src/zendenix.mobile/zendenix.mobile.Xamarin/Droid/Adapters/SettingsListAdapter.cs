@@ -485,8 +485,8 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 				{
 					try
 					{
-						ServiceLocator.Get<ITinyMessengerHub>().PublishAsync<PropertyModeRefreshMessage>(new PropertyModeRefreshMessage(this, true));
 						await AuthContext.SaveProfileAsync(profile);
+						ServiceLocator.Get<ITinyMessengerHub>().PublishAsync<PropertyModeRefreshMessage>(new PropertyModeRefreshMessage(this, true));
 						activity.RunOnUi(() => success());
 						this.analytics.ChangeApplicationMode(this.propertyMode);
 					}

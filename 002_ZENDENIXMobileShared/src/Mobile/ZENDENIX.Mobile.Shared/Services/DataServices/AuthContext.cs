@@ -201,6 +201,14 @@ namespace ZENDENIX.Mobile.Shared
             if (saved != null)
             {
                 Profile = saved;
+                // the user settings are the profile's mode's, as the sign-in data brings them
+                var userSettings = await DataSdk.Users.GetSettingsAsync(PropertyMode);
+                lock (sync)
+                {
+                    settings = null;
+                }
+
+                Change(s => s.SigninData.UserSettings = userSettings ?? s.SigninData.UserSettings);
             }
 
             return saved;
