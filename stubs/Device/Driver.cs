@@ -34,6 +34,9 @@ namespace Device
         // A large screen (--tablet): the values-large resources apply, so ScreenHelper.IsTablet holds.
         public bool Tablet { get; set; }
 
+        // No active network (--offline): the device's Wi-Fi and mobile data are off.
+        public bool Offline { get; set; }
+
         // How long `wait` waits at most for the app to settle.
         public TimeSpan WaitTimeout { get; set; } = TimeSpan.FromSeconds(30);
     }
@@ -88,6 +91,9 @@ namespace Device
             try
             {
                 Android.Content.Res.ResourceValues.LargeScreen = this.options.Tablet;
+                Android.Net.ConnectivityManager.Connected = !this.options.Offline;
+                // the device's locale: en-US ("$543,000")
+                CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo("en-US");
                 if (this.options.DataDirectory != null)
                 {
                     System.Environment.SetEnvironmentVariable("ZENDENIX_DEVICE_DATA", Path.GetFullPath(this.options.DataDirectory));
@@ -752,7 +758,7 @@ namespace Device
                 }
                 int id = Resources.IdOf(name);
                 // a view the app made without an id is named by its class ("ImageButton:1")
-                bool byType = id == 0 && Roots().Any(root => ScreenPrinter.Visible(root).Any(v => v.Id == 0 && v.GetType().Name == name));
+                bool byType = id == 0 && Roots().Any(root => ScreenPrinter.Visible(root, true).Any(v => v.Id == 0 && v.GetType().Name == name));
                 if (id == 0 && !byType)
                 {
                     throw new DeviceException("no id named '" + name + "' in Resource.Id");
@@ -762,7 +768,7 @@ namespace Device
                 foreach (View root in Roots())
                 {
                     Printer.LayoutRows(root);
-                    found.AddRange(ScreenPrinter.Visible(root).Where(v => byType ? v.Id == 0 && v.GetType().Name == name : v.Id == id));
+                    found.AddRange(ScreenPrinter.Visible(root, true).Where(v => byType ? v.Id == 0 && v.GetType().Name == name : v.Id == id));
                     hidden |= !byType && root.FindViewById(id) != null;
                 }
                 if (index < found.Count)
