@@ -32,13 +32,15 @@ public class DeepLinkJobTests : IClassFixture<ApiFixture>
     public void Signed_out_a_legal_link_goes_through_sign_in_to_its_text_and_a_settings_link_opens_its_section()
     {
         var output = Device.Run(api.Url, Device.NewData(), new[] { "open " + Site + "/privacy-policy", "wait" }
-            .Concat(Home).Concat(new[] { "back", "open " + Site + "/settings/profile", "wait" }).ToArray());
+            .Concat(Home).Concat(new[] { "back", "open " + Site + "/settings/profile", "wait", "open " + Site + "/settings/listingsources", "wait" }).ToArray());
 
         Assert.StartsWith("== LoginActivity", Regex.Split(output, "\n> ").First(s => s.StartsWith("wait")).Split('\n')[1]);
         var legal = After(output, "tap skip_welcome_wizard");
         Assert.Contains("== SettingsLegalActivity", legal);
         Assert.Matches("#legalWebView url=data:text/html[^\n]*privacy expectations of our users", legal);
-        Assert.Contains("#profile_first_name_text \"Avery\"", Device.Last(output));
+        Assert.Contains("#profile_first_name_text \"Avery\"", After(output, "open " + Site + "/settings/profile"));
+        // the open Profile collapses and the MLS sources open, not the section below Profile's rows
+        Assert.Contains("#item_label \"Harrow Vale Regional MLS\"", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
     }
 

@@ -68,7 +68,7 @@ public class HomeSearchJobTests : IClassFixture<ApiFixture>
         Assert.Contains("#search_matches_header_description \"Sorry, we found several matches.", After(places, "tap ambient_search_button", 2));
         Assert.Contains("toast: \"We were not able to find any matches. Please try another search.\"", Screen(places, "tap ambient_search_button", 3));
         Assert.Contains("#results_overlay_text \"Residential properties in Harrow Vale, CO\"", Device.Last(places));
-        Assert.Contains("#results_overlay_pagination_text \"Showing 7 of 7\"", Device.Last(places));
+        Assert.Contains("#results_overlay_pagination_text \"Showing 8 of 8\"", Device.Last(places));
 
         var properties = Device.Run(api.Url, Device.NewData(), Home("swipe ambientViewPager right", "wait",
             "type suggestion_list 541 Fenwick Road", "tap ambient_search_button", "wait", "back", "wait",
@@ -109,8 +109,9 @@ public class HomeSearchJobTests : IClassFixture<ApiFixture>
         Assert.Contains("map: camera 38.907101,-104.817153", Device.Last(owner));
 
         var keyword = Device.Run(api.Url, Device.NewData(), Home("swipe ambientViewPager right", "wait", "item advanced_list 2", "wait",
-            "type SearchAdvancedKeywordArea Harrow Vale", "type value_edittext fireplace", "tap add_value_btn", "wait",
+            "type SearchAdvancedKeywordArea Harrow Vale", "tap SearchAdvancedKeywordZeroResultsContainer", "type value_edittext fireplace", "tap add_value_btn", "wait",
             "tap SearchAdvancedKeywordZeroResultsContainer", "wait"));
+        Assert.Contains("EditText #SearchAdvancedKeywordKeyword error=\"Add at least one keyword\"", Screen(keyword, "tap SearchAdvancedKeywordZeroResultsContainer"));
         Assert.Contains("TextView #value \"fireplace\"", After(keyword, "tap add_value_btn"));
         Assert.Contains("#results_overlay_text \"Residential properties in Harrow Vale, CO\"", Device.Last(keyword));
         Assert.Contains("#results_overlay_pagination_text \"Showing 5 of 5\"", Device.Last(keyword));

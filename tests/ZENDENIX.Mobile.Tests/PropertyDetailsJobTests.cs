@@ -118,6 +118,8 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
             "tap edit_button", "type homefact_value_edittext:1 four", "tap save_button", "wait", "type homefact_value_edittext:1 5", "tap save_button", "wait", "back", "wait",
             "type suggestion_list 541 Fenwick Road", "tap ambient_search_button", "wait"));
 
+        // each row of "Your changes" beside its own public and listing values (Zoning is no row of it)
+        Assert.Matches("#homefact_key \"Living Area \\(sq ft\\)\"\\s+TextView #homefact_value \"2379 sqft\"\\s+TextView #homefact_value_2 \"2379 sqft\"", After(output, "tap edit_button"));
         var saves = Regex.Split(output, "\n> ").Where(x => x.StartsWith("tap save_button")).ToList();
         Assert.Contains("toast: \"Error saving home facts\"", saves[0]);
         Assert.Contains("Your home facts changes have been saved", saves[1]);

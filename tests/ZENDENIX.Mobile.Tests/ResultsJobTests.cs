@@ -34,12 +34,12 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
     [Fact]
     public void The_list_shows_the_count_and_each_result_pages_on_and_a_row_opens_its_details()
     {
-        // the broker's page holds five: the list asks for the next page as it reaches its end (7 of 7)
+        // the broker's page holds five: the list asks for the next page as it reaches its end (8 of 8)
         var output = Device.Run(api.Url, Device.NewData(), NearbyResults("broker@example.com", "Broker#2024", "tap BtnActionBarRight", "wait", "tap Photo:1", "wait"));
 
         var list = Settled(output, "tap BtnActionBarRight");
-        Assert.Contains("#ResultCount \"Showing 7 of 7\"", list);
-        Assert.Equal(7, Values(list, "Address").Length);
+        Assert.Contains("#ResultCount \"Showing 8 of 8\"", list);
+        Assert.Equal(8, Values(list, "Address").Length);
         Assert.Equal("7862 Larkspur Lane, Harrow Vale, CO 80911", Values(list, "Address")[0]);
         Assert.Equal(new[] { "Coming Soon", "For Sale", "For Lease" }, Values(list, "StatusAndType").Take(3));
         Assert.Equal(new[] { "$808,000", "$686,000", "$2,750" }, Values(list, "Price").Take(3));
@@ -57,12 +57,12 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
             "tap map_overlay_load_more", "wait", "map marker 1", "wait"));
 
         var first = Settled(output, "tap ambientNearbySearchButton");
-        Assert.Contains("#results_overlay_pagination_text \"Showing 5 of 7\"", first);
-        // five results and the user's own spot, then the other two
+        Assert.Contains("#results_overlay_pagination_text \"Showing 5 of 8\"", first);
+        // five results and the user's own spot, then the other three
         Assert.Contains("6 markers", first);
         var last = Device.Last(output);
-        Assert.Contains("#results_overlay_pagination_text \"Showing 7 of 7\"", last);
-        Assert.Contains("8 markers", last);
+        Assert.Contains("#results_overlay_pagination_text \"Showing 8 of 8\"", last);
+        Assert.Contains("9 markers", last);
         Assert.Contains("marker 1 38.907101,-104.817153", last);
         Assert.Contains("#mapPropertyDetailsView", last);
         Assert.Contains("#Address \"541 Fenwick Road, Harrow Vale, CO 80911\"", last);
@@ -97,7 +97,7 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
         Assert.Contains("ListView #modalList", Settled(output, "tap button:0"));
         Assert.NotEqual(RowPrices(Settled(output, "tap BtnActionBarRight")).OrderByDescending(p => p), RowPrices(Settled(output, "tap BtnActionBarRight")));
         var prices = RowPrices(Device.Last(output));
-        Assert.Equal(7, prices.Length);
+        Assert.Equal(8, prices.Length);
         Assert.Equal(prices.OrderByDescending(p => p), prices);
         Assert.Equal(808000m, prices[0]);
         Assert.DoesNotContain("crash:", output);
@@ -110,7 +110,11 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
             // for sale only, under $450K, at least 1,250 sq ft; then reset
             "item transaction_type_list 1", "drag range_bar:0 100 55", "drag range_bar:1 0 20", "tap fragment_property_filter_reset_button", "wait",
             "item transaction_type_list 1", "drag range_bar:0 100 55", "drag range_bar:0 0 90", "drag range_bar:0 0 0", "drag range_bar:1 0 20",
-            "tap fragment_property_filter_apply_filters_button", "wait", "tap BtnActionBarRight", "wait"));
+            "tap fragment_property_filter_apply_filters_button", "wait", "tap BtnActionBarRight", "wait",
+            // then only the residential Multi Family type (row 2)
+            "tap button:1", "wait", "tap fragment_property_filter_reset_button", "wait", "check all_property_types_switch",
+            "item property_type_list 0", "item property_type_list 1", "item property_type_list 3", "item property_type_list 4",
+            "item property_type_list 5", "item property_type_list 6", "item property_type_list 7", "tap fragment_property_filter_apply_filters_button", "wait"));
 
         Assert.Contains("#actionbar_title \"Search Filters\"", Settled(output, "tap button:1"));
         var reset = Settled(output, "tap fragment_property_filter_reset_button");
@@ -121,9 +125,10 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
         Assert.Contains("#value_range \"$450K\"", After(output, "drag range_bar:0 0 90"));
         Assert.Contains("#value_range \"1,250+ sqft\"", After(output, "drag range_bar:1 0 20"));
         Assert.Contains("#results_overlay_pagination_text \"Showing 1 of 1\"", Settled(output, "tap fragment_property_filter_apply_filters_button"));
-        var list = Device.Last(output);
+        var list = Settled(output, "tap BtnActionBarRight");
         Assert.Equal(new[] { "7867 Brookhollow Drive, Harrow Vale, CO 80911" }, Values(list, "Address"));
         Assert.Contains("#Stats \"3 beds • 2 baths • 1,918 sq ft • 0.29 acres\"", list);
+        Assert.Equal(new[] { "8075 Brookhollow Drive, Harrow Vale, CO 80911" }, Values(Device.Last(output), "Address"));
         Assert.DoesNotContain("crash:", output);
     }
 

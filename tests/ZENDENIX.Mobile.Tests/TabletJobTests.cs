@@ -24,7 +24,7 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         Assert.Matches("#indicator_neighborhood \"80911, CO\"", home);
         Assert.Matches("#row_label \"For Sale\"\\s+TextView #value \"2\"", home);
         Assert.Contains("#ambient_indicators_description \"MLS market activity in 80911, CO\"", home);
-        Assert.Contains("map: camera 38.907101,-104.817153", home);
+        Assert.Contains("map: camera 38.910181,-104.818494", home);
         Assert.Contains("marker 0 38.907101,-104.817153", home);
         Assert.DoesNotContain("crash:", output);
     }
@@ -51,7 +51,7 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         var output = TabletDevice.Run(api.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024").Concat(new[]
         {
             "tap skip_welcome_wizard", "wait", "geo 38.907101 -104.817153", "wait", "map move 38.9 -104.8 14", "wait", "tap redoSearchButton", "wait",
-            "tap btn_map_actions", "wait", "tap btn_traffic_counts", "wait", "map marker 7", "wait"
+            "tap btn_map_actions", "wait", "tap btn_traffic_counts", "wait", "map marker 8", "wait"
         }).ToArray());
 
         var details = Device.Last(output);
@@ -73,7 +73,7 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         Assert.Contains("fragments: SearchFragment", screens.First(s => s.StartsWith("tap actionbar_search")));
         var results = screens[Array.FindIndex(screens, s => s.StartsWith("tap Photo:1")) - 1];
         Assert.Contains("fragments: TabletPropertyResultsCompositeFragment, TabletPropertyMapFragment, TabletPropertyListFragment", results);
-        Assert.Matches("#fragmentFrame1[\\s\\S]*#mapView\\s+map: camera [^\\n]*8 markers[\\s\\S]*#fragmentFrame2[\\s\\S]*#Address \"541 Fenwick Road, Harrow Vale, CO 80911\"", results);
+        Assert.Matches("#fragmentFrame1[\\s\\S]*#mapView\\s+map: camera [^\\n]*9 markers[\\s\\S]*#fragmentFrame2[\\s\\S]*#Address \"541 Fenwick Road, Harrow Vale, CO 80911\"", results);
         Assert.Matches("#tabletSnapstLine1 \"541 Fenwick Road\"[\\s\\S]*#propertyDetailsPrice \"\\$686,000\"", screens.First(s => s.StartsWith("tap Photo:1")));
         var details = Device.Last(output);
         Assert.Contains("fragments: PropertyDetailsFragment", details);

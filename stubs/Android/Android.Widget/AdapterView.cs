@@ -675,7 +675,7 @@ namespace Android.Widget
         public long GetExpandableListPosition(int flatListPosition)
         {
             int index = flatListPosition - HeaderViewsCount;
-            if (index >= flat.Count)
+            if (index >= flat.Count || !RowsCurrent)
             {
                 LayoutRows();
             }

@@ -73,7 +73,7 @@ namespace ZENDENIX.Mobile.Shared
         {
             new KeyValuePair<string, int>("Single Family", (int)PropertyType.SingleFamily),
             new KeyValuePair<string, int>("Condo / Townhouse / Apt", (int)PropertyType.CondoTownhouseApt),
-            new KeyValuePair<string, int>("Multi Family", (int)PropertyType.Multifamily),
+            new KeyValuePair<string, int>("Multi Family", (int)PropertyType.MultifamilyMultiplex),
             new KeyValuePair<string, int>("Farm / Ranch", (int)PropertyType.FarmRanch),
             new KeyValuePair<string, int>("Mobile / Manufactured", (int)PropertyType.MobileManufactured),
             new KeyValuePair<string, int>("CoOp", (int)PropertyType.CoOp),

@@ -34,11 +34,14 @@ namespace ZENDENIX.Mobile.Shared
             OverrideRecords = new List<HomeFactViewModel>();
         }
 
-        public List<HomeFactViewModel> PublicRecords { get; set; }
+        private List<HomeFactViewModel> publicRecords, listingRecords, overrideRecords;
 
-        public List<HomeFactViewModel> ListingRecords { get; set; }
+        // each list keeps the facts of "Your changes" first, so a row of OverrideRecordsInYourChanges has its own values at its position
+        public List<HomeFactViewModel> PublicRecords { get => YourChangesFirst(publicRecords); set => publicRecords = value; }
 
-        public List<HomeFactViewModel> OverrideRecords { get; set; }
+        public List<HomeFactViewModel> ListingRecords { get => YourChangesFirst(listingRecords); set => listingRecords = value; }
+
+        public List<HomeFactViewModel> OverrideRecords { get => YourChangesFirst(overrideRecords); set => overrideRecords = value; }
 
         public bool HasPublicRecords => PublicRecords.Any(r => !string.IsNullOrEmpty(r.PublicValue));
 
@@ -82,6 +85,14 @@ namespace ZENDENIX.Mobile.Shared
             }
 
             return true;
+        }
+
+        private static List<HomeFactViewModel> YourChangesFirst(List<HomeFactViewModel> records)
+        {
+            var ordered = records.OrderBy(r => !EditableFacts.Contains(r.Description)).ToList();
+            records.Clear();
+            records.AddRange(ordered);
+            return records;
         }
 
         public HomeFactsList Clone()
