@@ -78,7 +78,7 @@ namespace ZendenixApi
         public List<List<GeoPointModel>> Polygons = new();
         public HashSet<int> PropertyIds = new();
         public HashSet<string> ListingIds = new(StringComparer.OrdinalIgnoreCase), Apns = new(StringComparer.OrdinalIgnoreCase);
-        public List<string> Streets = new();
+        public List<(string Street, List<GeoPointModel> Place)> Streets = new();
         public GeoRectangleModel Box;
         public bool IsEmpty => Circles.Count == 0 && Polygons.Count == 0 && PropertyIds.Count == 0 && ListingIds.Count == 0 && Apns.Count == 0 && Streets.Count == 0;
 
@@ -88,7 +88,7 @@ namespace ZendenixApi
             (Box == null || Box.ContainsCentroid(p.Centroid)) &&
             (IsEmpty || Circles.Any(c => Geo.InCircle(p.Centroid, c.Center, c.Miles)) || Polygons.Any(poly => Geo.InPolygon(p.Centroid, poly))
              || PropertyIds.Contains(p.PropertyId) || Apns.Contains(p.Apn) || p.Listings.Any(l => ListingIds.Contains(l.ListingId))
-             || Streets.Any(s => p.StreetAddress.Contains(s, StringComparison.OrdinalIgnoreCase)));
+             || Streets.Any(s => p.StreetAddress.Contains(s.Street, StringComparison.OrdinalIgnoreCase) && (s.Place == null || Geo.InPolygon(p.Centroid, s.Place))));
 
         public bool Contains(GeoPointModel point) =>
             (Box == null || Box.ContainsCentroid(point)) &&
@@ -122,8 +122,8 @@ namespace ZendenixApi
                 if (!string.IsNullOrEmpty(d.ApnOrTaxId)) area.Apns.Add(d.ApnOrTaxId);
                 if (type == AddressType.Property && d.PropertyId != null) area.PropertyIds.Add(d.PropertyId.Value);
                 if (type == AddressType.Property && !string.IsNullOrEmpty(d.ListingId)) area.ListingIds.Add(d.ListingId);
-                if (type == AddressType.Street && !string.IsNullOrEmpty(d.Street)) area.Streets.Add(d.Street);
-                if (d.PlaceId != null && polygons.Count == 0) AddPlace(area, d.PlaceId.Value);
+                if (type == AddressType.Street && !string.IsNullOrEmpty(d.Street)) area.Streets.Add((d.Street, d.PlaceId == null ? null : store.Place(d.PlaceId.Value)?.Polygon));
+                else if (d.PlaceId != null && polygons.Count == 0) AddPlace(area, d.PlaceId.Value);
                 if (type == AddressType.School && d.SchoolId != null && store.School(d.SchoolId) is School s) area.Circles.Add((s.Centroid, 1m));
             }
             if (area.IsEmpty && model.SearchAreaMapPolygons != null)
@@ -133,7 +133,7 @@ namespace ZendenixApi
                 var match = Suggest(model.UserQuery, null, LocationSearchType.Property, null).FirstOrDefault();
                 if (match?.PropertyId != null) area.PropertyIds.Add(match.PropertyId.Value);
                 else if (match?.PlaceId != null) AddPlace(area, match.PlaceId.Value);
-                else area.Streets.Add(model.UserQuery.Trim());
+                else area.Streets.Add((model.UserQuery.Trim(), null));
             }
             if (model.ExpandAreaInMiles > 0)
                 area.Circles = area.Circles.Select(c => (c.Center, c.Miles + model.ExpandAreaInMiles.Value)).ToList();
