@@ -1238,7 +1238,7 @@ namespace ZendenixApi
                 var newDays = QInt(c, "listedWithinDays") ?? store.ActiveNewDays(user, mode);
                 var closedDays = QInt(c, "closedWithinDays") ?? store.RecentlyClosedDays(user, mode);
                 var near = store.PropertiesIn(mode).Where(p => Geo.InCircle(p.Centroid, at, radius)).ToList();
-                var active = near.SelectMany(p => p.Listings.Where(l => l.Status is ListingStatus.Active or ListingStatus.ComingSoon or ListingStatus.ActiveUnderContract)).ToList();
+                var active = near.SelectMany(p => p.Listings.Where(l => l.Status is ListingStatus.Active or ListingStatus.ActiveUnderContract)).ToList();
                 return Json(new AmbientSearchCountsViewModel
                 {
                     ForSaleCount = active.Count(l => !l.ForLease), ForLeaseCount = active.Count(l => l.ForLease),

@@ -205,8 +205,7 @@ namespace ZendenixApi
                 if (l.ForLease ? c.IncludeTransactionTypeForLease == false : c.IncludeTransactionTypeForSale == false) continue;
                 foreach (var r in statuses)
                 {
-                    var same = r.ListingStatus == l.Status || (r.ListingStatus == ListingStatus.Active && l.Status == ListingStatus.ComingSoon);
-                    if (same && InWindow(l.Status == ListingStatus.Closed ? l.CloseDate : l.ListDate, r.DaysFrom, r.DaysTo, r.DateFrom, r.DateTo)) { matched = l; return true; }
+                    if (r.ListingStatus == l.Status && InWindow(l.Status == ListingStatus.Closed ? l.CloseDate : l.ListDate, r.DaysFrom, r.DaysTo, r.DateFrom, r.DateTo)) { matched = l; return true; }
                 }
             }
             if (onMarket.Count > 0) return false;
