@@ -219,7 +219,7 @@ namespace ZendenixApi
                 var email = request.Profile?.PrimaryEmailAddress ?? t.Member.EmailAddress;
                 if (store.UserByEmail(email) != null) return Json(AuthEnums.SignUpStatus.DuplicateEmail);
                 var orgAgents = (request.Profile?.OrgAgents?.Count > 0 ? request.Profile.OrgAgents.Select(o => new OrgAgentRef { OrgId = o.OrgId, AgentId = o.AgentId }) : t.Member.OrgAgents).ToList();
-                if (orgAgents.Any(o => store.Data.Orgs.FirstOrDefault(g => g.OrgId == o.OrgId) is Org org && org.Agents.Count > 0 && org.Agents.All(x => x.AgentId != o.AgentId)))
+                if (orgAgents.Any(o => store.Data.Orgs.FirstOrDefault(g => g.OrgId == o.OrgId) is Org org && org.StatusType != OrgStatusType.Cie && org.Agents.Count > 0 && org.Agents.All(x => x.AgentId != o.AgentId)))
                     return Json(AuthEnums.SignUpStatus.AgentIdInvalid);
                 var user = new User
                 {

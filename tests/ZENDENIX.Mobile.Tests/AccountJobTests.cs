@@ -161,13 +161,16 @@ public class AccountJobTests : IClassFixture<ApiFixture>
 
         var output = Device.Run(own.Url, data, "open " + link, "wait", "type password Jonah#20255", "type passwordConfirm Jonah#20255", "tap nextButtonStep2", "wait",
             "tap v_agent_id_add_another_container", "wait", "item v_state_select 1", "wait", "item v_organization_select 1", "wait",
-            "type v_agent_id_text HV1002", "tap v_listing_source_add", "wait", "tap v_step_3_next", "wait",
+            "type v_agent_id_text HV1002", "tap v_listing_source_add", "wait",
+            // a commercial exchange (CIE) asks no agent id
+            "tap v_agent_id_add_another_container", "wait", "item v_state_select 1", "wait", "item v_organization_select 2", "wait", "tap v_listing_source_add", "wait", "tap v_step_3_next", "wait",
             "type editProfileMobile 7195550177", "tap profileUpdateButton", "wait");
         Assert.Contains("EditText #firstName \"Jonah\"", Screens.After(output, "wait"));
         Assert.Contains("#item_text \"Agent ID: HV1009\"", Screens.After(output, "tap nextButtonStep2"));
         Assert.Contains("TextView #android:Text1 \"Colorado\"", Screens.After(output, "item v_state_select"));
         Assert.Contains("toast: \"Error validating Agent ID\"", Screens.After(output, "tap v_listing_source_add"));
         Assert.Contains("\"Agent ID: HV1002 (not verified)\"", Screens.After(output, "tap v_listing_source_add"));
+        Assert.Contains("#item_label \"Kestrel County Commercial Exchange\"", Screens.After(output, "tap v_step_3_next"));
         Assert.Contains("#editProfileMobile \"(719) 555-0177\"", Screens.After(output, "type editProfileMobile"));
         Assert.Contains("== WelcomeActivity", Screens.After(output, "tap profileUpdateButton"));
 
