@@ -391,10 +391,10 @@ namespace ZendenixApi
             api.MapGet("/content/maintenanceMessages", (HttpContext c) =>
             {
                 var platform = QInt(c, "platform");
-                Version.TryParse(Q(c, "mobileAppVersion"), out var version);
+                var version = QInt(c, "mobileAppVersion"); // the app's version code
                 var now = DateTime.UtcNow;
                 return Json(store.Data.MaintenanceMessages.Where(m => (m.Platform == null || m.Platform == platform)
-                        && (m.BelowVersion == null || (version != null && version < Version.Parse(m.BelowVersion)))
+                        && (m.BelowVersion == null || version < int.Parse(m.BelowVersion))
                         && (m.StartsInDays == null || now >= Store.Today.AddDays(m.StartsInDays.Value)) && (m.EndsInDays == null || now <= Store.Today.AddDays(m.EndsInDays.Value)))
                     .Select(m => new MaintenanceMessageViewModel
                     {

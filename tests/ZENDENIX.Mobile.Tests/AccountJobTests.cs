@@ -217,10 +217,17 @@ public class AccountJobTests : IClassFixture<ApiFixture>
     {
         using var own = new ApiFixture();
         using var http = new System.Net.Http.HttpClient();
-        http.PostAsync(own.Url + "/admin/maintenanceMessages/2/current", null).Result.EnsureSuccessStatusCode();
         var data = Device.NewData();
+        // the update message applies to app version codes below its own (the device's is 10000)
+        http.PostAsync(own.Url + "/admin/maintenanceMessages/1/current", null).Result.EnsureSuccessStatusCode();
+        var update = Device.Run(own.Url, data, "tap okButton");
+        Assert.Contains("#messageHolTitle \"Update the ZENDENIX app\"", update.Split("\n> ")[0]);
+        Assert.Contains("intent: android.intent.action.VIEW market://details?id=com.zendenix.mobile", Device.Last(update));
+        http.PostAsync(own.Url + "/admin/maintenanceMessages/1/current?current=false", null).Result.EnsureSuccessStatusCode();
+        http.PostAsync(own.Url + "/admin/maintenanceMessages/2/current", null).Result.EnsureSuccessStatusCode();
         var output = Device.Run(own.Url, data, new[] { "tap okButton" }.Concat(Screens.Home("agent@example.com", "Agent#2024")).ToArray());
         Assert.Contains("TextView #message \"Scheduled maintenance this Sunday 2-4 AM MT.\"", output.Split("\n> ")[0]);
+        Assert.DoesNotContain("Update the ZENDENIX app", output);
         Assert.Contains("TextView #message \"Scheduled maintenance this Sunday 2-4 AM MT.\"", Device.Last(output));
         Assert.StartsWith("== SecureActivity", Device.Last(output).Split('\n')[1]);
 
@@ -228,6 +235,6 @@ public class AccountJobTests : IClassFixture<ApiFixture>
         var locked = Device.Run(own.Url, data, "wait");
         Assert.Contains("== ErrorLockedActivity", Device.Last(locked));
         Assert.Contains("#error_body \"ZENDENIX is down for an upgrade. Please try again in an hour.\"", Device.Last(locked));
-        Assert.DoesNotContain("crash:", output + locked);
+        Assert.DoesNotContain("crash:", update + output + locked);
     }
 }
