@@ -1062,7 +1062,7 @@ namespace ZendenixApi
                     return Fail(400, "An emailed report needs a recipient.");
                 var subject = Subject(area);
                 var queued = store.Reports.Values.FirstOrDefault(x => x.UserId == user.UserId && x.Type == type && Subject(x.Request.SearchArea) == subject && x.Status is ReportStatus.Pending or ReportStatus.Queued or ReportStatus.Generating);
-                if (queued != null) return Json(new ReportRequestViewModel { ReportId = queued.ReportId, IsReportAlreadyQueued = true });
+                if (queued != null) return Json(new ReportRequestViewModel { IsReportAlreadyQueued = true });
                 if (store.Reports.Values.Count(x => x.UserId == user.UserId && x.Requested > DateTime.UtcNow.AddHours(-1)) >= 50) return Json(new ReportRequestViewModel { IsReportFrequencyCapped = true });
                 var values = request.ReportParameterValues ?? new List<KeyValuePairOfInt32AndString>();
                 var titleParameter = type.Parameters.FirstOrDefault(p => p.Type == ReportParameterType.Text);

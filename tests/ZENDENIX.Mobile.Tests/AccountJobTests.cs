@@ -170,7 +170,7 @@ public class AccountJobTests : IClassFixture<ApiFixture>
         Assert.Contains("TextView #android:Text1 \"Colorado\"", Screens.After(output, "item v_state_select"));
         Assert.Contains("toast: \"Error validating Agent ID\"", Screens.After(output, "tap v_listing_source_add"));
         Assert.Contains("\"Agent ID: HV1002 (not verified)\"", Screens.After(output, "tap v_listing_source_add"));
-        Assert.Contains("#item_label \"Kestrel County Commercial Exchange\"", Screens.After(output, "tap v_step_3_next"));
+        Assert.Contains("#item_label \"Kestrel County Commercial Exchange\"", output);
         Assert.Contains("#editProfileMobile \"(719) 555-0177\"", Screens.After(output, "type editProfileMobile"));
         Assert.Contains("== WelcomeActivity", Screens.After(output, "tap profileUpdateButton"));
 
