@@ -68,7 +68,7 @@ public class HomeSearchJobTests : IClassFixture<ApiFixture>
         Assert.Contains("#search_matches_header_description \"Sorry, we found several matches.", After(places, "tap ambient_search_button", 2));
         Assert.Contains("toast: \"We were not able to find any matches. Please try another search.\"", Screen(places, "tap ambient_search_button", 3));
         Assert.Contains("#results_overlay_text \"Residential properties in Harrow Vale, CO\"", Device.Last(places));
-        Assert.Contains("#results_overlay_pagination_text \"Showing 7 of 7\"", Device.Last(places));
+        Assert.Contains("#results_overlay_pagination_text \"Showing 6 of 6\"", Device.Last(places));
 
         var properties = Device.Run(api.Url, Device.NewData(), Home("swipe ambientViewPager right", "wait",
             "type suggestion_list 541 Fenwick Road", "tap ambient_search_button", "wait", "back", "wait",
@@ -77,7 +77,13 @@ public class HomeSearchJobTests : IClassFixture<ApiFixture>
         Assert.Contains("#actionbar_title \"541 Fenwick Road\"", After(properties, "tap ambient_search_button"));
         Assert.Contains("#actionbar_subtitle \"Quillan Springs, CO 80915\"", After(properties, "tap ambient_search_button", 2));
         Assert.Contains("#results_overlay_text \"Residential properties in 80915, CO\"", Device.Last(properties));
-        Assert.DoesNotContain("crash:", places + properties);
+
+        // a street picked from several matches searches that street, in its place
+        var street = Device.Run(api.Url, Device.NewData(), Home("swipe ambientViewPager right", "wait",
+            "type suggestion_list Larkspur", "tap ambient_search_button", "wait", "item search_matches_list_view 4", "wait", "tap BtnActionBarRight", "wait"));
+        Assert.Contains("#results_overlay_text \"Residential properties in Larkspur Lane, Harrow Vale, CO 80911\"", After(street, "item search_matches_list_view 4"));
+        Assert.Equal(new[] { "1716 Larkspur Lane", "1425 Larkspur Lane" }, Regex.Matches(Device.Last(street), "#Address \"([^,]*),").Select(m => m.Groups[1].Value));
+        Assert.DoesNotContain("crash:", places + properties + street);
     }
 
     [Fact]
@@ -97,7 +103,12 @@ public class HomeSearchJobTests : IClassFixture<ApiFixture>
         Assert.Matches("#row_label \"Open Houses\"\\s+TextView #value \"1\"", ostrander);
         Assert.Contains("#results_overlay_text \"Residential properties in 1 miles around 38.85, -104.63\"", Device.Last(moved));
         Assert.Contains("#results_overlay_pagination_text \"Showing 1 of 1\"", Device.Last(moved));
-        Assert.DoesNotContain("crash:", noLocation + button + moved);
+
+        // an indicator counts what its search shows: New For Sale (Active only) leaves out the Coming Soon 4458 Cobble Ridge Road
+        var quillan = Device.Run(api.Url, Device.NewData(), Home("geo 38.95 -104.683", "wait", "item search_list 1", "wait"));
+        Assert.Matches("#row_label \"New For Sale\"\\s+TextView #value \"1\"", After(quillan, "geo 38.95 -104.683"));
+        Assert.Contains("#results_overlay_pagination_text \"Showing 1 of 1\"", Device.Last(quillan));
+        Assert.DoesNotContain("crash:", noLocation + button + moved + quillan);
     }
 
     [Fact]
@@ -127,7 +138,7 @@ public class HomeSearchJobTests : IClassFixture<ApiFixture>
         Assert.Contains("#Name \"80915, CO\"", After(added, "item search_matches_list_view 1"));
         Assert.Contains("#item_text \"80915, CO\"", After(added, "tap saveButton"));
         Assert.Contains("#results_overlay_text \"Residential properties in 80915, CO\"", Device.Last(added));
-        Assert.Contains("#results_overlay_pagination_text \"Showing 7 of 7\"", Device.Last(added));
+        Assert.Contains("#results_overlay_pagination_text \"Showing 6 of 6\"", Device.Last(added));
 
         var deleted = Device.Run(own.Url, data, "wait", "swipe ambientViewPager right", "item advanced_list 0", "wait", "item advanced_list 2", "wait",
             "tap RemoveButton", "tap saveButton", "wait");

@@ -221,10 +221,12 @@ public class ReportJobTests : IClassFixture<ApiFixture>
     public void Requesting_the_tenant_report_from_homeowner_facts_queues_it()
     {
         using var own = new ApiFixture();
-        var output = Device.Run(own.Url, Device.NewData(), Details("922 Brookhollow Drive").Concat(new[] { "tap buttonRequestReport", "wait" }).ToArray());
+        var output = Device.Run(own.Url, Device.NewData(), Details("922 Brookhollow Drive").Concat(new[] { "tap buttonRequestReport", "wait", "tap buttonRequestReport", "wait" }).ToArray());
 
         Assert.Contains("TextView #text1 \"Owner Occupied: No\"", output);
         Assert.Contains("toast: \"Your report is generating.\"", Regex.Split(output, "\n> ").First(s => s.StartsWith("tap buttonRequestReport")));
+        // asked again before it is ready: the app warns of the similar report
+        Assert.Contains("You are running a similar report which will be delivered shortly.", Regex.Split(output, "\n> ").Last(s => s.StartsWith("tap buttonRequestReport")));
         Assert.DoesNotContain("crash:", output);
 
         using var client = AgentReports.Client(own.Url);
