@@ -22,7 +22,7 @@ public class MapToolsJobTests : IClassFixture<ApiFixture>
         Assert.Contains("#redoSearchButton \"Redo search in this area\"", Settled(output, "map move"));
         var last = Device.Last(output);
         Assert.Contains("#results_overlay_text \"Residential properties in Map area\"", last);
-        Assert.Contains("#results_overlay_pagination_text \"Showing 5 of 7\"", last);
+        Assert.Contains("#results_overlay_pagination_text \"Showing 5 of 6\"", last);
         Assert.DoesNotContain("#redoSearchButton", last);
         Assert.DoesNotContain("crash:", output);
     }

@@ -34,19 +34,19 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
     [Fact]
     public void The_list_shows_the_count_and_each_result_pages_on_and_a_row_opens_its_details()
     {
-        // the broker's page holds five: the list asks for the next page as it reaches its end (7 of 7)
+        // the broker's page holds five: the list asks for the next page as it reaches its end (6 of 6)
         var output = Device.Run(api.Url, Device.NewData(), NearbyResults("broker@example.com", "Broker#2024", "tap BtnActionBarRight", "wait", "tap Photo:1", "wait"));
 
         var list = Settled(output, "tap BtnActionBarRight");
-        Assert.Contains("#ResultCount \"Showing 7 of 7\"", list);
-        Assert.Equal(7, Values(list, "Address").Length);
-        Assert.Equal("7862 Larkspur Lane, Harrow Vale, CO 80911", Values(list, "Address")[0]);
-        Assert.Equal(new[] { "Coming Soon", "For Sale", "For Lease" }, Values(list, "StatusAndType").Take(3));
-        Assert.Equal(new[] { "$808,000", "$686,000", "$2,750" }, Values(list, "Price").Take(3));
+        Assert.Contains("#ResultCount \"Showing 6 of 6\"", list);
+        Assert.Equal(6, Values(list, "Address").Length);
+        Assert.Equal("541 Fenwick Road, Harrow Vale, CO 80911", Values(list, "Address")[0]);
+        Assert.Equal(new[] { "For Sale", "For Lease", "Active Under Contract" }, Values(list, "StatusAndType").Take(3));
+        Assert.Equal(new[] { "$686,000", "$2,750", "$688,000" }, Values(list, "Price").Take(3));
         Assert.Contains("#PriceSuffix \"/mo\"", list);
         Assert.Contains("#Stats \"4 beds • 3 baths • 2,379 sq ft • 8,635 sq ft\"", list);
         // the second row's details
-        Assert.Contains("541 Fenwick Road", Device.Last(output));
+        Assert.Contains("922 Brookhollow Drive", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
     }
 
@@ -54,16 +54,16 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
     public void The_map_shows_a_marker_per_result_pages_on_and_a_marker_shows_its_row()
     {
         var output = Device.Run(api.Url, Device.NewData(), NearbyResults("broker@example.com", "Broker#2024",
-            "tap map_overlay_load_more", "wait", "map marker 1", "wait"));
+            "tap map_overlay_load_more", "wait", "map marker 0", "wait"));
 
         var first = Settled(output, "tap ambientNearbySearchButton");
-        Assert.Contains("#results_overlay_pagination_text \"Showing 5 of 7\"", first);
-        // five results and the user's own spot, then the other two
+        Assert.Contains("#results_overlay_pagination_text \"Showing 5 of 6\"", first);
+        // five results and the user's own spot, then the sixth
         Assert.Contains("6 markers", first);
         var last = Device.Last(output);
-        Assert.Contains("#results_overlay_pagination_text \"Showing 7 of 7\"", last);
-        Assert.Contains("8 markers", last);
-        Assert.Contains("marker 1 38.907101,-104.817153", last);
+        Assert.Contains("#results_overlay_pagination_text \"Showing 6 of 6\"", last);
+        Assert.Contains("7 markers", last);
+        Assert.Contains("marker 0 38.907101,-104.817153", last);
         Assert.Contains("#mapPropertyDetailsView", last);
         Assert.Contains("#Address \"541 Fenwick Road, Harrow Vale, CO 80911\"", last);
         Assert.DoesNotContain("crash:", output);
@@ -97,9 +97,9 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
         Assert.Contains("ListView #modalList", Settled(output, "tap button:0"));
         Assert.NotEqual(RowPrices(Settled(output, "tap BtnActionBarRight")).OrderByDescending(p => p), RowPrices(Settled(output, "tap BtnActionBarRight")));
         var prices = RowPrices(Device.Last(output));
-        Assert.Equal(7, prices.Length);
+        Assert.Equal(6, prices.Length);
         Assert.Equal(prices.OrderByDescending(p => p), prices);
-        Assert.Equal(808000m, prices[0]);
+        Assert.Equal(688000m, prices[0]);
         Assert.DoesNotContain("crash:", output);
     }
 

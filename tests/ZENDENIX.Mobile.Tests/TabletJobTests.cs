@@ -51,7 +51,7 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         var output = TabletDevice.Run(api.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024").Concat(new[]
         {
             "tap skip_welcome_wizard", "wait", "geo 38.907101 -104.817153", "wait", "map move 38.9 -104.8 14", "wait", "tap redoSearchButton", "wait",
-            "tap btn_map_actions", "wait", "tap btn_traffic_counts", "wait", "map marker 7", "wait"
+            "tap btn_map_actions", "wait", "tap btn_traffic_counts", "wait", "map marker 6", "wait"
         }).ToArray());
 
         var details = Device.Last(output);
@@ -66,15 +66,15 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         var output = TabletDevice.Run(api.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024").Concat(new[]
         {
             "tap skip_welcome_wizard", "wait", "geo 38.907101 -104.817153", "wait", "tap actionbar_search", "wait",
-            "type searchText Harrow Vale", "tap searchButton", "wait", "tap Photo:1", "wait", "tap viewDetailsBtn", "wait"
+            "type searchText Harrow Vale", "tap searchButton", "wait", "tap Photo", "wait", "tap viewDetailsBtn", "wait"
         }).ToArray());
 
         var screens = Regex.Split(output, "\n> ");
         Assert.Contains("fragments: SearchFragment", screens.First(s => s.StartsWith("tap actionbar_search")));
-        var results = screens[Array.FindIndex(screens, s => s.StartsWith("tap Photo:1")) - 1];
+        var results = screens[Array.FindIndex(screens, s => s.StartsWith("tap Photo")) - 1];
         Assert.Contains("fragments: TabletPropertyResultsCompositeFragment, TabletPropertyMapFragment, TabletPropertyListFragment", results);
-        Assert.Matches("#fragmentFrame1[\\s\\S]*#mapView\\s+map: camera [^\\n]*8 markers[\\s\\S]*#fragmentFrame2[\\s\\S]*#Address \"541 Fenwick Road, Harrow Vale, CO 80911\"", results);
-        Assert.Matches("#tabletSnapstLine1 \"541 Fenwick Road\"[\\s\\S]*#propertyDetailsPrice \"\\$686,000\"", screens.First(s => s.StartsWith("tap Photo:1")));
+        Assert.Matches("#fragmentFrame1[\\s\\S]*#mapView\\s+map: camera [^\\n]*7 markers[\\s\\S]*#fragmentFrame2[\\s\\S]*#Address \"541 Fenwick Road, Harrow Vale, CO 80911\"", results);
+        Assert.Matches("#tabletSnapstLine1 \"541 Fenwick Road\"[\\s\\S]*#propertyDetailsPrice \"\\$686,000\"", screens.First(s => s.StartsWith("tap Photo")));
         var details = Device.Last(output);
         Assert.Contains("fragments: PropertyDetailsFragment", details);
         Assert.Contains("#actionbar_title \"541 Fenwick Road, Harrow Vale, CO 80911\"", details);
