@@ -219,7 +219,7 @@ namespace ZendenixApi
                 var email = request.Profile?.PrimaryEmailAddress ?? t.Member.EmailAddress;
                 if (store.UserByEmail(email) != null) return Json(AuthEnums.SignUpStatus.DuplicateEmail);
                 var orgAgents = (request.Profile?.OrgAgents?.Count > 0 ? request.Profile.OrgAgents.Select(o => new OrgAgentRef { OrgId = o.OrgId, AgentId = o.AgentId }) : t.Member.OrgAgents).ToList();
-                if (orgAgents.Any(o => store.Data.Orgs.FirstOrDefault(g => g.OrgId == o.OrgId) is Org org && org.Agents.Count > 0 && org.Agents.All(x => x.AgentId != o.AgentId)))
+                if (orgAgents.Any(o => store.Data.Orgs.FirstOrDefault(g => g.OrgId == o.OrgId) is Org org && org.StatusType != OrgStatusType.Cie && org.Agents.Count > 0 && org.Agents.All(x => x.AgentId != o.AgentId)))
                     return Json(AuthEnums.SignUpStatus.AgentIdInvalid);
                 var user = new User
                 {
@@ -391,10 +391,10 @@ namespace ZendenixApi
             api.MapGet("/content/maintenanceMessages", (HttpContext c) =>
             {
                 var platform = QInt(c, "platform");
-                Version.TryParse(Q(c, "mobileAppVersion"), out var version);
+                var version = QInt(c, "mobileAppVersion"); // the app's version code
                 var now = DateTime.UtcNow;
                 return Json(store.Data.MaintenanceMessages.Where(m => (m.Platform == null || m.Platform == platform)
-                        && (m.BelowVersion == null || (version != null && version < Version.Parse(m.BelowVersion)))
+                        && (m.BelowVersion == null || version < int.Parse(m.BelowVersion))
                         && (m.StartsInDays == null || now >= Store.Today.AddDays(m.StartsInDays.Value)) && (m.EndsInDays == null || now <= Store.Today.AddDays(m.EndsInDays.Value)))
                     .Select(m => new MaintenanceMessageViewModel
                     {
@@ -1062,7 +1062,7 @@ namespace ZendenixApi
                     return Fail(400, "An emailed report needs a recipient.");
                 var subject = Subject(area);
                 var queued = store.Reports.Values.FirstOrDefault(x => x.UserId == user.UserId && x.Type == type && Subject(x.Request.SearchArea) == subject && x.Status is ReportStatus.Pending or ReportStatus.Queued or ReportStatus.Generating);
-                if (queued != null) return Json(new ReportRequestViewModel { ReportId = queued.ReportId, IsReportAlreadyQueued = true });
+                if (queued != null) return Json(new ReportRequestViewModel { IsReportAlreadyQueued = true });
                 if (store.Reports.Values.Count(x => x.UserId == user.UserId && x.Requested > DateTime.UtcNow.AddHours(-1)) >= 50) return Json(new ReportRequestViewModel { IsReportFrequencyCapped = true });
                 var values = request.ReportParameterValues ?? new List<KeyValuePairOfInt32AndString>();
                 var titleParameter = type.Parameters.FirstOrDefault(p => p.Type == ReportParameterType.Text);
@@ -1238,7 +1238,7 @@ namespace ZendenixApi
                 var newDays = QInt(c, "listedWithinDays") ?? store.ActiveNewDays(user, mode);
                 var closedDays = QInt(c, "closedWithinDays") ?? store.RecentlyClosedDays(user, mode);
                 var near = store.PropertiesIn(mode).Where(p => Geo.InCircle(p.Centroid, at, radius)).ToList();
-                var active = near.SelectMany(p => p.Listings.Where(l => l.Status is ListingStatus.Active or ListingStatus.ComingSoon or ListingStatus.ActiveUnderContract)).ToList();
+                var active = near.SelectMany(p => p.Listings.Where(l => l.Status is ListingStatus.Active or ListingStatus.ActiveUnderContract)).ToList();
                 return Json(new AmbientSearchCountsViewModel
                 {
                     ForSaleCount = active.Count(l => !l.ForLease), ForLeaseCount = active.Count(l => l.ForLease),

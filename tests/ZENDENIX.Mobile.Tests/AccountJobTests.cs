@@ -161,13 +161,16 @@ public class AccountJobTests : IClassFixture<ApiFixture>
 
         var output = Device.Run(own.Url, data, "open " + link, "wait", "type password Jonah#20255", "type passwordConfirm Jonah#20255", "tap nextButtonStep2", "wait",
             "tap v_agent_id_add_another_container", "wait", "item v_state_select 1", "wait", "item v_organization_select 1", "wait",
-            "type v_agent_id_text HV1002", "tap v_listing_source_add", "wait", "tap v_step_3_next", "wait",
+            "type v_agent_id_text HV1002", "tap v_listing_source_add", "wait",
+            // a commercial exchange (CIE) asks no agent id
+            "tap v_agent_id_add_another_container", "wait", "item v_state_select 1", "wait", "item v_organization_select 2", "wait", "tap v_listing_source_add", "wait", "tap v_step_3_next", "wait",
             "type editProfileMobile 7195550177", "tap profileUpdateButton", "wait");
         Assert.Contains("EditText #firstName \"Jonah\"", Screens.After(output, "wait"));
         Assert.Contains("#item_text \"Agent ID: HV1009\"", Screens.After(output, "tap nextButtonStep2"));
         Assert.Contains("TextView #android:Text1 \"Colorado\"", Screens.After(output, "item v_state_select"));
         Assert.Contains("toast: \"Error validating Agent ID\"", Screens.After(output, "tap v_listing_source_add"));
         Assert.Contains("\"Agent ID: HV1002 (not verified)\"", Screens.After(output, "tap v_listing_source_add"));
+        Assert.Contains("#item_label \"Kestrel County Commercial Exchange\"", output);
         Assert.Contains("#editProfileMobile \"(719) 555-0177\"", Screens.After(output, "type editProfileMobile"));
         Assert.Contains("== WelcomeActivity", Screens.After(output, "tap profileUpdateButton"));
 
@@ -214,10 +217,17 @@ public class AccountJobTests : IClassFixture<ApiFixture>
     {
         using var own = new ApiFixture();
         using var http = new System.Net.Http.HttpClient();
-        http.PostAsync(own.Url + "/admin/maintenanceMessages/2/current", null).Result.EnsureSuccessStatusCode();
         var data = Device.NewData();
+        // the update message applies to app version codes below its own (the device's is 10000)
+        http.PostAsync(own.Url + "/admin/maintenanceMessages/1/current", null).Result.EnsureSuccessStatusCode();
+        var update = Device.Run(own.Url, data, "tap okButton");
+        Assert.Contains("#messageHolTitle \"Update the ZENDENIX app\"", update.Split("\n> ")[0]);
+        Assert.Contains("intent: android.intent.action.VIEW market://details?id=com.zendenix.mobile", Device.Last(update));
+        http.PostAsync(own.Url + "/admin/maintenanceMessages/1/current?current=false", null).Result.EnsureSuccessStatusCode();
+        http.PostAsync(own.Url + "/admin/maintenanceMessages/2/current", null).Result.EnsureSuccessStatusCode();
         var output = Device.Run(own.Url, data, new[] { "tap okButton" }.Concat(Screens.Home("agent@example.com", "Agent#2024")).ToArray());
         Assert.Contains("TextView #message \"Scheduled maintenance this Sunday 2-4 AM MT.\"", output.Split("\n> ")[0]);
+        Assert.DoesNotContain("Update the ZENDENIX app", output);
         Assert.Contains("TextView #message \"Scheduled maintenance this Sunday 2-4 AM MT.\"", Device.Last(output));
         Assert.StartsWith("== SecureActivity", Device.Last(output).Split('\n')[1]);
 
@@ -225,6 +235,6 @@ public class AccountJobTests : IClassFixture<ApiFixture>
         var locked = Device.Run(own.Url, data, "wait");
         Assert.Contains("== ErrorLockedActivity", Device.Last(locked));
         Assert.Contains("#error_body \"ZENDENIX is down for an upgrade. Please try again in an hour.\"", Device.Last(locked));
-        Assert.DoesNotContain("crash:", output + locked);
+        Assert.DoesNotContain("crash:", update + output + locked);
     }
 }
