@@ -14,11 +14,14 @@ public class TabletJobTests : IClassFixture<ApiFixture>
     public TabletJobTests(ApiFixture api) => this.api = api;
 
     [Fact]
-    public void Signing_in_on_a_tablet_shows_the_vertical_home_beside_the_map_of_the_users_area()
+    public void Signing_in_on_a_tablet_shows_the_vertical_home_beside_the_map_of_the_users_area_and_a_nearby_row_runs_its_search_there()
     {
         var output = TabletDevice.Run(api.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024")
-            .Concat(new[] { "tap skip_welcome_wizard", "wait", "geo 38.907101 -104.817153", "wait" }).ToArray());
+            .Concat(new[] { "tap skip_welcome_wizard", "wait", "geo 38.907101 -104.817153", "wait", "item search_list 1", "wait", "tap header", "wait" }).ToArray());
 
+        // a row's search (New For Sale) runs in the map column and the arrow shows beside the row; the header runs the nearby search again
+        var screens = Regex.Split(output, "\n> ");
+        Assert.Matches("CachedImageView #searchArrow[\\s\\S]*\"Showing 1 of 1\"", screens[Array.FindIndex(screens, s => s.StartsWith("item search_list")) + 1]);
         var home = Device.Last(output);
         Assert.Contains("fragments: TabletAmbientCompositeFragment, TabletAmbientVerticalFragment, TabletPropertyMapFragment", home);
         Assert.Matches("#indicator_neighborhood \"80911, CO\"", home);
