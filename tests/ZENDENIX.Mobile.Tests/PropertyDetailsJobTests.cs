@@ -38,12 +38,13 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
     }
 
     [Fact]
-    public void A_listed_property_shows_its_header_photos_sections_and_price_history_and_is_logged_to_recent()
+    public void A_listed_property_shows_its_header_photos_sections_and_price_history_is_logged_to_recent_and_its_map_shows_traffic_counts()
     {
         using var own = new ApiFixture();
-        var output = Device.Run(own.Url, Device.NewData(), Open("6026 Sable Avenue", "tap buttonAvmDetails", "tap toggle_overhead_view_button"));
+        var output = Device.Run(own.Url, Device.NewData(), Open("6026 Sable Avenue", "tap buttonAvmDetails", "tap toggle_overhead_view_button",
+            "tap txtVisitMap", "wait", "map marker 1", "wait", "tap showHistoryButton"));
 
-        var details = Device.Last(output);
+        var details = After(output, "tap toggle_overhead_view_button");
         Assert.Contains("#actionbar_title \"6026 Sable Avenue\"", details);
         Assert.Contains("#propertyDetailsStatus \"For Sale\"", details);
         Assert.Contains("#propertyDetailsPrice \"$440,000\"", details);
@@ -62,6 +63,9 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
         Assert.Matches("#text_description \"Price reduced\"\\s+TextView #text_listing_change \"-4.1 ?%\"\\s+TextView #text_listing_price \"\\$440,000\"", details);
         Assert.Matches("#text_description \"Listed\"\\s+TextView #text_listing_change \"—\"\\s+TextView #text_listing_price \"\\$459,000\"", details);
         Assert.Equal(new[] { 1022 }, RecentPropertyIds(own.Url));
+        // the property's map, with traffic counts on: a point's details, its history hidden by the button
+        Assert.Matches("#MapView\\s+map: camera 38.949404,-104.682895 zoom 16, 2 markers[\\s\\S]*#streetName \"Juniper Row\"[\\s\\S]*#countDetails \"10,976\"", After(output, "map marker 1"));
+        Assert.Contains("#text \"Show Historical Counts\"", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
     }
 
