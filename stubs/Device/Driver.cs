@@ -122,6 +122,7 @@ namespace Device
 
                 DeviceHooks.Reset();
                 UiQueue.Clear();
+                Android.Hardware.SensorManager.SetHeading(null);
                 DeviceHooks.StartActivity = (from, intent, requestCode) => StartActivityNow(from, intent, requestCode);
                 DeviceHooks.FinishActivity = FinishNow;
                 LayoutInflater.InflateHook = Inflater.Inflate;
@@ -1159,6 +1160,12 @@ namespace Device
             Invoke(() => Android.Gms.Location.FusedLocationProviderClient.SetCurrentLocation(latitude, longitude));
         }
 
+        // `heading DEGREES`: the device's compass reads that heading (a device never given one has no compass).
+        public void Heading(float degrees)
+        {
+            Invoke(() => Android.Hardware.SensorManager.SetHeading(degrees));
+        }
+
         // `finger` touches the sensor with the enrolled finger, `finger wrong` with one it does not know.
         public void Finger(bool recognized = true)
         {
@@ -1410,7 +1417,7 @@ namespace Device
         // ---- the typed commands ---------------------------------------------------------------------
 
         public const string Help = "commands: screen | tap ID | longtap ID | type ID TEXT | check ID | item ID POSITION | longitem ID POSITION | menu ID | back | "
-            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down (also a list row) | geo LAT LNG | finger [wrong] | map tap LAT LNG | map marker INDEX | map move LAT LNG ZOOM | slide ID VALUE | drag ID FROM TO | open URL | shortcut ID | pause | resume | pick FILE | wait [SECONDS] | quit";
+            + "dialog positive|negative|neutral|ITEM | swipe ID left|right|down (also a list row) | geo LAT LNG | heading DEGREES | finger [wrong] | map tap LAT LNG | map marker INDEX | map move LAT LNG ZOOM | slide ID VALUE | drag ID FROM TO | open URL | shortcut ID | pause | resume | pick FILE | wait [SECONDS] | quit";
 
         // Runs one command line, lets the app settle and returns the screen (errors first).
         public string Execute(string line)
@@ -1490,6 +1497,10 @@ namespace Device
                 case "geo":
                     Need(words, 3);
                     Geo(Number(words[1]), Number(words[2]));
+                    break;
+                case "heading":
+                    Need(words, 2);
+                    Heading((float)Number(words[1]));
                     break;
                 case "finger":
                     Finger(words.Length < 2 || words[1] != "wrong");

@@ -289,6 +289,10 @@ namespace Device
         {
             Android.Gms.Maps.Model.CameraPosition camera = map.CameraPosition;
             output.Append(' ', depth * 2).Append("map: camera ").Append(LatLng(camera.Target)).Append(" zoom ").Append(camera.Zoom.ToString("0.##", CultureInfo.InvariantCulture));
+            if (camera.Bearing != 0)
+            {
+                output.Append(" bearing ").Append(camera.Bearing.ToString("0.#", CultureInfo.InvariantCulture));
+            }
             output.Append(", ").Append(map.Markers.Count).Append(" markers, ").Append(map.Polygons.Count).Append(" polygons, ").Append(map.Circles.Count).Append(" circles, ")
                 .Append(map.Polylines.Count).Append(" polylines")
                 .Append(map.MapType switch { Android.Gms.Maps.GoogleMap.MapTypeSatellite => ", satellite", Android.Gms.Maps.GoogleMap.MapTypeHybrid => ", hybrid", Android.Gms.Maps.GoogleMap.MapTypeTerrain => ", terrain", _ => string.Empty })

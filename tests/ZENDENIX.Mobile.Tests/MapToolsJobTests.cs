@@ -28,6 +28,18 @@ public class MapToolsJobTests : IClassFixture<ApiFixture>
     }
 
     [Fact]
+    public void Compass_mode_turns_the_map_to_the_heading_and_a_device_with_no_compass_says_so()
+    {
+        var output = Device.Run(api.Url, Device.NewData(), ResultsJobTests.NearbyResults("agent@example.com", "Agent#2024",
+            "tap map_overlay_my_location", "wait", "tap map_overlay_my_location", "wait", "heading 90", "tap map_overlay_my_location", "wait"));
+
+        Assert.Contains("toast: \"Unable to find compass hardware\"", output.Substring(0, output.IndexOf("> heading 90")));
+        Assert.DoesNotContain(" bearing ", output.Substring(0, output.IndexOf("> heading 90")));
+        Assert.Contains(" bearing 90, ", Device.Last(output));
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
     public void Zoomed_in_the_map_shows_the_surrounding_property_with_no_listing_and_its_row()
     {
         var output = Device.Run(api.Url, Device.NewData(), ResultsJobTests.NearbyResults("broker@example.com", "Broker#2024",

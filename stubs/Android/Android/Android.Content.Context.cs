@@ -22,6 +22,7 @@ namespace Android.Content
         public const string ClipboardService = "clipboard";
         public const string AudioService = "audio";
         public const string VibratorService = "vibrator";
+        public const string SensorService = "sensor";
 
         public const string DefaultPackageName = "com.zendenix.mobile";
 
@@ -40,7 +41,8 @@ namespace Android.Content
             { TelephonyService, "Android.Telephony.TelephonyManager" },
             { ClipboardService, "Android.Content.ClipboardManager" },
             { AudioService, "Android.Media.AudioManager" },
-            { VibratorService, "Android.OS.Vibrator" }
+            { VibratorService, "Android.OS.Vibrator" },
+            { SensorService, "Android.Hardware.SensorManager" }
         };
 
         private static readonly Dictionary<string, Java.Lang.Object> SharedServices = new Dictionary<string, Java.Lang.Object>();

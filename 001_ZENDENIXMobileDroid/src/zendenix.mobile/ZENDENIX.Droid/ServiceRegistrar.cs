@@ -29,6 +29,7 @@ namespace ZENDENIX.Mobile.Droid
             services.AddSingleton<ICurrentTopActivity>(provider => provider.GetService<LifetimeMonitor>());
             services.AddSingleton<IActivityLifetimeListener>(provider => provider.GetService<LifetimeMonitor>());
             services.AddSingleton<ILocationService, LocationService>();
+            services.AddSingleton<IBearingService, BearingService>();
 
             // The web api clients run on the platform's HTTP handler, with the user's token added to each call
             services.AddSingleton<IWebApiHttpClientFactory>(provider => new WebApiHttpClientFactory(
