@@ -720,7 +720,9 @@ namespace ZendenixApi
                     criteria.SearchArea = source;
                     criteria.SourceSearchAreaId = areaId;
                 }
-                var stored = StoreCriteria(user, criteria, previous?.Id ?? criteria.SearchCriteriaId);
+                // a search carries the saved search it comes from (the saved one it re-runs, or the one its previous search or the app's copy came from), no other
+                criteria.SourceSearchCriteriaId = new[] { previous?.Id, previous?.Criteria.SourceSearchCriteriaId, criteria.SourceSearchCriteriaId }.FirstOrDefault(x => x is long id && user.State.SavedSearches.ContainsKey(id));
+                var stored = StoreCriteria(user, criteria, null);
                 // the search runs in the area sent; without includeSearchArea its outline is not handed back to be drawn
                 if (!QBool(c, "includeSearchArea", true)) stored.Criteria.SearchArea.SearchAreaMapPolygons = null;
                 return Json(new SaveSearchCriteriaViewModel { Criteria = stored.Criteria, HasDefaultSort = search.IsDefaultSort(stored.Criteria.Sorting), HasDefaultFilters = IsDefaultFilters(stored.Criteria) });

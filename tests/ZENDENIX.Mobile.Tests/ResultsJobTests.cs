@@ -138,7 +138,8 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
     public void The_search_is_saved_by_name_an_empty_name_keeps_its_description_and_a_report_starts_from_it()
     {
         var data = Device.NewData();
-        var output = Device.Run(api.Url, data, NearbyResults("broker@example.com", "Broker#2024",
+        // sorted again, the search is still not saved: the heart asks for its name
+        var output = Device.Run(api.Url, data, NearbyResults("broker@example.com", "Broker#2024", "tap button:0", "wait", "item modalList 1", "wait",
             "tap savedButton", "wait", "type bodyText Harrow homes", "tap confirmButton", "wait",
             "tap map_object_searchEdit", "wait", "tap removeButton", "wait", "tap reportButton", "wait"));
 

@@ -63,7 +63,7 @@ public class SavedRecentJobTests
         var output = Device.Run(api.Url, Device.NewData(), Home.Concat(new[]
         {
             "tap savedTextView", "wait", "tap tab_button_searches", "tap tab_button_properties", "tap Photo", "wait", "back",
-            "tap MoreOpen", "tap Save", "wait", "back", "tap savedTextView", "wait", "tap tab_button_searches", "item searches_list 0", "wait"
+            "tap MoreOpen", "tap Save", "wait", "back", "tap savedTextView", "wait", "tap tab_button_searches", "item searches_list 0", "wait", "tap savedButton", "wait"
         }).ToArray());
 
         var saved = Regex.Split(output, "\n> ").First(s => s.StartsWith("wait\n") && s.Contains("#tab_button_properties \"Favorites\""));
@@ -77,6 +77,8 @@ public class SavedRecentJobTests
         Assert.Contains("toast: \"Removed from Saved\"", Screen(output, "tap Save"));
         Assert.Contains("You haven't saved\\nany properties", Regex.Split(output, "\n> ").Last(s => s.StartsWith("wait\n") && s.Contains("#actionbar_title \"Saved\"")));
         Assert.Equal("[]", web.Send(HttpMethod.Get, "saved/properties?propertyMode=1"));
+        // the saved search's heart removes it
+        Assert.Contains("toast: \"Removed from Saved searches\"", Screen(output, "tap savedButton"));
         Assert.DoesNotContain("crash:", output);
     }
 
