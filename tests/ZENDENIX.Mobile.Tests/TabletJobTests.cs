@@ -67,7 +67,8 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         var output = TabletDevice.Run(api.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024").Concat(new[]
         {
             "tap skip_welcome_wizard", "wait", "geo 38.907101 -104.817153", "wait", "tap actionbar_search", "wait",
-            "type searchText Harrow Vale", "tap searchButton", "wait", "tap viewDetailsBtn", "tap CustomActionBar_NavigationButton", "wait",
+            "type searchText Harrow Vale", "tap searchButton", "wait", "tap viewDetailsBtn", "tap savedButton", "wait", "tap cancelButton:1",
+            "tap settingsButton", "wait", "tap fragment_map_settings_traffic_button", "tap fragment_map_settings_back_image_btn", "wait", "tap CustomActionBar_NavigationButton", "wait",
             "tap Photo", "wait", "tap viewDetailsBtn", "wait", "back", "wait", "back", "wait"
         }).ToArray());
 
@@ -75,6 +76,10 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         Assert.Contains("fragments: SearchFragment", screens.First(s => s.StartsWith("tap actionbar_search")));
         // nothing chosen yet: the details column has no View Details to tap; the action bar's toggle shows the list beside the map
         Assert.Contains("error: #viewDetailsBtn is not visible", screens.First(s => s.StartsWith("tap viewDetailsBtn")));
+        // the search is not saved yet: the heart asks for its name; the map settings' own Traffic shows the traffic and their back closes them
+        Assert.Contains("#messageHolTitle \"Save this Search\"", screens.First(s => s.StartsWith("tap savedButton")));
+        Assert.Contains("0 polylines, traffic\n", screens.First(s => s.StartsWith("tap fragment_map_settings_traffic_button")));
+        Assert.DoesNotContain("MapSettingsFragment", screens.First(s => s.StartsWith("tap fragment_map_settings_back_image_btn")));
         var results = screens[Array.FindIndex(screens, s => s.StartsWith("tap Photo")) - 1];
         Assert.Contains("fragments: TabletPropertyResultsCompositeFragment, TabletPropertyMapFragment, TabletPropertyListFragment", results);
         Assert.Matches("#fragmentFrame1[\\s\\S]*#mapView\\s+map: camera [^\\n]*8 markers[\\s\\S]*#fragmentFrame2[\\s\\S]*#Address \"541 Fenwick Road, Harrow Vale, CO 80911\"", results);
