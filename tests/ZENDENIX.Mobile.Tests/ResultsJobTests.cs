@@ -54,7 +54,7 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
     public void The_map_shows_a_marker_per_result_pages_on_and_a_marker_shows_its_row()
     {
         var output = Device.Run(api.Url, Device.NewData(), NearbyResults("broker@example.com", "Broker#2024",
-            "tap map_overlay_load_more", "wait", "map marker 0", "wait", "back", "wait"));
+            "tap map_overlay_load_more", "wait", "map marker 0", "wait", "tap MoreOpen", "tap MoreClose", "back", "wait"));
 
         var first = Settled(output, "tap ambientNearbySearchButton");
         Assert.Contains("#results_overlay_pagination_text \"Showing 5 of 7\"", first);
@@ -66,6 +66,9 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
         Assert.Contains("marker 0 38.907101,-104.817153", last);
         Assert.Contains("#mapPropertyDetailsView", last);
         Assert.Contains("#Address \"541 Fenwick Road, Harrow Vale, CO 80911\"", last);
+        // the card's More side, closed, shows the card again
+        Assert.Contains("#MoreAddress \"541 Fenwick Road, Harrow Vale, CO 80911\"", After(output, "tap MoreOpen"));
+        Assert.Matches("#Price \"\\$686,000\"[\\s\\S]*#Address \"541 Fenwick Road", After(output, "tap MoreClose"));
         // back leaves the map for home, where the search started
         Assert.Contains("fragments: AmbientFragment", Device.Last(output));
         Assert.DoesNotContain("crash:", output);

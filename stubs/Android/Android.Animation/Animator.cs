@@ -1,5 +1,5 @@
 // Stand-in for Android.Animation.Animator, ValueAnimator and ObjectAnimator (Mono.Android).
-// No time passes on the stand-in device: Start runs the animation to its end at once, telling its listeners.
+// No time passes on the stand-in device: Start runs the animation to its end at once, its listeners seeing a few frames on the way.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -119,23 +119,40 @@ namespace Android.Animation
 
         public virtual void Reverse() => RunReversed();
 
+        // As on Android the listeners see the animation run from its start to its end (the end first when reversed):
+        // a few frames, the half-way one among them, all at once.
         protected override void Run(bool reverse)
         {
-            AnimatedFraction = reverse ? 0f : 1f;
-            if (floatValues != null && floatValues.Length > 0)
+            foreach (var step in new[] { 0f, 0.25f, 0.5f, 0.75f, 1f })
             {
-                AnimatedValue = reverse ? floatValues[0] : floatValues[floatValues.Length - 1];
+                AnimatedFraction = reverse ? 1f - step : step;
+                if (floatValues != null && floatValues.Length > 0)
+                {
+                    AnimatedValue = ValueAt(floatValues, AnimatedFraction);
+                }
+                else if (intValues != null && intValues.Length > 0)
+                {
+                    AnimatedValue = (int)ValueAt(Array.ConvertAll(intValues, v => (float)v), AnimatedFraction);
+                }
+                Apply();
+                Update?.Invoke(this, new AnimatorUpdateEventArgs(this));
+                foreach (var listener in updateListeners.ToArray())
+                {
+                    listener.OnAnimationUpdate(this);
+                }
             }
-            else if (intValues != null && intValues.Length > 0)
+        }
+
+        // The value at that fraction, between the two values it falls between.
+        private static float ValueAt(float[] values, float fraction)
+        {
+            if (values.Length == 1)
             {
-                AnimatedValue = reverse ? intValues[0] : intValues[intValues.Length - 1];
+                return values[0];
             }
-            Apply();
-            Update?.Invoke(this, new AnimatorUpdateEventArgs(this));
-            foreach (var listener in updateListeners.ToArray())
-            {
-                listener.OnAnimationUpdate(this);
-            }
+            float at = fraction * (values.Length - 1);
+            int i = Math.Min((int)at, values.Length - 2);
+            return values[i] + (values[i + 1] - values[i]) * (at - i);
         }
 
         // Hands the current value to whatever the animator drives.
