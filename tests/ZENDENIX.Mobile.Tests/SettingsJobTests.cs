@@ -54,8 +54,9 @@ public class SettingsJobTests : IClassFixture<ApiFixture>
     {
         using var own = new ApiFixture();
         var data = Home(own.Url, "agent@example.com", "Agent#2024");
-        var output = Device.Run(own.Url, data, Section(2, "check userSettingsOverrideLocationEnabled", "type userSettingsAddress Harrow Vale", "wait", "item userSettingsAddressClear 0",
+        var output = Device.Run(own.Url, data, Section(2, "tap userSettingsSetNearbyPageToDefaultButton", "tap okButton", "check userSettingsOverrideLocationEnabled", "type userSettingsAddress Harrow Vale", "wait", "item userSettingsAddressClear 0",
             "slide userSettingsNearbyBar 3", "slide userSettingsNewListingsBarResidential 2", "check userSettingsLocationDataEnabled", "swipe drawerLayout left", "wait"));
+        Assert.Matches("FrameLayout #messageFrameContainer\n      TextView \"This page is your default home page, so it cannot be turned off.[^\n]*\n    TextView #messageHolTitle", Screens.After(output, "tap userSettingsSetNearbyPageToDefaultButton"));
         Assert.Contains("#userSettingsAddress \"Harrow Vale, CO\"", Screens.After(output, "item userSettingsAddressClear")); // the place search's suggestion
         Assert.Contains("#userSettingsNearbyBarValue \"3 miles\"", Screens.After(output, "slide userSettingsNearbyBar"));
         Assert.Contains("toast: \"Your user settings have been updated\"", Screens.After(output, "swipe drawerLayout left"));
