@@ -85,6 +85,7 @@ public class ReportJobTests : IClassFixture<ApiFixture>
         Assert.Contains("toast: \"Report title is required\"", invalid);
         Assert.Contains("#reportElementsListView1", invalid);
         Assert.Contains("#delivery_method [x]", screens.First(s => s.StartsWith("type to")));
+        Assert.Contains("DeliveryFragment\nLinearLayout\n  Button #left_nav_button \"Back\"\n  TextView #actionbar_title \"Reports\"\n  Button #right_nav_button \"Get Report\"\nLinearLayout\n", screens.First(s => s.StartsWith("type to")));
         Assert.Contains("#title \"Your report has been created.\"", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
 

@@ -111,8 +111,8 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         var output = TabletDevice.Run(own.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024").Concat(new[]
         {
             "tap skip_welcome_wizard", "wait", "geo 38.907101 -104.817153", "wait", "tap actionbar_search", "wait", "type searchText 541 Fenwick Road", "tap searchButton", "wait",
-            "tap scroll_footer_reports_button", "wait", "item report_types_list 1", "wait", "tap right_nav_button:1", "wait", "tap right_nav_button:1", "wait",
-            "tap CustomActionBar_NavigationButton", "wait", "tap right_nav_button:1", "wait", "tap right_nav_button:1", "wait", "tap right_nav_button:1", "wait"
+            "tap scroll_footer_reports_button", "wait", "item report_types_list 1", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait",
+            "tap CustomActionBar_NavigationButton", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait"
         }).ToArray());
 
         var screens = Regex.Split(output, "\n> ").Where(s => s.StartsWith("tap right_nav_button")).ToArray();
@@ -124,6 +124,9 @@ public class TabletJobTests : IClassFixture<ApiFixture>
             Regex.Split(output, "\\n> ").First(s => s.StartsWith("tap CustomActionBar_NavigationButton")));
         Assert.Contains("fragments: ConfirmPropertiesFragment", screens[2]);
         Assert.Contains("TextView #comp_count_label \"Average of 5 Comps\"", screens[3]);
+        Assert.Contains("Button #left_nav_button \"Back\" (disabled)\n            Button #right_nav_button \"Next Step\"\n", Screens.After(output, "item report_types_list 1"));
+        Assert.Contains("Button #right_nav_button \"Get Report\"", screens[3]);
+        Assert.All(screens.SkipLast(1), s => Assert.Equal(new[] { "left", "right" }, Regex.Matches(s, "#(\\w+)_nav_button").Select(m => m.Groups[1].Value))); // one Back, one Next
         Assert.Contains("#title \"Your report is being prepared.", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
     }

@@ -109,7 +109,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
             if (!ScreenHelper.IsTablet)
             {
-                var nextButton = actionBar.CustomView.FindViewById<Button>(Resource.Id.ReportWizardNextButton);
+                var nextButton = actionBar.CustomView.FindViewById<Button>(Resource.Id.right_nav_button);
                 nextButton.Visibility = ViewStates.Gone;
             }
         }

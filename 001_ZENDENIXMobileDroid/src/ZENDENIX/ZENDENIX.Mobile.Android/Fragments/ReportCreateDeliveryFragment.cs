@@ -94,7 +94,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                 LinearLayout progressState3 = layoutView.FindViewById<LinearLayout>(Resource.Id.report_progress_container);
                 SetupNavigationEvents(progressState3);
 
-                Button button = progressState3.FindViewById<Button>(Resource.Id.btn_next);
+                Button button = progressState3.FindViewById<Button>(Resource.Id.right_nav_button);
                 if (ScreenHelper.IsLandscape || ScreenHelper.IsXLarge)
                 {
                     button.SetBackgroundResource(Resource.Drawable.red_button);
@@ -434,7 +434,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
             base.SetupCustomActionBarEvents(actionBar);
             if (!ScreenHelper.IsTablet)
             {
-                Button nextButton = actionBar.CustomView.FindViewById<Button>(Resource.Id.btn_next);
+                Button nextButton = actionBar.CustomView.FindViewById<Button>(Resource.Id.right_nav_button);
                 nextButton.SetBackgroundResource(Resource.Drawable.red_button);
                 nextButton.Text = "Get Report";
             }

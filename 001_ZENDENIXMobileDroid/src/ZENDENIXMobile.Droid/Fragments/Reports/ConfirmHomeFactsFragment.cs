@@ -44,7 +44,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                 var container = layoutView.FindViewById<LinearLayout>(Resource.Id.reportscreateconfirm_navbuttons);
                 SetupNavigationEvents(container);
 
-                var button = container.FindViewById<Button>(Resource.Id.buttoncontrolreport_next);
+                var button = container.FindViewById<Button>(Resource.Id.right_nav_button);
                 if (ScreenHelper.IsLandscape || ScreenHelper.IsXLarge)
                 {
                     button.SetBackgroundResource(Resource.Drawable.tablet_button_next_wizard_bg);

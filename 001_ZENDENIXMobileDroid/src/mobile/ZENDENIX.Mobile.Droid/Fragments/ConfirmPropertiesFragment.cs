@@ -69,7 +69,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
                 SetupNavigationEvents(navigation);
 
-                var nextButton = navigation.FindViewById<Button>(Resource.Id.buttonNext);   // Save buyer tour or process comps - this fragment
+                var nextButton = navigation.FindViewById<Button>(Resource.Id.right_nav_button);   // Save buyer tour or process comps - this fragment
 
                 if (ScreenHelper.IsLandscape || ScreenHelper.IsXLarge)
                     nextButton.SetBackgroundResource(Resource.Drawable.report_create_button_selector);

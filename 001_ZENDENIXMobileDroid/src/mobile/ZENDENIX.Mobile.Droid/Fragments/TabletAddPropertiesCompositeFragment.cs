@@ -105,7 +105,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
             builder.SetupNavigationEvents(navigation);
 
-            var nextButton = navigation.FindViewById<Button>(Resource.Id.buttonNext);
+            var nextButton = navigation.FindViewById<Button>(Resource.Id.right_nav_button);
 
             if (ScreenHelper.IsLandscape || ScreenHelper.IsXLarge)
                 nextButton.SetBackgroundResource(Resource.Drawable.report_create_button_selector);

@@ -98,11 +98,11 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                 var button = layoutView!.FindViewById<LinearLayout>(Resource.Id.report_button_layout)!;
                 SetupNavigationEvents(button);
 
-                var backButton = button.FindViewById<Button>(Resource.Id.back_button)!;
+                var backButton = button.FindViewById<Button>(Resource.Id.left_nav_button)!;
                 backButton.SetBackgroundResource(Resource.Drawable.back_button_background_inactive);
                 backButton.Enabled = false;
 
-                var nextButton = (Button)button.FindViewById<Button>(Resource.Id.next_button)!;
+                var nextButton = (Button)button.FindViewById<Button>(Resource.Id.right_nav_button)!;
                 if (ScreenHelper.IsLandscape || ScreenHelper.IsXLarge)
                     nextButton.SetBackgroundResource(Resource.Drawable.next_button_background);
                 nextButton.Text = ScreenHelper.IsLandscape || ScreenHelper.IsXLarge ? "Next Step" : "Next";

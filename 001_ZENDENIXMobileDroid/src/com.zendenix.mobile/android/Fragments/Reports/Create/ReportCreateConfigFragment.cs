@@ -83,7 +83,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                 var bottomButtons = layoutView.FindViewById<LinearLayout>(Resource.Id.reportConfigButtons);
                 SetupNavigationEvents(bottomButtons);
 
-                var nextButton = bottomButtons.FindViewById<Button>(Resource.Id.nextButton);
+                var nextButton = bottomButtons.FindViewById<Button>(Resource.Id.right_nav_button);
                 if (ScreenHelper.IsLandscape || ScreenHelper.IsXLarge)
                 {
                     nextButton.SetBackgroundResource(Resource.Drawable.blue_pill_button);
