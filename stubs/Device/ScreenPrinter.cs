@@ -269,6 +269,9 @@ namespace Device
                 case AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout refresh when refresh.Refreshing:
                     line.Append(" (refreshing)");
                     break;
+                case ListView list when list.ScrolledTo != null:
+                    line.Append(" scrolled to row ").Append(list.ScrolledTo.Value.ToString(CultureInfo.InvariantCulture));
+                    break;
             }
             if (view.Visibility == ViewStates.Invisible)
             {

@@ -13,6 +13,8 @@ public class TabletJobTests : IClassFixture<ApiFixture>
 
     public TabletJobTests(ApiFixture api) => this.api = api;
 
+    const string Links = "zendenix://www.propertydata.example/appshortcut/settings/";
+
     [Fact]
     public void Signing_in_on_a_tablet_shows_the_vertical_home_beside_the_map_of_the_users_area_and_a_nearby_row_runs_its_search_there()
     {
@@ -36,7 +38,8 @@ public class TabletJobTests : IClassFixture<ApiFixture>
     public void Settings_on_a_tablet_list_the_sections_beside_the_chosen_one_and_sign_out_from_there()
     {
         var output = TabletDevice.Run(api.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024")
-            .Concat(new[] { "tap skip_welcome_wizard", "wait", "tap action_settings", "wait", "tap Title:6", "wait", "tap settings_logout", "wait" }).ToArray());
+            .Concat(new[] { "tap skip_welcome_wizard", "wait", "open " + Links + "privacypolicy", "wait", "back", "open " + Links + "welcomeguide", "wait", "back",
+                "tap action_settings", "wait", "tap Title:6", "wait", "tap settings_logout", "wait" }).ToArray());
 
         var screens = Regex.Split(output, "\n> ");
         var settings = screens.First(s => s.StartsWith("tap action_settings"));
@@ -44,6 +47,9 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         Assert.Contains("#actionbar_title \"Settings\"", settings);
         Assert.Matches("#settingsScrollView\\s+LinearLayout\\s+CustomEditText #profile_address_line2_text", settings);
         Assert.Matches("#legalWebView url=data:text/html[^\n]*Terms of Use", screens.First(s => s.StartsWith("tap Title:6")));
+        // a settings link opens its own section: Legal on the named document, the welcome guide (the list's first row)
+        Assert.Matches("#Title \"Legal\"\\s+CachedImageView #imgRowIndicator \\(invisible\\)[\\s\\S]*#legalWebView[^\n]*privacy expectations", screens.Last(s => s.StartsWith("open " + Links + "privacypolicy")));
+        Assert.Contains("ViewPager #pager page 0 of 11", screens.Last(s => s.StartsWith("open " + Links + "welcomeguide")));
         Assert.StartsWith("== LoginActivity", Device.Last(output).Split('\n')[1]);
         Assert.DoesNotContain("Error saving profile", output);
         Assert.DoesNotContain("crash:", output);
@@ -101,14 +107,17 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         var output = TabletDevice.Run(api.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024").Concat(new[]
         {
             "tap skip_welcome_wizard", "wait", "geo 38.9058 -104.8095", "wait", "tap actionbar_search", "wait", "item advanced_list 1", "wait",
-            "check elementary", "check middle", "tap geographySearch", "wait", "map marker 0", "wait", "tap ActionBarBtnLeft", "wait", "item RESULTS_LIST 2", "wait"
+            "check elementary", "check middle", "tap geographySearch", "wait", "map marker 0", "wait", "tap ActionBarBtnLeft", "wait", "item RESULTS_LIST 2", "wait",
+            "tap school_db_search", "wait"
         }).ToArray());
 
         var screens = Regex.Split(output, "\n> ");
         var marker = screens.First(s => s.StartsWith("map marker 0"));
         Assert.Contains("fragments: TabletSchoolResultsCompositeFragment, TabletSchoolMapFragment, TabletSchoolListFragment, TabletSchoolDetailsFragment", marker);
         Assert.Matches("#ScrollableColumnMap[\\s\\S]*4 markers[\\s\\S]*#ScrollableColumnDetails[\\s\\S]*#school_tv_level \"Level: Elementary\"[\\s\\S]*#tabletSnapstLine1 \"Larkspur Elementary School\"", marker);
-        Assert.Matches("#ScrollableColumnSearchResults[\\s\\S]*#school_tv_name \"Fenwick Middle School\"[\\s\\S]*#ScrollableColumnDetails[\\s\\S]*#school_tv_gradesServed \"Grades Served: 6-8\"[\\s\\S]*#tabletSnapstLine1 \"Fenwick Middle School\"", Device.Last(output));
+        Assert.Matches("#ScrollableColumnSearchResults[\\s\\S]*#school_tv_name \"Fenwick Middle School\"[\\s\\S]*#ScrollableColumnDetails[\\s\\S]*#school_tv_gradesServed \"Grades Served: 6-8\"[\\s\\S]*#tabletSnapstLine1 \"Fenwick Middle School\"", screens.Last(s => s.StartsWith("item RESULTS_LIST 2")));
+        // the school's Search looks around the school, not the device
+        Assert.Contains("#results_overlay_text \"Residential properties in 1 miles around 38.9093, -104.7979\"", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
     }
 

@@ -560,14 +560,20 @@ namespace Android.Widget
             AddView(v, headers.Count - 1);
         }
 
+        // A footer becomes a child when the list is laid out, after the rows (before that, Android's list has no children).
         public void AddFooterView(View v)
         {
             footers.Add(v);
-            AddView(v);
         }
+
+        // The row SetSelection brought to the top (null until the list is scrolled), which the screen shows.
+        public int? ScrolledTo { get; private set; }
+
+        public override int FirstVisiblePosition => ScrolledTo ?? 0;
 
         public void SetSelection(int position)
         {
+            ScrolledTo = position;
         }
 
         public void SetSelectionFromTop(int position, int y)
@@ -582,6 +588,13 @@ namespace Android.Widget
                 if (row != null && row.Parent == null)
                 {
                     AddView(row, index++);
+                }
+            }
+            foreach (View footer in footers)
+            {
+                if (footer.Parent == null)
+                {
+                    AddView(footer);
                 }
             }
         }

@@ -190,7 +190,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
         protected PropertySearchCriteriaModel GetInitialSearchCriteria()
         {
-            var criteria = data.OriginalSearchCriteria;
+            var criteria = data.OriginalSearchCriteria ?? data.OriginalSearchRequestArgs?.Criteria;
 
             if (criteria == null)
             {

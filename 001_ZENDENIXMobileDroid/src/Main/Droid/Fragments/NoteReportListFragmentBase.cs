@@ -20,8 +20,8 @@ namespace ZENDENIX.Mobile.Droid.Fragments
             
             if(isTablet)
             {
-                var noteListView = layoutView.FindViewById<ListView>(Resource.Id.noteListView);
-                var reportListView = layoutView.FindViewById<ListView>(Resource.Id.reportListView);
+                var noteListView = layoutView.FindViewById<ListView>(Resource.Id.noteListxxx);
+                var reportListView = layoutView.FindViewById<ListView>(Resource.Id.report_list_report_list);
                 
                 layoutView
                 .FindViewById<LinearLayout>(Resource.Id.noteReportListParent)

@@ -1,3 +1,4 @@
+using System;
 using ZENDENIX.Mobile.Droid.Fragments;
 using ZENDENIX.Mobile.Shared;
 
@@ -26,7 +27,7 @@ namespace ZENDENIX.Mobile.Droid
             NavigationContext context = NavigationContext.Default();
             context.Data.PutObject("zendenix:fragment_data", (new SettingsFragmentBundle
             {
-                SelectedIndex = (int) settingsType,
+                SelectedIndex = Array.IndexOf(Enum.GetValues(typeof(UIEnums.SettingsGroupType)), settingsType),
                 SelectedLegalIndex = legalIndex
             })); 
 
