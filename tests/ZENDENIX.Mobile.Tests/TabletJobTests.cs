@@ -131,6 +131,7 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         Assert.Matches("#CompositeFragment_MapColumn[\\s\\S]*#CompositeFragment_ListColumn[\\s\\S]*#Address \"7867 Brookhollow Drive, Harrow Vale, CO 80911\"",
             Regex.Split(output, "\\n> ").First(s => s.StartsWith("tap CustomActionBar_NavigationButton")));
         Assert.Contains("fragments: ConfirmPropertiesFragment", screens[2]);
+        Assert.Contains("#report_selected_text_tablet \"5 Comps Added\"", screens[2]);
         Assert.Contains("TextView #comp_count_label \"Average of 5 Comps\"", screens[3]);
         Assert.Contains("Button #left_nav_button \"Back\" (disabled)\n            Button #right_nav_button \"Next Step\"\n", Screens.After(output, "item report_types_list 1"));
         Assert.Contains("Button #right_nav_button \"Get Report\"", screens[3]);
