@@ -120,7 +120,8 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         {
             "tap skip_welcome_wizard", "wait", "geo 38.907101 -104.817153", "wait", "tap actionbar_search", "wait", "type searchText 541 Fenwick Road", "tap searchButton", "wait",
             "tap scroll_footer_reports_button", "wait", "item report_types_list 1", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait",
-            "tap CustomActionBar_NavigationButton", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait"
+            "tap CustomActionBar_NavigationButton", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait",
+            "check delivery_email", "type to client@example.com", "tap right_nav_button", "wait"
         }).ToArray());
 
         var screens = Regex.Split(output, "\n> ").Where(s => s.StartsWith("tap right_nav_button")).ToArray();
@@ -136,7 +137,9 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         Assert.Contains("Button #left_nav_button \"Back\" (disabled)\n            Button #right_nav_button \"Next Step\"\n", Screens.After(output, "item report_types_list 1"));
         Assert.Contains("Button #right_nav_button \"Get Report\"", screens[3]);
         Assert.All(screens.SkipLast(1), s => Assert.Equal(new[] { "left", "right" }, Regex.Matches(s, "#(\\w+)_nav_button").Select(m => m.Groups[1].Value))); // one Back, one Next
-        Assert.Contains("#title \"Your report is being prepared.", Device.Last(output));
+        // the tablet's own delivery choice: Email shows the To field and the report goes by email
+        Assert.Matches("#delivery_email \"Email\" \\[x\\]\\s+CustomRadio #delivery_view_now \"View now\" \\[ \\]\\s+LinearLayout #email_container\\s+EditText #to", Screens.After(output, "check delivery_email"));
+        Assert.Contains("#title \"Your report has been created.\"", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
     }
 }
