@@ -142,4 +142,23 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         Assert.Contains("#title \"Your report has been created.\"", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
     }
+
+    [Fact]
+    public void A_buyer_tour_on_a_tablet_adds_two_properties_on_its_composite_and_is_submitted()
+    {
+        using var own = new ApiFixture();
+        var output = TabletDevice.Run(own.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024").Concat(new[]
+        {
+            "tap skip_welcome_wizard", "wait", "geo 38.9641 -104.7046", "wait", "tap actionbar_search", "wait", "type searchText 9768 Marlow Street", "tap searchButton", "wait",
+            "tap scroll_footer_reports_button", "wait", "item report_types_list 3", "wait", "tap right_nav_button", "wait", "map marker 0", "wait", "tap btnComps", "wait",
+            "map move 38.96 -104.71 13", "wait", "tap redoSearchButton", "wait", "map marker 5", "wait", "tap btnComps", "wait",
+            "tap right_nav_button", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait"
+        }).ToArray());
+
+        var screens = Regex.Split(output, "\n> ").Where(s => s.StartsWith("tap right_nav_button")).ToArray();
+        Assert.Matches("#property_address_view \"9768 Marlow Street\"[\\s\\S]*#report_selected_text_buyer_tour \"0 Properties Added\"[\\s\\S]*#CompositeFragment_MapColumn", screens[0]);
+        Assert.Matches("#report_selected_text_tablet \"2 Properties Added\"[\\s\\S]*#Address1 \"9768 Marlow Street\"[\\s\\S]*#Address1 \"1960 Cobble Ridge Road\"", screens[1]);
+        Assert.Contains("#title \"Your report is being prepared.", Device.Last(output));
+        Assert.DoesNotContain("crash:", output);
+    }
 }
