@@ -129,7 +129,8 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         {
             "tap skip_welcome_wizard", "wait", "geo 38.907101 -104.817153", "wait", "tap actionbar_search", "wait", "type searchText 541 Fenwick Road", "tap searchButton", "wait",
             "tap scroll_footer_reports_button", "wait", "item report_types_list 1", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait",
-            "tap CustomActionBar_NavigationButton", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait"
+            "tap CustomActionBar_NavigationButton", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait",
+            "check delivery_email", "type to client@example.com", "tap right_nav_button", "wait"
         }).ToArray());
 
         var screens = Regex.Split(output, "\n> ").Where(s => s.StartsWith("tap right_nav_button")).ToArray();
@@ -140,10 +141,32 @@ public class TabletJobTests : IClassFixture<ApiFixture>
         Assert.Matches("#CompositeFragment_MapColumn[\\s\\S]*#CompositeFragment_ListColumn[\\s\\S]*#Address \"7867 Brookhollow Drive, Harrow Vale, CO 80911\"",
             Regex.Split(output, "\\n> ").First(s => s.StartsWith("tap CustomActionBar_NavigationButton")));
         Assert.Contains("fragments: ConfirmPropertiesFragment", screens[2]);
+        Assert.Contains("#report_selected_text_tablet \"5 Comps Added\"", screens[2]);
         Assert.Contains("TextView #comp_count_label \"Average of 5 Comps\"", screens[3]);
         Assert.Contains("Button #left_nav_button \"Back\" (disabled)\n            Button #right_nav_button \"Next Step\"\n", Screens.After(output, "item report_types_list 1"));
         Assert.Contains("Button #right_nav_button \"Get Report\"", screens[3]);
         Assert.All(screens.SkipLast(1), s => Assert.Equal(new[] { "left", "right" }, Regex.Matches(s, "#(\\w+)_nav_button").Select(m => m.Groups[1].Value))); // one Back, one Next
+        // the tablet's own delivery choice: Email shows the To field and the report goes by email
+        Assert.Matches("#delivery_email \"Email\" \\[x\\]\\s+CustomRadio #delivery_view_now \"View now\" \\[ \\]\\s+LinearLayout #email_container\\s+EditText #to", Screens.After(output, "check delivery_email"));
+        Assert.Contains("#title \"Your report has been created.\"", Device.Last(output));
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
+    public void A_buyer_tour_on_a_tablet_adds_two_properties_on_its_composite_and_is_submitted()
+    {
+        using var own = new ApiFixture();
+        var output = TabletDevice.Run(own.Url, Device.NewData(), Device.Signin("agent@example.com", "Agent#2024").Concat(new[]
+        {
+            "tap skip_welcome_wizard", "wait", "geo 38.9641 -104.7046", "wait", "tap actionbar_search", "wait", "type searchText 9768 Marlow Street", "tap searchButton", "wait",
+            "tap scroll_footer_reports_button", "wait", "item report_types_list 3", "wait", "tap right_nav_button", "wait", "map marker 0", "wait", "tap btnComps", "wait",
+            "map move 38.96 -104.71 13", "wait", "tap redoSearchButton", "wait", "map marker 5", "wait", "tap btnComps", "wait",
+            "tap right_nav_button", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait"
+        }).ToArray());
+
+        var screens = Regex.Split(output, "\n> ").Where(s => s.StartsWith("tap right_nav_button")).ToArray();
+        Assert.Matches("#property_address_view \"9768 Marlow Street\"[\\s\\S]*#report_selected_text_buyer_tour \"0 Properties Added\"[\\s\\S]*#CompositeFragment_MapColumn", screens[0]);
+        Assert.Matches("#report_selected_text_tablet \"2 Properties Added\"[\\s\\S]*#Address1 \"9768 Marlow Street\"[\\s\\S]*#Address1 \"1960 Cobble Ridge Road\"", screens[1]);
         Assert.Contains("#title \"Your report is being prepared.", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
     }
