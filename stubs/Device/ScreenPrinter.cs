@@ -263,6 +263,9 @@ namespace Device
                         line.Append(" text=\"").Append(Clip(System.Text.RegularExpressions.Regex.Replace(page, "\\s+", " ").Trim())).Append('"');
                     }
                     break;
+                case ImageView image when image.ImageBitmap != null:
+                    line.Append(" image=").Append(image.ImageBitmap.Width.ToString(CultureInfo.InvariantCulture)).Append('x').Append(image.ImageBitmap.Height.ToString(CultureInfo.InvariantCulture));
+                    break;
                 case AndroidX.ViewPager.Widget.ViewPager pager when pager.Adapter != null:
                     line.Append(" page ").Append(pager.CurrentItem.ToString(CultureInfo.InvariantCulture)).Append(" of ").Append(pager.Adapter.Count.ToString(CultureInfo.InvariantCulture));
                     break;

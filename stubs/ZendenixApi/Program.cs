@@ -142,6 +142,7 @@ namespace ZendenixApi
             Usage.Map(api, app, store);
             Links.Map(app, store, auth);
             PlatMaps.Map(app, store);
+            Charts.Map(api, store);
             app.MapFallback(context => { context.Response.StatusCode = 404; return context.Response.WriteAsync($"No such path in the ZENDENIX API stand-in: {context.Request.Method} {context.Request.Path}"); });
         }
 
@@ -479,6 +480,8 @@ namespace ZendenixApi
                 HasTenantData = !p.OwnerOccupied, // a property its owner does not occupy has tenants
                 LeaseDetails = l?.ForLease == true ? new LeaseViewModel { IsForLease = true, ForLeasePriceDisplay = l.ListPrice, ForLeasePricePeriodInMonths = 1, LeaseTermInMonths = 12, ForLeasePricePerUnitType = LeasePricePerUnitType.Total, LeaseDepositAmount = l.ListPrice } : null,
                 PriceChangeHistory = PriceChanges(p, l),
+                EstimatedHomeValuesChartUrl = Charts.EstimatedHomeValuesPath(p),
+                AarpLivabilityIndexChartUrl = Charts.AarpLivabilityIndexPath(p),
                 PriorSalesTransactions = new PropertySalesTransactionsViewModel
                 {
                     ListingRecords = new List<PropertySalesTransactionListingRecordViewModel> { new PropertySalesTransactionListingRecordViewModel { Year = p.LastSaleDate.Year, RecordType = "Deed", RecordingDate = p.LastSaleDate, DocumentType = "Grant Deed", SalesPrice = p.LastSalePrice, BuyerName = p.Owner1, LoanAmount = (int)(p.LastSalePrice * 0.8), LoanType = "Conventional", LenderName = "Front Range Savings" } },

@@ -41,7 +41,7 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
     public void A_listed_property_shows_its_header_photos_sections_and_price_history_is_logged_to_recent_and_its_map_shows_traffic_counts()
     {
         using var own = new ApiFixture();
-        var output = Device.Run(own.Url, Device.NewData(), Open("6026 Sable Avenue", "tap buttonAvmDetails", "tap toggle_overhead_view_button",
+        var output = Device.Run(own.Url, Device.NewData(), Open("6026 Sable Avenue", "tap buttonAvmDetails", "tap toggle_overhead_view_button", "tap legend_link", "tap action_bar_dropdown",
             "tap txtVisitMap", "wait", "map marker 1", "wait", "tap showHistoryButton"));
 
         var details = After(output, "tap toggle_overhead_view_button");
@@ -54,11 +54,16 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
         Assert.Contains("#avmRange \"$399,500 - $450,500\"", details);
         Assert.Matches("TouchMapView #PropertyOverheadMap\\s+map: camera 38.949404,-104.682895 zoom 19, 1 markers", details);
         Assert.Matches("TouchMapView #mapProperty\\s+map: camera 38.949404,-104.682895 zoom 16, 1 markers", details);
-        foreach (var section in new[] { "Open Houses", "Listing Details", "Description", "Location Details", "Home Facts", "Price Change History", "Prior Sales Transactions", "Schools", "Mortgage Records", "Tax Info" })
+        foreach (var section in new[] { "Open Houses", "Listing Details", "Description", "Location Details", "Home Facts", "Median Estimated Home Value", "Price Change History", "Prior Sales Transactions", "Schools", "AARP Livability™ Index for 80915", "Mortgage Records", "Tax Info" })
         {
             Assert.Contains($"#Title \"{section}\"", details);
         }
         Assert.Contains("#listingAgentName \"Agent: Ife Okonkwo\"", details);
+        // the charts the API stand-in draws, and the legend / about links that show their text
+        Assert.Matches("CachedImageView #value_image image=540x432[\\s\\S]*CachedImageView #action_bar_dropdown_text image=1080x1420", details);
+        Assert.DoesNotContain("#legend_description", details);
+        Assert.Contains("#legend_description \"This chart shows", After(output, "tap legend_link"));
+        Assert.Contains("#action_bar_dropdown_about \"This score rates", After(output, "tap action_bar_dropdown"));
         Assert.Matches("#school_tv_name \"[^\"]+ Elementary School\"\\s+TextView #school_tv_level \"Level: Elementary\"", details);
         Assert.Matches("#text_description \"Price reduced\"\\s+TextView #text_listing_change \"-4.1 ?%\"\\s+TextView #text_listing_price \"\\$440,000\"", details);
         Assert.Matches("#text_description \"Listed\"\\s+TextView #text_listing_change \"—\"\\s+TextView #text_listing_price \"\\$459,000\"", details);

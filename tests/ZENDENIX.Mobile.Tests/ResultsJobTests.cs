@@ -90,6 +90,8 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
         Assert.Equal(new[] { "101", "204", "305" }.Select(u => $"1450 Heron Quay Unit {u}, Corvid Ridge, CO 80921"), Values(group, "Address"));
         Assert.Contains("fragments: PropertyDetailsFragment", Device.Last(output));
         Assert.Contains("#actionbar_title \"1450 Heron Quay Unit 204\"", Device.Last(output));
+        // Corvid Ridge's ZIP has no place the AARP Livability™ Index scores: its chart is not found
+        Assert.Contains("#action_bar_title \"The AARP Livability™ Index is not available for this ZIP Code.\"", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
     }
 
