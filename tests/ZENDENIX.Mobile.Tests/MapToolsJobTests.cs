@@ -80,6 +80,7 @@ public class MapToolsJobTests : IClassFixture<ApiFixture>
         var output = Device.Run(api.Url, Device.NewData(), ResultsJobTests.NearbyResults("broker@example.com", "Broker#2024",
             "tap btn_map_actions", "wait", "tap btn_distance", "wait", "slide seekBar 3", "wait", "tap btnApply", "wait",
             "tap btn_map_actions", "wait", "tap btn_travel_time", "wait", "tap dialogOkButton", "wait", "tap drivingButton", "wait", "slide seekBar 3", "wait",
+            "tap dayAndTime", "wait", "slide dayPicker 4", "slide hourPicker 6", "slide ampmPicker 1", "tap btnOk", "wait",
             "tap dayAndTime", "wait", "slide dayPicker 1", "slide hourPicker 8", "slide ampmPicker 0", "tap btnOk", "wait", "tap buttonApply", "wait"));
 
         Assert.Contains("1 circles", Settled(output, "tap btn_distance"));
@@ -87,10 +88,11 @@ public class MapToolsJobTests : IClassFixture<ApiFixture>
         Assert.Contains("#results_overlay_text \"Residential properties in 10 miles around", Settled(output, "tap btnApply"));
         // the drive-time area comes from the server, smaller at Monday's rush hour than on a Thursday evening
         var screens = Regex.Split(output, "\n> ").ToList();
-        var evening = Regex.Match(screens[screens.FindIndex(s => s.StartsWith("slide seekBar 3") && s.Contains("#textViewDriveTimeUsed")) + 1], "zoom ([0-9.]+), 1 markers, 1 polygons");
-        var rush = Regex.Match(Settled(output, "tap btnOk"), "zoom ([0-9.]+), 1 markers, 1 polygons");
+        var evening = Regex.Match(Settled(output, "tap btnOk"), "zoom ([0-9.]+), 1 markers, 1 polygons");
+        var rush = Regex.Match(screens[screens.FindLastIndex(s => s.StartsWith("tap btnOk")) + 1], "zoom ([0-9.]+), 1 markers, 1 polygons");
         Assert.True(evening.Success && rush.Success);
-        Assert.Contains("#dayAndTime \"Monday, 8am\"", Settled(output, "tap btnOk"));
+        Assert.Contains("#dayAndTime \"Thursday, 6pm\"", Settled(output, "tap btnOk"));
+        Assert.Contains("#dayAndTime \"Monday, 8am\"", screens[screens.FindLastIndex(s => s.StartsWith("tap btnOk")) + 1]);
         Assert.True(double.Parse(rush.Groups[1].Value) > double.Parse(evening.Groups[1].Value));
         Assert.Contains("#results_overlay_text \"Residential properties in Map area\"", Device.Last(output));
         Assert.DoesNotContain("crash:", output);
