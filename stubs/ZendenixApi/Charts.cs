@@ -33,7 +33,7 @@ namespace ZendenixApi
                 foreach (var x in points)
                 {
                     svg.Append($"<circle cx=\"{X(x.Date)}\" cy=\"{Y(x.Price)}\" r=\"4\" fill=\"{(x.Label == "sale" ? "#e07b00" : "#1f5fa8")}\"/>")
-                        .Append($"<text x=\"{X(x.Date)}\" y=\"{Y(x.Price)}\" dy=\"-8\" font-size=\"11\" text-anchor=\"middle\">{x.Date.Year} {x.Label} {x.Price.ToString("C0", CultureInfo.GetCultureInfo("en-US"))}</text>");
+                        .Append($"<text x=\"{X(x.Date)}\" y=\"{Y(x.Price)}\" dy=\"-8\" font-size=\"11\" text-anchor=\"middle\">{x.Date.Year} {x.Label} {Search.Money(x.Price)}</text>");
                 }
                 return Results.Text(svg.Append("</svg>").ToString(), "image/svg+xml");
             });
