@@ -196,8 +196,8 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
             if (criteria.ClosedDateFrom != null || criteria.ClosedDateTo != null)
             {
-                var to = criteria.ClosedDateTo ?? DateTime.Today;
-                var from = criteria.ClosedDateFrom ?? DateTime.Today;
+                var to = criteria.ClosedDateTo ?? DateTime.UtcNow.Date;
+                var from = criteria.ClosedDateFrom ?? DateTime.UtcNow.Date;
                 var dayRange = (int)to.Subtract(from).TotalDays;
 
                 if (
