@@ -423,7 +423,16 @@ namespace ZENDENIX.Mobile.Droid.Adapters
             if (SelectedOrganization.StatusType == OrgStatusType.Cie)
             {
                 AddListingSource(true);
-                callback?.Invoke();
+
+                if (IsSignup)
+                {
+                    ResetForm();
+                    callback?.Invoke();
+                }
+                else
+                {
+                    SaveUser();
+                }
             }
             else
                 ValidateAgentId(callback);
