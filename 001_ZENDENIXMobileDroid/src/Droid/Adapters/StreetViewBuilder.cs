@@ -176,7 +176,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
             activity.RunOnUi(() =>
             {
-                if (!isValid)
+                if (!isValid || panorama == null || !panorama.Handle.IsValid())
                 {
                     updateButtons(true);
                     return;
