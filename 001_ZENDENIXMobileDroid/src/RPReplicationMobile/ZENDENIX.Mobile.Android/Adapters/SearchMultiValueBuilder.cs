@@ -143,8 +143,8 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                     };
 					view.FindViewById<TextView>(Resource.Id.value).Text = criteriaValue;
 					view.Measure(
-						View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Exactly),
-						View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Exactly));
+						View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified),
+						View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
 					int viewWidth = view.MeasuredWidth + buttonMargin;
 
 					if (availableForLine != 0 && availableForLine + viewWidth > availableWidth)
