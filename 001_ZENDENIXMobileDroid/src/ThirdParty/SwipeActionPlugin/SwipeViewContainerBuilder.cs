@@ -59,6 +59,10 @@ namespace ZENDENIX.Mobile.Droid
                 container.SetContentView(content);
                 parent.AddView(container, position, lp);
             }
+            else
+            {
+                container.SetContentView(content);
+            }
             return container;
         }
     }
