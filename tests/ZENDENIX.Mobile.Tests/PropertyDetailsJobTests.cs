@@ -81,7 +81,7 @@ public class PropertyDetailsJobTests : IClassFixture<ApiFixture>
 
         var details = Device.Last(output);
         Assert.Contains("#propertyDetailsStatus \"Public Record\"", details);
-        Assert.Contains("#propertyDetailsPricePerSize \"sold 2/2016\"", details);
+        Assert.Contains("#propertyDetailsSuffix \"sold 2/2016\"", details);
         Assert.Contains("#Title \"Tax Info\"", details);
         Assert.Equal(3, Regex.Matches(details, "TextView #unitNumber \"\\d\"\\s+TextView #textViewValue2 \"2 bd / 1 ba\"\\s+TextView #textViewValue3 \"700 - 900 sqft\"").Count);
         Assert.DoesNotContain("#Title \"Listing Details\"", details);

@@ -282,7 +282,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
             {
                 leaseLayout.FindViewById<TextView>(Resource.Id.propertyDetailsPrice).Text = Property.SecondaryPrice.FormatPrice();
                 leaseLayout.FindViewById<View>(Resource.Id.propertyDetailsSuffixSeparator).Visibility = leaseLayout.FindViewById<TextView>(Resource.Id.propertyDetailsSuffix).Visibility = !string.IsNullOrEmpty(Property.SecondaryPriceSuffix) ? ViewStates.Visible : ViewStates.Gone;
-                leaseLayout.FindViewById<TextView>(Resource.Id.propertyDetailsPricePerSize).Text = Property.SecondaryPriceSuffix.FormatPriceSuffix();
+                leaseLayout.FindViewById<TextView>(Resource.Id.propertyDetailsSuffix).Text = Property.SecondaryPriceSuffix.FormatPriceSuffix();
             }
             leaseLayout.Visibility = hasLease ? ViewStates.Visible : ViewStates.Gone;
             return hasLease;
