@@ -56,6 +56,10 @@ namespace ZENDENIX.Mobile.Droid.Activities
             {
                 videoView.Start();
             };
+            if (this.currentPosition == 0)
+            {
+                videoView.Start();
+            }
         }
 
         protected override void OnDestroy()
