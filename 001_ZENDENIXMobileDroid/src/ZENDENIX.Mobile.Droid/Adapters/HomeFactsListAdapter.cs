@@ -17,6 +17,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
     {
         private readonly PropertySearchResultView property;
         private HomeFactsList homeFacts;
+        private readonly bool displayOnlyYourChanges;
 
         public HomeFactsListAdapter(int rowResourceId, HomeFactsList homeFacts, PropertySearchResultView property,
             bool displayOnlyYourChanges)
@@ -24,6 +25,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
         {
             this.homeFacts = homeFacts;
             this.property = property;
+            this.displayOnlyYourChanges = displayOnlyYourChanges;
         }
 
         protected override bool ReuseView(View convertView, HomeFactViewModel result, int position)
@@ -233,7 +235,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
         public void Update(HomeFactsList homeFacts)
         {
-            results = homeFacts.PublicRecords;
+            results = !displayOnlyYourChanges ? homeFacts.OverrideRecords : homeFacts.OverrideRecordsInYourChanges;
             this.homeFacts = homeFacts;
             NotifyDataSetChanged();
         }
