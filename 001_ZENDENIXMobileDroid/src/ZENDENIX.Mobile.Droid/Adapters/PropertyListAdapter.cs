@@ -110,7 +110,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                 SearchFilterSortingBundle bundle = data.FilterSortingBundle;
                 bool isBuyerTour = data.ReportConfig != null && data.ReportConfig.State.IsBuyerTour;
                 string overlayTitle = (bundle.IsSaved || isBuyerTour) &&
-                    !string.IsNullOrEmpty(bundle.UserDisplayName) && response != null && response.Criteria.AsUnambiguousString != bundle.UserDisplayName
+                    !string.IsNullOrEmpty(bundle.UserDisplayName) && response != null && response.Criteria?.AsUnambiguousString != bundle.UserDisplayName
                     ? bundle.UserDisplayName :
                         hasResponseCriteria ? bundle.SearchCriteriaAsString : "Failed to load results";
                 string overlaySubTitle = "";
