@@ -35,7 +35,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                 view3.FindViewById<TextView>(Resource.Id.textViewValue4).SetTextWithVisibility(
                     s.SuiteSize.ToString(),
                     ScreenHelper.IsTablet ? ViewStates.Invisible : ViewStates.Gone,
-                    () => s.ForLeasePriceDisplay.HasValue);
+                    () => s.SuiteSize != null);
 
                 view3.FindViewById<TextView>(Resource.Id.textViewValue2).SetTextWithVisibility(
                     s.DateAvailable.ToStringFormat("d"),
