@@ -24,10 +24,16 @@ namespace ZENDENIX.Mobile.Droid
 
         public static void StopRecording(MediaRecorder recorder)
         {
-            recorder.Stop();
-            recorder.Reset();
-            recorder.Release();
-            recorder.Dispose();
+            try
+            {
+                recorder.Stop();
+            }
+            finally
+            {
+                recorder.Reset();
+                recorder.Release();
+                recorder.Dispose();
+            }
         }
 
         public static MediaPlayer PlayResource(int resourceId, Action completed)
