@@ -90,7 +90,7 @@ namespace ZENDENIX.Mobile.Droid
                 {
                     client.DefaultRequestHeaders.TryAddWithoutValidation(HttpHeader.AcceptKey, acceptValue.ToString());
 
-                    var response = await new HttpClient().GetAsync(uri.ToString());
+                    var response = await client.GetAsync(uri.ToString());
 
                     if (response.IsSuccessStatusCode)
                     {
