@@ -30,7 +30,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
         public override Dialog OnCreateDialog(Bundle savedState)
         {
-            return new DatePickerDialog(context, listener, date.Year, date.Month - 1, date.Day);
+            return new DatePickerDialog(Activity ?? context, listener, date.Year, date.Month - 1, date.Day);
         }
     }
 }
