@@ -212,7 +212,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                                 await data.ExecuteSearchAsync(args, cts.Token);
 
                                 // Back on UI thread
-                                Display();
+                                RunOnUi(() => Display());
                             }),
                             waitMessage: "Loading properties...",
                             errorMessage: "Error retrieving search results",
