@@ -170,9 +170,12 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
             notesListView.ItemClick += (sender, e) =>
             {
-                var recentNote = data.Notes[e.Position];
+                if (data.Notes != null)
+                {
+                    var recentNote = data.Notes[e.Position];
 
-                RedirectToNoteList(recentNote);
+                    RedirectToNoteList(recentNote);
+                }
             };
         }
 
