@@ -39,7 +39,10 @@ namespace ZENDENIX.Mobile.Droid
                             ListingId = Metadata.ListingId
                         };
                         
-                        RedirectToPropertyDetails(property, Metadata.IsCompAnalysisReport);
+                        activity.RunOnUi((() =>
+                        {
+                            RedirectToPropertyDetails(property, Metadata.IsCompAnalysisReport);
+                        }));
                     }
                     else
                     {
