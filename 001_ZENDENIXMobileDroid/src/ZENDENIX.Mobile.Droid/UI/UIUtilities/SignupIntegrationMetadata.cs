@@ -23,7 +23,7 @@ namespace ZENDENIX.Mobile.Droid
                 throw new ArgumentNullException(nameof(url));
             }
 
-            Uri = new Uri(Uri.UnescapeDataString(url));
+            Uri = new Uri(url);
             if (string.IsNullOrWhiteSpace(Uri.Query))
             {
                 return;
