@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.OS;
@@ -76,15 +77,15 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                         int i;
 
                         // get single valuation
-                        if (!string.IsNullOrEmpty(priceText.Text) && int.TryParse(priceText.Text, out i))
+                        if (!string.IsNullOrEmpty(priceText.Text) && int.TryParse(priceText.Text, NumberStyles.Currency, CultureInfo.CurrentCulture, out i))
                             request.Valuation.Value = i;
 
                         // get valuation From 
-                        if (!string.IsNullOrEmpty(priceFromText.Text) && int.TryParse(priceFromText.Text, out i))
+                        if (!string.IsNullOrEmpty(priceFromText.Text) && int.TryParse(priceFromText.Text, NumberStyles.Currency, CultureInfo.CurrentCulture, out i))
                             request.Valuation.ValueFrom = i;
 
                         // get valuation To
-                        if (!string.IsNullOrEmpty(priceToText.Text) && int.TryParse(priceToText.Text, out i))
+                        if (!string.IsNullOrEmpty(priceToText.Text) && int.TryParse(priceToText.Text, NumberStyles.Currency, CultureInfo.CurrentCulture, out i))
                             request.Valuation.ValueTo = i;
 
                         // call the api
