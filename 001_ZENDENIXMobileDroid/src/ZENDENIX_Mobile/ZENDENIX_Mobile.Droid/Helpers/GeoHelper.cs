@@ -53,21 +53,21 @@ namespace ZENDENIX.Mobile.Droid
 
         private static Intent CreateNavigationIntent(decimal latitude, decimal longitude)
         {
-            var uri = Uri.Parse($"google.navigation:q={latitude},{longitude}");
+            var uri = Uri.Parse(FormattableString.Invariant($"google.navigation:q={latitude},{longitude}"));
             
             return new Intent(Intent.ActionView, uri);
         }
 
         private static Intent CreateGeoIntent(decimal latitude, decimal longitude, string address)
         {
-            var uri = Uri.Parse($"geo:0,0?q={latitude},{longitude} ({address})");
+            var uri = Uri.Parse(FormattableString.Invariant($"geo:0,0?q={latitude},{longitude} ({Uri.Encode(address)})"));
             
             return new Intent(Intent.ActionView, uri);
         }
 
         private static Intent CreateMapsIntent(decimal sourceLatitude, decimal sourceLongitude, decimal destinationLatitude, decimal destinationLongitude)
         {
-            var uri = Uri.Parse($"http://maps.google.com/maps?t=m&saddr={sourceLatitude},{sourceLongitude}&daddr={destinationLatitude},{destinationLongitude}");
+            var uri = Uri.Parse(FormattableString.Invariant($"http://maps.google.com/maps?t=m&saddr={sourceLatitude},{sourceLongitude}&daddr={destinationLatitude},{destinationLongitude}"));
             
             return new Intent(Intent.ActionView, uri);
         }
