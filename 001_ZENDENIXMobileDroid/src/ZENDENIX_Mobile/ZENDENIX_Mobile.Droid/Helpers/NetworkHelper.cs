@@ -82,7 +82,14 @@ namespace ZENDENIX.Mobile.Droid
 
                 if (!connected)
                 {
-                    connected = !InetAddress.GetByName("google.com").Equals("");
+                    try
+                    {
+                        connected = !InetAddress.GetByName("google.com").Equals("");
+                    }
+                    catch (UnknownHostException)
+                    {
+                        connected = false;
+                    }
                 }
 
                 return connected;
