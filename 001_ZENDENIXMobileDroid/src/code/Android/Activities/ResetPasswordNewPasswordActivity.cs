@@ -251,7 +251,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
                 {
                     this.RunOnUi(() => RedirectToLogin());
                 }
-            })).Wait();
+            }));
 
             Analytics.Event(new AnalyticsEvent("Password Reset"), true);
         }
