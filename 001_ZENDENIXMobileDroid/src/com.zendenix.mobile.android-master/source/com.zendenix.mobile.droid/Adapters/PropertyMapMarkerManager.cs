@@ -82,6 +82,17 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
             ApplicationContext.Activity.RunOnUi(() => 
                 { 
+                    foreach (var s in stickyMarkers)
+                    {
+                        if (s.Value != null && s.Value.Handle.IsValid())
+                        {
+                            s.Value.Remove();
+                            s.Value.Dispose();
+                        }
+                    }
+
+                    stickyMarkers.Clear();
+
                     foreach (var result in stickyResults)
                     {
                         Marker m = null;
