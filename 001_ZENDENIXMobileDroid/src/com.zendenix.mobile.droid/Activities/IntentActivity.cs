@@ -63,7 +63,8 @@ namespace ZENDENIX.Mobile.Droid.Activities
             {
                 RedirectToLogin();
             }
-            Analytics.Event(new AnalyticsEvent { Action = "Deep Link Viewed", Attributes = new System.Collections.Generic.Dictionary<string, string> { { "Url", url } } }, upload: true);
+            var analyticsUrl = url.Contains("/reset-password") ? "/reset-password" : url.Contains("/create-account") ? "/create-account" : url;
+            Analytics.Event(new AnalyticsEvent { Action = "Deep Link Viewed", Attributes = new System.Collections.Generic.Dictionary<string, string> { { "Url", analyticsUrl } } }, upload: true);
         }
 
         private void ResetPassword(string url)
