@@ -136,7 +136,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                         viewHolder.Saved.Enabled = true;
                     });
                 }, null, activity.RunOnUiAction(() => {
-                    if(viewHolder.Saved != null) {
+                    if(viewHolder?.Saved != null) {
                         viewHolder.Saved.Enabled = true;
                     }
                 }), "Property Details");
