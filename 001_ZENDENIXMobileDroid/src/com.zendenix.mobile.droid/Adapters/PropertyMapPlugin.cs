@@ -131,7 +131,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                 catch (Exception ex)
                 {
                     TaskActionsDroid.ProcessError(ex);
-                    Update(context, true);
+                    ApplicationContext.Activity.RunOnUi(() => { Update(context, true); });
                     TaskActionsDroid.ToastError("Error retrieving search results");
                 }
             }, cancelToken));
@@ -207,7 +207,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                         catch (Exception ex)
                         {
                             TaskActionsDroid.ProcessError(ex);
-                            refresh(null);
+                            ApplicationContext.Activity.RunOnUi(() => { refresh(null); });
                             TaskActionsDroid.ToastError("Error retrieving search results");
                         }
                     }
@@ -234,7 +234,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
                         catch (Exception ex)
                         {
                             TaskActionsDroid.ProcessError(ex);
-                            refresh(null);
+                            ApplicationContext.Activity.RunOnUi(() => { refresh(null); });
                             TaskActionsDroid.ToastError("Error retrieving comps");
                         }
                     }
