@@ -24,6 +24,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 		private Marker marker;
 		private Polygon polygon;
 		private SeekBar seekBar;
+		private int polygonRequestId;
 
 		public override void OnCreate(Bundle savedInstanceState)
 		{
@@ -211,15 +212,17 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 		{
 			if (IsDestroyed)
 				return;
+			var requestId = ++polygonRequestId;
 			Task.Run(async () =>
 			{
 				var response = await DataSdk.Maps.GetMapToolDriveTimePolygonAsync(data.Location, GetTravelTimeInMinutes(), data.ShowingDriveTime ? data.DayOfWeek : null, data.ShowingDriveTime ? data.HourOfDay : null, data.ShowingWalkTime ? 1 : 2, cts.Token);
 				if (response == null || data == null) return;
 				var points = response.Polygons.SelectMany(p => p.Points).ToList();
 				if (!points.Any()) return;
-				data.Polygons = response.Polygons;
 				RunOnUi(() =>
 				{
+					if (requestId != polygonRequestId) return;
+					data.Polygons = response.Polygons;
 					if (polygon != null)
 						polygon.Remove();
 					var parameters = new PolygonParameters();
