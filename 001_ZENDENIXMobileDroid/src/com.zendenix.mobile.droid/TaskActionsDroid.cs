@@ -18,7 +18,7 @@ namespace ZENDENIX.Mobile.Droid
         public static void ProcessError(this Exception exc)
         {
             if (exc is AggregateException aggregateException)
-                exc = aggregateException.Flatten();
+                exc = aggregateException.Flatten().InnerException ?? exc;
 
             if(exc is HttpRequestException || exc is TaskCanceledException)
             {
