@@ -600,7 +600,7 @@ namespace ZENDENIX.Mobile.Droid
             {
                 var spanned = new SpannedString(TextFormatted);
                 var html = (int)DeviceHelper.OSFlavor >= (int)Android.OS.BuildVersionCodes.N ? Android.Text.Html.ToHtml(spanned, ToHtmlOptions.ParagraphLinesIndividual) : Android.Text.Html.ToHtml(spanned);
-                return HttpEncoder.HtmlDecode(html).Replace("<p dir=\"ltr\">", "").Replace("</p>\n", "");
+                return HttpEncoder.HtmlDecode(html.Replace("&amp;", "&amp;amp;").Replace("&lt;", "&amp;lt;").Replace("&gt;", "&amp;gt;")).Replace("<p dir=\"ltr\">", "").Replace("</p>\n", "");
             }
             set
             {
