@@ -35,7 +35,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
             }
             
             // make sure the comparison factor is set.
-            if (!results.First().ComparisonIndex.HasValue)
+            if (results.Count > 0 && !results.First().ComparisonIndex.HasValue)
             {
                 results.ForEach(r => r.ComparisonIndex = 0);
             }
