@@ -43,7 +43,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 			listView = layoutView.FindViewById<ListView>(2131231638);
 			listView.ItemClick += delegate(object sender, AdapterView.ItemClickEventArgs e)
 			{
-				if (e.Position < data.Notes.Count)
+				if (data.Notes != null && e.Position < data.Notes.Count)
 				{
 					PropertyWithNotesViewModel recentNote = data.Notes[e.Position];
 					RedirectToNoteList(recentNote);
