@@ -187,6 +187,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
                 else
                 {
                     TaskActionsDroid.ToastError("Error saving buyer tour");
+                    return;
                 }
 
                 RunOnUi(() => success.Invoke());
