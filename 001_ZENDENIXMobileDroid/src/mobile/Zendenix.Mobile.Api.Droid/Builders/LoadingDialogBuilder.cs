@@ -51,7 +51,11 @@ namespace ZENDENIX.Mobile.Droid
             var cancelable = cancellationTokenSource != null;
             dialog.SetCancelable(cancelable);
             if (cancelable)
-                dialog.SetOnCancelListener(new TaskTokenCancelListener(cancelAction));
+                dialog.SetOnCancelListener(new TaskTokenCancelListener(() =>
+                {
+                    cancellationTokenSource.Cancel();
+                    cancelAction?.Invoke();
+                }));
 
             ShowDialog(dialog);
 
