@@ -259,6 +259,7 @@ namespace ZENDENIX.Mobile.Droid.Fragments
             ChildFragmentManager.ExecutePendingTransactions();
 
             if (setupFragmentEvents) SetupFragmentEvents();
+            SetupNavigatorEvents();
 
             Initialized();
         }
@@ -435,6 +436,12 @@ namespace ZENDENIX.Mobile.Droid.Fragments
 
                 NavigationHelper.Redirect<MapSettingsFragment>(navContext);
             };
+
+        }
+
+        private void SetupNavigatorEvents()
+        {
+            var mapFragment = FindFragmentByTag<TabletSchoolMapFragment>();
 
             //Changed when he dragged the slider so that we can tell the map to resize.
             navigator.MapResized += (sender, e) =>
