@@ -144,6 +144,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 				var result = results[position];
 
 				viewHolder.ReportCover.Checked = result.IsNoteReportCoverPage;
+				viewHolder.Delete.Checked = notesToDelete.Contains(result);
 				viewHolder.Delete.Visibility = isEditable ? ViewStates.Visible : ViewStates.Gone;
 				viewHolder.ReportCover.Visibility = result.IsNotePublic && (isEditable || result.IsNoteReportCoverPage) ? ViewStates.Visible : ViewStates.Gone;
                 
