@@ -132,9 +132,19 @@ namespace ZENDENIX.Mobile.Droid
 				OnCheckedChange(Checked);
 			};
 
-			onLabel.Click += (sender, e) => Checked = true;
+			onLabel.Click += (sender, e) =>
+			{
+				if (!Enabled) return;
+				Checked = true;
+				OnCheckedChange(Checked);
+			};
 
-			offLabel.Click += (sender, e) => Checked = false;
+			offLabel.Click += (sender, e) =>
+			{
+				if (!Enabled) return;
+				Checked = false;
+				OnCheckedChange(Checked);
+			};
 		}
 
 		public string OnButtonText
