@@ -90,7 +90,7 @@ public static class ReportUtilities
                 InputType = ReportParameterType.BooleanCheckbox,
                 Category = ReportConfigurationOptionCategory.CoverPage,
                 Label = "All Cover Page Elements",
-                Value = coverPageOptions.First().ChildOptions.First().ChildOptions.All(o => Convert.ToBoolean(o.Value)).ToString(),
+                Value = (coverPageOptions.FirstOrDefault()?.ChildOptions.FirstOrDefault()?.ChildOptions.All(o => Convert.ToBoolean(o.Value)) ?? true).ToString(),
                 UpdateChildrenVisibility = true,
                 ChildOptions = coverPageOptions,
             });
