@@ -186,6 +186,9 @@ namespace ZENDENIX.Mobile.Shared
             if (timeRangeParts.Count() == 2)
             {
                 endTimeParts = timeRangeParts[1].ParseTimeParts();
+                var startTimeParts = timeRangeParts[0].ParseTimeParts();
+                if (startTimeParts.Hour < endTimeParts.Hour && !string.IsNullOrEmpty(startTimeParts.TimeOfDay) && string.IsNullOrEmpty(endTimeParts.TimeOfDay))
+                    endTimeParts.TimeOfDay = startTimeParts.TimeOfDay;
             }
             return endTimeParts;
         }
