@@ -260,7 +260,7 @@ namespace ZENDENIX.Mobile.Shared
 
                 try
                 {
-                    using (var jsonReader = new JsonTextReader(streamReader))
+                    using (var jsonReader = new JsonTextReader(streamReader) { CloseInput = false })
                     {
                         var response = ObjectSerializer.Api.JsonDeserialize<T>(jsonReader, true);
                         return response;
