@@ -282,7 +282,14 @@ namespace ZENDENIX.Mobile.Shared
             OrgId = GetQueryStringValue(querystring, QueryStringKeys.OrgIdKey);
             ListingId = GetQueryStringValue(querystring, QueryStringKeys.ListingIdKey);
             var segments = Uri.AbsolutePath.Split('/');
-            PropertyId = Convert.ToInt32(segments.Last().Replace("-summary.aspx", ""));
+            if (int.TryParse(segments.Last().Replace("-summary.aspx", ""), out var propertyId))
+            {
+                PropertyId = propertyId;
+            }
+            else
+            {
+                ContextType = CommonEnums.IntegrationContextType.None;
+            }
         }
 
         private void ParseFindUrl(NameValueCollection querystring)
@@ -380,8 +387,8 @@ namespace ZENDENIX.Mobile.Shared
 
         public static string GenerateDeepLink(string address, string listingId)
         {
-            var properUrl = address.Replace(" ", "%20").Replace(",", "");
-            var uri = $@"https://www.propertydata.example/find/?action=propertydetails&query={properUrl}&listingid={listingId}";
+            var properUrl = Uri.EscapeDataString(address.Replace(",", ""));
+            var uri = $@"https://www.propertydata.example/find/?action=propertydetails&query={properUrl}&listingid={Uri.EscapeDataString(listingId ?? "")}";
             return uri;
         }
 
