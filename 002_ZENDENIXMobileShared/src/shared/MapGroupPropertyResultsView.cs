@@ -86,6 +86,8 @@ namespace ZENDENIX.Mobile.Shared
             }
 
             isLoading = true;
+            try
+            {
             var response = await DataSdk.PropertySearches.GetSearchResultsByKeysAsync(
                 AllProperties.Skip(++Paging.CurrentPageIndex * Paging.CurrentPageSize)
                              .Take(Paging.CurrentPageSize)
@@ -108,6 +110,11 @@ namespace ZENDENIX.Mobile.Shared
                 Populate();
 
                 Paging.ShowNextPage = PagedProperties.Count < AllProperties.Count;
+            }
+            }
+            finally
+            {
+                this.isLoading = false;
             }
         }
 
