@@ -284,7 +284,7 @@ namespace ZENDENIX.Mobile.Shared
             if (obj == null) return false;
             if (ReferenceEquals(criteria, obj)) return true;
             if (obj.GetType() != criteria.GetType()) return false;
-            return criteria.Equals((PropertySearchCriteriaModel)obj);
+            return PropertySearchCriteriaUtilities.Equals(criteria, (PropertySearchCriteriaModel)obj);
         }
 
         public static bool Equals(this PropertySearchCriteriaModel criteria, PropertySearchCriteriaModel toCompare)
