@@ -123,8 +123,15 @@ namespace ZENDENIX.Mobile.Shared
             {
                 Criteria = Criteria.ForNextPageOfResults(Paging.ToPagingInputModel()),
             };
-            var response = await PropertySearchUtilities.SearchForPropertiesAsync(request, cancellationToken);
-            this.isLoading = false;
+            PropertySearchResponseView response;
+            try
+            {
+                response = await PropertySearchUtilities.SearchForPropertiesAsync(request, cancellationToken);
+            }
+            finally
+            {
+                this.isLoading = false;
+            }
 
             if (response != null)
             {
