@@ -158,6 +158,10 @@ public class AccountJobTests : IClassFixture<ApiFixture>
         Assert.Contains("#errorMessageText \"We couldn't find your REALTOR® credentials", Screens.After(step1, "wait"));
         Assert.Contains("== SignupEmailSentActivity", Device.Last(step1));
         var link = Mail.Link("sign-up link for NRDS 300300301");
+        // a commercial exchange (CIE) as the only source: Next shows once it is added
+        var cieOnly = Device.Run(own.Url, data, "open " + link, "wait", "type password Jonah#20255", "type passwordConfirm Jonah#20255", "tap nextButtonStep2", "wait",
+            "tap removeButton", "item v_state_select 1", "wait", "item v_organization_select 2", "wait", "tap v_listing_source_add", "wait");
+        Assert.Contains("Button #v_step_3_next \"Next\"", Device.Last(cieOnly));
 
         var output = Device.Run(own.Url, data, "open " + link, "wait", "type password Jonah#20255", "type passwordConfirm Jonah#20255", "tap nextButtonStep2", "wait",
             "tap v_agent_id_add_another_container", "wait", "item v_state_select 1", "wait", "item v_organization_select 1", "wait",
