@@ -195,6 +195,14 @@ public class ReportJobTests : IClassFixture<ApiFixture>
         var pdf = AgentReports.Document(client, (string)AgentReports.Recent(client).Single(r => (long)r["ReportId"] == (long)report["ReportId"])["ReportUrl"]);
         Assert.Matches("Comps: [^;]+(; [^;]+){4}\n", pdf);
         Assert.Contains("Suggested price: $600,000 ($580,000 - $620,000)", pdf);
+
+        // sorting the comps map searches again: the subject property keeps one marker beside the one comp found
+        var sorted = Device.Last(Device.Run(api.Url, Device.NewData(), Details("541 Fenwick Road").Concat(new[]
+        {
+            "tap scroll_footer_reports_button", "wait", "item report_types_list 1", "wait", "tap right_nav_button", "wait", "tap button", "wait", "item modalList 1", "wait"
+        }).ToArray()));
+        Assert.Contains("#results_overlay_pagination_text \"Showing 2 of 2\"", sorted);
+        Assert.Contains(", 2 markers,", sorted);
     }
 
     [Fact]
