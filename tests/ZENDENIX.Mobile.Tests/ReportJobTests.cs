@@ -176,6 +176,7 @@ public class ReportJobTests : IClassFixture<ApiFixture>
             "tap scroll_footer_reports_button", "wait", "item report_types_list 1", "wait", "tap right_nav_button", "wait",
             "tap buttonActionBarNext", "wait", "tap right_nav_button", "wait", "tap right_nav_button", "wait",
             "tap comp_container", "wait", "type pricing_value 600000", "type pricing_range_from 580000", "type pricing_range_to 620000", "tap pricing_btn_save", "wait",
+            "tap comp_container", "wait", "tap pricing_btn_save", "wait", // saved again as shown ("600,000"), the prices stay
             "tap right_nav_button", "wait"
         }).ToArray());
 
