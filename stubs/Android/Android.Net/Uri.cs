@@ -26,6 +26,12 @@ namespace Android.Net
             return new StringUri(new System.Uri(file.AbsolutePath).AbsoluteUri);
         }
 
+        public static string Encode(string s)
+        {
+            // as Android: all but letters, digits and _-!.~'()* are escaped as UTF-8 octets
+            return s == null ? null : System.Uri.EscapeDataString(s).Replace("%21", "!").Replace("%27", "'").Replace("%28", "(").Replace("%29", ")").Replace("%2A", "*");
+        }
+
         public override bool Equals(object obj) => obj is Uri other && other.ToString() == ToString();
         public override int GetHashCode() => ToString().GetHashCode();
 
