@@ -50,7 +50,9 @@ public class DeepLinkJobTests : IClassFixture<ApiFixture>
         var output = Device.Run(api.Url, Device.NewData(), Home.Concat(new[]
         {
             "open " + Site + "/find/?action=propertydetails&query=541%20Fenwick%20Road", "wait", "back",
-            "open " + Site + "/homes/co/harrow-vale/1001-summary.aspx?orgId=HVMLS&listingId=HV25001", "wait"
+            "open " + Site + "/homes/co/harrow-vale/1001-summary.aspx?orgId=HVMLS&listingId=HV25001", "wait",
+            // a details link whose last segment is no property id is not taken: the property stays open
+            "open " + Site + "/homes/co/harrow-vale/1001-summary.aspx/", "wait"
         }).ToArray());
 
         foreach (var screen in Regex.Split(output, "\n> ").Where(s => s.StartsWith("wait")).Skip(2))
