@@ -452,7 +452,7 @@ namespace ZENDENIX.Mobile.Shared
                 throw new ArgumentNullException(nameof(url));
             }
 
-            Uri = new Uri(Uri.UnescapeDataString(url));
+            Uri = new Uri(url);
             if (string.IsNullOrWhiteSpace(Uri.Query))
             {
                 return;
