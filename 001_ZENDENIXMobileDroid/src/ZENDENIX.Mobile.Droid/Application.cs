@@ -1,80 +1,96 @@
 using System;
-using System.Threading.Tasks;
+
 using Android.App;
-using Android.Content;
-using Android.OS;
-using ZENDENIX.Mobile.Droid.Fragments;
+using Android.Runtime;
+
 using ZENDENIX.Mobile.Shared;
+
+using Newtonsoft.Json;
+using Java.Net;
+using Javax.Net.Ssl;
+using Java.IO;
 
 namespace ZENDENIX.Mobile.Droid
 {
-    using ZENDENIX.Mobile.Droid.Adapters;
-    using ZENDENIX.Mobile.Droid.Activities;
-
-    public interface ICurrentTopActivity
+    // Sets Theme.ZENDENIX for the Application
+    [Application(Theme = "@style/Theme.ZENDENIX",
+                Debuggable = false,
+                HardwareAccelerated = true)]
+    public class Application : Android.App.Application
     {
-        Activity Activity { get; }
-    }
+        #region Construction
 
-    public interface ICustomDialogInterface : IDialogInterface
-    {
-        Dialog Dialog { get; set; }
-    }
+        protected Application(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
 
-    public interface IEventBackListener
-    {
-        void Close();
-        void Show();
-    }
+        public override void OnCreate() 
+        {
+            base.OnCreate();
 
-    public interface IIntegrationIntentCommand
-    {
-        void Execute();
-    }
+            // sets the event that should be invoked when an exception happens
+            BaseDataService.HandleException = HandleException;
 
-    public interface IPhotoListAdapter
-    {
-        bool DisablePhotoRendering { get; set; }
-    }
+            ServiceRegistrar.Startup();
 
-    public interface IActivityLifetimeListener
-    {
-        void OnCreate(Activity activity);
-        void OnStart(Activity activity);
-        void OnRestart(Activity activity);
-        void OnResume(Activity activity);
-        void OnPause(Activity activity);
-        void OnStop(Activity activity);
-        void OnDestroy(Activity activity);
-        void OnViewNewIntent(Activity activity);
-    }
+            Init();
+            UpgradeApplication();
+        }
+        #endregion
 
-    public interface IFragmentLifetimeListener
-    {
-        void OnCreate(Fragment fragment, Bundle savedInstanceState);
-        void OnInitialize(Fragment fragment, Bundle savedInstanceState);
-        void OnSaveInstanceState(Fragment fragment, Bundle outState);
-        void OnResume(Fragment fragment);
-        void OnPause(Fragment fragment);
-        void OnLowMemory(Fragment fragment);
-        void OnDestroy(Fragment fragment);
-    }
+        #region Properties
+        #endregion
 
-    public interface IPropertySearchBehaviorCommand
-    {
-        Task SearchAsync(PropertySearchRequestArgs args,
-            CompositeFragmentType defaultView = CompositeFragmentType.Map, bool viewOffMarketProperties = false);
+        #region Methods
 
-        Task SearchAsync(PropertyResultsFragmentBundle bundle);
-    }
+        void Init() 
+        {
+            Constants.Initialize(true);
 
-    public interface IBearingService
-    {
-        float Declination { get; set; }
+            AuthContext.Initialize();
 
-        bool Connect();
-        void Disconnect();
+            ServiceLocator.Get<IAnalyticsService>().UpdateSettings();
+        }
 
-        event EventHandler<float> BearingChanged;
+        void UpgradeApplication() 
+        {
+            var appDataUpdater = ServiceLocator.Get<IAppDataUpdateService>();
+            appDataUpdater.RegisterUpdateHandler(506, () => 
+            {
+                ServiceLocator.Get<ICacheService>().Clear();
+            });
+            appDataUpdater.RegisterUpdateHandler(514, () => 
+            {
+                // if access token is already expired, it will be updated automatically at the next call
+                if (!AuthContext.IsAccessTokenExpired && 
+                    AuthContext.AccessToken.Expiration.Subtract(DateTime.UtcNow).TotalMinutes > 60)
+                {
+                    // force-clear auth context to overwrite low expiration token for good on upgrading to this version
+                    AuthContext.Clear(true);
+                }
+            });
+            appDataUpdater.UpdateToBuildNumber(PackageHelper.VersionCode);
+        }
+        #endregion
+
+        #region Event Handlers
+        bool HandleException(Exception exc) 
+        {
+            if (exc is SocketTimeoutException
+                || exc is UnknownHostException
+                || exc is SSLException
+                || exc is SSLHandshakeException
+                || exc is SSLPeerUnverifiedException
+                || exc is SSLProtocolException
+                || exc is IOException
+                ) 
+            {
+                // ignore network exceptions
+                return true;
+            }
+
+            return false;
+        }
+        #endregion
     }
 }
