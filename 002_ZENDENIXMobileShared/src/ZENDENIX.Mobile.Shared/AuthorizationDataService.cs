@@ -337,80 +337,73 @@ namespace ZENDENIX.Mobile.Shared
 
         public async Task<AuthEnums.ForgotPasswordStatus?> RequestPasswordResetAsync(string emailAddress)
         {
-            var response = await PostAsync<AuthEnums.ForgotPasswordStatus?>(new QueryRequest
+            return await PostAsync<AuthEnums.ForgotPasswordStatus?>(new QueryRequest
             {
                 Method = nameof(RequestPasswordResetAsync),
                 Url = $"https://{AuthApiHost}/v20190417/accounts/passwords/reset-password-token?emailAddress={WebUtility.UrlEncode(emailAddress)}",
                 CacheExpiration = TimeSpan.Zero,
                 UseRealtorAssistantsAccessToken = true
             });
-            return response;
         }
 
         public async Task<bool> IsPasswordResetTokenValid(string token)
         {
-            var response = await PostAsync<bool>(new QueryRequest
+            return await PostAsync<bool>(new QueryRequest
             {
                 Method = nameof(IsPasswordResetTokenValid),
                 Url = $"https://{AuthApiHost}/v20190417/accounts/passwords/token/{token}/validate",
                 CacheExpiration = TimeSpan.Zero,
                 UseRealtorAssistantsAccessToken = true
             });
-            return response;
         }
 
         public async Task<PasswordResetResponse> ResetPasswordAsync(string token, string password)
         {
-            var response = await PutAsync<PasswordResetResponse>(new QueryRequest
+            return await PutAsync<PasswordResetResponse>(new QueryRequest
             {
                 Method = nameof(ResetPasswordAsync),
                 Url = $"https://{AuthApiHost}/v20190417/accounts/passwords/reset?resetPasswordToken={token}&newPassword={WebUtility.UrlEncode(password)}",
                 CacheExpiration = TimeSpan.Zero,
                 UseRealtorAssistantsAccessToken = true
             });
-            return response;
         }
 
         public async Task<NrdsMemberStep1Response> CreateAccountStep1Async(int? nrdsId, string nrdsLastName, string nrdsEmailAddress)
         {
-            var response = await PostAsync<NrdsMemberStep1Response>(new QueryRequest
+            return await PostAsync<NrdsMemberStep1Response>(new QueryRequest
             {
                 Method = nameof(CreateAccountStep1Async),
                 Url = $"https://{AuthApiHost}/v20190417/accounts/sign-up/validate-and-send-email?nrdsId={nrdsId}&nrdsLastName={WebUtility.UrlEncode(nrdsLastName)}&nrdsEmailAddress={WebUtility.UrlEncode(nrdsEmailAddress)}",
                 CacheExpiration = TimeSpan.Zero
             }, false);
-            return response;
         }
 
         public async Task<NrdsMemberResponse> GetNrdsMemberAsync(string token)
         {
-            var response = await GetAsync<NrdsMemberResponse>(new QueryRequest
+            return await GetAsync<NrdsMemberResponse>(new QueryRequest
             {
                 Method = nameof(GetNrdsMemberAsync),
                 Url = $"https://{AuthApiHost}/v20190417/accounts/sign-up/sign-up-token-info?signUpToken={token}",
                 CacheExpiration = TimeSpan.FromMinutes(1),
                 CacheKey = $"{nameof(GetNrdsMemberAsync)}-{token}"
             }, false);
-            return response;
         }
 
         public async Task<AuthEnums.SignUpStatus> CreateUserAsync(CreateUserAndProfileRequest request)
         {
             AuthContext.Clear(true);
-            var response = await PostAsync<CreateUserAndProfileRequest, AuthEnums.SignUpStatus>(new QueryRequest<CreateUserAndProfileRequest>
+            return await PostAsync<CreateUserAndProfileRequest, AuthEnums.SignUpStatus>(new QueryRequest<CreateUserAndProfileRequest>
             {
                 Method = nameof(CreateUserAsync),
                 Url = $"https://{AuthApiHost}/v20190417/accounts/sign-up/create-user",
                 Body = request,
                 CacheExpiration = TimeSpan.Zero
             }, false);
-            return response;
         }
 
         public async Task<byte[]> GetBytesAsync(string url, CommonEnums.HttpAcceptValue acceptValue, CancellationToken cancellationToken = default)
         {
-            var response = await GetBytesAsync(new QueryRequest<byte[]> { Method = nameof(GetBytesAsync), CancellationToken = cancellationToken, Url = url }, acceptValue);
-            return response;
+            return await GetBytesAsync(new QueryRequest<byte[]> { Method = nameof(GetBytesAsync), CancellationToken = cancellationToken, Url = url }, acceptValue);
         }
 
         private string AuthApiHost

@@ -62,8 +62,7 @@ namespace ZENDENIX.Mobile.Shared
         protected virtual async Task<TResponse> GetAsync<TResponse>(QueryRequest request, bool enableRenewToken = true, bool useCache = true)
         {
             Func<Task<QueryResponse<TResponse>>> apiTask = () => JsonClient.GetAsync<TResponse>(request);
-            var result = await HitApiAsync(request, apiTask, enableCaching: useCache, enableRenewToken);
-            return result;
+            return await HitApiAsync(request, apiTask, enableCaching: useCache, enableRenewToken);
         }
 
         protected virtual async Task<byte[]> GetBytesAsync(QueryRequest request, CommonEnums.HttpAcceptValue acceptValue = CommonEnums.HttpAcceptValue.All, bool enableRenewToken = true)
@@ -74,8 +73,7 @@ namespace ZENDENIX.Mobile.Shared
             };
             var client = ClientFactory.Get(acceptValue, false);
             Func<Task<QueryResponse<byte[]>>> apiTask = () => client.GetBytesAsync(request);
-            var result = await HitApiAsync(request, apiTask, enableCaching: true, enableRenewToken);
-            return result;
+            return await HitApiAsync(request, apiTask, enableCaching: true, enableRenewToken);
         }
 
         /// <summary>
@@ -95,8 +93,7 @@ namespace ZENDENIX.Mobile.Shared
         protected virtual async Task<QueryResponse> PostAsync(QueryRequest request, bool enableRenewToken = true)
         {
             Func<Task<QueryResponse<QueryResponse>>> apiTask = () => JsonClient.PostAsync<QueryResponse>(request);
-            var result = await HitApiAsync(request, apiTask, enableCaching: false, enableRenewToken);
-            return result;
+            return await HitApiAsync(request, apiTask, enableCaching: false, enableRenewToken);
         }
 
         /// <summary>
@@ -109,8 +106,7 @@ namespace ZENDENIX.Mobile.Shared
         protected virtual async Task<TResponse> PostAsync<TResponse>(QueryRequest request, bool enableRenewToken = true)
         {
             Func<Task<QueryResponse<TResponse>>> apiTask = () => JsonClient.PostAsync<TResponse>(request);
-            var result = await HitApiAsync(request, apiTask, enableCaching: false, enableRenewToken);
-            return result;
+            return await HitApiAsync(request, apiTask, enableCaching: false, enableRenewToken);
         }
 
         /// <summary>
@@ -123,8 +119,7 @@ namespace ZENDENIX.Mobile.Shared
         protected virtual async Task<QueryResponse> PostAsync<TRequest>(QueryRequest<TRequest> request, bool enableRenewToken = true)
         {
             Func<Task<QueryResponse<QueryResponse>>> apiTask = () => JsonClient.PostAsync<TRequest, QueryResponse>(request);
-            var result = await HitApiAsync(request, apiTask, enableCaching: false, enableRenewToken);
-            return result;
+            return await HitApiAsync(request, apiTask, enableCaching: false, enableRenewToken);
         }
 
         /// <summary>
@@ -138,8 +133,7 @@ namespace ZENDENIX.Mobile.Shared
         protected virtual async Task<TResponse> PostAsync<TRequest, TResponse>(QueryRequest<TRequest> request, bool enableRenewToken = true, bool useCache = true)
         {
             Func<Task<QueryResponse<TResponse>>> apiTask = () => JsonClient.PostAsync<TRequest, TResponse>(request);
-            var result = await HitApiAsync(request, apiTask, enableCaching: useCache, enableRenewToken);
-            return result;
+            return await HitApiAsync(request, apiTask, enableCaching: useCache, enableRenewToken);
         }
 
         /// <summary>
@@ -153,8 +147,7 @@ namespace ZENDENIX.Mobile.Shared
         protected virtual async Task<QueryResponse> PutAsync(QueryRequest request, bool enableRenewToken = true)
         {
             Func<Task<QueryResponse<QueryResponse>>> apiTask = () => JsonClient.PutAsync<QueryResponse>(request);
-            var result = await HitApiAsync(request, apiTask, enableCaching: false, enableRenewToken);
-            return result;
+            return await HitApiAsync(request, apiTask, enableCaching: false, enableRenewToken);
         }
 
         /// <summary>
@@ -167,8 +160,7 @@ namespace ZENDENIX.Mobile.Shared
         protected virtual async Task<TResponse> PutAsync<TResponse>(QueryRequest request, bool enableRenewToken = true)
         {
             Func<Task<QueryResponse<TResponse>>> apiTask = () => JsonClient.PutAsync<TResponse>(request);
-            var result = await HitApiAsync(request, apiTask, enableCaching: false, enableRenewToken);
-            return result;
+            return await HitApiAsync(request, apiTask, enableCaching: false, enableRenewToken);
         }
 
         /// <summary>
@@ -181,8 +173,7 @@ namespace ZENDENIX.Mobile.Shared
         protected virtual async Task<QueryResponse> PutAsync<TRequest>(QueryRequest<TRequest> request, bool enableRenewToken = true)
         {
             Func<Task<QueryResponse<QueryResponse>>> apiTask = () => JsonClient.PutAsync<TRequest, QueryResponse>(request);
-            var result = await HitApiAsync(request, apiTask, enableCaching: false, enableRenewToken);
-            return result;
+            return await HitApiAsync(request, apiTask, enableCaching: false, enableRenewToken);
         }
 
         /// <summary>
@@ -196,8 +187,7 @@ namespace ZENDENIX.Mobile.Shared
         protected virtual async Task<TResponse> PutAsync<TRequest, TResponse>(QueryRequest<TRequest> request, bool enableRenewToken = true, bool useCache = true)
         {
             Func<Task<QueryResponse<TResponse>>> apiTask = () => JsonClient.PutAsync<TRequest, TResponse>(request);
-            var result = await HitApiAsync(request, apiTask, enableCaching: useCache, enableRenewToken);
-            return result;
+            return await HitApiAsync(request, apiTask, enableCaching: useCache, enableRenewToken);
         }
 
         /// <summary>
@@ -211,8 +201,7 @@ namespace ZENDENIX.Mobile.Shared
         protected virtual async Task<QueryResponse> DeleteAsync(QueryRequest request, bool enableRenewToken = true, bool useCache = false)
         {
             Func<Task<QueryResponse>> apiTask = () => JsonClient.DeleteAsync(request);
-            var result = await HitApiAsync(request, apiTask, enableRenewToken);
-            return result;
+            return await HitApiAsync(request, apiTask, enableRenewToken);
         }
 
         #region Privates

@@ -253,8 +253,7 @@ public static class GeoUtilities
     {
         decimal latitude = rectangle.NorthLatitude + (rectangle.SouthLatitude - rectangle.NorthLatitude) / 2;
         decimal longitude = rectangle.WestLongitude + (rectangle.EastLongitude - rectangle.WestLongitude) / 2;
-        GeoPointModel geoPoint = new GeoPointModel { Latitude = latitude, Longitude = longitude };
-        return geoPoint;
+        return new GeoPointModel { Latitude = latitude, Longitude = longitude };
     }
 
     /// <summary>

@@ -21,8 +21,7 @@ namespace ZENDENIX.Mobile.Shared
 
         public bool IsDeepLinkHostMatch(string host)
         {
-            var isMatch = Regex.IsMatch(host, DeepLinkHostRegex);
-            return isMatch;
+            return Regex.IsMatch(host, DeepLinkHostRegex);
         }
 
         protected static string GetQueryStringValue(NameValueCollection querystring, string keyName)

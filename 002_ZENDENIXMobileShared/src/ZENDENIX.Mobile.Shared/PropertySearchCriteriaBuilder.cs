@@ -413,8 +413,7 @@ namespace ZENDENIX.Mobile.Shared
             RecentSearchViewModel recentSearch,
             CancellationToken cancellationToken = default)
         {
-            var criteria = await DataSdk.PropertySearches.GetSearchCriteriaAsync(recentSearch.SearchCriteriaId.Value, cancellationToken);
-            return criteria;
+            return await DataSdk.PropertySearches.GetSearchCriteriaAsync(recentSearch.SearchCriteriaId.Value, cancellationToken);
         }
 
         public static void UpdateWithAdvancedCriteria(this PropertySearchCriteriaModel criteria, string apnsOrTaxIds = null, string ownerOrCommercialTenantNames = null, List<string> keywords = null)

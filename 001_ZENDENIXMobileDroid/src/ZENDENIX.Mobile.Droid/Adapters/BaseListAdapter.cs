@@ -59,8 +59,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
         protected virtual View CreateView(T result, int position, ViewGroup parent)
         {
-            var view = layoutInflater.Inflate(rowResourceId, null);
-            return view;
+            return layoutInflater.Inflate(rowResourceId, null);
         }
 
         protected virtual void UpdateView(View view, T result, int position, ViewGroup parent)
