@@ -178,7 +178,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
         {
             viewHolder.Delete.CheckedChange += (sender, selected) =>
             {
-                var position = Convert.ToInt32(((View) (sender as CustomCheckBox)).GetTag(Resource.Id.tag2));
+                var position = Convert.ToInt32((sender as CustomCheckBox).GetTag(Resource.Id.tag2));
                 var result = results[position];
                 if (selected)
                 {
@@ -197,7 +197,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
             viewHolder.ReportCover.CheckedChange += (sender, selected) =>
             {
-                var position = Convert.ToInt32(((View) (sender as CustomRadio)).GetTag(Resource.Id.tag2));
+                var position = Convert.ToInt32((sender as CustomRadio).GetTag(Resource.Id.tag2));
                 var note = results[position];
                 note.IsNoteReportCoverPage = selected;
 

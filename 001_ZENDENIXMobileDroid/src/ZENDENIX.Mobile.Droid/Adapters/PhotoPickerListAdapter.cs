@@ -137,7 +137,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 		{
 			viewHolder.Photo.Click += (sender, e) =>
 			{
-				var position = Convert.ToInt32(((View)(sender as CachedImageView)).GetTag(Resource.Id.tag2));
+				var position = Convert.ToInt32((sender as CachedImageView).GetTag(Resource.Id.tag2));
 				var result = results[position];
 
 				var select = (viewHolder.Photo.Alpha == 1f);
