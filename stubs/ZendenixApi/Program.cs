@@ -176,13 +176,13 @@ namespace ZendenixApi
             });
             a.MapPost("/passwords/token/{token}/validate", (string token) =>
                 Json(store.ResetTokens.TryGetValue(token, out var t) && t.Expires > DateTime.UtcNow));
-            a.MapPut("/passwords/reset", (HttpContext c) =>
+            a.MapPut("/passwords/reset", async Task<IResult> (HttpContext c) =>
             {
                 var token = Q(c, "resetPasswordToken") ?? "";
                 if (!store.ResetTokens.TryGetValue(token, out var t) || t.Expires <= DateTime.UtcNow)
                     return Json(new PasswordResetResponse { Status = ChangePasswordStatus.TokenInvalid });
                 var user = store.Data.Users.First(u => u.UserId == t.UserId);
-                var password = Q(c, "newPassword");
+                var password = (string)(await c.Request.ReadFormAsync())["newPassword"];
                 if (!Auth.IsPasswordAllowed(password) || password == user.Password)
                     return Json(new PasswordResetResponse { Status = ChangePasswordStatus.NewPasswordNotAllowed, LoginEmail = user.Email });
                 store.ResetTokens.Remove(token);
@@ -303,11 +303,12 @@ namespace ZendenixApi
                 user.State.Profile = input;
                 return Json(store.Profile(user));
             });
-            u.MapPost("/password", (HttpContext c) =>
+            u.MapPost("/password", async Task<IResult> (HttpContext c) =>
             {
                 var user = U(c);
-                if (user.Password != Q(c, "currentPassword")) return Json(ChangePasswordStatus.CurrentPasswordInvalid);
-                var password = Q(c, "newPassword");
+                var input = await Body<Dictionary<string, string>>(c.Request) ?? new Dictionary<string, string>();
+                if (user.Password != input.GetValueOrDefault("currentPassword")) return Json(ChangePasswordStatus.CurrentPasswordInvalid);
+                var password = input.GetValueOrDefault("newPassword");
                 if (!Auth.IsPasswordAllowed(password) || password == user.Password) return Json(ChangePasswordStatus.NewPasswordNotAllowed);
                 user.Password = password; user.IsPasswordChangeRequired = false;
                 return Json(ChangePasswordStatus.Success);

@@ -68,6 +68,19 @@ public class HttpClientTests
     }
 
     [Fact]
+    public async Task Passwords_AreSentInTheBody_NotInTheUrl()
+    {
+        var network = new FakeHandler(r => Json(HttpStatusCode.OK, r.Method == HttpMethod.Put ? "{}" : "0"));
+        Services.Start(network);
+
+        await new UsersDataService().ChangePasswordAsync("Agent#2024", "Brandnew#2025");
+        await ServiceLocator.Get<IAuthorizationDataService>().ResetPasswordAsync("token-1", "Brandnew#2025");
+        Assert.All(network.Calls, c => Assert.DoesNotContain("2025", c.Request.RequestUri.AbsoluteUri));
+        Assert.Contains("\"currentPassword\":\"Agent#2024\"", network.Calls[0].Body);
+        Assert.Equal("newPassword=Brandnew%232025", network.Calls[1].Body);
+    }
+
+    [Fact]
     public async Task Unauthorized_RenewsTheAccessTokenAndRetriesTheCall()
     {
         var configCalls = 0;

@@ -140,6 +140,17 @@ public class ResultsJobTests : IClassFixture<ApiFixture>
     }
 
     [Fact]
+    public void Switching_the_filters_to_commercial_and_back_shows_the_open_house_filter_as_the_search_has_it()
+    {
+        var output = Device.Run(api.Url, Device.NewData(), NearbyResults("broker@example.com", "Broker#2024", "tap button:1", "wait",
+            "tap filter_openhouse_switch", "tap fragment_property_filter_mode_toggle", "wait", "tap fragment_property_filter_mode_toggle", "wait"));
+
+        Assert.Contains("CustomToggleSwitch #filter_openhouse_switch [x]", After(output, "tap filter_openhouse_switch"));
+        Assert.Contains("CustomToggleSwitch #filter_openhouse_switch [ ]", Device.Last(output));
+        Assert.DoesNotContain("crash:", output);
+    }
+
+    [Fact]
     public void The_search_is_saved_by_name_an_empty_name_keeps_its_description_and_a_report_starts_from_it()
     {
         var data = Device.NewData();

@@ -362,7 +362,9 @@ namespace ZENDENIX.Mobile.Shared
             return await PutAsync<PasswordResetResponse>(new QueryRequest
             {
                 Method = nameof(ResetPasswordAsync),
-                Url = $"https://{AuthApiHost}/v20190417/accounts/passwords/reset?resetPasswordToken={token}&newPassword={WebUtility.UrlEncode(password)}",
+                Url = $"https://{AuthApiHost}/v20190417/accounts/passwords/reset?resetPasswordToken={token}",
+                ContentType = "application/x-www-form-urlencoded",
+                FormValues = new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>("newPassword", password) },
                 CacheExpiration = TimeSpan.Zero,
                 UseRealtorAssistantsAccessToken = true
             });

@@ -108,12 +108,12 @@ namespace ZENDENIX.Mobile.Shared
             return request;
         }
 
-        public static SchoolSearchCriteriaModel ForKnownSearch(GeoRectangleModel rectangle, long searchCriteriaId)
+        public static SchoolSearchCriteriaModel ForKnownSearch(GeoRectangleModel rectangle, long? searchCriteriaId)
         {
             return ForKnownSearch(rectangle.FromRectangle(), searchCriteriaId);
         }
 
-        public static SchoolSearchCriteriaModel ForKnownSearch(GeoPolygonModel polygon, long searchCriteriaId)
+        public static SchoolSearchCriteriaModel ForKnownSearch(GeoPolygonModel polygon, long? searchCriteriaId)
         {
             return ForKnownSearch(new List<GeoPolygonModel> { polygon }, searchCriteriaId);
         }
@@ -137,7 +137,7 @@ namespace ZENDENIX.Mobile.Shared
             return request;
         }
 
-        public static SchoolSearchCriteriaModel ForKnownSearch(List<GeoPolygonModel> polygons, long searchCriteriaId)
+        public static SchoolSearchCriteriaModel ForKnownSearch(List<GeoPolygonModel> polygons, long? searchCriteriaId)
         {
             SchoolSearchCriteriaModel request = SchoolSearchCriteriaUtilities.Default();
             SearchAreaModel newArea = new SearchAreaModel();

@@ -73,10 +73,13 @@ namespace ZENDENIX.Mobile.Droid.Adapters
 
 		void CreateOpenHouseField()
 		{
-			if (openHouseToggle != null)
-				return;
-
 			layoutView.FindViewById<ViewGroup>(Resource.Id.FilterPropertySearchOpenHousesContainerGroup).Visibility = layoutView.FindViewById<View>(Resource.Id.FilterOpenhousedivider).Visibility = ViewStates.Visible;
+			if (openHouseToggle != null)
+			{
+				ResetOpenHouseField();
+				return;
+			}
+
 			openHouseToggle = layoutView.FindViewById<CustomToggleSwitch>(Resource.Id.filter_openhouse_switch);
 
 			openHouseSpinnerContainer = layoutView.FindViewById<ViewGroup>(Resource.Id.FilterPropertySearchOpenHousesContainer);

@@ -71,7 +71,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
         /// <param name="cancelToken">The Cancellation Token in case you want to cancel the querying</param>
         public void QueryByGeometry(List<GeoPointModel> polygon, bool animateToMarkerBounds = false, CancellationToken cancelToken = default)
         {
-            var criteria = SchoolSearchRequestUtilities.ForKnownSearch(GeoUtilities.FromPolygon(polygon), (int)SearchResponse.SearchCriteriaId);
+            var criteria = SchoolSearchRequestUtilities.ForKnownSearch(GeoUtilities.FromPolygon(polygon), SearchResponse.SearchCriteriaId);
             var context = new SchoolSearchContext
             {
                 MoveMap = false,
@@ -82,7 +82,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
         
         public void QueryByGeometry(List<List<GeoPointModel>> polygons, bool animateToMarkerBounds = false, bool isDrawingRequest = false, CancellationToken cancelToken = default)
         {
-            var criteria = SchoolSearchRequestUtilities.ForKnownSearch(GeoUtilities.FromPolygons(polygons), (int)SearchResponse.SearchCriteriaId);
+            var criteria = SchoolSearchRequestUtilities.ForKnownSearch(GeoUtilities.FromPolygons(polygons), SearchResponse.SearchCriteriaId);
             var context = new SchoolSearchContext
             {
                 MoveMap = false,
@@ -99,7 +99,7 @@ namespace ZENDENIX.Mobile.Droid.Adapters
         /// <param name="cancelToken">The Cancellation Token in case you want to cancel the querying</param>
         public void QueryByLowLevelGeometry(GeoRectangleModel rectangle, CancellationToken cancelToken = default)
         {
-            var criteria = SchoolSearchRequestUtilities.ForKnownSearch(rectangle, (int)SearchResponse.SearchCriteriaId);
+            var criteria = SchoolSearchRequestUtilities.ForKnownSearch(rectangle, SearchResponse.SearchCriteriaId);
             var context = new SchoolSearchContext
             {
                 MoveMap = false,

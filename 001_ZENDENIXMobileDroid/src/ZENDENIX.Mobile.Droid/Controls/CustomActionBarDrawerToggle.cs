@@ -14,7 +14,7 @@ namespace ZENDENIX.Mobile.Droid
         private readonly View contentView;
 
         public CustomActionBarDrawerToggle(DrawerLayout drawerLayout, View drawerView, View contentView, int openDrawerContentDescRes, int closeDrawerContentDescRes)
-            : base(ApplicationContext.Activity, drawerLayout, 0, openDrawerContentDescRes, closeDrawerContentDescRes)
+            : base(ApplicationContext.Activity, drawerLayout, Resource.Drawable.ic_nav_showmenu, openDrawerContentDescRes, closeDrawerContentDescRes)
         {
             this.drawerView = drawerView;
             this.contentView = contentView;

@@ -12,17 +12,15 @@ namespace ZENDENIX.Mobile.Shared.Sdk
     {
       var uriBuilder = new UriBuilder("/users/password");
       var parameters = HttpUtility.ParseQueryString(uriBuilder.Query);
-      parameters["currentPassword"] = string.Format("{0}", currentPassword);
-      parameters["newPassword"] = string.Format("{0}", newPassword);
       uriBuilder.Query = parameters.ToString();
       var methodCachePolicy = CacheService.GetMethodCachePolicy("UsersDataService", "ChangePasswordAsync");
       var result = await PostAsync<object, ChangePasswordStatus>(
           new QueryRequest<object>
           {
             Method = "ChangePasswordAsync",
-            Body = null,
+            Body = new Dictionary<string, string> { ["currentPassword"] = currentPassword, ["newPassword"] = newPassword },
             Url = uriBuilder.Uri.PathAndQuery,
-            CacheKey = CacheService.GetKey("ChangePasswordAsync", new object[] { currentPassword, newPassword }),
+            CacheKey = CacheService.GetKey("ChangePasswordAsync"),
             CacheExpiration = methodCachePolicy.ExpirationTimeSpan,
             CancellationToken = cancellationToken,
             UseRealtorAssistantsAccessToken = true
