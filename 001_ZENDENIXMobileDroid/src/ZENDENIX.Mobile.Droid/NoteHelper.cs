@@ -258,7 +258,7 @@ namespace ZENDENIX.Mobile.Droid
         public static void UpdateFragmentHistory(int propertyId)
         {
             var messenger = ServiceLocator.Get<ITinyMessengerHub>();
-            messenger.PublishAsync(new FragmentRefreshMessage(new object(), RefreshType.NotesChanged, propertyId));
+            messenger.Publish(new FragmentRefreshMessage(new object(), RefreshType.NotesChanged, propertyId));
         }
 
         public static void PlayVoiceNote(int propertyId, PropertyNoteView note, Action completed)
