@@ -256,7 +256,7 @@ namespace ZENDENIX.Mobile.Droid.Activities
 
 			Finish();
 			 
-			ServiceLocator.Get<ITinyMessengerHub>().PublishAsync(new DisplayToastMessage(this)
+			ServiceLocator.Get<ITinyMessengerHub>().Publish(new DisplayToastMessage(this)
 			{ 
 				FragmentName = !ScreenHelper.IsTablet ? typeof(AmbientFragment).FullName : typeof(TabletAmbientCompositeFragment).FullName,
 				Message = "Your password has been changed"
