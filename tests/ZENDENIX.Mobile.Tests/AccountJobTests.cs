@@ -140,7 +140,7 @@ public class AccountJobTests : IClassFixture<ApiFixture>
         Assert.Contains("(this device)", Screens.After(output, "screen"));
         Assert.DoesNotContain("Fetching devices...", Screens.After(output, "screen")); // printing the screen does not load the devices again
         Assert.Contains("error=\"Your current password is invalid.\"", Screens.After(output, "tap updateButton"));
-        var changed = output.LastIndexOf("> tap updateButton", StringComparison.Ordinal); // the toast comes from a published message: after the tap or its wait
+        var changed = output.LastIndexOf("> tap updateButton", StringComparison.Ordinal); // the toast shows when the home resumes, once the answer has come: after the tap or its wait
         Assert.Contains("toast: \"Your password has been changed\"", output.Substring(changed, output.IndexOf("> tap ambientSettingsButton", changed, StringComparison.Ordinal) - changed));
         Assert.Contains("Invalid email or password", Device.Last(output));
 
